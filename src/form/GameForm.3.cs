@@ -1,0 +1,883 @@
+using System;
+
+using bririlin.unity.ui;
+using bririlin.unity.form;
+using bririlin.unity.math;
+using bririlin.unity.graph;
+using bririlin.unity.surface;
+
+using main;
+using surface;
+
+using data;
+using game;
+using ext.util;
+
+using java.util;
+using java.io;
+
+namespace form
+{
+    public partial class GameForm : MyFormBase
+    {
+        public void PlatformMode(int areaId, int floor, bool addFloor)
+        {
+            ChangeState(6);
+            platformAddFloor_ = addFloor;
+            Map map = apdat_.maps_[0];
+            int num = map.GetGroundFloorIndex();
+            if (floor < num)
+            {
+                for (int i = map.floor_.Length, j = 0; j < i; j++)
+                {
+                    visibleFloor_[j] = false;
+                }
+            }
+            visibleFloor_[floor] = true;
+            platformArea_ = map.SearchExpandableArea(areaId, floor);
+            bool flag = map.IsLastPlatformArea(platformArea_);
+            platformDir_ = ((!flag) ? 2 : 0);
+            if (platformArea_ != null)
+            {
+                MapChip[][] array = map.floor_[platformArea_.floor_].mapchips_;
+                MapChip mapChip = array[platformArea_.rect_.y][platformArea_.rect_.x];
+                SetCursor(mapChip.drawX_ + 60, mapChip.drawY_ - 15 - 58);
+                map.PreviewExpandPlatform(platformArea_.id_, floor, platformDir_);
+            }
+            PopupSystem instance = PopupSystem.GetInstance();
+            if (flag)
+            {
+                instance.CreatePopup(Popup.Type.Assist, 28, "駅の端は後ろ向きに設定してください。", true, string.Empty, new object[0]);
+            }
+            else
+            {
+                instance.CreatePopup(Popup.Type.Assist, 28, "ホームをどちらの向きに設定しますか？", true, string.Empty, new object[0]);
+            }
+            CheckPlatformDir();
+        }
+		
+		public bool ReplaceMode(MapChip chip)
+		{
+			ChipModel model = chip.GetModel();
+			buildNo_ = model.id_;
+			replaceBuilding_ = chip.building_;
+			ChangeState(7);
+			buildBlinkWait_ = 0;
+			focus_ = null;
+			trackingFocus_ = false;
+			catchHuman_ = null;
+			buildTouchFrame_ = 0;
+			isBuildTrack_ = false;
+			buildDir_ = chip.GetFrame();
+			if (model.type_ == 6)
+			{
+				buildDir_ = chip.GetFrame() / 2;
+			}
+			MapChip parent = chip.GetParent();
+			apdat_.save_.ints[1] = parent.drawX_ + 30;
+			apdat_.save_.ints[2] = parent.drawY_ + 15;
+			return true;
+		}
+
+		public void ChipSelectMode(ItemData item)
+		{
+			item_ = item;
+			ChangeState(8);
+		}
+
+		private bool IsOverlapStairFront(MapChip chip)
+		{
+			for (int i = 0; i < 4; i++)
+			{
+				MapChip neighborChip = chip.map_.GetNeighborChip(chip, i);
+				if (neighborChip != null)
+				{
+					if (neighborChip.GetModelType() == 6)
+					{
+						neighborChip = neighborChip.building_.mapchip_;
+						int frame = neighborChip.GetFrame();
+						int num = frame / 2;
+						if (frame % 2 == 0)
+						{
+							if ((i == 0 && num == 2) || (i == 1 && num == 3) || (i == 2 && num == 0) || (i == 3 && num == 1))
+							{
+								return true;
+							}
+						}
+						else if (i == num)
+						{
+							return true;
+						}
+					}
+				}
+			}
+			return false;
+		}
+
+		private bool[] IsBuildElevatorPossible(int floor, int[] area)
+		{
+			bool[] array = new bool[2]
+			{
+				true,
+				true
+			};
+			Map map = apdat_.maps_[0];
+			if (floor + 1 >= map.GetFloorsNum())
+			{
+				array[1] = false;
+			}
+			int x = area[0];
+			int y = area[1];
+			int num = area[2];
+			int num2 = area[3];
+			if (!CheckMapChips(floor, x, y, num, num2, (MapChip c) => !IsOverlapStairFront(c)))
+			{
+				array[0] = false;
+			}
+			if (!CheckMapChips(floor + 1, x, y, num, num2, (MapChip c) => !IsOverlapStairFront(c)))
+			{
+				array[1] = false;
+			}
+			if (CheckMapChipsAny(floor, x, y, num, num2, (MapChip c) => c.GetModelType(false) == 2 && c.GetFrame(false) != 0))
+			{
+				array[0] = false;
+			}
+			if (CheckMapChipsAny(floor + 1, x, y, num, num2, (MapChip c) => c.GetModelType(false) == 2 && c.GetFrame(false) != 0))
+			{
+				array[1] = false;
+			}
+			if (!CheckMapChips(floor, x, y, num, num2, (MapChip c) => c.Check(4096)))
+			{
+				array[0] = false;
+			}
+			if (!CheckMapChips(floor + 1, x, y, num, num2, (MapChip c) => c.Check(4096)))
+			{
+				array[1] = false;
+			}
+			if (CheckMapChips(floor, x, y, num, num2, (MapChip c) => c.GetModelType() == 8) && CheckMapChips(floor + 1, x, y, num, num2, (MapChip c) => c.GetModelType() == 8))
+			{
+				array[0] = false;
+				array[1] = false;
+			}
+			if (floor + 1 < map.floor_.Length)
+			{
+				MapChip[][] mapchips_ = map.floor_[floor].mapchips_;
+				MapChip[][] mapchips_2 = map.floor_[floor + 1].mapchips_;
+				MapChip mapChip = mapchips_[y][x];
+				MapChip mapChip2 = mapchips_2[y][x];
+				Building building = mapChip.building_;
+				Building building2 = mapChip2.building_;
+				ChipModel chipModel = (building != null) ? building.model_ : null;
+				ChipModel chipModel2 = (building2 != null) ? building2.model_ : null;
+				if (chipModel != null && chipModel.type_ == 8)
+				{
+					if (mapChip.GetFrame() == buildDir_)
+					{
+						MapChip parent = mapChip.GetParent();
+						if (building != null && building.mapchip_ == parent && CheckMapChips(floor + 1, x, y, num, num2, (MapChip c) => c.Check(4096)))
+						{
+							array[0] = true;
+						}
+					}
+					else
+					{
+						array[0] = false;
+					}
+				}
+				if (chipModel2 != null && chipModel2.type_ == 8)
+				{
+					if (mapChip2.GetFrame() == buildDir_)
+					{
+						if (building2 != null && building2.mapchip_ == mapChip2 && CheckMapChips(floor, x, y, num, num2, (MapChip c) => c.Check(4096)))
+						{
+							array[1] = true;
+						}
+					}
+					else
+					{
+						array[1] = false;
+					}
+				}
+			}
+			return array;
+		}
+
+		private bool IsBuildPossible(int modelId, int floor, int[] area, bool isUpperFloor = false)
+		{
+			ChipModel chipModel = apdat_.chipModels_[modelId];
+			Map map = apdat_.maps_[0];
+			int num = area[0];
+			int num2 = area[1];
+			int num3 = area[2];
+			int num4 = area[3];
+			for (int i = 0; i < num4; i++)
+			{
+				for (int j = 0; j < num3; j++)
+				{
+					int num5 = num - j;
+					int num6 = num2 - i;
+					if (!map.CheckLot(floor, num5, num6))
+					{
+						return false;
+					}
+					MapChip mapChipAt = map.GetMapChipAt(floor, num5, num6);
+					if (!IsBuildPossibleOn(mapChipAt, modelId, area, buildDir_, isUpperFloor))
+					{
+						return false;
+					}
+				}
+			}
+			return true;
+		}
+
+		private bool IsBuildPossibleOn(MapChip chip, int buildModelId, int[] area = null, int buildDir = -1, bool isUpperFloor = false)
+		{
+			if (chip == null)
+			{
+				return false;
+			}
+			ChipModel chipModel = apdat_.chipModels_[buildModelId];
+			if (chip.building_ != null)
+			{
+				if (chipModel.type_ == 8)
+				{
+					if (chip.GetModelType() != 8)
+					{
+						return false;
+					}
+				}
+				else
+				{
+					if (state_ == 7 && this.selectedMapChip_ != null && selectedMapChip_.building_ == chip.building_)
+					{
+						return true;
+					}
+					return false;
+				}
+			}
+			if (chip.GetModelType(false) == 2 && chip.GetFrame(false) != 0)
+			{
+				return false;
+			}
+			if (!Lib.CheckLength(apdat_.chipModels_, buildModelId))
+			{
+				return false;
+			}
+			Map map = chip.map_;
+			if (chipModel.type_ == 8)
+			{
+				if (area != null)
+				{
+					int floor = chip.floor_;
+					int xi = area[0];
+					int yi = area[1];
+					int width = area[2];
+					int height = area[3];
+					if (!CheckMapChips(floor, xi, yi, width, height, (MapChip c) => c.GetModelType() == 8) && !CheckMapChips(floor, xi, yi, width, height, (MapChip c) => c.Check(4096)))
+					{
+						return false;
+					}
+				}
+				else if (!chip.Check(4096))
+				{
+					return false;
+				}
+			}
+			else if (buildModelId == 51)
+			{
+				if (!chip.Check(16384) && chip.GetModelType(false) != 7)
+				{
+					return false;
+				}
+			}
+			else if (!chip.Check(4096) && (!chip.Check(16384) || chipModel.type_ != 7))
+			{
+				return false;
+			}
+			if (chip.GetModelType() == 7 || chip.GetModelType() == 2)
+			{
+				if (chipModel.type_ == 7)
+				{
+					return false;
+				}
+			}
+			if (this.IsOverlapStairFront(chip))
+			{
+				return false;
+			}
+			if (chipModel.type_ == 6 && buildDir != -1)
+			{
+				int num = (buildDir + 2) % 4;
+				int[] array = Map.DIRECT[num];
+				MapChip neighborChip = map.GetNeighborChip(chip, array[0] * 2, array[1] * 2);
+				if (neighborChip.GetModelType() == 6)
+				{
+					int frame = neighborChip.GetFrame();
+					if (frame % 2 == 0 && !isUpperFloor)
+					{
+						int num2 = frame / 2;
+						if (num2 == num)
+						{
+							return false;
+						}
+					}
+				}
+			}
+			if (chipModel.Check(16384))
+			{
+				if (chip.GetModelType() != 7 && chip.GetModelId(false) != 51)
+				{
+					return false;
+				}
+				if (chip.floor_ <= apdat_.maps_[0].GetGroundFloorIndex())
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		private bool CheckMapChips(int floor, int xi, int yi, int width, int height, Func<MapChip, bool> predicate)
+		{
+			Floor[] floor_ = apdat_.map_.floor_;
+			if (floor < 0 || floor >= floor_.Length)
+			{
+				return false;
+			}
+			MapChip[][] mapchips_ = floor_[floor].mapchips_;
+			for (int i = 0; i < height; i++)
+			{
+				for (int j = 0; j < width; j++)
+				{
+					if (!predicate(mapchips_[yi - i][xi - j]))
+					{
+						return false;
+					}
+				}
+			}
+			return true;
+		}
+
+		private bool CheckMapChipsAny(int floor, int xi, int yi, int width, int height, Func<MapChip, bool> predicate)
+		{
+			Floor[] floor_ = apdat_.map_.floor_;
+			if (floor < 0 || floor >= floor_.Length)
+			{
+				return false;
+			}
+			MapChip[][] mapchips_ = floor_[floor].mapchips_;
+			for (int i = 0; i < height; i++)
+			{
+				for (int j = 0; j < width; j++)
+				{
+					if (predicate(mapchips_[yi - i][xi - j]))
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+
+		public int GetViewOffsetX()
+		{
+			return VIEW_X - camX_;
+		}
+
+		public int GetViewOffsetY()
+		{
+			return VIEW_Y - camY_;
+		}
+
+		public MapChip GetBuildRoadLast()
+		{
+			return GetCursorChip(true);
+		}
+
+		public int[][] GetBuildRoadLastLocation()
+		{
+			MapChip buildRoadLast = GetBuildRoadLast();
+			if (buildRoadLast != null)
+			{
+				ChipModel chipModel = apdat_.chipModels_[buildNo_];
+				int sizeWidth_ = chipModel.sizeWidth_;
+				int sizeHeight_ = chipModel.sizeHeight_;
+				int[][] array = new int[sizeWidth_ * sizeHeight_][];
+				for (int i = 0; i < sizeHeight_; i++)
+				{
+					for (int j = 0; j < sizeWidth_; j++)
+					{
+						int num = j + i * sizeWidth_;
+						array[num] = new int[3];
+						array[num][0] = buildRoadLast.xi_ - j;
+						array[num][1] = buildRoadLast.yi_ - i;
+						array[num][2] = buildRoadLast.floor_;
+					}
+				}
+				return array;
+			}
+			return null;
+		}
+
+		private Vector<int[]> GetBuildRoadLocations(MapChip selChip)
+		{
+			if (selChip == null)
+			{
+				return null;
+			}
+			if (buildRoadStartX_ == -1)
+			{
+				return null;
+			}
+			if (buildRoadStartFloor_ != selChip.floor_)
+			{
+				return null;
+			}
+			int num = Math.Abs(selChip.xi_ - buildRoadStartX_);
+			int num2 = Math.Abs(selChip.yi_ - buildRoadStartY_);
+			int xi = (num > num2) ? selChip.xi_ : buildRoadStartX_;
+			int yi = (num2 > num) ? selChip.yi_ : buildRoadStartY_;
+			return GetBuildRoadLocations((int)selChip.floor_, buildRoadStartX_, buildRoadStartY_, xi, yi, buildNo_);
+		}
+
+		private Vector<int[]> GetBuildRoadLocations(int floor, int startX, int startY, int endX, int endY, int chipModelId)
+		{
+			buildRoadLocations_tmp.RemoveAllElements();
+			int num = Lib.Min(startX, endX);
+			int num2 = Lib.Min(startY, endY);
+			int num3 = Lib.Max(startX, endX);
+			int num4 = Lib.Max(startY, endY);
+			for (int i = num2; i <= num4; i++)
+			{
+				for (int j = num; j <= num3; j++)
+				{
+					MapChip mapChipAt = apdat_.map_.GetMapChipAt(floor, j, i);
+					if (IsBuildPossibleOn(mapChipAt, chipModelId))
+					{
+						buildRoadLocations_tmp.Add(new int[2]
+						{
+							mapChipAt.xi_,
+							mapChipAt.yi_
+						});
+					}
+				}
+			}
+			return buildRoadLocations_tmp;
+		}
+
+		private bool CheckTouchCell(int floor, int xi, int yi, int tx, int ty)
+		{
+			int[] array = apdat_.TransormTopView(tx, ty);
+			tx = array[0];
+			ty = array[1];
+			int num = 2000 / scale_;
+			array = apdat_.GetIsometric(xi, yi);
+			array[0] += 30;
+			array[1] -= Map.GetFloorHeight(floor);
+			int[] array2 = apdat_.TransormTopView(array[0], array[1] - num);
+			int num2 = array2[0];
+			int num3 = array2[1];
+			array2 = apdat_.TransormTopView(array[0], array[1] + 30 + num);
+			int num4 = array2[0];
+			int num5 = array2[1];
+			return BririlinMath.CheckHitPointRect(tx, ty, num2, num3, num4 - num2, num5 - num3);
+		}
+
+		private void UpdateMiniMenu()
+		{
+			apdat_.resCom_.seb[65].Frame();
+			miniMenuFrame_ = miniMenuFrame_ + 1;
+			if (miniMenuFrame_ > 5)
+			{
+				miniMenuFrame_ = 5;
+			}
+			if (hideMiniMenu_)
+			{
+				miniMenuOffsetX_ = Graph.Easing(0, -50, 5, miniMenuFrame_, 80);
+				if (miniMenuFrame_ >= 5)
+				{
+					miniMenuList_ = null;
+				}
+				return;
+			}
+			miniMenuOffsetX_ = Graph.Easing(-50, 0, 5, miniMenuFrame_, 80);
+		}
+		
+		private void DrawMiniMenu(Graphics g)
+		{
+			if (!apdat_.IsTopForm(this))
+			{
+				return;
+			}
+			if (state_ != 0)
+			{
+				return;
+			}
+			Seb seb = apdat_.resCom_.seb[13];
+			int originX = g.GetOriginX();
+			int originY = g.GetOriginY();
+			int num = apdat_.IsPortrait() ? 12 : 0;
+			int num2 = view_.GetGameHeight() - (apdat_.IsPortrait() ? MINI_MENU_W : 0);
+			int[] array = main.AppData.SetOffsetPos(g, 0, 204, num, num2, Lib.ANCHOR_HEIGHT_CENTER);
+			int[] sprite = seb.GetSprite(0, 0);
+			int num3 = sprite[4];
+			int num4 = sprite[5];
+			bool flag = !view_.CheckFirstTouch(19);
+			int num5 = apdat_.IsPortrait() ? 100 : 80;
+			int num6 = 0;
+			int num7 = 0;
+			int num8 = num7 + 177 * num5 / 100;
+			Extensions.DrawSebScale(apdat_.resCom_, g, num6, num8 + 12, 13, 4, num5 / 2);
+			if (flag)
+			{
+				int w = 8 * num5 / 100;
+				int h = 28 * num5 / 100;
+				GameView.AddTouch(g, 5, num6, num8 + 12, w, h, 1572864 | (hideMiniMenu_ ? 1 : 0), TouchOption.Create(8).Margin(0, KEYID_BUILDING_MOVE_BUTTON, 10, 10));
+			}
+			if (hideMiniMenu_ && miniMenuFrame_ >= 5)
+			{
+				g.SetOrigin(originX, originY);
+				return;
+			}
+			int num9 = 48 * num5 / 100;
+			for (int i = 0; i < SubForm.MAIN_MENU.Length; i++)
+			{
+				int num10 = miniMenuOffsetX_;
+				int num11 = i * num9;
+				Extensions.DrawSebScale(apdat_.resCom_, g, num10, num11, 13, i, num5 / 2);
+				int subMenuNewNum = apdat_.GetSubMenuNewNum(i);
+				if (subMenuNewNum > 0)
+				{
+					apdat_.DrawNumberCircle(g, num10, num11 - 4, subMenuNewNum, num5);
+				}
+				if (apdat_.IsMainMenuNew(i))
+				{
+					Extensions.DrawSebScale(apdat_.resCom_, g, num10, num11 + 24, 65, num5);
+				}
+				TutorialManager instance = TutorialManager.GetInstance();
+				if (instance.IsTutoring() && i == apdat_.GetMainMenu(instance.GetTargetMenu()))
+				{
+					Extensions.DrawSebScale(apdat_.resCom_, g, num10 + 18 + loopCounter_ / 10 % 2, num11 + 6, 139, num5);
+				}
+				if (flag && !hideMiniMenu_)
+				{
+					GameView.AddTouch(g, 5, num10, num11 - 10, 25, num9, 1638400 | i, TouchOption.Create(8).Margin(0, 10, 0, 0));
+				}
+			}
+			g.SetOrigin(originX, originY);
+		}
+		
+		private void DrawMailIcon(Graphics g)
+		{
+			if (!apdat_.IsTopForm(this))
+			{
+				return;
+			}
+			if (state_ != 0)
+			{
+				return;
+			}
+			apdat_.DrawMailIcon(g, false);
+		}
+		
+		public void StartMonthlyReport(int month)
+		{
+			BalanceRecordManager instance = BalanceRecordManager.GetInstance();
+			int[] array = new int[month + 1];
+			for (int i = 0; i < array.Length; i++)
+			{
+				array[i] = instance.GetProfit(i);
+			}
+			barGraph_.ChangeValues(array);
+			barGraph_.SetHighlightValueIndex(month);
+			barGraph_.ResetFrame();
+			monthlyReportFrame_ = 0;
+			monthlyReportStep_ = 0;
+			int num = apdat_.save_.ints[9];
+			seasonTargets_.RemoveAllElements();
+			for (int j = 0; j < 6; j++)
+			{
+				int targetCustomerId = apdat_.GetTargetCustomerId(j);
+				if (targetCustomerId != -1)
+				{
+					Character character = apdat_.characters_[targetCustomerId];
+					if (character.season_ == num)
+					{
+						seasonTargets_.Add(character);
+					}
+				}
+			}
+			updateMethods_.Add(UpdateMonthlyReport);
+			drawMethods_.Add(DrawMonthlyReport);
+		}
+		
+		private bool UpdateMonthlyReport()
+		{
+			if (state_ != 0)
+			{
+				return false;
+			}
+			if (monthlyReportStep_ == 0)
+			{
+				if (canvas_.CheckKeyPulse(1048576))
+				{
+					if (monthlyReportFrame_ < 120)
+					{
+						monthlyReportFrame_ = 120;
+						barGraph_.Flush();
+					}
+					else
+					{
+						monthlyReportFrame_ = 160;
+						barGraph_.Flush();
+					}
+				}
+				if (monthlyReportFrame_ > 50)
+				{
+					barGraph_.Update();
+				}
+				monthlyReportFrame_++;
+				if (monthlyReportFrame_ > 160)
+				{
+					apdat_.LevelTownUp();
+					int num = apdat_.save_.ints[10];
+					int num2 = (apdat_.save_.ints[10] - 1 + 12) % 12;
+					int season = apdat_.GetSeason(num + 1);
+					int season2 = apdat_.GetSeason(num2 + 1);
+					if (season != season2)
+					{
+						monthlyReportFrame_ = 0;
+						monthlyReportStep_ = 1;
+					}
+					else
+					{
+						drawMethods_.Remove(DrawMonthlyReport);
+						return true;
+					}
+				}
+			}
+			else if (monthlyReportStep_ == 1)
+			{
+				apdat_.resCom_.seb[107].Frame();
+				if (canvas_.CheckKeyPulse(1048576))
+				{
+					monthlyReportFrame_ = 160;
+				}
+				monthlyReportFrame_++;
+				if (monthlyReportFrame_ > 100)
+				{
+					monthlyReportFrame_ = 0;
+					drawMethods_.Remove(DrawMonthlyReport);
+					return true;
+				}
+			}
+			return false;
+		}
+		
+		private void DrawMonthlyReport(Graphics g)
+		{
+			if (state_ != 0)
+			{
+				return;
+			}
+			int num = 0;
+			int num2 = 0;
+			int[] anchorPos = Lib.GetAnchorPos(190, 117);
+			g.PushOrigin(anchorPos[0], anchorPos[1]);
+			apdat_.resGame2_.DrawSeb(g, num, num2, 16);
+			if (monthlyReportStep_ == 0)
+			{
+				g.SetColor(AppData.ColorWhite);
+				int num3 = apdat_.save_.ints[10];
+				num3 = ((num3 != 0) ? num3 : 12);
+				g.DrawString(LT("{0}月の報告", num3), num + 95, num2 - 9, 2);
+				int num4 = monthlyReports_[0];
+				int num5 = monthlyReports_[1];
+				int num6 = monthlyReports_[2];
+				int num7 = monthlyReportFrame_ - 10;
+				int num8 = Graph.Easing(-5, 0, 5, num7, 80);
+				int alpha_ = Graph.Easing(0, 255, 5, num7, 80);
+				int value = Graph.Easing(0, num4, 10, num7 - 5, 80);
+				g.SetRenderMode(1, alpha_);
+				g.SetColor(AppData.ColorBlue);
+				g.DrawString("売上", num + 11, num2 + 9 + num8);
+				g.SetColor(AppData.ColorBlack);
+				g.DrawString("<pic=money>" + YEN("万", value), num + 181, num2 + 9 + num8, 4);
+				g.SetRenderMode();
+				num7 = monthlyReportFrame_ - 20;
+				num8 = Graph.Easing(-5, 0, 5, num7, 80);
+				alpha_ = Graph.Easing(0, 255, 5, num7, 80);
+				value = Graph.Easing(0, num5, 10, num7 - 5, 80);
+				g.SetRenderMode(1, alpha_);
+				g.SetColor(AppData.ColorBlue);
+				g.DrawString("研究員月給", num + 11, num2 + 25 + num8);
+				g.SetColor(AppData.ColorBlack);
+				g.DrawString("<pic=money>" + YEN("万", value), num + 181, num2 + 25 + num8, 4);
+				g.SetRenderMode();
+				num7 = monthlyReportFrame_ - 30;
+				num8 = Graph.Easing(-5, 0, 5, num7, 80);
+				alpha_ = Graph.Easing(0, 255, 5, num7, 80);
+				value = Graph.Easing(0, num6, 10, num7 - 5, 80);
+				g.SetRenderMode(1, alpha_);
+				g.SetColor(AppData.ColorBlue);
+				g.DrawString("街の人口", num + 11, num2 + 41);
+				apdat_.DrawHorizontalMeter(g, apdat_.resGame_, 50, num + 74, num2 + 43 + num8, apdat_.GetPopulationRate());
+				int num9 = apdat_.DrawNumImage(g, LT("<0>人", Comma(apdat_.save_.ints[18])), 26, num + 76, num2 + 41, 1, false);
+				apdat_.DrawNumImage(g, "+" + value, 99, num + 76 + num9 + 3, num2 + 44, 1, false);
+				g.SetRenderMode();
+				DrawBalanceGraph(g, num + 3, num2 + 55);
+				bool flag = num4 - num5 >= 0;
+				int num10 = 41;
+				if (monthlyReportFrame_ > 120)
+				{
+					num10 = (flag ? 43 : 91);
+				}
+				g.PushClip(num + 39, num2 + 98, 17, 17);
+				apdat_.DrawChara(g, num + 47, num2 + 123, num10, 0, 28, 100);
+				g.PopClip();
+				g.PushFont(10);
+				g.SetColor(AppData.ColorBlack);
+				string text = "今月は…";
+				if (monthlyReportFrame_ > 120)
+				{
+					text = LT("今月は<0>でした。", flag ? "黒字" : "赤字");
+				}
+				g.DrawString(text, num + 58, num2 + 104);
+				g.PopFont();
+				DrawStationProfitsBox(g, num, num2 + 117 + 1);
+			}
+			else if (monthlyReportStep_ == 1)
+			{
+				g.SetColor(AppData.ColorWhite);
+				int num11 = apdat_.save_.ints[10] + 1;
+				g.DrawString("季節", num + 95, num2 - 9, 2);
+				int x = num + 4;
+				int y = num2 + 7;
+				Lib.FillBox(g, x, y, 182, 107, new int[2]
+				{
+					Color(139, 183, 151, 255),
+					Color(255, 241, 223, 255)
+				});
+				int num12 = apdat_.save_.ints[9];
+				apdat_.resGame2_.DrawSeb(g, x + 2, y + 2, 17, num12);
+				int num13 = seasonTargets_.Size();
+				if (num13 > 0)
+				{
+					g.ClipRect(x + 2, y + 76, 98f, 29f);
+					int num14 = num13 * 16 - 16;
+					int num15 = x + 51;
+					int num16 = y + 112;
+					for (int i = 0; i < num13; i++)
+					{
+						int cx = num15 - num14 / 2 + i * 16;
+						int cy = num16;
+						Character chara = seasonTargets_.ElementAt(i);
+						apdat_.DrawHuman(g, cx, cy, 1, loopCounter_, chara, 100);
+					}
+					g.PopClip();
+					SubForm.DrawFukidashi(g, "好きな季節", num15, y + 87 + loopCounter_ / 10 % 2, Color(0, 78, 255, 255));
+				}
+				int num17 = x + 101;
+				int num18 = y + 73;
+				Lib.FillBox(g, num17, num18, 79, 32, new int[2]
+				{
+					Color(234, 192, 135, 255),
+					Color(237, 255, 120, 255)
+				});
+				apdat_.resCom_.DrawSeb(g, num17, num18, 107);
+				int num19 = main.Game.SALE_SEASON_COST_TYPES[num12];
+				g.PushFont(10);
+				g.SetColor(107, 100, 89);
+				g.DrawString(main.Game.COST_NAMES[num19], num17 + 42, num18 + 18, 4);
+				g.DrawString(LT("50%OFF"), num17 + 77, num18 + 18, 4);
+				g.PopFont();
+			}
+			g.PopOrigin();
+		}
+		
+		private void DrawStationProfitsBox(Graphics g, int x, int y)
+		{
+			int num = apdat_.TotalOtherMapLastProfits(40);
+			if (num <= 0)
+			{
+				return;
+			}
+			Lib.FillBox(g, x, y, 191, 45, new int[3]
+			{
+				Color(152, 168, 239, 255),
+				AppData.ColorWhite,
+				Color(48, 97, 199, 255)
+			});
+			g.PushFont(10);
+			string[] array = LT("駅ごとの利益<pic=monster>", 4).Split('\n');
+			int num2 = array.Length;
+			g.SetColor(AppData.ColorWhite);
+			for (int i = 0; i < num2; i++)
+			{
+				g.DrawStringBold(array[i], x + 6, y + 12 - (num2 - 1) * 12 + i * 12, AppData.ColorBlack, 32);
+			}
+			Lib.DrawButtonBox(g, "詳細", x + 160, y + 3, 28, 18, AppData.ColorWhite, 1, new int[2]
+			{
+				Color(11, 164, 172, 255),
+				Color(42, 213, 222, 255)
+			});
+			g.PopFont();
+			string text = YEN("万", num);
+			int num3 = 16 + apdat_.GetNumImageWidth(text, 26);
+			apdat_.DrawNumImage(g, text, 26, x + 95 + num3 / 2, y + 26, 2, false);
+			apdat_.resCom_.DrawSeb(g, x + 95 - num3 / 2, y + 25, 34);
+		}
+		
+		private void ShowBuildingInfo(MapChip chip)
+		{
+			selectedMapChip_ = chip;
+			buildingInfoFrame_ = 0;
+			updateMethods_.Remove(UpdateBuildingInfo);
+			updateMethods_.Add(UpdateBuildingInfo);
+		}
+		
+		public void ShowBuildingInfo()
+		{
+			buildingInfoFrame_ = 0;
+			updateMethods_.Remove(UpdateBuildingInfo);
+			updateMethods_.Add(UpdateBuildingInfo);
+		}
+		
+		private bool UpdateBuildingInfo()
+		{
+			if ((this.selectedMapChip_ == null || this.selectedMapChip_.building_ == null) && state_ != 1 && state_ != 2 && state_ != 7)
+			{
+				drawMethods_.Remove(DrawBuildingInfo);
+				return true;
+			}
+			if (state_ != 1 && state_ != 2 && state_ != 7)
+			{
+				if (canvas_.CheckKeyPulse(268435456) && !selectedMapChip_.Check(16777216))
+				{
+					Destruct(selectedMapChip_);
+					selectedMapChip_ = null;
+					return true;
+				}
+				if (canvas_.CheckKeyPulse(67108864) && selectedMapChip_.Check(2048))
+				{
+					Push(SubForm.CreateBuildInfo(selectedMapChip_));
+					drawMethods_.Remove(DrawBuildingInfo);
+					selectedMapChip_ = null;
+					return true;
+				}
+			}
+			buildingInfoFrame_++;
+			if (buildingInfoFrame_ >= 240)
+			{
+				buildingInfoFrame_ = 240;
+				if (state_ != 1 && state_ != 7)
+				{
+					drawMethods_.Remove(DrawBuildingInfo);
+					selectedMapChip_ = null;
+					return true;
+				}
+			}
+			return false;
+		}
+    }
+}

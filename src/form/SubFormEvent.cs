@@ -1,0 +1,625 @@
+using game;
+using bririlin.unity.m3d4.util3d;
+using bririlin.unity.ui;
+using System;
+using data;
+using surface;
+
+namespace form
+{
+	public partial class SubForm : MyFormBase, java.lang.JRunnable
+	{
+
+		private bool UpdateEventNormal ()
+		{
+			apdat_.resCom_.seb [TYPE_ITEM_BOX].Frame ();
+			int count = 1;
+			if (canvas_.CheckKeyState (1048576))
+				count = 4;
+			for (int i = 0; i < count; ++i) {
+				frame_++;
+				if (frame_ > 40) {
+					frame_ = 40;
+					if (canvas_.CheckKeyPulse (1048576))
+						return Pop ();
+				}
+			}
+			return true;
+		}
+
+		private void DrawEventText (bririlin.unity.ui.Graphics g, int x, int y)
+		{
+			x += 1;
+			y += 132;
+			g.SetColor (255, 255, 255);
+			ext.util.Lib.FillBox (g, x, y, 228, 76, -1);
+			int draw_height = bririlin.unity.graph.Graph.Easing (0, 76, 40, frame_, 0);
+			g.PushClip (x, y, 228, draw_height);
+			bririlin.unity.ui.TextLayout.Draw (g, eventText_, x, y, 228, 76, ext.util.Lib.GetColorOfRGB (30, 30, 30), 6, 34);
+			g.PopClip ();
+
+			if (frame_ < 40)
+				surface.GameView.AddTouch (6);
+			else {
+				apdat_.resCom_.DrawSeb (g, x + DialogBoxWidth, y + TYPE_FACILITY_LIST, TYPE_ITEM_BOX);
+				GameView.AddTouch (2);
+			}
+		}
+
+		private void DrawEventHappy (Graphics g, int x, int y)
+		{
+			float a = 0;
+			if (loopCounter_ < 15)
+				a = bririlin.unity.graph.Graph.Easing (20, 0, 15, loopCounter_, TYPE_MAP_LOAD);
+			else if (loopCounter_ < 30)
+				a = bririlin.unity.graph.Graph.Easing (0, 5, 15, loopCounter_ - 15, TYPE_MAP_LOAD);
+			else if (loopCounter_ < TYPE_PLATFORM_SELECT)
+				a = bririlin.unity.graph.Graph.Easing (5, -10, 25, loopCounter_ - 30, 40);
+			else
+				a = -10;
+
+			resEvent_.DrawSeb (
+				g,
+				x + TYPE_MAP_LOAD,
+				y + EventBgHeight + 13 + a,
+				0, 0);
+			resEvent_.DrawSeb (
+				g,
+				x + EventBgWidth - TYPE_MAP_LOAD,
+				y + EventBgHeight + 13 + a,
+				0, 1);
+
+		}
+
+		private void DrawEventSad (Graphics g, int x, int y)
+		{
+			apdat_.DrawChara (
+				g, x + TYPE_RECRUIT_SELECT, y + DLGID_HIGHSPEED_MODE_RENTAL,
+				DLGID_CHARA_LEVEL_UNLOCK, 0, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara (
+				g, x + DLGID_RENEW, y + DLGID_HIGHSPEED_MODE_RENTAL,
+				DLGID_CHARA_LEVEL_UNLOCK, 0, 34, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara (
+				g, x + 135, y + DLGID_HIGHSPEED_MODE_RENTAL,
+				DLGID_CHARA_LEVEL_UNLOCK, 0, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara (
+				g, x + 180, y + DLGID_HIGHSPEED_MODE_RENTAL,
+				DLGID_CHARA_LEVEL_UNLOCK, 0, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE);
+
+			ext.util.Lib.FillAlpha (g, ext.util.Lib.BLACK, x, y, EventBgWidth, EventBgHeight);
+		}
+
+		private void InitEventNewCustomer ()
+		{
+			chara_ = apdat_.characters_ [(int)array1_ [0]];
+		}
+
+		private void DrawEventNewCustomer (Graphics g, int x, int y)
+		{
+			resEvent_.DrawSeb (g, x + 115, y + 9, 4);
+			apdat_.DrawHuman (g, x + 115, y + 9 + TYPE_MAP_LOAD, 6, loopCounter_, chara_, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara (g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
+			apdat_.DrawChara (g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+		}
+
+		private void InitEventPresent ()
+		{
+			chara_ = apdat_.characters_ [(int)array1_ [0]];
+		}
+
+		private void DrawEventPresent (Graphics g, int x, int y)
+		{
+			apdat_.resGame_.DrawSeb (g, x + 115, y + TYPE_TRAIN_DEVELOP_CONFIRM, 8);
+			resEvent_.DrawSeb (g, x + 115, y, 6);
+
+			apdat_.DrawChara (
+				g, x + TYPE_RECRUIT_SELECT, y + 116,
+				TYPE_YEARLY_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara (
+				g, x + DLGID_RENEW, y + 116,
+				TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawHuman (g, x + 133, y + 116, 2, loopCounter_, chara_, SHOP_SELECT_MENU_SIZE);
+
+			apdat_.DrawFukidashi (g, "いつもありがとう", ext.util.Lib.GetColorOfRGB (44, 24, 15),
+				x + 71, y + TYPE_FACILITY_LIST, DLGID_HIGHSPEED_MODE_RENTAL, 20, TYPE_PLATFORM_SELECT, 34, false, 0);
+		}
+
+		private void InitEventRemovalRequest ()
+		{
+			SetSoftLabel (main.AppData.softLabels_ [0], main.AppData.softLabels_ [3], null, null);
+		}
+
+		private bool UpdateEventRemovalNormal ()
+		{
+			chipModel_ = (ChipModel)apdat_.chipModels_ [ext.util.Lib.Random (apdat_.chipModels_.Length)];
+
+
+			if (canvas_.CheckKeyPulse (1048576)) {
+				apdat_.PayCost ((int)RemovalRequestCost, 1, (paid) => {
+					Pop ();
+				});
+				return true;
+			}
+
+			if (apdat_.IsPushSoftLabel (3))
+				return Pop ();
+
+			return true;
+		}
+
+		private void DrawEventRemovalRequest (Graphics g, int x, int y)
+		{
+			resEvent_.DrawSeb (g, x + 115, y + 9, 4);
+			if (chipModel_ != null) {
+				g.ClipRect (x + 115 - TYPE_MAIL + 3, y + 9 + 3, 64, 64, true);
+				DrawScaledChipModel (g, chipModel_, x + 115 - 15, y + 9 + 3 + TYPE_ENTRANCE_LOAD - 15 - 1, TYPE_MAP_LOAD);
+				g.PopClip ();
+			}
+			apdat_.resBody_.DrawSeb (g, x + 199, y + 117, 6, loopCounter_);
+			apdat_.DrawFukidashi (g, "どきどき", ext.util.Lib.GetColorOfRGB (44, 24, 15),
+				x + 199 - TYPE_RESEARCH, y + 117 - 30 - 16, TYPE_MAP_LOAD,
+				20, 20, 34, false, 0);
+
+
+			int drawX = x + 23;
+			int drawY = y + 159;
+			g.PushClip (drawX - 15, drawY - TYPE_ROUTE_SELECT, 30, 17);
+			apdat_.DrawChara (g, drawX, drawY, TYPE_TARGET_CUSTOMER_SELECT, 0, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			g.PopClip ();
+
+
+			string label = "費用";
+			string separator = ": ";
+			string value = Comma (RemovalRequestCost);
+			string total = label + separator + value;
+			Font font = g.GetFont ();
+			int width = font.StringWidth (total);
+			g.SetColor (TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT);
+			drawX = x + 115;
+			drawY = y + 134;
+			g.DrawString (total, drawX, drawY, 2);
+
+			drawX = x + 1;
+			drawY = y + 151;
+			ext.util.Lib.FillBox (g, drawX, drawY, 228, 57, ext.util.Lib.GetColorOfRGB (237, 237, 237));
+
+			g.SetColor (TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT);
+			g.DrawString ("立ち退きを依頼します", drawX + 114, drawY + 8, 2);
+
+			drawX = x + 115 - TYPE_ITEM_BOX;
+			drawY = y + 151 + TYPE_RESEARCH_MENU;
+			DrawButton (g, "決定", drawX, drawY, 94, 0);
+			GameView.AddTouch (g, 3, drawX, drawY, 94, 24, 131072);
+		}
+
+
+		private bool UpdateEventResearchComplete ()
+		{
+			apdat_.resCom_.seb [TYPE_ITEM_BOX].Frame ();
+			int count = 1;
+			if (canvas_.CheckKeyState (1048576))
+				count = 4;
+			for (int i = 0; i < count; ++i) {
+				if (array1_ [0] == 0) {
+					frame_++;
+					if (frame_ > 40) {
+						frame_ = 40;
+						if (canvas_.CheckKeyPulse (1048576)) {
+							frame_ = 0;
+							if (array1_ [1] == 0)
+								eventText_ = LT ("新しい設備「<0>」を発見!", "うどん屋");
+							else if (array1_ [1] == 1)
+								eventText_ = LT ("", 10);
+							array1_ [0] = 1;
+							return true;
+						}
+					}
+				} else if (array1_ [0] == 1) {
+					frame_++;
+					if (frame_ > 40) {
+						frame_ = 40;
+						if (canvas_.CheckKeyPulse (1048576)) {
+							return Pop ();
+						}
+					}
+				}
+			}
+			return true;
+		}
+
+		private void DrawEventResearchCompelte (Graphics g, int x, int y)
+		{
+			if (array1_ [0] == 0) {
+				resEvent_.DrawSeb (g, x + 115, y + 9, 4);
+				apdat_.DrawChara (g, x + 115, y + 9 + TYPE_TRADER_SELECT, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
+				apdat_.DrawFukidashi (g, "うまくできた", main.AppData.ColorBlack,
+					x + 115 - 40, y + 9 + 5 + loopCounter_ / 10 % 2, 82, 21, TYPE_HIGHSCORE, 34, true, 0);
+				apdat_.DrawChara (g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
+				apdat_.DrawChara (g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+			} else if (array1_ [0] == 1) {
+
+				if (array1_ [1] == 0) {
+					resEvent_.DrawSeb (g, x + 115, y + 9, 4);
+					chipModel_ = apdat_.chipModels_ [172];
+					int scale = SHOP_SELECT_MENU_SIZE;
+					if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1)
+						scale = TYPE_MAP_LOAD;
+					g.ClipRect (x + 115 - TYPE_MAIL, y + 9 + 3, 64, 64, true);
+					DrawScaledChipModel (g, chipModel_,
+						x + 115 - 30 * scale / SHOP_SELECT_MENU_SIZE,
+						y + 9 + 3 + TYPE_ENTRANCE_LOAD - TYPE_RESEARCH_MENU * scale / SHOP_SELECT_MENU_SIZE,
+						scale);
+					g.PopClip ();
+					apdat_.DrawFukidashi (g, "新発見", main.AppData.ColorBlack,
+						x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, TYPE_HIGHSCORE, 34, true, 0);
+					apdat_.DrawChara (g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
+					apdat_.DrawChara (g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+				} else if (array1_ [1] == 1) {
+					for (int i = 0; i < 10; ++i) {
+						int drawX = x + TYPE_TRAIN_DEVELOP_CONFIRM + i % 5 * TYPE_RESEARCHER_LEVEL_UP;
+						int drawY = y + TYPE_ROUTE_SELECT + i / 5 * TYPE_TRAIN_DEVELOP_CONFIRM;
+						DrawItemIcon (g, apdat_.itemData_ [i], drawX, drawY, false, true, false, true);
+					}
+				}
+			}
+
+		}
+
+		private void InitEventOpening ()
+		{
+			gameObjects_ = new GameObject[128];
+			for (int i = 0; i < gameObjects_.Length; ++i) {
+				gameObjects_ [i] = new GameObject ();
+				GameObject gameObject = gameObjects_ [i];
+				gameObject.x_ = main.AppData.Random (1064960) - 40960;
+				gameObject.y_ = main.AppData.Random (30) - 163840;
+				gameObject.speed_ = main.AppData.Random (24576) + 4096;
+				gameObject.sebLine_ = main.AppData.Random (5);
+				gameObject.sebFrame_ = main.AppData.Random (resEvent_.seb [3].GetMaxFrame ());
+			}
+		}
+
+
+		private bool UpdateEventOpening ()
+		{
+			int gameHeight = view_.GetGameHeight ();
+			for (int i = 0; i < gameObjects_.Length; ++i) {
+				GameObject gameObject = gameObjects_ [i];
+				if ((gameObject.y_ / 4096) > gameHeight)
+					continue;
+				float rate = FastMath.Sin (gameObject.sebFrame_ * 8 * 2);
+				gameObject.y_ += (int)(gameObject.speed_ * rate * rate);
+
+				gameObject.sebFrame_ += gameObject.speed_ / 4096 / 2 + 1;
+				int maxFrame = resEvent_.seb [3].GetMaxFrame () - 1;
+				if (gameObject.sebFrame_ > maxFrame)
+					gameObject.sebFrame_ -= maxFrame;
+			}
+			if (canvas_.CheckKeyPulse (1048576))
+				return Pop ();
+			return true;
+		}
+
+		private void DrawEventOpening (Graphics g, int x, int y)
+		{
+			view_.EndWindow ();
+			g.PushOrigin (0, 0, false);
+
+			int sp_w = view_.GetGameWidth ();
+			int sp_h = view_.GetGameHeight ();
+
+			g.SetColor (127, 213, 255);
+			g.FillRect (x, y, sp_w, sp_h);
+			resEvent_.DrawSebAnchor (g, sp_w / 2, sp_h, 11, TYPE_ITEM_BUY_NUM_SELECT);
+			g.PushOrigin ((sp_w - 240) / 2, 0, false);
+			int dx = x + 24;
+			int dy = y + 19;
+
+			resEvent_.DrawSeb (g, dx, dy, 10);
+
+			if (Jp ()) {
+				g.SetColor (117, 82, 115);
+				g.DrawString2 (eventText_, dx + DLGID_TRAIN_SET_CONFIRM, dy + 21, 34);
+			} else {
+				TextLayout.Draw (g, eventText_, dx, dy, 194, 42, ext.util.Lib.GetColorOfRGB (117, 82, 115), 0, 34);
+			}
+
+			apdat_.DrawChara (g, x + SHOP_SELECT_MENU_SIZE, sp_h - TYPE_ITEM_USE_NUM_SELECT, TYPE_YEARLY_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara (g, x + 123, sp_h - TYPE_ITEM_USE_NUM_SELECT, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara (g, x + 146, sp_h - TYPE_ITEM_USE_NUM_SELECT, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE);
+			for (int i = 0; i < 4; ++i) {
+				apdat_.DrawChara (g, x + 11 + i * 17, sp_h - TYPE_RANKING_BONUS, TYPE_YEARLY_REPORT, loopCounter_ + (i % 2) * 10, 34, SHOP_SELECT_MENU_SIZE);
+				apdat_.DrawChara (g, x + 178 + i * 17, sp_h - TYPE_RANKING_BONUS, 44, loopCounter_ + (i % 2) * 10, 34, SHOP_SELECT_MENU_SIZE);
+			}
+
+
+			resEvent_.DrawSebAnchor (g, x + 120, sp_h - 65, 9, TYPE_ITEM_BUY_NUM_SELECT);
+
+			for (int i = 0; i < gameObjects_.Length; ++i) {
+				GameObject gameObject = gameObjects_ [i];
+				if ((gameObject.y_ / 4096) > sp_h)
+					continue;
+				float rate = FastMath.Sin (gameObject.sebFrame_ * 8 * 2);
+				float rate2 = FastMath.Cos (gameObject.sebFrame_ * 8 * 2);
+				int dx2 = (gameObject.x_ / 4096) + (int)(-rate2 * ((4 - gameObject.speed_ / 4096 + 1) * 5));
+				int dy2 = (gameObject.y_ / 4096) + (int)(rate * rate * 5);
+				ext.util.Lib.DrawSebLine (g, resEvent_, dx2, dy2, 3, gameObject.sebFrame_, gameObject.sebLine_);
+			}
+
+			g.PopOrigin ();
+
+			GameView.AddTouch (2);
+
+			g.PopOrigin ();
+		}
+
+		private void InitEventBuildingLevelUp ()
+		{
+			int chipModelId = (int)array1_ [0];
+			ChipModel chipModel = apdat_.chipModels_ [chipModelId];
+			ary1_ = new java.util.Vector ();
+			for (int i = 0; i < 6; ++i) {
+				if (i == 2 && chipModel.rewardType_ != 1)
+					continue;
+				int beforeValue = chipModel.GetParam (i, chipModel.level_ - 1);
+				int afterValue = chipModel.GetParam (i);
+				int addValue = afterValue - beforeValue;
+				if (addValue > 0) {
+					if (En () && i == 5) {
+						afterValue *= 10;
+						addValue *= 10;
+					}
+					string name = ChipModel.PARAM_NAMES [i];
+					string prefix = ChipModel.PARAM_PREFIXES [i] + Comma (afterValue);
+					string unit = LT (ChipModel.PARAM_UNITS [i]);
+					string addValueStr = "+" + addValue;
+					ary1_.Add (new string[] {
+						name, prefix, unit, addValueStr
+					});
+				}
+			}
+		}
+
+		private void DrawEventBuildingLevelUp (Graphics g, int x, int y)
+		{
+			resEvent_.DrawSeb (g, x + 115, y + 9, 4);
+
+			int chipModelId = array1_ [0];
+			chipModel_ = apdat_.chipModels_ [chipModelId];
+			int scale = SHOP_SELECT_MENU_SIZE;
+			if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1)
+				scale = TYPE_MAP_LOAD;
+			g.ClipRect (x + 115 - TYPE_MAIL, y + 9 + 3, 64, 64, true);
+			DrawScaledChipModel (g, chipModel_,
+				x + 115 - 30 * scale / SHOP_SELECT_MENU_SIZE,
+				y + 9 + 3 + TYPE_ENTRANCE_LOAD - TYPE_RESEARCH_MENU * scale / SHOP_SELECT_MENU_SIZE,
+				scale);
+			g.PopClip ();
+
+			apdat_.resCom2_.DrawSebAnchor (g, x + 115, y - 2, DLGID_24H_AD, 2);
+			int wx = x + DialogBoxHeight;
+			int wy = y + 83;
+			ext.util.Lib.FillBox (g, wx, wy, 80, 20, new int[] {
+				Color (TYPE_PLATFORM_SELECT, DLGID_IOS_HIGHSPEED_MODE_BUY, 15, 255), Color (182, 232, 120, 255), Color (138, 198, DLGID_HIGHSPEED_MODE_RENTAL, 255)
+			});
+
+			g.SetColor (main.AppData.ColorBlack);
+			g.DrawString (LT ("Lv<0>", chipModel_.level_), wx + 40, wy + 10, 34);
+
+			int charaId = chipModel_.levelTermChara_;
+
+			apdat_.DrawHuman (g, x + (Jp () ? TYPE_ROUTE_SELECT : TYPE_TOWN_DEVELOP), y + 126, 1, loopCounter_, charaId);
+			DrawFukidashi (g, "よく使ったよ", x + TYPE_TOWN_DEVELOP, y + SHOP_SELECT_MENU_SIZE + loopCounter_ / 10 % 2, Color (TYPE_CAMERA_MOVE, 81, 129, 255));
+			apdat_.DrawChara (g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+		}
+
+		private void DrawEventBuildingLevelUpText (Graphics g, int x, int y)
+		{
+			int chipModelId = array1_ [0];
+			ChipModel chipModel = apdat_.chipModels_ [chipModelId];
+			x += 1;
+			y += 132;
+			ext.util.Lib.FillBox (g, x, y, 228, 76, main.AppData.ColorWhite);
+			int draw_height = bririlin.unity.graph.Graph.Easing (0, 76, 40, frame_, 0);
+			g.PushClip (x, y, 228, draw_height);
+			g.PushFont (10);
+
+			g.SetColor (main.AppData.ColorBlack);
+			g.DrawString (LT ("<0>がLv<1>になりました！", chipModel.name_ + "\t" + chipModel.level_), x + 114, y + 8, 2);
+			int cx = 25;
+			int cy = y + TYPE_RESEARCH;
+			for (int i = 0; i < ary1_.Size (); ++i) {
+				string[] ary = ary1_.ElementAt (i) as string[];
+				string name = ary [0];
+				string prefix = ary [1];
+				string unit = ary [2];
+				string addValue = ary [3];
+				int dx = cx + (i % 2) * 105;
+				int dy = cy + (i / 2) * 14;
+
+				g.SetColor (main.AppData.ColorBlue);
+				g.DrawString (name, dx, dy);
+				g.SetColor (main.AppData.ColorBlack);
+				g.DrawString (prefix, dx + TYPE_ITEM_BUY_NUM_SELECT, dy, 4);
+				g.DrawString (unit, dx + TYPE_ITEM_BUY_NUM_SELECT, dy);
+
+				g.SetColor (main.AppData.ColorYellow);
+				g.DrawStringBold (addValue, dx + DLGID_RENEW, dy, main.AppData.ColorBlack, 2);
+			}
+			g.PopFont ();
+			g.PopClip ();
+
+			if (frame_ < 40)
+				GameView.AddTouch (6);
+			else {
+				apdat_.resCom_.DrawSeb (g, x + DialogBoxWidth, y + TYPE_FACILITY_LIST, TYPE_ITEM_BOX);
+				GameView.AddTouch (2);
+			}
+		}
+
+		private void InitEventRankingAchievement ()
+		{
+			if(array1_ != null && array1_.Length > 0)
+				mapData_ = apdat_.mapList_ [array1_ [0]];
+		}
+
+		private bool UpdateEventRankingAchievement ()
+		{
+			return true;
+		}
+
+		private void DrawEventRankingAchievement (Graphics g, int x, int y)
+		{
+			apdat_.DrawHuman (g, x + DLGID_INVEST_UNLOCK, y + BUILD_BUTTON_WIDTH, 1, loopCounter_, 8);
+			apdat_.DrawHuman (g, x + 138, y + BUILD_BUTTON_WIDTH, 2, loopCounter_, 8);
+			apdat_.DrawHuman (g, x + 69, y + 107, 1, loopCounter_, 8);
+			apdat_.DrawHuman (g, x + 161, y + 107, 2, loopCounter_, 8);
+
+			resEvent_.DrawSeb (g, x + TYPE_MAP_LOAD, y + EventBgHeight, 0, 0);
+			resEvent_.DrawSeb (g, x + EventBgWidth - TYPE_MAP_LOAD, y + EventBgHeight, 0, 1);
+			if (mapData_ != null) {
+				ext.util.Extensions.DrawSebImg (apdat_.resCom2_, g, x + 85, y + 12, TYPE_ENTRANCE_LOAD, mapData_.imgId_);
+				apdat_.resCom_.DrawSeb (g, x + 85 + 17, y + 12 + 3, 65);
+				g.SetColor (DLGID_RENEW_PAY, 172, 216);
+				g.DrawLine (x + 85, y + 12, x + 85, y + 12 + 84, 1);
+				int fillX = x;
+				int fillY = y + 103;
+				ext.util.Lib.FillAlpha (g, ext.util.Lib.BLACK, fillX, fillY, EventBgWidth, 19);
+
+				g.SetColor (main.AppData.ColorWhite);
+				g.DrawStringBold (LT ("新しいマップ <0>", mapData_.name_), fillX + 115, fillY + 3, main.AppData.ColorBlack, 2);
+			}
+		}
+
+		private void InitEventNewBuilding ()
+		{
+			chipModel_ = apdat_.chipModels_ [array1_ [0]];
+		}
+
+		private bool UpdateEventNewBuilding ()
+		{
+			apdat_.resCom_.seb [TYPE_ITEM_BOX].Frame ();
+			int count = 1;
+			if (canvas_.CheckKeyState (1048576))
+				count = 4;
+			for (int i = 0; i < count; ++i) {
+				frame_++;
+				if (frame_ > 40) {
+					frame_ = 40;
+					if (canvas_.CheckKeyPulse (1048576))
+						return Pop ();
+				}
+			}
+			return true;
+		}
+
+		private void DrawEventNewBuilding (Graphics g, int x, int y)
+		{
+			resEvent_.DrawSeb (g, x + 115, y + 9, 4);
+
+			int scale = SHOP_SELECT_MENU_SIZE;
+			if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1)
+				scale = TYPE_MAP_LOAD;
+			g.ClipRect (x + 115 - TYPE_MAIL, y + 9 + 3, 64, 64, true);
+			DrawScaledChipModel (g, chipModel_,
+				x + 115 - 30 * scale / SHOP_SELECT_MENU_SIZE,
+				y + 9 + 3 + TYPE_ENTRANCE_LOAD - TYPE_RESEARCH_MENU * scale / SHOP_SELECT_MENU_SIZE,
+				scale);
+			g.PopClip ();
+			string fukidasiText = array1_ [1] == 0 ? "新発見" : "追加!";
+			apdat_.DrawFukidashi (g, fukidasiText, main.AppData.ColorBlack,
+				x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, TYPE_HIGHSCORE, 34, true, 0);
+			apdat_.DrawChara (g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
+			apdat_.DrawChara (g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+		}
+
+		private void InitEventNewTrain ()
+		{
+			carModel_ = apdat_.carModels_ [array1_ [0]];
+		}
+
+		private bool UpdateEventNewTrain ()
+		{
+			apdat_.resCom_.seb [TYPE_ITEM_BOX].Frame ();
+			int count = 1;
+			if (canvas_.CheckKeyState (1048576))
+				count = 4;
+			for (int i = 0; i < count; ++i) {
+				frame_++;
+				if (frame_ > 40) {
+					frame_ = 40;
+					if (canvas_.CheckKeyPulse (1048576))
+						return Pop ();
+				}
+			}
+			return true;
+		}
+
+		private void DrawEventNewTrain (Graphics g, int x, int y)
+		{
+			resEvent_.DrawSeb (g, x + 115, y + 9, 4);
+			apdat_.DrawCar (g, x + 9 + TYPE_HIGHSCORE + 72, y + 3 + TYPE_PAY_COST - 4 + 6, carModel_.seb_, 2, carModel_, TYPE_MAP_LOAD);
+			string fukidasiText = array1_ [1] == 0 ? "新発見" : "追加!";
+			apdat_.DrawFukidashi (g, fukidasiText, main.AppData.ColorBlack,
+				x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, TYPE_HIGHSCORE, 34, true, 0);
+			apdat_.DrawChara (g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
+			apdat_.DrawChara (g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+		}
+
+		private bool UpdateEventGet ()
+		{
+			apdat_.resCom_.seb [TYPE_ITEM_BOX].Frame ();
+			int count = 1;
+			if (canvas_.CheckKeyState (1048576))
+				count = 4;
+			for (int i = 0; i < count; ++i) {
+				frame_++;
+				if (frame_ > 40) {
+					frame_ = 40;
+					if (canvas_.CheckKeyPulse (1048576)) {
+						int type = (int)array1_ [0];
+						int id = (int)array1_ [1];
+						int num = (int)array1_ [2];
+						if (type == 0)
+							apdat_.AddMoney (num, false);
+						else if (type == 1)
+							apdat_.AddCoin (num);
+						else if (type == 2)
+							apdat_.AddPoint (num, false);
+						else if (type == 3) {
+							CarModel carModel = apdat_.carModels_ [id];
+							carModel.AddStock (num);
+						} else if (type == 4) {
+							ChipModel chipModel = apdat_.chipModels_ [id];
+							chipModel.AddBuildStock (num);
+						} else if (type == 5) {
+							ItemData itemData = apdat_.itemData_ [id];
+							itemData.AddStock (num);
+						}
+						if (save_)
+							Push (new SubForm (6));
+						return Pop ();
+					}
+				}
+			}
+			return true;
+		}
+
+		private void DrawEventGet (Graphics g, int x, int y)
+		{
+			int type = (int)array1_ [0];
+			int id = (int)array1_ [1];
+			resEvent_.DrawSeb (g, x + 115, y + 9, 4);
+			DrawGetObj (g, type, id, x + 115, y + 9);
+			apdat_.DrawChara (g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
+			apdat_.DrawChara (g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+
+			if (bool1_) {
+				int alpha = bririlin.unity.graph.Graph.Easing (255, 0, 10, frame_, -100);
+				ext.util.Lib.FillAlpha (g, main.AppData.ColorWhite, x, y, EventBgWidth, EventBgHeight, alpha);
+			}
+
+		}
+
+	}
+}
