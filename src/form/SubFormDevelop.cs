@@ -889,7 +889,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 		
 		longArray1_ = new long[size];
 		for (int j = 0; j < size; j ++) {
-			longArray1_[j] = core.ComputeTotal((BalanceRecordPeriod) j);
+			longArray1_[j] = core.ComputeTotal((BalanceRecordPeriod) j + 1);
 		}
 		
 		pagesNum_ = size;

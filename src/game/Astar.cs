@@ -195,9 +195,8 @@ namespace game {
         /// <param name="goalY">終点Y座標</param>
         /// <returns>経路情報取得</returns>
         public Vector<Node> SearchRoute(int floor, int startX, int startY, int goalX, int goalY) {
-            // Packs the route parameters into one key with decimal multipliers. Coordinates of 10
-            // or more spill into the next field, so different routes can end up sharing a key.
-            long cacheKey = floor + startX * 10 + startY * 1000 + goalX * 100000 + goalY * 10000000;
+            // Packs the route parameters into one key, three decimal digits a coordinate.
+            long cacheKey = floor + startX * 100L + startY * 100000L + goalX * 100000000L + goalY * 100000000000L;
             if (cache_.ContainsKey(cacheKey)) {
                 return cache_[cacheKey];
             }
