@@ -89,8 +89,8 @@ namespace form
                 }
             }
 
-            oldTime_ = JSystem.CurrentTimeMillis();
             long spentTime = JSystem.CurrentTimeMillis() - oldTime_;
+            oldTime_ = JSystem.CurrentTimeMillis();
             if(spentTime < 0) {
                 spentTime = wait;
             }

@@ -690,7 +690,7 @@ namespace form
 				g.SetColor(AppData.ColorWhite);
 				int num3 = apdat_.save_.ints[10];
 				num3 = ((num3 != 0) ? num3 : 12);
-				g.DrawString(LT("{0}月の報告", num3), num + 95, num2 - 9, 2);
+				g.DrawString(LT("<0>月の報告", num3), num + 95, num2 - 9, 2);
 				int num4 = monthlyReports_[0];
 				int num5 = monthlyReports_[1];
 				int num6 = monthlyReports_[2];

@@ -554,7 +554,7 @@ namespace main {
 						int nextMapTextDataId = mapTexts[n];
 						MapTextData nextData = mapTextData_[nextMapTextDataId];
 						if (nextData.termYears_ <= termYear) {
-							v.Add(data);
+							v.Add(nextData);
 						}
 					}
 					break;
@@ -656,9 +656,7 @@ namespace main {
 				if (data.type_ != building.model_.traderType_) {
 					continue;
 				}
-				// The filter compares against save ints[18], not against GetTownLevel, which reads
-				// ints[22].
-				if (data.townLevel_ > save_.ints[18]) {
+				if (data.townLevel_ > save_.ints[22]) {
 					continue;
 				}
 				if (data.chipQuality_ > building.GetQuality(false)) {
