@@ -17,11 +17,9 @@ using main;
 using surface;
 using UnityEngine;
 using Canvas = bririlin.unity.ui.Canvas;
-using CommonResource = bririlin.unity.ui.CommonResource;
 using Graphics = bririlin.unity.ui.Graphics;
 using ResourceManager = bririlin.unity.ui.ResourceManager;
 using System.Collections.Generic;
-using Assets.Scripts.Monkey;
 using System.Linq;
 using System.Text;
 

@@ -243,7 +243,7 @@ namespace form
 
         protected override bool DoTerminationDialog()
         {
-            Debug.LogWarning("DoTerminationDialog");
+            UnityEngine.Debug.LogWarning("DoTerminationDialog");
             // When the SDK must handle quitting, it is called and the base dialog is skipped, with
             // false returned.
             if(GameDefines.B_NeedCallSDKQuit) {

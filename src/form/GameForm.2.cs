@@ -5,14 +5,12 @@ using ext.util;
 using game;
 using bririlin.common;
 using bririlin.common.cfg;
-using bririlin.mruby;
 using bririlin.unity;
 using bririlin.unity.m3d4.util3d;
 using bririlin.unity.surface;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using main;
-using res;
 
 
 using java.util;

@@ -1,11 +1,7 @@
 using game;
-using bririlin.csv;
-using bririlin.unity.m3d4.script;
 using bririlin.unity.m3d4.util3d;
-using ext.chain;
 using ext.util;
 using bririlin.common.cfg;
-using lib;
 using main;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;
@@ -13,12 +9,8 @@ using bririlin.unity.ui;
 using data;
 using java.util;
 using bririlin.unity.form;
-using form.admin;
-using ext.controller;
 using bririlin.unity;
 using bririlin.unity.graph;
-using ext.templateproject;
-using bririlin.common.vnsk;
 namespace form
 {
 	

@@ -8,7 +8,6 @@ namespace form
     using main;
     using surface;
     using system.billing;
-    using system.billing.ui;
     using java.lang;
     using java.util;
     using bririlin.unity.surface;
@@ -186,7 +185,7 @@ namespace form
             this.apdat_.DrawHuman(g, x + this.value1_, y + 88, this.value2_, this.loopCounter_, this.chara_, 100, -1);
             if (this.text_.Length <= 0)
                 return;
-            this.DrawFukidashi(g, this.text_, x + this.value1_, y + 61 + this.loopCounter_ / 10 % 2, AppData.ColorBlue);
+            DrawFukidashi(g, this.text_, x + this.value1_, y + 61 + this.loopCounter_ / 10 % 2, AppData.ColorBlue);
         }
 
         private void DrawEventMoveText(Graphics g, int x, int y)

@@ -1,18 +1,14 @@
 using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.Purchasing;
 using bririlin.unity.surface;
 using bririlin.unity.ui;
 using ext.util;
-using com.valvoro.servercommon;
-using com.valvoro.domain;
 using data;
 using game;
+using surface;
 using main;
 using message;
 using java.lang;
 using java.util;
-using text;
 using Graphics = bririlin.unity.ui.Graphics;
 namespace form {
 	public partial class SubForm : MyFormBase ,JRunnable{

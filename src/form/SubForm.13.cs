@@ -2,11 +2,8 @@ namespace form {
 	using data;
 	using ext.util;
 	using game;
-	using io;
 	using java;
-	using bririlin.component;
 	using bririlin.unity;
-	using bririlin.unity.res;
 	using bririlin.unity.ui;
 	using bririlin.unity.util;
 	using main;

@@ -1,6 +1,5 @@
 using System;
 using bririlin;
-using core;
 using data;
 using form;
 using java.lang;
@@ -9,7 +8,6 @@ using bririlin.unity;
 using bririlin.unity.ui;
 using bririlin.unity.graph;
 using bririlin.unity.graphics;
-using bririlin.unity.language;
 using bririlin.unity.util;
 using main;
 using surface;
@@ -17,14 +15,10 @@ using game;
 using ext.util;
 
 using Property = bririlin.unity.util.Property;
-using Regex = bririlin.unity.text.Regex;
-using FontColor = bririlin.unity.graphics.Graphics.FontColor;
 using Graphics = bririlin.unity.ui.Graphics;
 using Image = bririlin.unity.ui.Image;
 using Font = bririlin.unity.ui.Font;
 using Sound = bririlin.unity.media.Sound;
-using MessageDialog = bririlin.unity.ui.MessageDialog;
-using PackagedFile = bririlin.unity.io.PackagedFile;
 using TouchOption = bririlin.unity.surface.TouchOption;
 
 

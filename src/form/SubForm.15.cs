@@ -10,8 +10,6 @@ namespace form {
 	using bririlin.unity;
 	using bririlin.unity.ui;
 	using bririlin.unity.graph;
-	using bririlin.unity.anim;
-	using bririlin.unity.audio;
 	using bririlin.unity.surface;
 
 #pragma warning disable 162, 164

@@ -1,11 +1,7 @@
 using System.Collections.Generic;
 using ext.util;
-using game.data;
-using game.resource;
 using java.lang;
 using java.util;
-using bririlin.common.data;
-using bririlin.common.util;
 using bririlin.unity.form;
 using bririlin.unity.m3d4.util3d;
 using bririlin.unity.ui;

@@ -13,10 +13,8 @@ using main;
 using surface;
 using system;
 using system.billing;
-using system.billing.ui;
 using system.form;
 using system.panel;
-using system.sound;
 
 namespace form
 {

@@ -5,9 +5,7 @@ using main;
 
 using data;
 
-using bririlin.unity.input;
 using bririlin.unity.ui;
-using bririlin.unity.app;
 using bririlin.unity.surface;
 using bririlin.unity.util;
 
@@ -16,7 +14,6 @@ using types = ext.util.Lib;
 
 using game;
 using form;
-using map;
 using surface;
 
 namespace form

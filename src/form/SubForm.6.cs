@@ -141,8 +141,8 @@ namespace form
 			baseX = TYPE_RANKING_BONUS;
 			num = 180;
 			this.DrawScrollList(g, baseX, num);
-			this.DrawButton(g, "外す", 22, 242, 94, 5, 65564, null);
-			this.DrawButton(g, "編成完了", 126, 242, 94, 5, 65561, null);
+			DrawButton(g, "外す", 22, 242, 94, 5, 65564, null);
+			DrawButton(g, "編成完了", 126, 242, 94, 5, 65561, null);
 		}
 		public static SubForm CreateTrainSetConfirm(int beforeCarModelId, int afterCarModelId, int maxCarsNum, java.util.Vector cars, int changeIndex, game.TrainSet trainSet)
 		{
@@ -418,7 +418,7 @@ namespace form
 			g.PopFont();
 			if (carModel3.GetStock() <= 0)
 			{
-				this.DrawButtonBase(g, x = TYPE_BALANCE_REPORT, y = 210, 156);
+				DrawButtonBase(g, x = TYPE_BALANCE_REPORT, y = 210, 156);
 				this.apdat_.resCom_.DrawSeb(g, (float)(x + 9), (float)(y + 5), 34);
 				this.apdat_.DrawNumImage(g, MyFormBase.YEN("万", (long)carModel3.GetPrice()), 26, x + 25, y + 7, 1, false, SHOP_SELECT_MENU_SIZE);
 				g.SetColor(TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD);
@@ -429,7 +429,7 @@ namespace form
 			{
 				x = 71;
 				y = 210;
-				this.DrawButton(g, "決定", x, y, 94, 0, 0, null);
+				DrawButton(g, "決定", x, y, 94, 0, 0, null);
 				surface.GameView.AddTouch(g, 3, x, y, 94, 24);
 			}
 			this.apdat_.DrawChara(g, 24, 235, TYPE_TARGET_CUSTOMER_SELECT, this.loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
@@ -460,7 +460,7 @@ namespace form
 				game.Platform platform = this.ary1_.ElementAt(i) as game.Platform;
 				array[i] = game.TrainManager.GetInstance().SearchTrainSet(platform.platformNo_);
 			}
-			this.array1_ = SubForm.MakeTrainSetUpperUnderAffinities(array);
+			this.array1_ = MakeTrainSetUpperUnderAffinities(array);
 			int num = this.ary1_.Size();
 			this.scrollList_ = new ext.util.ScrollList(1, 3, num, num, TYPE_LOBI, 1, 131072, 0, true).SetElementSize(220, TYPE_LOBI).SetScrollBarOffset(2).SetListAreaHeightMax(131);
 			this.ScrollListElementRender = new SubForm.ScrollListElementRenderMethod(this.DrawTrainPlaceListBoxRender);
@@ -597,7 +597,7 @@ namespace form
 						this.apdat_.UpdateFareRange();
 						this.apdat_.PopAllSubForms();
 						this.apdat_.frmGame_.UpdateStaticRender();
-						this.Push(this.MakeEvent(5, routeData.name_, null, false));
+						this.Push(MakeEvent(5, routeData.name_, null, false));
 						this.apdat_.ExecEvent(TYPE_MESSAGE_BOX, null, string.Empty, -1);
 						return true;
 					}
@@ -622,7 +622,7 @@ namespace form
 				}
 				if (this.platform_ != null)
 				{
-					this.dialog_ = base.MakeDialog(MyFormBase.LT("<0>を設定しますか？", routeData2.name_), "はい\tいいえ", 1, "確認");
+					this.dialog_ = MakeDialog(MyFormBase.LT("<0>を設定しますか？", routeData2.name_), "はい\tいいえ", 1, "確認");
 					return this.Push(this.dialog_);
 				}
 				this.dialog_ = new SubForm(TYPE_PLATFORM_SELECT);
@@ -711,7 +711,7 @@ namespace form
 				game.Researcher researcher = instance2.GetResearcher(this.select_);
 				if (this.select_ == openSlotsNum)
 				{
-					this.dialog_ = base.MakeDialog("研究員枠を増やしますか？", string.Concat(new object[]
+					this.dialog_ = MakeDialog("研究員枠を増やしますか？", string.Concat(new object[]
 					{
 						"[c",
 						instance2.GetOpenSlotCoinCost(),
@@ -737,7 +737,7 @@ namespace form
 				if (researcher.IsRunning())
 				{
 					data.ResearchData research = researcher.GetResearch();
-					this.dialog_ = base.MakeDialog(5, MyFormBase.LT("研究中の「<0>」を\nすぐ完成させますか？", research.name_), string.Concat(new object[]
+					this.dialog_ = MakeDialog(5, MyFormBase.LT("研究中の「<0>」を\nすぐ完成させますか？", research.name_), string.Concat(new object[]
 					{
 						"[c",
 						5,
@@ -834,7 +834,7 @@ namespace form
 				if (this.select_ == 5)
 				{
 					this.apdat_.ExecEvent(DLGID_TRAIN_SET_CONFIRM, null, string.Empty, -1);
-					this.dialog_ = base.MakeDialog(MyFormBase.LT("<0>を\n解雇しますか?", this.researcher_.GetCharacter().name_), ButtonHaiIIe, 0, "確認");
+					this.dialog_ = MakeDialog(MyFormBase.LT("<0>を\n解雇しますか?", this.researcher_.GetCharacter().name_), ButtonHaiIIe, 0, "確認");
 					this.dialog_.dialogId_ = DLGID_LAYOFF;
 					return this.Push(this.dialog_);
 				}
@@ -882,8 +882,8 @@ namespace form
 					surface.GameView.AddTouch(g, 3, num, num2, 80, 80, 131072 | num3);
 				}
 			}
-			this.DrawButton(g, "入れ替える", TYPE_RESEARCH, 208, 80, 3, 131076, null);
-			this.DrawButton(g, "解雇", 123, 208, 80, 3, 131077, null);
+			DrawButton(g, "入れ替える", TYPE_RESEARCH, 208, 80, 3, 131076, null);
+			DrawButton(g, "解雇", 123, 208, 80, 3, 131077, null);
 			this.DrawSkillBox(g, 6, 241, this.researcher_);
 		}
 		public static SubForm CreateBuildInvest(int researcherIndex)

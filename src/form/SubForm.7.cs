@@ -6,14 +6,9 @@ using java.lang;
 using java.util;
 using bririlin.unity.ui;
 using bririlin.unity.graph;
-using bririlin.unity.time;
-using surface = bririlin.unity.surface;
-using ext.library;
-using ext.model;
 using data;
 using game;
 using main;
-using util.extension;
 using ext;
 
 namespace form

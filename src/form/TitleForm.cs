@@ -1,12 +1,8 @@
 using System;
 using ext.util;
 using game;
-using game.data;
-using game.resource;
 using java.io;
 using bririlin.common.cfg;
-using bririlin.common.data;
-using bririlin.common.util;
 using bririlin.unity.graph;
 using bririlin.unity.io;
 using bririlin.unity.m3d4.util3d;
@@ -18,8 +14,6 @@ using main;
 using surface;
 using system.form;
 using java.lang;
-using ext.lang;
-using ext.text;
 
 namespace form {
     /// <summary>

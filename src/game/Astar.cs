@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using java.lang;
 using java.util;
-using ext.effect;
-using bririlin.common.util;
 using bririlin.unity.util;
 
 using Vector2D = util.Vector2D;

@@ -10,7 +10,6 @@ using game;
 using kfw.panel;
 using ext.util;
 using system.billing;
-using system.billing.ui;
 using System.Linq;
 
 namespace main {

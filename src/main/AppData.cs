@@ -21,7 +21,6 @@ using Graphics = bririlin.unity.ui.Graphics;
 using Font = bririlin.unity.ui.Font;
 using Image = bririlin.unity.ui.Image;
 using Object = System.Object;
-using Input = UnityEngine.Input;
 
 namespace main
 {

@@ -13,7 +13,6 @@ namespace surface {
 	using form;
 	using java.lang;
 	using main;
-	using GL_ = UnityEngine.GL;
 
 	/// <summary>
 	/// ゲームパッドサーフェス.<br/>

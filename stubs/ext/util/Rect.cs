@@ -15,5 +15,16 @@ namespace ext.util {
             this.width = width;
             this.height = height;
         }
+
+        public bool Contains(int px, int py) {
+            return px >= x && px < x + width && py >= y && py < y + height;
+        }
+
+        /// <summary>
+        /// 左上基準の矩形を、右下のマス (x + width - 1, y + height - 1) を基準にした同じ大きさの矩形にして返す。
+        /// </summary>
+        public Rect ToDownRightAnchor() {
+            return new Rect(x + width - 1, y + height - 1, width, height);
+        }
     }
 }

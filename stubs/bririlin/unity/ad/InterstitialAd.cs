@@ -1,0 +1,7 @@
+// Stand-in for the ad SDK's interstitial ad: no ads are shown.
+namespace bririlin.unity.ad
+{
+    public class InterstitialAd
+    {
+    }
+}

@@ -1,0 +1,164 @@
+// Replacement for the maker's framework (bririlin.unity.surface): the canvas's surfaces: their layout, drawing each frame, and the touches the host feeds (down, held, slide, up, click).
+using System.Collections.Generic;
+using bririlin.unity.form;
+using bririlin.unity.ui;
+
+namespace bririlin.unity.surface
+{
+	public class SurfaceManagerBase
+	{
+		private readonly List<SurfaceBase> surfaces_ = new List<SurfaceBase>();
+		private int width_ = -1;
+		private int height_ = -1;
+		// The finger: the surface and area it went down on, the area it is over now.
+		private bool touching_;
+		private SurfaceBase downSurface_;
+		private TouchComponent down_;
+		private SurfaceBase overSurface_;
+		private TouchComponent over_;
+
+		// A new manager becomes the canvas's.
+		public SurfaceManagerBase()
+		{
+			Canvas.GetInstance().SetSurfaceManager(this);
+		}
+
+		public void AddSurface(SurfaceBase surface)
+		{
+			surfaces_.Add(surface);
+			Layout(Canvas.GetInstance().GetWidth(), Canvas.GetInstance().GetHeight());
+		}
+
+		public List<SurfaceBase> GetSurfaces()
+		{
+			return surfaces_;
+		}
+
+		public void CheckScreenRotation()
+		{
+			CheckScreenRotation(false);
+		}
+
+		// Lays the surfaces out again when the canvas size changed (or always with force).
+		public virtual void CheckScreenRotation(bool force)
+		{
+			Canvas cv = Canvas.GetInstance();
+			if (force || cv.GetWidth() != width_ || cv.GetHeight() != height_) {
+				width_ = cv.GetWidth();
+				height_ = cv.GetHeight();
+				foreach (SurfaceBase s in surfaces_) {
+					s.RotateClear();
+				}
+				Layout(width_, height_);
+			}
+		}
+
+		// Every surface covers the whole canvas unless a subclass lays them out otherwise.
+		protected virtual void Layout(int width, int height)
+		{
+			foreach (SurfaceBase s in surfaces_) {
+				s.SetBounds(0, 0, width, height);
+			}
+		}
+
+		// Each surface registers its touch areas anew; the game surface shows the forms first.
+		internal void Draw(Graphics g, FormManagerBase forms)
+		{
+			foreach (SurfaceBase s in surfaces_) {
+				s.BeginTouchFrame();
+				try {
+					if (s.IsGameSurface()) {
+						g.SetRenderRect(s.GetX(), s.GetY(), s.GetWidth(), s.GetHeight());
+						g.Scale(s.GetScaleRatio());
+						g.SetOrigin(0, 0);
+						forms.DrawForms(g);
+					}
+					g.Scale(100);
+					g.ClearRenderRect();
+					g.SetOrigin(0, 0);
+					s.Draw(g);
+				} finally {
+					s.EndTouchFrame();
+					g.Scale(100);
+					g.ClearRenderRect();
+					g.SetOrigin(0, 0);
+				}
+			}
+		}
+
+		private SurfaceBase HitTest(int px, int py, out TouchComponent c)
+		{
+			for (int i = surfaces_.Count - 1; i >= 0; i--) {
+				c = surfaces_[i].HitTest(px, py);
+				if (c != null) {
+					return surfaces_[i];
+				}
+			}
+			c = null;
+			return null;
+		}
+
+		private static void Send(SurfaceBase s, TouchComponent c, int type, int px, int py)
+		{
+			s.Dispatch(new TouchEvent(c, type, (int)s.ToSurfaceX(px), (int)s.ToSurfaceY(py)));
+		}
+
+		// ---- touches in canvas pixels, fed by the host
+
+		public void TouchDown(int px, int py)
+		{
+			touching_ = true;
+			downSurface_ = HitTest(px, py, out down_);
+			overSurface_ = downSurface_;
+			over_ = down_;
+			if (down_ != null) {
+				downSurface_.firstTouchId_ = down_.id;
+				Send(downSurface_, down_, TouchEvent.TOUCH_DOWN, px, py);
+			}
+		}
+
+		// Called each frame the finger stays down: a drag area gets a slide; otherwise the area
+		// under the finger gets a joint-down, and one it slid off a joint-up.
+		public void TouchMove(int px, int py)
+		{
+			if (!touching_) {
+				return;
+			}
+			TouchComponent c;
+			SurfaceBase s = HitTest(px, py, out c);
+			if (down_ != null && down_.option.drag != null) {
+				Send(downSurface_, down_, TouchEvent.TOUCH_SLIDE, px, py);
+				return;
+			}
+			if (over_ != null && (c == null || s != overSurface_ || c.id != over_.id)) {
+				Send(overSurface_, over_, TouchEvent.TOUCH_JOINT_UP, px, py);
+			}
+			overSurface_ = s;
+			over_ = c;
+			if (c != null) {
+				Send(s, c, TouchEvent.TOUCH_JOINT_DOWN, px, py);
+			}
+		}
+
+		// Up goes to the area touched first; a click follows when the finger is still on it.
+		public void TouchUp(int px, int py)
+		{
+			if (!touching_) {
+				return;
+			}
+			touching_ = false;
+			if (down_ == null) {
+				return;
+			}
+			TouchComponent c;
+			SurfaceBase s = HitTest(px, py, out c);
+			downSurface_.firstTouchId_ = -1;
+			Send(downSurface_, down_, TouchEvent.TOUCH_UP, px, py);
+			if (c != null && s == downSurface_ && c.id == down_.id) {
+				Send(s, c, TouchEvent.TOUCH_CLICK, px, py);
+			}
+			down_ = null;
+			over_ = null;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+// Replacement for the maker's framework (java.lang): the task interface a JThread runs.
+namespace java.lang {
+    public interface JRunnable {
+        void Run();
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for the Lobi social SDK (chat and rankings): the player is never signed in, so nothing opens.
+namespace lobi
+{
+    public class MyLobi
+    {
+        public const int CHAT_NUMBER_GENERAL = 0;
+        public const int RANKING_NUMBER_PLAY_POINT = 0;
+
+        private static MyLobi instance_;
+
+        public static MyLobi GetInstance()
+        {
+            if (instance_ == null) {
+                instance_ = new MyLobi();
+            }
+            return instance_;
+        }
+
+        // type 0 chat, 1 ranking: the SDK shows them only to a signed-in player, so nothing opens.
+        public void Open(int type, int number)
+        {
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Game.Tests {
+    /// <summary>
+    /// Runs the game as a player would: the program with host commands on standard input, in its
+    /// own save folder.
+    /// </summary>
+    public class GameRun : IDisposable {
+        public readonly string saveDir_ = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+        public string Run(string commands, bool debug = false) {
+            ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Game.dll")) {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                WorkingDirectory = AppContext.BaseDirectory,
+            };
+            info.Environment["GAME_SAVE_DIR"] = saveDir_;
+            info.Environment["GAME_DEBUG"] = debug ? "1" : "0";
+            using (Process p = Process.Start(info)) {
+                p.StandardInput.Write(commands.Replace(";", "\n") + "\nquit\n");
+                p.StandardInput.Close();
+                p.ErrorDataReceived += (s, e) => { };
+                p.BeginErrorReadLine();
+                string output = p.StandardOutput.ReadToEnd();
+                if (!p.WaitForExit(120000)) {
+                    p.Kill();
+                }
+                return output;
+            }
+        }
+
+        public void Dispose() {
+            if (Directory.Exists(saveDir_)) {
+                Directory.Delete(saveDir_, true);
+            }
+        }
+    }
+}
