@@ -119,25 +119,36 @@ namespace game {
                     platforms_.Add(new Platform(platforms_.Size(), p[0], c == null ? -1 : c.expandableAreaId_, p[1], p[2], p[3], p[4], p[5]));
                 }
             }
+            PlaceLayoutBuildings();
             UpdateAreas();
         }
 
-        /// <summary>A new game after Setup: the building models the layout places become buildings.</summary>
+        /// <summary>A new game after Setup: the layout's buildings stand finished and stocked.</summary>
         public void NewGameSetup() {
+            foreach (Building b in buildings_) {
+                b.buildWait_ = 0;
+                b.AddStock(b.GetStockMax());
+            }
+        }
+
+        /// <summary>The building models the layout places (from their top-left chip) become buildings.</summary>
+        private void PlaceLayoutBuildings() {
             AppData apdat = AppData.GetInstance();
-            astar_ = null;
             for (int f = 0; f < floor_.Length; f++) {
                 foreach (MapChip[] row in floor_[f].mapchips_) {
                     foreach (MapChip c in row) {
                         ChipModel m = c.GetModel(false);
                         if (c.building_ != null || Array.IndexOf(BUILDING_TYPES, m.type_) < 0) continue;
-                        c.SetModel(apdat.floorChip_, 0);
-                        Building b = AddBuilding(m.id_, f, c.xi_, c.yi_, 0);
-                        if (b != null) b.buildWait_ = 0;
+                        for (int y = 0; y < m.sizeHeight_; y++) {
+                            for (int x = 0; x < m.sizeWidth_; x++) {
+                                MapChip t = GetMapChipAt(f, c.xi_ + x, c.yi_ + y);
+                                if (t != null) t.SetModel(apdat.floorChip_, 0);
+                            }
+                        }
+                        AddBuilding(m.id_, f, c.xi_ + m.sizeWidth_ - 1, c.yi_ + m.sizeHeight_ - 1, 0);
                     }
                 }
             }
-            Setup();
         }
 
         /// <summary>After a new game or a load: links elevators, rebuilds routes, statuses and the view range.</summary>
