@@ -5,7 +5,10 @@ namespace game {
     public enum BalanceRecordType {
         Fare,
         Tenant,
+        Facility,
         Construction,
+        Research,
         Salary,
+        Other,
     }
 }
