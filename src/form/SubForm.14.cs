@@ -198,15 +198,15 @@ namespace form
   					}
   				}
   				int town_level = (int) apdat_.save_.ints[18];
-  				// The completion window takes the old population from save slot 18 and reads the
-  				// new values when it starts, so they are added before it is pushed.
-  				apdat_.AddPopulation(person, false);
-  				apdat_.AddRoutePoint(routePoint);
+  				// The completion window is pushed before population and route points are added,
+  				// and takes town level from save slot 18.
   				apdat_.Push(CreateTownDevelopComplete(gd, person, routePoint, town_level));
   				int unlockResearchId = researchData.bonusValues_[2];
   				if (unlockResearchId != -1) {
   					apdat_.ExecuteScript(new int[]{27, unlockResearchId}, string.Empty, -1);
   				}
+  				apdat_.AddPopulation(person, false);
+  				apdat_.AddRoutePoint(routePoint);
   				if (newsId != -1) {
   					apdat_.Push(MakeGetEvent(5, newsId, 1, false));
   				}

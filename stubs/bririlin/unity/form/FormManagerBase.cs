@@ -15,6 +15,8 @@ namespace bririlin.unity.form
 		protected FormBase currentForm_;
 		protected bool drawall_;
 		private bool pause_;
+		// Pushes wait for the next frame, in order: a form starts (Init) when it goes on the stack.
+		private Vector<System.Action> pending_ = new Vector<System.Action>();
 
 		protected FormManagerBase()
 		{
@@ -52,25 +54,34 @@ namespace bririlin.unity.form
 			}
 		}
 
-		private bool Start(FormBase form, bool main)
+		private void Start(FormBase form, bool main)
 		{
 			form.mainWindow_ = main || formStack_.Size() == 1;
 			if (GetTopForm() == form) {
 				currentForm_ = form;
 				form.ShowSoftLabel();
 			}
-			return form.Init();
+			form.Init();
 		}
 
 		public bool Push(FormBase form)
 		{
-			Detach(form);
-			formStack_.Add(form);
-			return Start(form, false);
+			pending_.Add(delegate {
+				Detach(form);
+				formStack_.Add(form);
+				Start(form, false);
+			});
+			return true;
 		}
 
 		// Puts form just under (or over) cur; a form put under becomes a main window.
 		public bool Push(FormBase cur, FormBase form, bool under)
+		{
+			pending_.Add(delegate { PushAt(cur, form, under); });
+			return true;
+		}
+
+		private void PushAt(FormBase cur, FormBase form, bool under)
 		{
 			Detach(form);
 			Vector<FormBase> above = new Vector<FormBase>();
@@ -88,7 +99,7 @@ namespace bririlin.unity.form
 			for (int i = above.Size() - 1; i >= 0; i--) {
 				formStack_.Add(above.ElementAt(i));
 			}
-			return Start(form, under);
+			Start(form, under);
 		}
 
 		public bool Pop()
@@ -105,6 +116,12 @@ namespace bririlin.unity.form
 		// Replaces the top form (finishing it when finish) with form, a main window.
 		public bool ChangeCurrentForm(FormBase form, bool finish = true)
 		{
+			pending_.Add(delegate { ChangeTo(form, finish); });
+			return true;
+		}
+
+		private void ChangeTo(FormBase form, bool finish)
+		{
 			FormBase top = GetTopForm();
 			if (top != null && top != form) {
 				if (finish) {
@@ -114,12 +131,13 @@ namespace bririlin.unity.form
 			}
 			Detach(form);
 			formStack_.Add(form);
-			return Start(form, true);
+			Start(form, true);
 		}
 
 		// Finishes every form; with none left the program ends.
 		public bool RemoveAllForms()
 		{
+			pending_.RemoveAllElements();
 			while (formStack_.Size() > 0) {
 				FormBase f = GetTopForm();
 				formStack_.RemoveElementAt(formStack_.Size() - 1);
@@ -176,6 +194,11 @@ namespace bririlin.unity.form
 		// One frame's logic: the top form updates unless paused.
 		public void Update()
 		{
+			while (pending_.Size() > 0) {
+				System.Action push = pending_.ElementAt(0);
+				pending_.RemoveElementAt(0);
+				push();
+			}
 			if (GetFormsNum() == 0) {
 				return;
 			}
