@@ -1,4 +1,4 @@
-// Stand-in for the native text-input panel: the host has no keyboard, so the panel answers at once with its initial text as entered.
+// Stand-in for the native text-input panel: the host has no keyboard, so the next line of standard input is the text typed (its initial text when that line is empty; end of input cancels).
 using System;
 using bririlin.unity.ui;
 
@@ -18,7 +18,13 @@ namespace kfw.panel
         // The answer goes to done; null would mean cancelled.
         public void Show(Canvas canvas, Action<string> done)
         {
-            done(text_.Length > maxLength_ ? text_.Substring(0, maxLength_) : text_);
+            string text = Console.In.ReadLine();
+            if (text == null) {
+                done(null);
+                return;
+            }
+            text = text.Length > 0 ? text : text_;
+            done(text.Length > maxLength_ ? text.Substring(0, maxLength_) : text);
         }
     }
 }
