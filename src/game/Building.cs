@@ -50,7 +50,7 @@ namespace game {
             mapchip_ = root;
             frame_ = frame;
             eventCornerChara_ = root.landId_;
-            equipmentSlots_ = new int[model.GetEquipmentMax()];
+            equipmentSlots_ = new int[10];
             for (int i = 0; i < equipmentSlots_.Length; i++) equipmentSlots_[i] = -1;
             mapchips_ = new MapChip[model.sizeHeight_][];
             for (int r = 0; r < model.sizeHeight_; r++) {
@@ -194,12 +194,12 @@ namespace game {
         }
 
         public int GetEquipmentMax() {
-            return equipmentSlots_.Length;
+            return model_.GetEquipmentMax();
         }
 
         public int GetEmptyEquipSlotsNum() {
             int n = 0;
-            foreach (int id in equipmentSlots_) if (id == -1) n++;
+            for (int i = 0; i < GetEquipmentMax(); i++) if (equipmentSlots_[i] == -1) n++;
             return n;
         }
 
