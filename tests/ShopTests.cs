@@ -1,0 +1,117 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests {
+    public class ShopTests {
+        const string GAME = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100";
+        // main menu item tab → shop select (its notice closed)
+        const string SHOPS = GAME + ";tap 12 175;frames 20;tap 57 109;frames 5;key select;frames 45;key select;frames 5";
+        const string COIN_SHOP = SHOPS + ";tap 160 130;frames 3;key select;frames 45;key select;frames 5";
+        const string ITEM_BOX = GAME + ";tap 12 175;frames 20;key select;frames 45;key select;frames 5";
+        // the item box's use button, and the first map's ticket gate and shop (one cell left of the gate) on the first view
+        const string USE = "tap 118 300";
+        const string GATE = "tap 180 80";
+        const string SHOP = "tap 110 80";
+
+        static string[] Screens(string output) {
+            return ("\n" + output).Split("\nform ").Skip(1).ToArray();
+        }
+
+        static int Count(string output, string s) {
+            return output.Split(s).Length - 1;
+        }
+
+        [Fact]
+        public void ItemShopBuysWithPointsAndRefusesWhenPointsAndCoinsRunShort() {
+            using (GameRun run = new GameRun()) {
+                string[] s = Screens(run.Run(SHOPS + ";key select;frames 45;key select;frames 5;key select;frames 5;key up;key select;frames 5;screen"
+                        + ";frames 40;key select;frames 5;key select;frames 10;key select;frames 5;screen;key select;frames 3;key select;frames 5;screen"));
+                Assert.Contains("おこづかい を購入した", s[0]);
+                Assert.Contains("現在 4個", s[0]);
+                Assert.Contains("ポイントが足りません", s[1]);
+                Assert.Contains("コインが足りません", s[2]);
+                Assert.DoesNotContain("を購入した", s[2]);
+            }
+        }
+
+        [Fact]
+        public void ItemBoxUseSpendsStockAndGrantsWhatTheItemTypeGives() {
+            using (GameRun run = new GameRun()) {
+                string[] s = Screens(run.Run(ITEM_BOX + ";" + USE + ";frames 5;screen;frames 40;key select;frames 80;" + USE + ";frames 3;screen"
+                        + ";frames 45;key select;frames 5;tap 183 99;frames 2;" + USE + ";frames 5;screen;frames 45;key select;frames 80"
+                        + ";tap 30 139;frames 2;" + USE + ";frames 5;screen;frames 45;key select;frames 80"
+                        + ";tap 150 99;frames 2;" + USE + ";frames 5;screen;key up;key select;frames 5;screen"));
+                Assert.Contains("万円を手に入れました！", s[0]);
+                Assert.Contains("アイテムがありません。", s[1]);
+                Assert.Contains("を建てられるようになりました！", s[2]);
+                Assert.Contains("コインを", s[3]);
+                Assert.Contains("所持 2個", s[4]);
+                Assert.Equal(2, Count(s[5], "車両「"));
+            }
+        }
+
+        [Fact]
+        public void LevelUpTicketLevelsOnlyAFacilityChosenOnTheMap() {
+            using (GameRun run = new GameRun()) {
+                string[] s = Screens(run.Run(ITEM_BOX + ";tap 117 99;frames 2;" + USE + ";frames 5;screen"
+                        + ";" + GATE + ";frames 3;key select;frames 3;screen;hold left 8;key select;frames 5;screen"));
+                Assert.Contains("レベルアップする施設をタッチしてください", s[0]);
+                Assert.Contains("この施設には使えません", s[1]);
+                Assert.Contains("text 8,287 売店", s[2]);
+                Assert.Contains("在庫 20/25", s[2]);
+            }
+        }
+
+        [Fact]
+        public void EquipmentFromTheItemBoxGoesOnTheFacility() {
+            using (GameRun run = new GameRun()) {
+                string[] s = Screens(run.Run(GAME + ";" + SHOP + ";frames 3;tap 199 295;frames 10;tap 20 135;frames 2;key select;frames 45;key select;frames 5"
+                        + ";tap 118 254;frames 10;screen"));
+                Assert.Contains("高級ショーケース をセット", s[0]);
+                Assert.Contains("+10%", s[0]);
+            }
+        }
+
+        [Fact]
+        public void CoinShopSellsCoinsForMoneyUntilTheMoneyRunsShort() {
+            using (GameRun run = new GameRun()) {
+                string[] s = Screens(run.Run(COIN_SHOP + ";tap 20 170;frames 2;key select;frames 5;screen"
+                        + ";frames 40;key select;frames 5;key select;frames 10;key select;frames 5;screen"));
+                Assert.Contains("コイン50枚 を購入した", s[0]);
+                Assert.Contains("現在 50枚", s[0]);
+                Assert.Contains("お金が足りません", s[1]);
+                Assert.DoesNotContain("を購入した", s[1]);
+            }
+        }
+
+        [Fact]
+        public void FollowAndReviewOpenTheirAddressesAndRewardOnce() {
+            using (GameRun run = new GameRun()) {
+                string output = run.Run(COIN_SHOP + ";tap 170 240;frames 2;key select;frames 5;screen;frames 45;key select;frames 5"
+                        + ";tap 170 240;frames 2;key select;frames 5;screen"
+                        + ";tap 40 240;frames 2;key select;frames 45;key select;frames 5;screen;frames 45;key select;frames 5"
+                        + ";tap 40 240;frames 2;key select;frames 45;screen");
+                string[] s = Screens(output);
+                Assert.Contains("コインを5枚手に入れました！", s[0]);
+                Assert.DoesNotContain("手に入れました", s[1]);
+                Assert.Contains("コインを10枚手に入れました！", s[2]);
+                Assert.DoesNotContain("手に入れました", s[3]);
+                Assert.Equal(2, Count(output, "browser https://twitter.com/example_studio"));
+                Assert.Equal(1, Count(output, "browser amzn://apps/android?p=jp.example.station"));
+            }
+        }
+
+        [Fact]
+        public void AdDialogShopCodeAndCaptureRunOffline() {
+            using (GameRun run = new GameRun()) {
+                string[] s = Screens(run.Run(COIN_SHOP + ";tap 170 175;frames 2;key select;frames 5;screen;key right;key select;frames 45;key select;frames 5"
+                        + ";key soft1;CODE123;frames 30;screen;key select;frames 5;tap 40 110;frames 2;key select;frames 5;screen"));
+                Assert.Contains("広告を表示しますか？", s[0]);
+                Assert.Contains("ｼｮｯﾌﾟｺｰﾄﾞを確認できませんでした", s[1]);
+                Assert.StartsWith("GameForm", s[2]);
+                Assert.Contains("text 132,346 撮影", s[2]);
+            }
+        }
+    }
+}
