@@ -23,10 +23,11 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void ItemShopBuysWithPointsAndRefusesWhenPointsAndCoinsRunShort() {
+        public void ItemShopSellsTodaysItemsForPointsAndRefusesWhenPointsAndCoinsRunShort() {
             using (GameRun run = new GameRun()) {
                 string[] s = Screens(run.Run(SHOPS + ";key select;frames 45;key select;frames 5;key select;frames 5;key up;key select;frames 5;screen"
                         + ";frames 40;key select;frames 5;key select;frames 10;key select;frames 5;screen;key select;frames 3;key select;frames 5;screen"));
+                Assert.Equal(DateTime.Now.DayOfWeek == DayOfWeek.Saturday, s[0].Contains("土曜のコイン袋"));
                 Assert.Contains("おこづかい を購入した", s[0]);
                 Assert.Contains("現在 4個", s[0]);
                 Assert.Contains("ポイントが足りません", s[1]);
