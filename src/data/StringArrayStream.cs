@@ -3,7 +3,7 @@ namespace data
 	/// <summary>
 	/// One row of a data table: fields separated by tabs, read in order. Int arrays are
 	/// comma separated, arrays of int arrays use '/' between the inner arrays, string arrays
-	/// use '|'. "\n" in a text field is a line break. Missing trailing fields read as empty.
+	/// use '|'. "\n" in a text field is a line break. A row with too few fields fails.
 	/// </summary>
 	public class StringArrayStream
 	{
@@ -17,7 +17,10 @@ namespace data
 
 		public string ReadString()
 		{
-			string s = pos_ < fields_.Length ? fields_[pos_] : string.Empty;
+			if (pos_ >= fields_.Length) {
+				throw new System.FormatException("field " + pos_ + " missing");
+			}
+			string s = fields_[pos_];
 			pos_++;
 			return s.Replace("\\n", "\n");
 		}
