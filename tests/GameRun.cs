@@ -9,9 +9,11 @@ namespace Game.Tests {
     /// </summary>
     public class GameRun : IDisposable {
         public readonly string saveDir_ = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        // The folder of the program run (Game.dll and res/); a test may point it at a copy.
+        public string programDir_ = AppContext.BaseDirectory;
 
         public string Run(string commands, bool debug = false) {
-            ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Game.dll")) {
+            ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(programDir_, "Game.dll")) {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,

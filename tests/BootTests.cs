@@ -1,0 +1,212 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using data;
+using main;
+using Xunit;
+
+namespace Game.Tests {
+    public class BootTests {
+        internal const string TITLE = "frames 500";
+        internal const string NEW_GAME = TITLE + ";tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100";
+        // Debug screen (key 0 with GAME_DEBUG=1), cursor on its money row.
+        internal const string DEBUG_MONEY = ";key 0;frames 2" + ";key down;key down;key down;key down;key down;key down;key down"
+            + ";key down;key down;key down;key down;key down;key down;key down;screen";
+        // Main menu opened at 情報, scrolled to タイトルへ, which is chosen.
+        internal const string BACK_TO_TITLE = ";tap 10 220;frames 10;key down;key down;key down;key down;frames 5;tap 50 175;key select;frames 60";
+
+        internal static void Corrupt(GameRun run, params string[] files) {
+            foreach (string f in files) {
+                File.WriteAllBytes(Path.Combine(run.saveDir_, f), Encoding.ASCII.GetBytes("broken record"));
+            }
+        }
+
+        [Fact]
+        public void StartShowsTestScreenThenLoadingThenTitleAndCreatesTheSaveStore() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run("frames 60;screen;frames 4;screen;" + "frames 440;screen;tap 120 258;frames 30;screen");
+                string[] parts = o.Split("form ");
+                Assert.Contains("DummyForm", parts[1]);
+                Assert.Contains("text 120,180 テスト中です", parts[1]);
+                Assert.StartsWith("BootForm 0", parts[2]);
+                Assert.Contains("しばらくお待ちください", parts[2]);
+                Assert.StartsWith("TitleForm 1", parts[3]);
+                Assert.Contains("text 75,57 ひかり町", parts[4]);
+                string rs = Path.Combine(run.saveDir_, "rs0");
+                Assert.Equal(33, Directory.GetFiles(rs).Length);
+                Assert.True(new FileInfo(Path.Combine(rs, "0.dat")).Length > 0);
+                Assert.Equal(File.ReadAllBytes(Path.Combine(rs, "0.dat")), File.ReadAllBytes(Path.Combine(rs, "22.dat")));
+            }
+        }
+
+        // The only test that boots inside the test process (AppData is one per process): the
+        // host's own start and frames, until BootForm's load has filled the tables.
+        [Fact]
+        public void BootLoadFillsTablesChipRolesAndAffinityTableFromResData() {
+            string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("GAME_SAVE_DIR", dir);
+            try {
+                Type host = typeof(AppData).Assembly.GetType("UnityEngine.Host");
+                BindingFlags flags = BindingFlags.Static | BindingFlags.NonPublic;
+                bririlin.unity.ui.IApplication.GetCurrentApp();
+                host.GetMethod("Start", flags).Invoke(null, null);
+                AppData ad = AppData.GetInstance();
+                for (int i = 0; i < 1000 && ad.affinityTable_ == null; i++) {
+                    host.GetMethod("Frames", flags).Invoke(null, new object[] { 1 });
+                }
+                Assert.NotNull(ad.affinityTable_);
+
+                BaseData[][] tables = { ad.chipModels_, ad.mapList_, ad.eventMsgs_, ad.talks_, ad.news_, ad.manuals_,
+                    ad.itemData_, ad.characters_, ad.charaEventData_, ad.mailData_, ad.carModels_, ad.eventData_,
+                    ad.routeData_, ad.researchData_, ad.affinityData_, ad.mapGroup_, ad.traders_, ad.skillData_,
+                    ad.rankingData_, ad.popEventData_, ad.missionData_, ad.seasonBonusData_, ad.seasonEventData_,
+                    ad.mapTextData_, ad.tutorialData_ };
+                using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(AppContext.BaseDirectory, "res", "data.zip"))) {
+                    string[] names = Lines(zip, "scr.inf");
+                    Assert.Equal(25, names.Length);
+                    for (int i = 0; i < 25; i++) {
+                        Assert.True(Lines(zip, names[i]).Length == tables[i].Count(d => d != null), names[i]);
+                    }
+                }
+                Assert.Equal("空き", ad.chipModels_[0].name_);
+                Assert.Equal(133136, ad.chipModels_[20].flag_);
+                Assert.Equal(172, ad.chipModels_.Length - 1);
+                Assert.Equal("みなと町", ad.mapList_[1].name_);
+                Assert.Equal(2000, ad.mapList_[1].population_);
+                Assert.Equal(new[] { -5, -10 }, ad.affinityData_[1].values_);
+                Assert.Equal(new[] { 2, 3, 4, 5, 6, 7 },
+                    new[] { ad.hideChip_, ad.wildChip_, ad.expandableChip_, ad.floorChip_, ad.atriumChip_, ad.destructChip_ });
+                Assert.Equal(new[] { 0, 1 }, ad.affinityTable_[20]);
+                Assert.Equal(new[] { 2, 3 }, ad.affinityTable_[21]);
+                Assert.Equal(new[] { 4 }, ad.affinityTable_[23]);
+                Assert.Empty(ad.affinityTable_[14]);
+            } finally {
+                Thread.Sleep(500);
+                try { Directory.Delete(dir, true); } catch (IOException) { }
+            }
+        }
+
+        internal static string[] Lines(ZipArchive zip, string name) {
+            using (StreamReader r = new StreamReader(zip.GetEntry(name).Open())) {
+                return r.ReadToEnd().Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.Length > 0).ToArray();
+            }
+        }
+
+        [Fact]
+        public void ARowWithAFieldMissingEndsInTheErrorDialogAndConfirmingEndsTheProgram() {
+            string prog = Path.Combine(Path.GetTempPath(), "game-prog-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(prog, "res"));
+            try {
+                foreach (string f in new[] { "Game.dll", "Game.deps.json", "Game.runtimeconfig.json" }) {
+                    File.Copy(Path.Combine(AppContext.BaseDirectory, f), Path.Combine(prog, f));
+                }
+                string zipPath = Path.Combine(prog, "res", "data.zip");
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "res", "data.zip"), zipPath);
+                using (ZipArchive zip = ZipFile.Open(zipPath, ZipArchiveMode.Update)) {
+                    ZipArchiveEntry e = zip.GetEntry("affinity.txt");
+                    string[] rows = Lines(zip, "affinity.txt");
+                    rows[1] = rows[1].Substring(0, rows[1].LastIndexOf('\t'));
+                    e.Delete();
+                    using (StreamWriter w = new StreamWriter(zip.CreateEntry("affinity.txt").Open())) {
+                        w.Write(string.Join("\n", rows) + "\n");
+                    }
+                }
+                using (GameRun run = new GameRun()) {
+                    run.programDir_ = prog;
+                    string o = run.Run(TITLE + ";screen;key select;frames 5;screen");
+                    Assert.Contains("form SubForm 4", o);
+                    Assert.Contains("text 115,62 読み込みに失敗しました。", o);
+                    Assert.DoesNotContain("TitleForm", o);
+                    // The program has ended: the second screen prints nothing.
+                    Assert.Single(o.Split('\n'), l => l.StartsWith("form "));
+                }
+            } finally {
+                Directory.Delete(prog, true);
+            }
+        }
+
+        [Fact]
+        public void BrokenSystemSaveIsRecoveredFromItsMirrorElseDefaultsAreWritten() {
+            using (GameRun run = new GameRun()) {
+                run.Run(NEW_GAME + ";key soft1;frames 3");
+                Corrupt(run, "rs0/0.dat");
+                Assert.Contains("form GameForm 2", run.Run(TITLE + ";tap 120 258;frames 100;screen"));
+                Corrupt(run, "rs0/0.dat", "rs0/22.dat", "rs0/11.dat", "pref_sys.dat");
+                string o = run.Run(TITLE + ";screen;tap 120 258;frames 30;screen");
+                Assert.Contains("form TitleForm 1", o);
+                Assert.Contains("text 10,12 地域のマップ 1/3", o);
+                Assert.DoesNotContain("GameForm", o);
+            }
+        }
+
+    }
+
+    // Title, new game, save and continue: a class of their own, so they run beside BootTests.
+    public class BootTitleTests {
+        const string TITLE = BootTests.TITLE;
+        internal const string NEW_GAME = BootTests.NEW_GAME;
+        const string DEBUG_MONEY = BootTests.DEBUG_MONEY;
+        const string BACK_TO_TITLE = BootTests.BACK_TO_TITLE;
+
+        [Fact]
+        public void TitleSoftKeysAskAboutTheSiteAndTheExit() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(TITLE + ";key soft1;frames 3;screen;tap 150 120;frames 3;key soft1;frames 3;key select;frames 3"
+                    + ";key soft2;frames 3;screen;tap 150 120;frames 3;screen;key soft2;frames 3;tap 50 120;frames 3;screen");
+                string[] parts = o.Split("form ");
+                Assert.Contains("text 115,62 ヒカリネットへ接続します", parts[1]);
+                Assert.Equal(1, o.Split('\n').Count(l => l == "browser " + GameDefines.URL_SITE));
+                Assert.Contains("text 115,62 ゲームを終了します", parts[2]);
+                Assert.StartsWith("TitleForm 1", parts[3]);
+                Assert.Equal(4, parts.Length);
+            }
+        }
+
+        [Fact]
+        public void NewGameFromMapSelectStartsThatMapsGame() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(TITLE + ";tap 120 258;frames 30;key right;frames 10;screen;key left;frames 10"
+                    + ";tap 118 226;frames 30;screen;key select;frames 100;screen" + DEBUG_MONEY + ";key soft2;frames 2;key soft2;frames 10;screen", debug: true);
+                string[] parts = o.Split("form ");
+                Assert.Contains("text 75,57 みなと町", parts[1]);
+                Assert.Contains("text 162,57 2,000人", parts[1]);
+                Assert.Contains("text 73,24 この駅で", parts[2]);
+                Assert.StartsWith("GameForm 2", parts[3]);
+                Assert.Contains("text 130,174 ← 3,000 →", parts[4]);
+                Assert.Contains("text 44,280 ひかり町", parts[5]);
+                Assert.Contains("text 87,295 1,000人", parts[5]);
+            }
+        }
+
+        [Fact]
+        public void SaveThenBackToTitleThenTapContinuesWithTheSameMoney() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(NEW_GAME + DEBUG_MONEY + ";key right;frames 2;key soft2;frames 2;key soft1;screen;frames 3;screen;key select;frames 3"
+                    + BACK_TO_TITLE + ";screen;tap 120 258;frames 100;screen" + DEBUG_MONEY, debug: true);
+                string[] parts = o.Split("form ");
+                Assert.Contains("text 115,62 ゲームセーブ中", parts[2]);
+                Assert.Contains("text 115,62 ゲームセーブ完了", parts[3]);
+                Assert.StartsWith("TitleForm 1", parts[4]);
+                Assert.StartsWith("GameForm 2", parts[5]);
+                Assert.Contains("text 130,174 ← 13,000 →", parts[6]);
+            }
+        }
+
+        [Fact]
+        public void BrokenSlotIsRecoveredFromItsMirrorElseTheLoadFails() {
+            using (GameRun run = new GameRun()) {
+                run.Run(NEW_GAME + ";key soft1;frames 3");
+                BootTests.Corrupt(run, "rs0/1.dat");
+                Assert.Contains("form GameForm 2", run.Run(TITLE + ";tap 120 258;frames 100;screen"));
+                BootTests.Corrupt(run, "rs0/1.dat", "rs0/23.dat", "pref_save0.dat");
+                string o = run.Run(TITLE + ";tap 120 258;frames 30;screen");
+                Assert.Contains("text 115,62 ロードに失敗しました", o);
+                Assert.DoesNotContain("GameForm", o);
+            }
+        }
+    }
+}
