@@ -206,6 +206,9 @@ namespace main
             BalanceRecordManager.GetInstance().ResetIncome(BalanceRecordPeriod.Daily);
             BalanceRecordManager.GetInstance().ResetExpense(BalanceRecordPeriod.Daily);
             apdat_.save_.ints[11]++;
+            if (apdat_.frmGame_ != null) {
+                apdat_.frmGame_.autoSave_ = true;
+            }
             if (apdat_.save_.ints[11] >= DAYS_PER_MONTH) {
                 apdat_.save_.ints[11] = 0;
                 EndMonth();
