@@ -169,11 +169,11 @@ namespace Game.Tests {
         [Fact]
         public void NewGameFromMapSelectStartsThatMapsGame() {
             using (GameRun run = new GameRun()) {
-                string o = run.Run(TITLE + ";tap 120 258;frames 30;key right;frames 10;screen;key left;frames 10"
+                string o = run.Run(TITLE + ";tap 120 258;frames 30;key right;frames 10;key select;frames 50;screen;key select;frames 5;key left;frames 10"
                     + ";tap 118 226;frames 30;screen;key select;frames 100;screen" + DEBUG_MONEY + ";key soft2;frames 2;key soft2;frames 10;screen", debug: true);
                 string[] parts = o.Split("form ");
                 Assert.Contains("text 75,57 みなと町", parts[1]);
-                Assert.Contains("text 162,57 2,000人", parts[1]);
+                Assert.Contains("text 118,189 このマップはまだ遊べません。", parts[1]);
                 Assert.Contains("text 73,24 この駅で", parts[2]);
                 Assert.StartsWith("GameForm 2", parts[3]);
                 Assert.Contains("text 130,174 ← 3,000 →", parts[4]);
@@ -193,6 +193,16 @@ namespace Game.Tests {
                 Assert.StartsWith("TitleForm 1", parts[4]);
                 Assert.StartsWith("GameForm 2", parts[5]);
                 Assert.Contains("text 130,174 ← 13,000 →", parts[6]);
+            }
+        }
+
+        [Fact]
+        public void TheDailyAutosaveWritesTheSlotThatTheNextStartContinues() {
+            using (GameRun run = new GameRun()) {
+                // Debug fast-forward (key 4) through the first day; the news it brings is closed.
+                string days = string.Concat(Enumerable.Repeat(";hold 4 100;tap 189 253;frames 3", 5));
+                run.Run(NEW_GAME + days, debug: true);
+                Assert.Contains("form GameForm 2", run.Run(TITLE + ";tap 120 258;frames 100;screen"));
             }
         }
 
