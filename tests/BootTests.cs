@@ -207,10 +207,15 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void BrokenSlotIsRecoveredFromItsMirrorElseTheLoadFails() {
+        public void BrokenSlotIsRecoveredFromItsMirrorOrPreferenceElseTheLoadFails() {
             using (GameRun run = new GameRun()) {
                 run.Run(NEW_GAME + ";key soft1;frames 3");
                 BootTests.Corrupt(run, "rs0/1.dat");
+                Assert.Contains("form GameForm 2", run.Run(TITLE + ";tap 120 258;frames 100;screen"));
+                // A store left with record 0 only: the slot comes back from its preference.
+                foreach (string f in Directory.GetFiles(Path.Combine(run.saveDir_, "rs0")).Where(f => Path.GetFileName(f) != "0.dat")) {
+                    File.Delete(f);
+                }
                 Assert.Contains("form GameForm 2", run.Run(TITLE + ";tap 120 258;frames 100;screen"));
                 BootTests.Corrupt(run, "rs0/1.dat", "rs0/23.dat", "pref_save0.dat");
                 string o = run.Run(TITLE + ";tap 120 258;frames 30;screen");
