@@ -28,7 +28,7 @@ namespace Game.Tests {
         [Fact]
         public void StartShowsTestScreenThenLoadingThenTitleAndCreatesTheSaveStore() {
             using (GameRun run = new GameRun()) {
-                string o = run.Run("frames 60;screen;frames 4;screen;" + "frames 440;screen;tap 120 258;frames 30;screen");
+                string o = run.Run("frames 60;screen;frames 4;screen;frames 440;screen;tap 120 258;frames 30;screen");
                 string[] parts = o.Split("form ");
                 Assert.Contains("DummyForm", parts[1]);
                 Assert.Contains("text 120,180 テスト中です", parts[1]);
@@ -85,8 +85,12 @@ namespace Game.Tests {
                 Assert.Equal(new[] { 4 }, ad.affinityTable_[23]);
                 Assert.Empty(ad.affinityTable_[14]);
             } finally {
-                Thread.Sleep(500);
-                try { Directory.Delete(dir, true); } catch (IOException) { }
+                // BootForm's worker clears th_ when it is done writing saves.
+                FieldInfo th = typeof(form.BootForm).GetField("th_", BindingFlags.Instance | BindingFlags.NonPublic);
+                for (int i = 0; i < 200 && th.GetValue(AppData.GetInstance().frmBoot_) != null; i++) {
+                    Thread.Sleep(50);
+                }
+                Directory.Delete(dir, true);
             }
         }
 
@@ -142,13 +146,12 @@ namespace Game.Tests {
                 Assert.DoesNotContain("GameForm", o);
             }
         }
-
     }
 
     // Title, new game, save and continue: a class of their own, so they run beside BootTests.
     public class BootTitleTests {
         const string TITLE = BootTests.TITLE;
-        internal const string NEW_GAME = BootTests.NEW_GAME;
+        const string NEW_GAME = BootTests.NEW_GAME;
         const string DEBUG_MONEY = BootTests.DEBUG_MONEY;
         const string BACK_TO_TITLE = BootTests.BACK_TO_TITLE;
 
