@@ -199,6 +199,13 @@ namespace Game.Tests {
             }
         }
 
+    }
+
+    // Autosave and the slot's recovery: apart again, to run beside the others.
+    public class BootSaveTests {
+        const string TITLE = BootTests.TITLE;
+        const string NEW_GAME = BootTests.NEW_GAME;
+
         [Fact]
         public void TheDailyAutosaveWritesTheSlotThatTheNextStartContinues() {
             using (GameRun run = new GameRun()) {
