@@ -97,6 +97,14 @@ namespace form
 			captured_ = false;
 		}
 
+		// 月報告の数字: 売上, 研究員の月給, 人口の増加
+		public void SetMonthlyReport(int sales, int salary, int population)
+		{
+			monthlyReports_[0] = sales;
+			monthlyReports_[1] = salary;
+			monthlyReports_[2] = population;
+		}
+
 		//----------------------------------
 		// 階の表示
 		//----------------------------------

@@ -44,6 +44,8 @@ namespace main
         int seasonEvent_ = -1;
         long yearCustomers_;
         long yearSatisfaction_;
+        // 運賃は円, お金は万: 1 万に満たない分
+        long fareYen_;
 
         static readonly BalanceRecordPeriod[] PERIODS = { BalanceRecordPeriod.Daily, BalanceRecordPeriod.Monthly, BalanceRecordPeriod.Yearly };
 
@@ -139,7 +141,9 @@ namespace main
             }
             int fare = (route.GetFareMin() + route.GetFareMax()) / 2;
             fare = fare * (100 + ResearchManager.GetInstance().GetSkillValue(5)) / 100;
-            Earn((long)fare * num, BalanceRecordType.Fare);
+            fareYen_ += (long)fare * num;
+            Earn(fareYen_ / 10000, BalanceRecordType.Fare);
+            fareYen_ %= 10000;
             customersTotal_ += num;
             yearCustomers_ += num;
             apdat_.save_.ints[26] += num;
@@ -222,10 +226,12 @@ namespace main
                 rent += b.GetRent();
             }
             Earn(rent * (100 + ResearchManager.GetInstance().GetSkillValue(6)) / 100, BalanceRecordType.Tenant);
-            Spend(ResearchManager.GetInstance().TotalSalary(), BalanceRecordType.Salary);
+            int salary = ResearchManager.GetInstance().TotalSalary();
+            Spend(salary, BalanceRecordType.Salary);
             int month = apdat_.save_.ints[10];
             brm.RecordProfit(month);
-            apdat_.AddPopulation(apdat_.save_.ints[26] / 10 * (100 + ResearchManager.GetInstance().GetSkillValue(12)) / 100, false);
+            int population = apdat_.save_.ints[26] / 10 * (100 + ResearchManager.GetInstance().GetSkillValue(12)) / 100;
+            apdat_.AddPopulation(population, false);
             apdat_.save_.ints[26] = 0;
             foreach (Building b in map.facilities_) {
                 b.ResetVisitorCount();
@@ -239,6 +245,7 @@ namespace main
             SeasonEventData ev = SeasonEventManager.GetInstance().StartMonth(apdat_.save_.ints[10]);
             seasonEvent_ = ev == null ? -1 : ev.id_;
             if (apdat_.frmGame_ != null) {
+                apdat_.frmGame_.SetMonthlyReport((int)brm.ComputeIncomeSubtotal(BalanceRecordPeriod.Monthly), salary, population);
                 apdat_.frmGame_.StartMonthlyReport(month);
             }
             brm.ResetIncome(BalanceRecordPeriod.Monthly);
@@ -375,6 +382,7 @@ namespace main
             StreamUtil.WriteLong(os, yearCustomers_);
             StreamUtil.WriteLong(os, yearSatisfaction_);
             StreamUtil.WriteInt(os, rush_ ? 1 : 0);
+            StreamUtil.WriteLong(os, fareYen_);
         }
 
         public void Deserialize(InputStream s)
@@ -392,6 +400,7 @@ namespace main
             yearCustomers_ = StreamUtil.ReadLong(s);
             yearSatisfaction_ = StreamUtil.ReadLong(s);
             rush_ = StreamUtil.ReadInt(s) != 0;
+            fareYen_ = StreamUtil.ReadLong(s);
         }
 
         /// <summary>全マップ共通: 費用の割合.</summary>

@@ -433,6 +433,12 @@ namespace bririlin.unity.ui
 			return r;
 		}
 
+		// Stand-in only: text drawn as images (number images) noted for `screen`.
+		public void RecordString(string text, float x, float y)
+		{
+			Record(text, x, y);
+		}
+
 		// Canvas position of a point: origin, then scale, then the render rect.
 		private void Record(string text, float x, float y)
 		{
