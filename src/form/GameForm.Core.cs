@@ -757,7 +757,7 @@ namespace form
 			if (selectedMapChip_.Check(2048)) {
 				SubForm.DrawButton(g, "詳細", x + w - 98, y + 2, 94, 5, 0x10000 | KEYID_BUILDING_INFO_BUTTON, TouchOption.Create().Margin(2, 2, 2, 2));
 			}
-			if (!selectedMapChip_.Check(1 << 24) && state_ == STATE_DESTRUCT) {
+			if (!selectedMapChip_.Check(1 << 24) && state_ == STATE_MAIN) {
 				SubForm.DrawButton(g, "撤去", x + w - 98, y + 22, 94, 5, 0x10000 | 28, TouchOption.Create().Margin(2, 2, 2, 2));
 			}
 		}
