@@ -1,0 +1,197 @@
+using System;
+using System.IO;
+using System.Reflection;
+using data;
+using game;
+using java.io;
+using main;
+using Xunit;
+
+namespace Game.Tests {
+    /// <summary>The game screen and the passing of time, run as a player would.</summary>
+    public class GameScreenTests {
+        // Boot, title, map select, "この駅ではじめる": the new game's GameForm.
+        const string START = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100;";
+
+        [Fact]
+        public void MapViewShowsTheTopBarScrollsShowsFloorsAndOpensTheMiniMenu() {
+            using (GameRun run = new GameRun()) {
+                string output = run.Run(START + "screen;"
+                    // the floor button shows the floor below, whose building is under 120,220
+                    + "tap 225 111;frames 2;tap 120 220;frames 2;screen;"
+                    // keys to the view's top left corner, then two drags of 180 bring the gate to 120,260
+                    + "hold left 50;hold up 50;drag 200 200 20 200;drag 200 200 20 200;tap 120 260;frames 2;screen;"
+                    + "tap 12 70;frames 5;screen");
+                string[] screens = output.Split("form ");
+                Assert.Matches(@"text \d+,1 7:\d\d\n", screens[1]);
+                Assert.Contains("text 134,11 0人", screens[1]);
+                Assert.Contains("text 174,4 1\n", screens[1]);
+                Assert.Contains("text 143,22 3,000万", screens[1]);
+                Assert.Contains("text 157,37 10\n", screens[1]);
+                Assert.Contains("text 8,287 拡張予定地", screens[2]);
+                Assert.Contains("text 8,287 改札", screens[3]);
+                Assert.StartsWith("SubForm", screens[4]);
+                Assert.Contains("建設", screens[4]);
+            }
+        }
+
+        [Fact]
+        public void TimePassesCustomersPayAndMonthEndsReportThenShowTheSeason() {
+            using (GameRun run = new GameRun()) {
+                string cmds = START + "hold 6 1060;";
+                for (int i = 0; i < 35; i++) {
+                    cmds += "frames 20;screen;";
+                }
+                string output = run.Run(cmds, debug: true);
+                Assert.DoesNotContain("Exception", output);
+                // two months: the month shows 3, money rose, customers are on the map
+                Assert.Contains("text 201,4 3\n", output);
+                Assert.Matches(@"text \d+,22 ([4-9]|\d\d),\d\d\d万", output);
+                Assert.Matches(@"text 1\d\d,11 [1-9]\d*人", output);
+                Assert.Contains("2月の報告", output);
+                Assert.Matches(@"売上\ntext \d+,\d+ <pic=money>[1-9][\d,]*万", output);
+                Assert.Matches(@"text \d+,\d+ \+[1-9]\d*\n", output);
+                Assert.Contains("今月は黒字でした。", output);
+                Assert.Contains("text 120,112 季節", output);
+                Assert.Contains("50%OFF", output);
+            }
+        }
+
+        [Fact]
+        public void BuildingInfoShowsForItsFramesOpensDetailsAndDestroys() {
+            using (GameRun run = new GameRun()) {
+                string output = run.Run(START + "tap 180 80;frames 2;screen;tap 150 290;frames 3;screen;tap 214 15;frames 5;"
+                    + "tap 180 80;frames 100;screen;frames 200;screen;"
+                    + "tap 180 80;frames 2;tap 150 310;frames 3;tap 180 80;frames 2;screen");
+                string[] screens = output.Split("form ");
+                Assert.Contains("text 8,287 改札", screens[1]);
+                Assert.Contains("text 199,311 撤去", screens[1]);
+                Assert.Contains("施設の情報", screens[2]);
+                Assert.Contains("改札", screens[3]);
+                Assert.DoesNotContain("改札", screens[4]);
+                Assert.StartsWith("GameForm", screens[5]);
+                Assert.DoesNotContain("改札", screens[5]);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The game world in the process, booted by the program's own start (BootForm loads res/data,
+    /// map select starts a new game). All in-process tests that touch AppData live here.
+    /// </summary>
+    public class GameWorldTests : IClassFixture<GameWorldTests.World> {
+        public class World {
+            public World() {
+                Environment.SetEnvironmentVariable("GAME_SAVE_DIR", Path.Combine(Path.GetTempPath(), "game-world-" + Guid.NewGuid().ToString("N")));
+                Type host = typeof(AppData).Assembly.GetType("UnityEngine.Host");
+                BindingFlags any = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+                host.GetMethod("Start", any).Invoke(null, null);
+                MethodInfo command = host.GetMethod("Command", any);
+                foreach (string c in "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 20".Split(';')) {
+                    command.Invoke(null, new object[] { c.Split(' ') });
+                }
+            }
+        }
+
+        readonly AppData apdat_ = AppData.GetInstance();
+
+        public GameWorldTests(World world) {
+        }
+
+        static byte[] Bytes(Action<OutputStream> serialize) {
+            ByteArrayOutputStream os = new ByteArrayOutputStream();
+            serialize(os);
+            return os.ToByteArray();
+        }
+
+        [Fact]
+        public void NewMapHasTheFloorsAreasPlatformsAndChipsOfItsMapData() {
+            Map map = apdat_.map_;
+            MapData md = map.GetMapData();
+            Assert.Equal(md.topFloor_ - md.bottomFloor_ + 1, map.floor_.Length);
+            Assert.Equal(md.expandAreas_.Length, map.expandableAreas_.Size());
+            Assert.Equal(md.platforms_.Length, map.platforms_.Size());
+            for (int i = 0; i < md.platforms_.Length; i++) {
+                int[] p = md.platforms_[i];
+                Platform pl = map.platforms_.ElementAt(i);
+                Assert.Equal(new[] { p[0], p[1], p[2], p[3], p[4] }, new[] { pl.floor_, pl.rect_.x, pl.rect_.y, pl.rect_.width, pl.rect_.height });
+            }
+            for (int f = 0; f < map.floor_.Length; f++) {
+                Assert.Equal(md.bottomFloor_ + f >= md.initBottomFloor_ && md.bottomFloor_ + f <= md.initTopFloor_, map.floor_[f].opened_);
+                for (int yi = 0; yi < md.heightNum_; yi++) {
+                    for (int xi = 0; xi < md.widthNum_; xi++) {
+                        MapChip c = map.GetMapChipAt(f, xi, yi);
+                        int model = md.chips_[f][yi * md.widthNum_ + xi];
+                        if (c.building_ == null) {
+                            Assert.Equal(model, c.model_);
+                        } else if (c.building_.mapchips_[0][0] == c) {
+                            Assert.Equal(model, c.building_.model_.id_);
+                        }
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void AstarFindsTheShortestWalkableRouteAndNoneThroughAWall() {
+            Map map = apdat_.map_;
+            int floor = map.GetGroundFloorIndex() - 1;
+            // B1: floor and platform along row 3, track (a wall) along row 4
+            java.util.Vector<Node> route = map.astar_.SearchRoute(floor, 0, 3, 15, 3);
+            int length = 0;
+            for (int i = 1; i < route.Size(); i++) {
+                Node a = route.ElementAt(i - 1), b = route.ElementAt(i);
+                length += Math.Abs(a.xi_ - b.xi_) + Math.Abs(a.yi_ - b.yi_);
+            }
+            Assert.Equal(15, length);
+            foreach (Node n in route.ToArray()) {
+                Assert.False(map.GetMapChipAt(floor, n.xi_, n.yi_).GetModel(false).Check(1 << 28));
+            }
+            java.util.Vector<Node> wall = map.astar_.SearchRoute(floor, 0, 3, 5, 4);
+            Assert.True(wall == null || wall.Size() == 0);
+        }
+
+        [Fact]
+        public void ADayMovesTheClockAndRecordsIncomeInTheBooksAndTheMoney() {
+            BalanceRecordManager brm = BalanceRecordManager.GetInstance();
+            long money = apdat_.GetMoney();
+            long income = brm.ComputeIncomeSubtotal(BalanceRecordPeriod.Yearly);
+            long expense = brm.ComputeExpenseSubtotal(BalanceRecordPeriod.Yearly);
+            int day = apdat_.save_.ints[11], clock = apdat_.save_.ints[13];
+            for (int i = 0; i < 14400; i++) {
+                apdat_.game_.Update();
+            }
+            Assert.NotEqual(day, apdat_.save_.ints[11]);
+            Assert.Equal(clock, apdat_.save_.ints[13]);
+            long earned = brm.ComputeIncomeSubtotal(BalanceRecordPeriod.Yearly) - income;
+            Assert.True(earned > 0);
+            Assert.Equal(earned - (brm.ComputeExpenseSubtotal(BalanceRecordPeriod.Yearly) - expense), apdat_.GetMoney() - money);
+        }
+
+        [Fact]
+        public void ASavedMapAndGameLoadBackEqual() {
+            for (int i = 0; i < 600; i++) {
+                apdat_.game_.Update();
+            }
+            byte[] map = Bytes(apdat_.map_.Serialize), game = Bytes(apdat_.game_.Serialize);
+            int clock = apdat_.save_.ints[13];
+            apdat_.OnSaveGame(false);
+            apdat_.map_.RemoveBuilding(apdat_.map_.buildings_.FirstElement());
+            apdat_.LoadGame(AppData.currentSaveSlot_);
+            Assert.Equal(map, Bytes(apdat_.map_.Serialize));
+            Assert.Equal(game, Bytes(apdat_.game_.Serialize));
+            Assert.Equal(clock, apdat_.save_.ints[13]);
+        }
+
+        [Fact]
+        public void TheTownLevelsUpOnlyWhenItsPopulationIsReached() {
+            int level = apdat_.save_.ints[22];
+            apdat_.save_.ints[18] = apdat_.GetNextPopulation() - 1;
+            apdat_.LevelTownUp();
+            Assert.Equal(level, apdat_.save_.ints[22]);
+            apdat_.save_.ints[18] = apdat_.GetNextPopulation();
+            apdat_.LevelTownUp();
+            Assert.Equal(level + 1, apdat_.save_.ints[22]);
+        }
+    }
+}
