@@ -76,6 +76,38 @@ namespace Game.Tests {
     }
 
     /// <summary>
+    /// Catching and the mail icon, switched on or filled from the debug menu (key 0, rows counted up
+    /// from the last).
+    /// </summary>
+    public class GameScreenDebugTests {
+        const string START = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100;";
+        // 人捕捉: 9 rows up, toggled, menu closed
+        const string CATCH = "key 0;frames 3;key up;key up;key up;key up;key up;key up;key up;key up;key up;key select;key soft2;frames 2;";
+
+        [Fact]
+        public void CatchingEasesTheCursorToTheTappedChipAndReturnsToTheMainState() {
+            using (GameRun run = new GameRun()) {
+                // the gate caught at 180,80 is then at the centre, where a tap (catching off) shows it
+                string output = run.Run(START + CATCH + "tap 180 80;frames 10;screen;" + CATCH + "tap 120 180;frames 2;screen", debug: true);
+                string[] screens = output.Split("form ");
+                Assert.DoesNotContain("改札", screens[1]);
+                Assert.Contains("text 8,287 改札", screens[2]);
+            }
+        }
+
+        [Fact]
+        public void TheMailIconShowsTheUnreadMail() {
+            using (GameRun run = new GameRun()) {
+                // 全メール受信: 6 rows up
+                string output = run.Run(START + "screen;key 0;frames 3;key up;key up;key up;key up;key up;key up;key select;frames 3;screen", debug: true);
+                string[] screens = output.Split("form ");
+                Assert.DoesNotContain("text 230,66 ", screens[1]);
+                Assert.Contains("text 230,66 5\n", screens[2]);
+            }
+        }
+    }
+
+    /// <summary>
     /// The game world in the process, booted by the program's own start (BootForm loads res/data,
     /// map select starts a new game). All in-process tests that touch AppData live here.
     /// </summary>

@@ -559,6 +559,20 @@ namespace form
 			ChangeState(STATE_CATCH);
 		}
 
+		private Human SearchHumanAt(int x, int y)
+		{
+			Human found = null;
+			int best = 30;
+			foreach (Human h in apdat_.map_.allHumans_.ToArray()) {
+				int d = (int)(Math.Abs(h.x_ - x) + Math.Abs(h.y_ - h.GetHeight() / 2 - y));
+				if (IsVisible(h.floor_) && d < best) {
+					best = d;
+					found = h;
+				}
+			}
+			return found;
+		}
+
 		// 画面の座標をマップの画素に直す
 		private int ToMapX(int x)
 		{
@@ -604,6 +618,15 @@ namespace form
 		{
 			MapChip chip = GetChipAt(x, y, state_ != STATE_EXPAND);
 			touchedChip_ = chip;
+			// 捕捉: 近くの人、いなければマスにカーソルを寄せる
+			if (state_ == STATE_MAIN && catchHumanEnable_) {
+				catchHuman_ = SearchHumanAt(x, y);
+				catchMapChip_ = chip;
+				if (catchHuman_ != null || chip != null) {
+					StartCatch();
+				}
+				return;
+			}
 			if (chip == null) {
 				return;
 			}
