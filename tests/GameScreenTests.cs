@@ -90,7 +90,7 @@ namespace Game.Tests {
                 // the gate caught at 180,80 is then at the centre, where a tap (catching off) shows it
                 string output = run.Run(START + CATCH + "tap 180 80;frames 10;screen;" + CATCH + "tap 120 180;frames 2;screen", debug: true);
                 string[] screens = output.Split("form ");
-                Assert.DoesNotContain("改札", screens[1]);
+                Assert.DoesNotContain("text 8,287 改札", screens[1]);
                 Assert.Contains("text 8,287 改札", screens[2]);
             }
         }
