@@ -82,7 +82,7 @@ namespace Game.Tests {
     public class GameScreenDebugTests {
         const string START = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100;";
         // 人捕捉: 9 rows up, toggled, menu closed
-        const string CATCH = "key 0;frames 3;key up;key up;key up;key up;key up;key up;key up;key up;key up;key select;key soft2;frames 2;";
+        const string CATCH = "key 0;frames 3;key up;key up;key up;key up;key up;key up;key up;key up;key up;frames 2;key select;key soft2;frames 2;";
 
         [Fact]
         public void CatchingEasesTheCursorToTheTappedChipAndReturnsToTheMainState() {
@@ -99,7 +99,7 @@ namespace Game.Tests {
         public void TheMailIconShowsTheUnreadMail() {
             using (GameRun run = new GameRun()) {
                 // 全メール受信: 6 rows up
-                string output = run.Run(START + "screen;key 0;frames 3;key up;key up;key up;key up;key up;key up;key select;frames 3;screen", debug: true);
+                string output = run.Run(START + "screen;key 0;frames 3;key up;key up;key up;key up;key up;key up;frames 2;key select;frames 3;screen", debug: true);
                 string[] screens = output.Split("form ");
                 Assert.DoesNotContain("text 230,66 ", screens[1]);
                 Assert.Contains("text 230,66 5\n", screens[2]);
