@@ -118,16 +118,24 @@ namespace Game.Tests {
                 Type host = typeof(AppData).Assembly.GetType("UnityEngine.Host");
                 BindingFlags any = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
                 host.GetMethod("Start", any).Invoke(null, null);
-                MethodInfo command = host.GetMethod("Command", any);
-                foreach (string c in "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 20".Split(';')) {
-                    command.Invoke(null, new object[] { c.Split(' ') });
+                command_ = host.GetMethod("Command", any);
+                Run("frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 20");
+            }
+
+            MethodInfo command_;
+
+            public void Run(string commands) {
+                foreach (string c in commands.Split(';')) {
+                    command_.Invoke(null, new object[] { c.Split(' ') });
                 }
             }
         }
 
         readonly AppData apdat_ = AppData.GetInstance();
+        readonly World world_;
 
         public GameWorldTests(World world) {
+            world_ = world;
         }
 
         static byte[] Bytes(Action<OutputStream> serialize) {
@@ -213,6 +221,24 @@ namespace Game.Tests {
             Assert.Equal(map, Bytes(apdat_.map_.Serialize));
             Assert.Equal(game, Bytes(apdat_.game_.Serialize));
             Assert.Equal(clock, apdat_.save_.ints[13]);
+        }
+
+        [Fact]
+        public void HighSpeedModeOpenedAndOnRunsThreeTicksAFrame() {
+            world_.Run("frames 5");
+            int clock = apdat_.save_.ints[13];
+            world_.Run("frames 10");
+            int normal = apdat_.save_.ints[13] - clock;
+            // a rental of the mode, as a purchase would set it, and the mode switched on
+            apdat_.sysSave_.ints[7] = 1;
+            apdat_.sysSave_.ints[23] = 1;
+            clock = apdat_.save_.ints[13];
+            world_.Run("frames 10");
+            int fast = apdat_.save_.ints[13] - clock;
+            apdat_.sysSave_.ints[7] = 0;
+            apdat_.sysSave_.ints[23] = 0;
+            // 6 seconds a tick; the frame-skip boost may double either
+            Assert.True(normal >= 60 && normal <= 120 && fast >= 180 && fast <= 360, normal + " " + fast);
         }
 
         [Fact]
