@@ -242,6 +242,15 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void TheFullFeverGaugeShowsTheFeverButtonThatStartsFever() {
+            apdat_.game_.AddFeverGaugeByPercentage(100);
+            world_.Run("frames 210");
+            Assert.True(apdat_.game_.IsFeverTimeZone());
+            world_.Run("tap 210 70;frames 2");
+            Assert.True(apdat_.game_.IsFever());
+        }
+
+        [Fact]
         public void TheTownLevelsUpOnlyWhenItsPopulationIsReached() {
             int level = apdat_.save_.ints[22];
             apdat_.save_.ints[18] = apdat_.GetNextPopulation() - 1;
