@@ -97,6 +97,14 @@ namespace form
 			captured_ = false;
 		}
 
+		// 月報告の数字: 売上, 研究員の月給, 人口の増加
+		public void SetMonthlyReport(int sales, int salary, int population)
+		{
+			monthlyReports_[0] = sales;
+			monthlyReports_[1] = salary;
+			monthlyReports_[2] = population;
+		}
+
 		//----------------------------------
 		// 階の表示
 		//----------------------------------
@@ -551,6 +559,20 @@ namespace form
 			ChangeState(STATE_CATCH);
 		}
 
+		private Human SearchHumanAt(int x, int y)
+		{
+			Human found = null;
+			int best = 30;
+			foreach (Human h in apdat_.map_.allHumans_.ToArray()) {
+				int d = (int)(Math.Abs(h.x_ - x) + Math.Abs(h.y_ - h.GetHeight() / 2 - y));
+				if (IsVisible(h.floor_) && d < best) {
+					best = d;
+					found = h;
+				}
+			}
+			return found;
+		}
+
 		// 画面の座標をマップの画素に直す
 		private int ToMapX(int x)
 		{
@@ -596,6 +618,15 @@ namespace form
 		{
 			MapChip chip = GetChipAt(x, y, state_ != STATE_EXPAND);
 			touchedChip_ = chip;
+			// 捕捉: 近くの人、いなければマスにカーソルを寄せる
+			if (state_ == STATE_MAIN && catchHumanEnable_) {
+				catchHuman_ = SearchHumanAt(x, y);
+				catchMapChip_ = chip;
+				if (catchHuman_ != null || chip != null) {
+					StartCatch();
+				}
+				return;
+			}
 			if (chip == null) {
 				return;
 			}
@@ -749,7 +780,7 @@ namespace form
 			if (selectedMapChip_.Check(2048)) {
 				SubForm.DrawButton(g, "詳細", x + w - 98, y + 2, 94, 5, 0x10000 | KEYID_BUILDING_INFO_BUTTON, TouchOption.Create().Margin(2, 2, 2, 2));
 			}
-			if (!selectedMapChip_.Check(1 << 24) && state_ == STATE_DESTRUCT) {
+			if (!selectedMapChip_.Check(1 << 24) && state_ == STATE_MAIN) {
 				SubForm.DrawButton(g, "撤去", x + w - 98, y + 22, 94, 5, 0x10000 | 28, TouchOption.Create().Margin(2, 2, 2, 2));
 			}
 		}
