@@ -3,6 +3,7 @@ using java.io;
 using Xunit;
 
 namespace Game.Tests {
+    [Collection("AppData")]
     public class BalanceRecordTests {
         [Fact]
         public void AreaSerializeReadsBackEqual() {

@@ -43,57 +43,6 @@ namespace Game.Tests {
             }
         }
 
-        // The only test that boots inside the test process (AppData is one per process): the
-        // host's own start and frames, until BootForm's load has filled the tables.
-        [Fact]
-        public void BootLoadFillsTablesChipRolesAndAffinityTableFromResData() {
-            string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("GAME_SAVE_DIR", dir);
-            try {
-                Type host = typeof(AppData).Assembly.GetType("UnityEngine.Host");
-                BindingFlags flags = BindingFlags.Static | BindingFlags.NonPublic;
-                bririlin.unity.ui.IApplication.GetCurrentApp();
-                host.GetMethod("Start", flags).Invoke(null, null);
-                AppData ad = AppData.GetInstance();
-                for (int i = 0; i < 1000 && ad.affinityTable_ == null; i++) {
-                    host.GetMethod("Frames", flags).Invoke(null, new object[] { 1 });
-                }
-                Assert.NotNull(ad.affinityTable_);
-
-                BaseData[][] tables = { ad.chipModels_, ad.mapList_, ad.eventMsgs_, ad.talks_, ad.news_, ad.manuals_,
-                    ad.itemData_, ad.characters_, ad.charaEventData_, ad.mailData_, ad.carModels_, ad.eventData_,
-                    ad.routeData_, ad.researchData_, ad.affinityData_, ad.mapGroup_, ad.traders_, ad.skillData_,
-                    ad.rankingData_, ad.popEventData_, ad.missionData_, ad.seasonBonusData_, ad.seasonEventData_,
-                    ad.mapTextData_, ad.tutorialData_ };
-                using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(AppContext.BaseDirectory, "res", "data.zip"))) {
-                    string[] names = Lines(zip, "scr.inf");
-                    Assert.Equal(25, names.Length);
-                    for (int i = 0; i < 25; i++) {
-                        Assert.True(Lines(zip, names[i]).Length == tables[i].Count(d => d != null), names[i]);
-                    }
-                }
-                Assert.Equal("空き", ad.chipModels_[0].name_);
-                Assert.Equal(133136, ad.chipModels_[20].flag_);
-                Assert.Equal(172, ad.chipModels_.Length - 1);
-                Assert.Equal("みなと町", ad.mapList_[1].name_);
-                Assert.Equal(2000, ad.mapList_[1].population_);
-                Assert.Equal(new[] { -5, -10 }, ad.affinityData_[1].values_);
-                Assert.Equal(new[] { 2, 3, 4, 5, 6, 7 },
-                    new[] { ad.hideChip_, ad.wildChip_, ad.expandableChip_, ad.floorChip_, ad.atriumChip_, ad.destructChip_ });
-                Assert.Equal(new[] { 0, 1 }, ad.affinityTable_[20]);
-                Assert.Equal(new[] { 2, 3 }, ad.affinityTable_[21]);
-                Assert.Equal(new[] { 4 }, ad.affinityTable_[23]);
-                Assert.Empty(ad.affinityTable_[14]);
-            } finally {
-                // BootForm's worker clears th_ when it is done writing saves.
-                FieldInfo th = typeof(form.BootForm).GetField("th_", BindingFlags.Instance | BindingFlags.NonPublic);
-                for (int i = 0; i < 200 && th.GetValue(AppData.GetInstance().frmBoot_) != null; i++) {
-                    Thread.Sleep(50);
-                }
-                Directory.Delete(dir, true);
-            }
-        }
-
         internal static string[] Lines(ZipArchive zip, string name) {
             using (StreamReader r = new StreamReader(zip.GetEntry(name).Open())) {
                 return r.ReadToEnd().Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.Length > 0).ToArray();

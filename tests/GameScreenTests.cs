@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Reflection;
 using data;
 using game;
@@ -111,6 +113,7 @@ namespace Game.Tests {
     /// The game world in the process, booted by the program's own start (BootForm loads res/data,
     /// map select starts a new game). All in-process tests that touch AppData live here.
     /// </summary>
+    [Collection("AppData")]
     public class GameWorldTests : IClassFixture<GameWorldTests.World> {
         public class World {
             public World() {
@@ -142,6 +145,36 @@ namespace Game.Tests {
             ByteArrayOutputStream os = new ByteArrayOutputStream();
             serialize(os);
             return os.ToByteArray();
+        }
+
+        // BootForm's load filled the tables from res/data when the world booted.
+        [Fact]
+        public void BootLoadFillsTablesChipRolesAndAffinityTableFromResData() {
+            AppData ad = apdat_;
+            BaseData[][] tables = { ad.chipModels_, ad.mapList_, ad.eventMsgs_, ad.talks_, ad.news_, ad.manuals_,
+                ad.itemData_, ad.characters_, ad.charaEventData_, ad.mailData_, ad.carModels_, ad.eventData_,
+                ad.routeData_, ad.researchData_, ad.affinityData_, ad.mapGroup_, ad.traders_, ad.skillData_,
+                ad.rankingData_, ad.popEventData_, ad.missionData_, ad.seasonBonusData_, ad.seasonEventData_,
+                ad.mapTextData_, ad.tutorialData_ };
+            using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(AppContext.BaseDirectory, "res", "data.zip"))) {
+                string[] names = BootTests.Lines(zip, "scr.inf");
+                Assert.Equal(25, names.Length);
+                for (int i = 0; i < 25; i++) {
+                    Assert.True(BootTests.Lines(zip, names[i]).Length == tables[i].Count(d => d != null), names[i]);
+                }
+            }
+            Assert.Equal("空き", ad.chipModels_[0].name_);
+            Assert.Equal(133136, ad.chipModels_[20].flag_);
+            Assert.Equal(172, ad.chipModels_.Length - 1);
+            Assert.Equal("みなと町", ad.mapList_[1].name_);
+            Assert.Equal(2000, ad.mapList_[1].population_);
+            Assert.Equal(new[] { -5, -10 }, ad.affinityData_[1].values_);
+            Assert.Equal(new[] { 2, 3, 4, 5, 6, 7 },
+                new[] { ad.hideChip_, ad.wildChip_, ad.expandableChip_, ad.floorChip_, ad.atriumChip_, ad.destructChip_ });
+            Assert.Equal(new[] { 0, 1 }, ad.affinityTable_[20]);
+            Assert.Equal(new[] { 2, 3 }, ad.affinityTable_[21]);
+            Assert.Equal(new[] { 4 }, ad.affinityTable_[23]);
+            Assert.Empty(ad.affinityTable_[14]);
         }
 
         [Fact]
