@@ -192,13 +192,11 @@ namespace form
                 }
             }
             else if (canvas_.CheckKeyRepeat(524288)) {
-                select_ = (select_ + 1) % menus_.Length;
-                AddSubMenu(SUB_MENU[select_], true);
+                SetTouchValue(131072, (select_ + 1) % menus_.Length);
                 UpdateSoftLabel();
             }
             else if (canvas_.CheckKeyRepeat(131072)) {
-                select_ = (select_ - 1 + menus_.Length) % menus_.Length;
-                AddSubMenu(SUB_MENU[select_], true);
+                SetTouchValue(131072, (select_ - 1 + menus_.Length) % menus_.Length);
                 UpdateSoftLabel();
             }
             else {

@@ -25,6 +25,7 @@ namespace ext.util {
         int listAreaOffsetX_;
         int listAreaOffsetY_;
         bool drawsScrollBar_ = true;
+        int lastSelect_ = -1;
 
         public int elementWidth;
         public int elementHeight;
@@ -118,6 +119,20 @@ namespace ext.util {
             return scroll_;
         }
 
+        /// 先頭に見えている並び (スクロールのタッチ値)
+        public int GetScrollLine() {
+            return -scroll_ / GetLinePitch();
+        }
+
+        public void SetScrollLine(int line) {
+            scroll_ = -line * GetLinePitch();
+            ClampScroll();
+        }
+
+        public int GetTouchFlag() {
+            return touchFlag_;
+        }
+
         public int GetWidth() {
             return width_;
         }
@@ -180,8 +195,20 @@ namespace ext.util {
             scroll_ = System.Math.Min(0, System.Math.Max(scroll_, -GetMaxScroll()));
         }
 
+        /// 要素 index が見えるようにスクロールする
+        void ShowElement(int index) {
+            int across = Orientation == 0 ? width_ : height_;
+            int top = index / System.Math.Max(1, across) * GetLinePitch();
+            int view = Orientation == 0 ? GetAreaHeight() : GetAreaWidth();
+            if (top + scroll_ < 0) {
+                scroll_ = -top;
+            } else if (top + GetLinePitch() + scroll_ > view) {
+                scroll_ = view - top - GetLinePitch();
+            }
+        }
+
         /// <summary>
-        /// キーで1行 (横向きは1列) ずつスクロールする。押された方向キーのビットを返す。
+        /// キーで1行 (横向きは1列) ずつスクロールし、フォームの選択 (タッチ値 touchFlag) が変わればそれが見えるようにする。押された方向キーのビットを返す。
         /// </summary>
         public int Update(bool keyEnable) {
             Canvas canvas = Canvas.GetInstance();
@@ -200,6 +227,12 @@ namespace ext.util {
                     scroll_ -= GetLinePitch();
                 }
             }
+            bririlin.unity.form.FormBase form = bririlin.unity.form.FormManagerBase.instance_ != null ? bririlin.unity.form.FormManagerBase.instance_.GetTopForm() : null;
+            int select = form != null ? form.GetTouchValue(touchFlag_, 0) : -1;
+            if (select != lastSelect_ && select >= 0 && select < elementsNum) {
+                ShowElement(select);
+            }
+            lastSelect_ = select;
             ClampScroll();
             return locus;
         }

@@ -17,6 +17,8 @@ namespace bririlin.unity.surface
 		private List<TouchComponent> components_ = new List<TouchComponent>();
 		private List<TouchComponent> pending_;
 		internal int firstTouchId_ = -1;
+		private int scrollStartY_;
+		private int scrollStartLine_;
 
 		public virtual bool IsGameSurface()
 		{
@@ -105,6 +107,17 @@ namespace bririlin.unity.surface
 			pending_ = null;
 		}
 
+		// The topmost list area (option flag 512) under the canvas point, under any items on it.
+		internal TouchComponent HitScrollArea(int px, int py)
+		{
+			for (int i = components_.Count - 1; i >= 0; i--) {
+				if ((components_[i].option.flag & 512) != 0 && components_[i].Contains(ToSurfaceX(px), ToSurfaceY(py))) {
+					return components_[i];
+				}
+			}
+			return null;
+		}
+
 		// The topmost (last registered) area under the canvas point.
 		internal TouchComponent HitTest(int px, int py)
 		{
@@ -150,7 +163,16 @@ namespace bririlin.unity.surface
 				int[] d = o.drag;
 				int pos = d[4] > 0 ? Step(e.x - d[0], d[2], d[4]) : Step(e.y - d[1], d[3], d[5]);
 				form.SetTouchValue(c.value, pos);
-			} else if (o.args != null && o.args.Length == 3 && (o.flag & (2 | 512)) != 0) {
+			} else if (o.args != null && o.args.Length == 3 && (o.flag & 512) != 0) {
+				// A list's area: the list follows the finger, a line per row's height.
+				if (e.type == TouchEvent.TOUCH_DOWN) {
+					scrollStartY_ = e.y;
+					scrollStartLine_ = form.GetTouchValue(c.value, 0);
+				} else {
+					int line = scrollStartLine_ + (scrollStartY_ - e.y) * Math.Max(1, o.args[1]) / Math.Max(1, c.h);
+					form.SetTouchValue(c.value, Math.Max(0, Math.Min(o.args[0] - 1, line)));
+				}
+			} else if (o.args != null && o.args.Length == 3 && (o.flag & 2) != 0) {
 				form.SetTouchValue(c.value, Step(e.y - c.y, c.h, Math.Max(1, o.args[0] - o.args[1] + 1)));
 			}
 		}

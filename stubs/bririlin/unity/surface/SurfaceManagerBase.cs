@@ -16,6 +16,10 @@ namespace bririlin.unity.surface
 		private TouchComponent down_;
 		private SurfaceBase overSurface_;
 		private TouchComponent over_;
+		// A list area under the finger's first point: a slide past SCROLL_SLOP pixels scrolls it.
+		private const int SCROLL_SLOP = 8;
+		private TouchComponent scrollArea_;
+		private int downY_;
 
 		// A new manager becomes the canvas's.
 		public SurfaceManagerBase()
@@ -111,6 +115,8 @@ namespace bririlin.unity.surface
 			downSurface_ = HitTest(px, py, out down_);
 			overSurface_ = downSurface_;
 			over_ = down_;
+			downY_ = py;
+			scrollArea_ = downSurface_ != null && down_.option.drag == null ? downSurface_.HitScrollArea(px, py) : null;
 			if (down_ != null) {
 				downSurface_.firstTouchId_ = down_.id;
 				Send(downSurface_, down_, TouchEvent.TOUCH_DOWN, px, py);
@@ -126,7 +132,15 @@ namespace bririlin.unity.surface
 			}
 			TouchComponent c;
 			SurfaceBase s = HitTest(px, py, out c);
-			if (down_ != null && down_.option.drag != null) {
+			if (scrollArea_ != null && down_ != scrollArea_ && System.Math.Abs(py - downY_) >= SCROLL_SLOP) {
+				if (over_ != null) {
+					Send(overSurface_, over_, TouchEvent.TOUCH_JOINT_UP, px, py);
+				}
+				down_ = scrollArea_;
+				over_ = null;
+				Send(downSurface_, down_, TouchEvent.TOUCH_DOWN, px, downY_);
+			}
+			if (down_ != null && (down_.option.drag != null || down_ == scrollArea_)) {
 				Send(downSurface_, down_, TouchEvent.TOUCH_SLIDE, px, py);
 				return;
 			}
