@@ -133,7 +133,8 @@ namespace bririlin.unity.surface
 
 		// The surface's own handler, then for the game surface the top form's; unless the form
 		// declines, the values are applied: a click sends the value, its extra values and keys;
-		// a press or slide on a drag or scroll area sets the value from the finger's position.
+		// a press or slide on a drag or scroll area sets the value from the finger's position
+		// (a click there sends only the extra values and keys).
 		internal void Dispatch(TouchEvent e)
 		{
 			OnTouchEvent(e);
@@ -147,7 +148,10 @@ namespace bririlin.unity.surface
 			TouchComponent c = e.component;
 			TouchOption o = c.option;
 			if (e.type == TouchEvent.TOUCH_CLICK) {
-				ApplyValue(form, c.value);
+				// A drag area's value was set from the finger's position.
+				if (o.drag == null) {
+					ApplyValue(form, c.value);
+				}
 				foreach (int v in o.extendValues) {
 					ApplyValue(form, v);
 				}
