@@ -4,14 +4,14 @@ using bririlin.unity.util;
 namespace data
 {
 	/// <summary>
-	/// A kind of train car. type_ 0 commuter, 1 express, 2 metro. Check(1): fits any platform
-	/// (no ground/underground penalty); FLAG_DUMMY: the placeholder entry IdDummy that lists no real car.
+	/// A kind of train car. type_ 0 commuter, 1 express, 2 metro. FLAG_DUMMY (Check(1)): the
+	/// placeholder entry IdDummy that lists no real car; Check(4): a lead car that carries no passengers.
 	/// customerAffinity_[generation][gender] are the customers it draws.
 	/// </summary>
 	public class CarModel : BaseData
 	{
 		public static readonly string[] TYPE_NAMES = { "通勤型", "特急型", "地下鉄型" };
-		public const int FLAG_DUMMY = 2;
+		public const int FLAG_DUMMY = 1;
 		public static int IdDummy = -1;
 
 		public int type_;
