@@ -1,0 +1,115 @@
+using Xunit;
+
+namespace Game.Tests {
+    /// <summary>
+    /// Trains, routes, the car list and car development, played through the program.
+    /// </summary>
+    public class TrainTests {
+        // New game on the first map; the first look at the build menu opens the train menus.
+        const string GAME = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100;"
+            + "tap 12 72;frames 20;key select;frames 50;key select;frames 10;key soft2;frames 10;";
+        // The 運営 tab of the main menu.
+        const string RUN_TAB = GAME + "tap 12 120;frames 20;";
+        // 編成: the train-set list, its notice closed.
+        const string TRAIN_SETS = RUN_TAB + "tap 57 109;frames 5;key select;frames 45;key select;frames 10;";
+        // 編成を変える on set 1, the editor's notice closed.
+        const string EDIT_SET1 = TRAIN_SETS + "tap 100 100;frames 10;key select;frames 20;tap 58 174;frames 45;key select;frames 10;";
+        // Pick 特急ひかり号 (none in stock) into the empty slot: confirm, buy.
+        const string BUY_EXPRESS = "key select;frames 30;key select;frames 30;";
+        // 研究開発: recruit the first researcher, open 車両開発 and its confirm for the subway car.
+        const string DEVELOP = RUN_TAB + "tap 57 73;frames 5;key select;frames 45;key select;frames 10;"
+            + "tap 115 130;frames 5;key select;frames 45;key select;frames 10;key select;frames 30;"
+            + "frames 40;key select;frames 5;frames 40;key select;frames 5;frames 40;key select;frames 5;"
+            + "frames 45;key select;frames 5;tap 68 120;frames 5;key select;frames 45;key select;frames 10;"
+            + "key select;frames 20;";
+
+        [Fact]
+        public void EditorBuysCarsUpToTheMaximumAndAppliesTheSet() {
+            using (GameRun run = new GameRun()) {
+                string confirm = run.Run(EDIT_SET1 + "tap 130 250;frames 5;key select;frames 60;screen");
+                Assert.Contains("車両の入替え", confirm);
+                Assert.Contains("+64", confirm);
+                Assert.Contains("購入", confirm);
+                // Three cars bought fill the map's four; a fourth pick changes nothing.
+                string done = run.Run(EDIT_SET1 + "tap 130 250;frames 5;" + BUY_EXPRESS + BUY_EXPRESS + BUY_EXPRESS + BUY_EXPRESS
+                    + "tap 170 300;frames 30;screen");
+                Assert.Contains("車両の編成 4/30 車両", done);
+                Assert.Contains("B1 1番線の編成が完了しました", done);
+            }
+        }
+
+        [Fact]
+        public void EditorCloseUndoesPicksAndRemovals() {
+            using (GameRun run = new GameRun()) {
+                string output = run.Run(EDIT_SET1 + "tap 130 250;frames 5;" + BUY_EXPRESS
+                    + "tap 38 110;frames 3;tap 70 300;frames 5;key soft2;frames 20;screen;tap 178 174;frames 20;screen");
+                Assert.Contains("変更せずに戻りますか？", output);
+                string after = output.Substring(output.LastIndexOf("form "));
+                Assert.Contains("車両の編成 1/30 車両", after);
+                Assert.Contains("text 220,98 80人", after);
+            }
+        }
+
+        [Fact]
+        public void LeavingIsRefusedWhileARoutedPlatformHasNoTrain() {
+            using (GameRun run = new GameRun()) {
+                string output = run.Run(EDIT_SET1 + "tap 38 110;frames 3;tap 70 300;frames 5;tap 170 300;frames 45;key select;frames 5;"
+                    + "key soft2;frames 20;screen");
+                Assert.Contains("車両の編成 0/30 車両", output);
+                Assert.Contains("電車がないホームがあります。", output);
+            }
+        }
+
+        [Fact]
+        public void PlacingANewSetSwapsOutTheOneOnThePlatform() {
+            using (GameRun run = new GameRun()) {
+                string output = run.Run(TRAIN_SETS + "tap 100 160;frames 5;key select;frames 45;key select;frames 5;"
+                    + "tap 80 250;frames 5;key select;frames 30;key select;frames 30;tap 170 300;frames 45;key select;frames 10;"
+                    + "frames 45;key select;frames 5;tap 100 160;frames 5;key select;frames 20;tap 178 174;frames 20;"
+                    + "tap 100 120;frames 5;key select;frames 20;screen");
+                Assert.Contains("編成2を1番線に配置しました。", output);
+                Assert.Contains("text 80,83 未配置", output);
+            }
+        }
+
+        [Fact]
+        public void RouteIsSetThroughThePlatformSelect() {
+            using (GameRun run = new GameRun()) {
+                string output = run.Run(RUN_TAB + "tap 57 145;frames 5;key select;frames 45;key select;frames 10;"
+                    + "tap 100 175;frames 5;key select;frames 20;screen;frames 25;key select;frames 5;tap 100 100;frames 5;key select;frames 20;"
+                    + "tap 58 174;frames 20;screen");
+                Assert.Contains("何番線に設定しましょう", output);
+                Assert.Contains("ひかり地下鉄を設定しました！", output);
+            }
+        }
+
+        [Fact]
+        public void CarListShowsTheCars() {
+            using (GameRun run = new GameRun()) {
+                string output = run.Run(GAME + "tap 12 216;frames 10;tap 57 109;frames 5;key select;frames 60;screen");
+                Assert.Contains("ひかり1000形", output);
+                Assert.Contains("100人", output);
+            }
+        }
+
+        [Fact]
+        public void PaidDevelopmentBringsTheNewCarByMail() {
+            using (GameRun run = new GameRun()) {
+                string output = run.Run(DEVELOP + "tap 58 174;frames 45;screen;key select;frames 45;key select;frames 10;"
+                    + "key soft2;frames 10;key soft2;frames 700;tap 215 75;frames 20;frames 45;key select;frames 10;"
+                    + "key select;frames 30;tap 69 219;frames 5;key select;frames 30;screen");
+                Assert.Contains("車両の開発を開始しました", output);
+                Assert.Contains("車両「地下鉄3000形」を手に入れました！", output);
+            }
+        }
+
+        [Fact]
+        public void InstantFinishIsRefusedWithoutCoins() {
+            using (GameRun run = new GameRun()) {
+                string output = run.Run(DEVELOP + "tap 178 174;frames 5;key select;frames 20;screen");
+                Assert.Contains("コインが足りません", output);
+                Assert.DoesNotContain("実施中", output);
+            }
+        }
+    }
+}
