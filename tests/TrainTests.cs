@@ -14,6 +14,8 @@ namespace Game.Tests {
         const string TRAIN_SETS = RUN_TAB + "tap 57 109;frames 5;key select;frames 45;key select;frames 10;";
         // 編成を変える on set 1, the editor's notice closed.
         const string EDIT_SET1 = TRAIN_SETS + "tap 100 100;frames 10;key select;frames 20;tap 58 174;frames 45;key select;frames 10;";
+        // From the list, 編成を変える on set 1 again.
+        const string EDIT_AGAIN = "tap 100 100;frames 10;key select;frames 20;tap 58 174;frames 45;key select;frames 10;";
         // Pick 特急ひかり号 (none in stock) into the empty slot: confirm, buy.
         const string BUY_EXPRESS = "key select;frames 30;key select;frames 30;";
         // 研究開発: recruit the first researcher, open 車両開発 and its confirm for the subway car.
@@ -26,27 +28,30 @@ namespace Game.Tests {
         [Fact]
         public void EditorBuysCarsUpToTheMaximumAndAppliesTheSet() {
             using (GameRun run = new GameRun()) {
-                string confirm = run.Run(EDIT_SET1 + "tap 130 250;frames 5;key select;frames 60;screen");
-                Assert.Contains("車両の入替え", confirm);
-                Assert.Contains("+64", confirm);
-                Assert.Contains("購入", confirm);
                 // Three cars bought fill the map's four; a fourth pick changes nothing.
-                string done = run.Run(EDIT_SET1 + "tap 130 250;frames 5;" + BUY_EXPRESS + BUY_EXPRESS + BUY_EXPRESS + BUY_EXPRESS
-                    + "tap 170 300;frames 30;screen");
-                Assert.Contains("車両の編成 4/30 車両", done);
-                Assert.Contains("B1 1番線の編成が完了しました", done);
+                string[] screens = run.Run(EDIT_SET1 + "tap 130 250;frames 5;key select;frames 60;screen;key select;frames 30;"
+                    + BUY_EXPRESS + BUY_EXPRESS + BUY_EXPRESS + "tap 170 300;frames 30;screen").Split("form ");
+                Assert.Equal(3, screens.Length);
+                Assert.Contains("車両の入替え", screens[1]);
+                Assert.Contains("+64", screens[1]);
+                Assert.Contains("購入", screens[1]);
+                Assert.Contains("車両の編成 4/30 車両", screens[2]);
+                Assert.Contains("B1 1番線の編成が完了しました", screens[2]);
             }
         }
 
         [Fact]
         public void EditorCloseUndoesPicksAndRemovals() {
             using (GameRun run = new GameRun()) {
-                string output = run.Run(EDIT_SET1 + "tap 130 250;frames 5;" + BUY_EXPRESS
-                    + "tap 38 110;frames 3;tap 70 300;frames 5;key soft2;frames 20;screen;tap 178 174;frames 20;screen");
-                Assert.Contains("変更せずに戻りますか？", output);
-                string after = output.Substring(output.LastIndexOf("form "));
-                Assert.Contains("車両の編成 1/30 車両", after);
-                Assert.Contains("text 220,98 80人", after);
+                string[] screens = run.Run(EDIT_SET1 + "tap 130 250;frames 5;" + BUY_EXPRESS
+                    + "tap 38 110;frames 3;tap 70 300;frames 5;key soft2;frames 20;screen;tap 178 174;frames 20;screen;"
+                    + EDIT_AGAIN + "tap 130 250;frames 5;key select;frames 60;screen").Split("form ");
+                Assert.Equal(4, screens.Length);
+                Assert.Contains("変更せずに戻りますか？", screens[1]);
+                Assert.Contains("車両の編成 1/30 車両", screens[2]);
+                Assert.Contains("text 220,98 80人", screens[2]);
+                // The car bought and given back is not left in stock: it is for sale again.
+                Assert.Contains("購入", screens[3]);
             }
         }
 
