@@ -98,6 +98,24 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void TraderIsChosenOnlyFromTheApplicants() {
+            using (GameRun run = new GameRun()) {
+                // The layout's shop, at the right edge once the map is dragged, seeks a tenant.
+                string[] screens = run.Run(GAME + "drag 200 150 140 150;frames 650;tap 236 188;frames 20;screen;"
+                    + "frames 45;key select;frames 5;tap 100 175;frames 5;key select;frames 20;screen;"
+                    + "tap 100 135;frames 5;key select;frames 20;tap 236 188;frames 20;screen").Split("form ");
+                Assert.Equal(4, screens.Length);
+                Assert.Contains("申請 1件", screens[1]);
+                Assert.Contains("まちかど商店", screens[1]);
+                Assert.Contains("申請がありませんでした…", screens[1]);
+                // The trader that did not apply cannot be chosen.
+                Assert.Contains("申請 1件", screens[2]);
+                Assert.Contains("売店", screens[3]);
+                Assert.DoesNotContain("申請", screens[3]);
+            }
+        }
+
+        [Fact]
         public void PaidDevelopmentBringsTheNewCarByMail() {
             using (GameRun run = new GameRun()) {
                 string output = run.Run(DEVELOP + "tap 58 174;frames 45;screen;key select;frames 45;key select;frames 10;"

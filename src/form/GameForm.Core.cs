@@ -139,10 +139,20 @@ namespace form
 			if (canvas_.CheckKeyPulse(1 << 20)) {
 				MapChip chip = GetCursorChip(true);
 				if (chip != null && chip.building_ != null) {
-					ShowBuildingInfo(chip.building_.mapchip_);
+					SelectBuilding(chip.building_);
 				}
 			}
 			return false;
+		}
+
+		// 業者の申請が来ているテナント募集中の施設は業者の選択へ、ほかは施設の情報を出す
+		private void SelectBuilding(Building building)
+		{
+			if (building.IsWanted() && building.GetAppliedNum() > 0) {
+				Push(SubForm.CreateTraderSelect(building));
+				return;
+			}
+			ShowBuildingInfo(building.mapchip_);
 		}
 
 		// 方向キーでカーソルを動かす (タッチの移動は OnTouchEvent)
@@ -601,7 +611,7 @@ namespace form
 			}
 			if (state_ == STATE_MAIN) {
 				if (chip.building_ != null) {
-					ShowBuildingInfo(chip.building_.mapchip_);
+					SelectBuilding(chip.building_);
 				}
 				return;
 			}

@@ -123,11 +123,14 @@ namespace game {
             UpdateAreas();
         }
 
-        /// <summary>A new game after Setup: the layout's buildings stand finished and stocked.</summary>
+        /// <summary>A new game after Setup: the layout's buildings stand finished and stocked, the rented ones seeking a tenant.</summary>
         public void NewGameSetup() {
             foreach (Building b in buildings_) {
                 b.buildWait_ = 0;
                 b.AddStock(b.GetStockMax());
+                if (b.IsRent()) {
+                    b.StartWantedTrader();
+                }
             }
         }
 
