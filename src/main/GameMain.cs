@@ -1,4 +1,6 @@
+using bririlin.unity.io;
 using bririlin.unity.ui;
+using bririlin.unity.util;
 using form;
 using surface;
 using UnityEngine;
@@ -19,6 +21,9 @@ namespace main
             SurfaceManager sm = new SurfaceManager();
             sm.AddSurface(GameView.GetInstance());
             sm.AddSurface(GamePad.GetInstance());
+            RecordStore rs = RecordStore.OpenRecordStore(1);
+            GamePad.Load(new JarInflater(rs.ReadRecord(0)));
+            rs.CloseRecordStore();
             AppData.GetInstance();
             formMan_ = FormManager.GetInstance();
             formMan_.Push(new DummyForm());
