@@ -20,9 +20,10 @@ namespace bririlin.unity.ui
 			return manager_;
 		}
 
+		// Seb 2 (the build-mode shortcut buttons of the game pack) has one frame a button.
 		public int GetMaxFrame()
 		{
-			return FRAMES;
+			return image_ == 2 ? 3 : FRAMES;
 		}
 
 		public int GetLayersNum()
