@@ -305,7 +305,7 @@ namespace form
                             {
                                 int wallFrame = 1;
                                 // A type 15 neighbour uses wall frame 16.
-                                if (a.GetModelType() == 15) wallFrame = 16;
+                                if (a != null && a.GetModelType() == 15) wallFrame = 16;
                                 apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, seb2, wallFrame, drawX, drawY, 0, 255, color);
                             }
                             else if (a.GetModelId(false) == 0 && a.GetModelType() == 6)
@@ -359,7 +359,7 @@ namespace form
                                     depth = chip.GetParent().depth_;
                                 }
                                 int dir = 3;
-                                if (a.GetModelType() == 15) dir = 16;
+                                if (a != null && a.GetModelType() == 15) dir = 16;
                                 apdat_.InsertZSortObject(chip.landId_, 4, depth + 999, seb2, dir, drawX, drawY, 0, 255, color);
                             }
                             else if (a.GetModelId(false) == 0 && a.GetModelType() == 6)

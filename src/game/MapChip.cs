@@ -43,8 +43,9 @@ namespace game {
             drawDynamic_ = Check(0x400);
         }
 
+        // 建物が立っていれば、その型のフラグも持つ
         public bool Check(int flag) {
-            return (flag_ & flag) != 0;
+            return ((building_ != null ? flag_ | building_.model_.flag_ : flag_) & flag) != 0;
         }
 
         public bool CheckView(int flag) {
