@@ -136,6 +136,10 @@ namespace form
 				return true;
 			}
 			MoveCursor();
+			if (canvas_.CheckKeyPulse(1 << KEYID_BUILDING_MOVE_BUTTON) && IsBuildingInfoShow()) {
+				ReplaceMode(selectedMapChip_);
+				return true;
+			}
 			if (canvas_.CheckKeyPulse(1 << 20)) {
 				MapChip chip = GetCursorChip(true);
 				if (chip != null && chip.building_ != null) {
@@ -751,6 +755,8 @@ namespace form
 			}
 			if (!selectedMapChip_.Check(1 << 24) && state_ == STATE_DESTRUCT) {
 				SubForm.DrawButton(g, "撤去", x + w - 98, y + 22, 94, 5, 0x10000 | 28, TouchOption.Create().Margin(2, 2, 2, 2));
+			} else if (state_ == STATE_MAIN) {
+				SubForm.DrawButton(g, "移動", x + w - 98, y + 22, 94, 5, 0x10000 | KEYID_BUILDING_MOVE_BUTTON, TouchOption.Create().Margin(2, 2, 2, 2));
 			}
 		}
 

@@ -1,0 +1,114 @@
+using System;
+using System.Buffers.Binary;
+using System.IO;
+using Xunit;
+
+namespace Game.Tests {
+    /// <summary>Building, track, demolition, moving and expansion; the pad and the build-mode shortcuts.</summary>
+    public class BuildTests {
+        // A new game on the first map, at the station (cursor on a free floor cell, 3000 money).
+        const string START = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100";
+        // Main menu, its build item, and the catalogue's notice closed.
+        const string CATALOGUE = START + ";tap 220 340;frames 10;key select;frames 45;key select;frames 3";
+        // The shop tab's first facility (売店, 20 money) in build mode.
+        const string SHOP = CATALOGUE + ";tap 140 38;frames 3;key select;frames 45;key select;frames 5";
+        // The pad's debug key, then the debug menu's money row.
+        const string DEBUG_MONEY = ";tap 20 318;frames 3;key down;key down;key down;key down;key down;key down;key down"
+            + ";key down;key down;key down;key down;key down;key down;key down";
+
+        // Money (lngs[0]) of save slot 0.
+        static long SavedMoney(GameRun run) {
+            byte[] b = File.ReadAllBytes(Path.Combine(run.saveDir_, "rs0", "1.dat"));
+            int ints = BinaryPrimitives.ReadInt32BigEndian(b.AsSpan(4));
+            return BinaryPrimitives.ReadInt64BigEndian(b.AsSpan(12 + ints * 4));
+        }
+
+        [Fact]
+        public void BuildPaysItsPriceAndRefusesAnOccupiedCell() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(SHOP + ";screen;key select;frames 3;key select;frames 3;screen;key soft1;frames 3");
+                Assert.Contains("text 10,288 建てる場所を選んでください", o);
+                Assert.Contains("ここには建てられません", o);
+                Assert.Equal(2980, SavedMoney(run));
+            }
+        }
+
+        [Fact]
+        public void BuildWithTooLittleMoneyAsksForCoins() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(START + DEBUG_MONEY + ";key left;frames 2;screen;key soft2;frames 3"
+                    + SHOP.Substring(START.Length) + ";key select;frames 3;screen", debug: true);
+                Assert.Contains("text 21,318 debug", o);
+                Assert.Contains("text 130,174 ← -7,000 →", o);
+                Assert.Contains("text 115,54 お金が足りません", o);
+                Assert.Contains("コイン2枚で建てますか？", o);
+            }
+        }
+
+        [Fact]
+        public void TrackIsLaidFromTheMarkedStartForItsCost() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(CATALOGUE + ";tap 170 75;frames 2;key select;frames 45;key select;frames 3"
+                    + ";hold left 8;hold up 11;key select;frames 3;screen;hold left 8;hold up 4;key select;frames 3;key soft1;frames 3");
+                Assert.Contains("どこまで敷きますか?", o);
+                Assert.Equal(2997, SavedMoney(run));
+            }
+        }
+
+        [Fact]
+        public void DemolitionRemovesAShopButNotTheTicketGate() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(CATALOGUE + ";key select;frames 3;hold right 8;hold up 4;key select;frames 2"
+                    + ";hold right 14;hold down 4;key select;frames 2;key soft2;frames 2;key select;frames 2;screen"
+                    + ";hold left 14;hold up 4;key select;frames 2;screen");
+                Assert.DoesNotContain("text 8,287 売店", o);
+                Assert.Contains("text 8,287 改札", o);
+            }
+        }
+
+        [Fact]
+        public void MoveTakesABuildingToAFreeCell() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(START + ";hold right 22;key select;frames 3;screen;tap 180 310;frames 3"
+                    + ";hold left 4;hold down 2;key select;frames 3;hold right 4;hold up 2;key select;frames 3;screen"
+                    + ";hold left 4;hold down 2;key select;frames 3;screen");
+                string[] s = o.Split("form GameForm");
+                Assert.Contains("text 199,311 移動", s[1]);
+                Assert.DoesNotContain("売店", s[2]);
+                Assert.Contains("text 8,287 売店", s[3]);
+            }
+        }
+
+        [Fact]
+        public void ShortcutsOpenDetailAndAffinityAndBuild() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(SHOP + ";tap 120 300;frames 3;screen;key soft2;frames 3;tap 100 300;frames 3;screen;key soft2;frames 3"
+                    + ";tap 150 300;frames 3;key soft1;frames 3");
+                Assert.Contains("施設の情報", o);
+                Assert.Contains("売店の相性", o);
+                Assert.Equal(2980, SavedMoney(run));
+            }
+        }
+
+        [Fact]
+        public void PadSoftKeysAreDrawnAndPressTheirKeys() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run("frames 700;screen;tap 220 340;frames 3;screen");
+                Assert.Contains("text 30,344 ｻｲﾄ", o);
+                Assert.Contains("touch 193,316,63,57 4194304", o);
+                Assert.Contains("ゲームを終了します", o);
+            }
+        }
+
+        [Fact]
+        public void HoldingTheSiteKeyOnTheTitleShowsTheDiagnosticForm() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run("frames 700;press 10 340 700;frames 2;screen;tap 120 180;frames 3;screen");
+                string[] s = o.Split("\nform ");
+                Assert.StartsWith("SpForm", s[1]);
+                Assert.Contains("system data ok", s[1]);
+                Assert.StartsWith("TitleForm", s[2]);
+            }
+        }
+    }
+}
