@@ -16,6 +16,12 @@ namespace Game.Tests {
         const string DEBUG_MONEY = ";tap 20 318;frames 3;key down;key down;key down;key down;key down;key down;key down"
             + ";key down;key down;key down;key down;key down;key down;key down";
 
+        // The debug menu (GAME_DEBUG) opens every menu, so the expansion items can be chosen.
+        const string MENUS = START + ";tap 20 318;frames 3" + DOWN7 + DOWN7 + DOWN7 + ";key select;frames 2";
+        const string DOWN7 = ";key down;key down;key down;key down;key down;key down;key down";
+        // The main menu's 増築 item; the first addable area's expand screen.
+        const string ADD = ";tap 220 340;frames 10;tap 57 145;frames 2;key select;frames 60;key select;frames 5;key select;frames 5";
+
         // Money (lngs[0]) of save slot 0.
         static long SavedMoney(GameRun run) {
             byte[] b = File.ReadAllBytes(Path.Combine(run.saveDir_, "rs0", "1.dat"));
@@ -76,6 +82,38 @@ namespace Game.Tests {
                 Assert.Contains("text 199,311 移動", s[1]);
                 Assert.DoesNotContain("売店", s[2]);
                 Assert.Contains("text 8,287 売店", s[3]);
+            }
+        }
+
+        [Fact]
+        public void ExpandingAHiddenAreaPaysItsCost() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(MENUS + ";key soft2;frames 3;tap 220 340;frames 10;tap 57 109;frames 2;key select;frames 45;key select;frames 3"
+                    + ";hold right 22;hold down 15;key select;frames 5;screen;key select;frames 5" + DEBUG_MONEY + ";screen", debug: true);
+                Assert.Contains("text 115,54 フロアを拡張します", o);
+                Assert.Contains("text 130,174 ← 2,950 →", o);
+            }
+        }
+
+        [Fact]
+        public void AddedFloorIsFinishedAtOnceForCoins() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(MENUS + ";key up;key up;key up;key up;key up;key up;key right;key soft2;frames 3" + ADD
+                    + ";key right;frames 2;key select;frames 5;screen;key select;frames 50;key select;frames 5"
+                    + ";key select;frames 5;screen;key select;frames 5;key select;frames 5;screen", debug: true);
+                string[] s = o.Split("\nform ");
+                Assert.Contains("text 115,54 フロアを追加します", s[s.Length - 3]);
+                Assert.Contains("text 115,54 工事をすぐに終わらせますか？", s[s.Length - 2]);
+                Assert.DoesNotContain("工事をすぐに", s[s.Length - 1]);
+            }
+        }
+
+        [Fact]
+        public void AddedPlatformTurnsAndAsksItsCost() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(MENUS + ";key soft2;frames 3" + ADD + ";key select;frames 5;key right;frames 3;screen;key select;frames 3;screen", debug: true);
+                Assert.Contains("駅の端は後ろ向きに設定してください。", o);
+                Assert.Contains("text 115,54 ホームを追加します", o);
             }
         }
 

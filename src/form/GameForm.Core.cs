@@ -142,6 +142,21 @@ namespace form
 			}
 			if (canvas_.CheckKeyPulse(1 << 20)) {
 				MapChip chip = GetCursorChip(true);
+				if (chip != null && chip.CheckView(2)) {
+					// 工事中の場所: コインですぐに終わらせるか聞く
+					foreach (ConstructArea area in apdat_.map_.constructAreas_) {
+						if (area.floor_ != chip.floor_ || !area.rect_.Contains(chip.xi_, chip.yi_)) {
+							continue;
+						}
+						int type = area.type_ == 2 ? 1 : 0;
+						MapData md = apdat_.map_.GetMapData();
+						dialog_ = SubForm.MakeDialog(LT("工事をすぐに終わらせますか？") + "\n" + LT("コイン<0>枚", type == 0 ? md.addAreaCostSkipCoinCost_ : md.expandCostSkipCoinCost_), "はい\tいいえ", 0, "確認");
+						dialog_.dialogId_ = DLGID_EXPAND_SPEED_UP;
+						dialog_.arg_ = new int[] { type, area.floor_, area.id_, chip.xi_, chip.yi_ };
+						Push(dialog_);
+						return true;
+					}
+				}
 				if (chip != null && chip.building_ != null) {
 					ShowBuildingInfo(chip.building_.mapchip_);
 				}
