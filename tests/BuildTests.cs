@@ -118,6 +118,19 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void ItemIsUsedOnTheChosenFacilityOnly() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(MENUS + ";key soft2;frames 3;tap 220 340;frames 10;key down;frames 2;key down;frames 2;key select;frames 50"
+                    + ";key select;frames 5;tap 94 99;frames 2;key select;frames 2;tap 118 300;frames 5;screen;key select;frames 3;screen"
+                    + ";hold right 22;key select;frames 3;screen", debug: true);
+                string[] s = o.Split("\nform ");
+                Assert.Contains("text 10,312 在庫∞にする施設をタッチしてください", s[s.Length - 3]);
+                Assert.Contains("text 10,312 この施設には使えません", s[s.Length - 2]);
+                Assert.Contains("text 8,287 売店", s[s.Length - 1]);
+            }
+        }
+
+        [Fact]
         public void ShortcutsOpenDetailAndAffinityAndBuild() {
             using (GameRun run = new GameRun()) {
                 string o = run.Run(SHOP + ";tap 120 300;frames 3;screen;key soft2;frames 3;tap 100 300;frames 3;screen;key soft2;frames 3"
