@@ -30,11 +30,14 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void BuildPaysItsPriceAndRefusesAnOccupiedCell() {
+        public void BuildPaysItsPriceRefusesAnOccupiedCellAndCancelsToTheCatalogue() {
             using (GameRun run = new GameRun()) {
-                string o = run.Run(SHOP + ";screen;key select;frames 3;key select;frames 3;screen;key soft1;frames 3");
-                Assert.Contains("text 10,288 建てる場所を選んでください", o);
-                Assert.Contains("ここには建てられません", o);
+                string o = run.Run(SHOP + ";screen;key select;frames 3;key select;frames 3;screen"
+                    + ";key soft2;frames 50;key select;frames 3;screen;key soft2;frames 3");
+                string[] s = o.Split("\nform ");
+                Assert.Contains("text 10,288 建てる場所を選んでください", s[s.Length - 3]);
+                Assert.Contains("ここには建てられません", s[s.Length - 2]);
+                Assert.Contains("text 10,12 建築", s[s.Length - 1]);
                 Assert.Equal(2980, SavedMoney(run));
             }
         }
@@ -155,7 +158,7 @@ namespace Game.Tests {
         public void HoldingTheSiteKeyOnTheTitleShowsTheDiagnosticForm() {
             using (GameRun run = new GameRun()) {
                 string o = run.Run("frames 700;press 10 340 700;frames 2;screen;tap 120 180;frames 3;screen");
-                string[] s = o.Split("\nform ");
+                string[] s = ("\n" + o).Split("\nform ");
                 Assert.StartsWith("SpForm", s[1]);
                 Assert.Contains("system data ok", s[1]);
                 Assert.StartsWith("TitleForm", s[2]);
