@@ -155,6 +155,15 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void PadSkipKeyHeldRunsTheDayOn() {
+            using (GameRun run = new GameRun()) {
+                // Without skip the first day's paper comes long after these 40 frames.
+                string o = run.Run(START + ";press 218 318 40;frames 2;screen", debug: true);
+                Assert.Contains("はこにわ通信", o);
+            }
+        }
+
+        [Fact]
         public void HoldingTheSiteKeyOnTheTitleShowsTheDiagnosticForm() {
             using (GameRun run = new GameRun()) {
                 string o = run.Run("frames 700;press 10 340 700;frames 2;screen;tap 120 180;frames 3;screen");
