@@ -43,14 +43,16 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void BuildWithTooLittleMoneyAsksForCoins() {
+        public void BuildWithTooLittleMoneyIsPaidWithCoins() {
             using (GameRun run = new GameRun()) {
-                string o = run.Run(START + DEBUG_MONEY + ";key left;frames 2;screen;key soft2;frames 3"
-                    + SHOP.Substring(START.Length) + ";key select;frames 3;screen", debug: true);
+                string o = run.Run(START + DEBUG_MONEY + ";key left;frames 2;screen;key down;key right;key soft2;frames 3"
+                    + SHOP.Substring(START.Length) + ";key select;frames 3;screen;key select;frames 3;key select;frames 3;screen", debug: true);
                 Assert.Contains("text 21,318 debug", o);
                 Assert.Contains("text 130,174 ← -7,000 →", o);
                 Assert.Contains("text 115,54 お金が足りません", o);
                 Assert.Contains("コイン2枚で建てますか？", o);
+                // Paid with coins: the cell is taken.
+                Assert.Contains("ここには建てられません", o.Substring(o.LastIndexOf("form GameForm")));
             }
         }
 
