@@ -172,6 +172,8 @@ namespace Game.Tests {
                 string[] s = ("\n" + o).Split("\nform ");
                 Assert.StartsWith("SpForm", s[1]);
                 Assert.Contains("system data ok", s[1]);
+                // Its right soft label is null: no right key.
+                Assert.DoesNotContain(" 4194304", s[1]);
                 Assert.StartsWith("TitleForm", s[2]);
             }
         }
