@@ -144,8 +144,27 @@ namespace form
 				return true;
 			}
 			MoveCursor();
+			if (canvas_.CheckKeyPulse(1 << KEYID_BUILDING_MOVE_BUTTON) && IsBuildingInfoShow()) {
+				ReplaceMode(selectedMapChip_);
+				return true;
+			}
 			if (canvas_.CheckKeyPulse(1 << 20)) {
 				MapChip chip = GetCursorChip(true);
+				if (chip != null && chip.CheckView(2)) {
+					// 工事中の場所: コインですぐに終わらせるか聞く
+					foreach (ConstructArea area in apdat_.map_.constructAreas_) {
+						if (area.floor_ != chip.floor_ || !area.rect_.Contains(chip.xi_, chip.yi_)) {
+							continue;
+						}
+						int type = area.type_ == 2 ? 1 : 0;
+						MapData md = apdat_.map_.GetMapData();
+						dialog_ = SubForm.MakeDialog(LT("工事をすぐに終わらせますか？") + "\n" + LT("コイン<0>枚", type == 0 ? md.addAreaCostSkipCoinCost_ : md.expandCostSkipCoinCost_), "はい\tいいえ", 0, "確認");
+						dialog_.dialogId_ = DLGID_EXPAND_SPEED_UP;
+						dialog_.arg_ = new int[] { type, area.floor_, area.id_, chip.xi_, chip.yi_ };
+						Push(dialog_);
+						return true;
+					}
+				}
 				if (chip != null && chip.building_ != null) {
 					SelectBuilding(chip.building_);
 				}
@@ -792,6 +811,8 @@ namespace form
 			}
 			if (!selectedMapChip_.Check(1 << 24) && state_ == STATE_MAIN) {
 				SubForm.DrawButton(g, "撤去", x + w - 98, y + 22, 94, 5, 0x10000 | 28, TouchOption.Create().Margin(2, 2, 2, 2));
+			} else if (state_ == STATE_MAIN) {
+				SubForm.DrawButton(g, "移動", x + w - 98, y + 22, 94, 5, 0x10000 | KEYID_BUILDING_MOVE_BUTTON, TouchOption.Create().Margin(2, 2, 2, 2));
 			}
 		}
 
