@@ -20,6 +20,10 @@ namespace bririlin.unity.surface
 		private const int SCROLL_SLOP = 8;
 		private TouchComponent scrollArea_;
 		private int downY_;
+		// A finger held still on the game surface this many frames is the long press, key bit 25.
+		private const int LONG_PRESS_FRAMES = 30;
+		private const int KEY_LONG_PRESS = 1 << 25;
+		private int heldFrames_;
 
 		// A new manager becomes the canvas's.
 		public SurfaceManagerBase()
@@ -116,6 +120,7 @@ namespace bririlin.unity.surface
 			overSurface_ = downSurface_;
 			over_ = down_;
 			downY_ = py;
+			heldFrames_ = 0;
 			scrollArea_ = downSurface_ != null && down_.option.drag == null ? downSurface_.HitScrollArea(px, py) : null;
 			if (down_ != null) {
 				downSurface_.firstTouchId_ = down_.id;
@@ -152,6 +157,9 @@ namespace bririlin.unity.surface
 			if (c != null) {
 				Send(s, c, TouchEvent.TOUCH_JOINT_DOWN, px, py);
 			}
+			if (c != null && down_ != null && c.id == down_.id && s.IsGameSurface() && ++heldFrames_ == LONG_PRESS_FRAMES) {
+				Canvas.GetInstance().KeyDown(KEY_LONG_PRESS, false);
+			}
 		}
 
 		// Up goes to the area touched first; a click follows when the finger is still on it.
@@ -168,7 +176,9 @@ namespace bririlin.unity.surface
 			SurfaceBase s = HitTest(px, py, out c);
 			downSurface_.firstTouchId_ = -1;
 			Send(downSurface_, down_, TouchEvent.TOUCH_UP, px, py);
-			if (c != null && s == downSurface_ && c.id == down_.id) {
+			if (heldFrames_ >= LONG_PRESS_FRAMES) {
+				Canvas.GetInstance().KeyUp(KEY_LONG_PRESS);
+			} else if (c != null && s == downSurface_ && c.id == down_.id) {
 				Send(s, c, TouchEvent.TOUCH_CLICK, px, py);
 			}
 			down_ = null;
