@@ -9,8 +9,8 @@ namespace data
 	/// </summary>
 	public class EventData : BaseData
 	{
-		/// <summary>EventMessage ids of the "got it" events by kind: 0 money, 1 lamps, 2 coins, 3 car, 4 chip, 5 item.</summary>
-		public static readonly int[] GET_EVENT_MESSAGES = { 10, 11, 12, 13, 14, 22 };
+		/// <summary>EventMessage ids of the "got it" events by kind: 0 money, 1 coins, 2 lamps, 3 car, 4 chip, 5 item.</summary>
+		public static readonly int[] GET_EVENT_MESSAGES = { 10, 12, 11, 13, 14, 22 };
 
 		public int[][] script_;
 		public int execNum_;
