@@ -5,7 +5,7 @@ using main;
 
 namespace game {
 	/// <summary>
-	/// チュートリアル. state_ 0 のものを順に出す. メニューを指すものはそのメニューを見る (new が消える) と終わり、
+	/// チュートリアル. state_ 0 のものを順に出す. メニューを指すものは始まるとそのメニューに new を付け、見る (new が消える) と終わり、
 	/// メニューを指さないものは SHOW_FRAMES 表示すると終わる.
 	/// </summary>
 	public class TutorialManager {
@@ -33,7 +33,11 @@ namespace game {
 					if (!apdat.IsMenuOpen(t.menu_)) {
 						return null;
 					}
-					if (!apdat.IsSubMenuNew(t.menu_)) {
+					if (!t.new_) {
+						// 始まった手順 (new_) はメニューに new を付けて案内する
+						t.new_ = true;
+						apdat.OpenMenu(t.menu_, true);
+					} else if (!apdat.IsSubMenuNew(t.menu_)) {
 						t.state_ = 1;
 						continue;
 					}

@@ -1,0 +1,40 @@
+using Xunit;
+
+namespace Game.Tests {
+    /// <summary>Mail, events, talks, news, tutorial, popups, season events and the daily mission, run as a player would.</summary>
+    public class EventTests {
+        const string START = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100;";
+        // Debug menu (GAME_DEBUG=1, key 0) row 76 全メール受信: every mail arrives.
+        const string ALL_MAILS = "key 0;frames 3;key up;key up;key up;key up;key up;key up;key select;frames 5;";
+        // The game screen's mail icon, then past the mail box's first-time help.
+        const string MAIL_BOX = "tap 216 76;frames 45;key select;frames 5;";
+
+        static string Screen(string output, int n) {
+            string[] parts = output.Split("form ");
+            return n < parts.Length ? parts[n] : string.Empty;
+        }
+
+        [Fact]
+        public void PopupsShowOnTheGameScreenAndGo() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(START + ALL_MAILS + "screen;frames 190;screen", debug: true);
+                Assert.Contains("text 28,216 お便りが届きました", Screen(o, 1));
+                Assert.Contains("ニュースが届きました", Screen(o, 1));
+                Assert.DoesNotContain("が届きました", Screen(o, 2));
+            }
+        }
+
+        [Fact]
+        public void PresentMailGivesItsItemOnce() {
+            using (GameRun run = new GameRun()) {
+                // The present (row 1) gives an item through the get event; the mail goes.
+                string o = run.Run(START + ALL_MAILS + MAIL_BOX + "screen;tap 100 87;frames 3;key select;frames 45;key select;frames 5;screen;frames 40;key select;frames 5;screen", debug: true);
+                Assert.Contains("text 10,12 メール 5通", Screen(o, 1));
+                Assert.Contains("text 96,87 プレゼント", Screen(o, 1));
+                Assert.Contains("アイテム「おこづかい」を手に入れました", Screen(o, 2));
+                Assert.Contains("text 10,12 メール 4通", Screen(o, 3));
+                Assert.DoesNotContain("プレゼント", Screen(o, 3));
+            }
+        }
+    }
+}
