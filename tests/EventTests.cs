@@ -36,5 +36,44 @@ namespace Game.Tests {
                 Assert.DoesNotContain("プレゼント", Screen(o, 3));
             }
         }
+
+        [Fact]
+        public void NewsMailOpensTheNewsAndIsDeleted() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(START + ALL_MAILS + MAIL_BOX + "tap 100 109;frames 3;key select;frames 5;screen;tap 67 253;frames 5;key right;frames 2;key select;frames 5;screen", debug: true);
+                Assert.Contains("text 10,12 はこにわ通信 1 / 1", Screen(o, 1));
+                Assert.Contains("text 118,83 ひかり新聞", Screen(o, 1));
+                Assert.Contains("に新しい駅ができました！", Screen(o, 1));
+                Assert.Contains("text 10,12 メール 4通", Screen(o, 2));
+                Assert.DoesNotContain("はこにわ通信", Screen(o, 2));
+            }
+        }
+
+        [Fact]
+        public void TalkShowsItsLinesInTurn() {
+            using (GameRun run = new GameRun()) {
+                // Debug menu row 52 会話: talk 0.
+                string o = run.Run(START + "key 0;frames 3;" + string.Concat(System.Linq.Enumerable.Repeat("key down;", 52))
+                    + "key select;frames 30;screen;key select;frames 30;key select;frames 30;screen;key select;frames 30;key select;frames 5;screen", debug: true);
+                Assert.Contains("text 10,284 こんにちは！", Screen(o, 1));
+                Assert.Contains("text 10,284 この駅、気に入ってるよ。", Screen(o, 2));
+                Assert.StartsWith("DebugForm", Screen(o, 3));
+            }
+        }
+    
+        [Fact]
+        public void TutorialLeadsThroughItsMenusAndEnds() {
+            using (GameRun run = new GameRun()) {
+                // The greeting for 600 frames; then 建設 (opened from the first menu), then アイテム.
+                string o = run.Run(START + "screen;frames 600;screen;tap 12 79;frames 10;key select;frames 95;key select;frames 5;key soft2;frames 10;screen;"
+                    + "tap 12 175;frames 10;key select;frames 45;key select;frames 5;key soft2;frames 5;key soft2;frames 5;screen");
+                Assert.Contains("text 225,289 駅長さん、ようこそ！", Screen(o, 1));
+                Assert.Contains("text 225,289 「建設」メニューから床を建ててみましょう。", Screen(o, 2));
+                Assert.Contains("text 8,69 1", Screen(o, 2));
+                Assert.Contains("text 225,289 「アイテム」メニューを開いてみましょう。", Screen(o, 3));
+                Assert.StartsWith("GameForm", Screen(o, 4));
+                Assert.DoesNotContain("text 225,289", Screen(o, 4));
+            }
+        }
     }
 }
