@@ -7,6 +7,12 @@ namespace Game.Tests {
         // Debug menu (GAME_DEBUG=1, key 0) row 76 全メール受信: every mail arrives.
         const string ALL_MAILS = "key 0;frames 3;key up;key up;key up;key up;key up;key up;key select;frames 5;";
         // The game screen's mail icon, then past the mail box's first-time help.
+        // Debug rows 21 全メニュー解放 and 28 ミッション条件値 1 (every mission's target is 1), then the main menu's
+        // アイテム tab, whose lower panel holds the daily mission, and its 挑戦する button.
+        const string MISSION = "key 0;frames 3;" + DOWN21 + "key select;key down;key down;key down;key down;key down;key down;key down;key right;key soft2;frames 5;"
+            + "tap 12 175;frames 10;screen;tap 120 296;frames 45;key select;frames 5;key soft2;frames 10;";
+        const string DOWN21 = "key down;key down;key down;key down;key down;key down;key down;key down;key down;key down;key down;"
+            + "key down;key down;key down;key down;key down;key down;key down;key down;key down;key down;";
         const string MAIL_BOX = "tap 216 76;frames 45;key select;frames 5;";
 
         static string Screen(string output, int n) {
@@ -73,6 +79,29 @@ namespace Game.Tests {
                 Assert.Contains("text 225,289 「アイテム」メニューを開いてみましょう。", Screen(o, 3));
                 Assert.StartsWith("GameForm", Screen(o, 4));
                 Assert.DoesNotContain("text 225,289", Screen(o, 4));
+            }
+        }
+    
+        [Fact]
+        public void DailyMissionStartsSuspendsAndResumes() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(START + MISSION + "screen;tap 233 293;frames 5;screen;key left;key select;frames 5;screen;"
+                    + "tap 12 175;frames 10;screen;tap 120 296;frames 5;key soft2;frames 10;screen", debug: true);
+                Assert.Contains("text 122,296 挑戦する", Screen(o, 1));
+                Assert.Contains("text 219,301 0/1", Screen(o, 2));
+                Assert.Contains("今日のミッションを中断しますか？", Screen(o, 3));
+                Assert.DoesNotContain("0/1", Screen(o, 4));
+                Assert.Contains("text 122,296 再開する", Screen(o, 5));
+                Assert.Contains("text 219,301 0/1", Screen(o, 6));
+            }
+        }
+
+        [Fact]
+        public void DailyMissionCompletesWithItsReward() {
+            using (GameRun run = new GameRun()) {
+                // The target (customers, facilities or sales by the real date) is reached as the station runs.
+                string o = run.Run(START + MISSION + string.Concat(System.Linq.Enumerable.Repeat("frames 150;screen;", 14)), debug: true);
+                Assert.Contains("text 10,312 ミッション達成！ <pic=", o);
             }
         }
     }
