@@ -104,5 +104,21 @@ namespace Game.Tests {
                 Assert.Contains("text 10,312 ミッション達成！ <pic=", o);
             }
         }
+    
+        [Fact]
+        public void SeasonEventSelectChecksAndPaysTheCost() {
+            using (GameRun run = new GameRun()) {
+                // Debug row 32 opens the winter's events: クリスマス (100 lamps, too many) and 初詣 (5万).
+                string rows = string.Concat(System.Linq.Enumerable.Repeat("key down;", 32));
+                string o = run.Run(START + "key 0;frames 3;" + rows + "key select;frames 10;screen;tap 100 120;key select;frames 3;tap 140 254;frames 5;screen;"
+                    + "key soft2;frames 2;key select;tap 100 160;key select;frames 3;tap 140 254;frames 45;screen;key select;frames 5;"
+                    + string.Concat(System.Linq.Enumerable.Repeat("key up;", 18)) + "screen", debug: true);
+                Assert.Contains("text 81,110 クリスマス", Screen(o, 1));
+                Assert.Contains("text 81,148 初詣", Screen(o, 1));
+                Assert.Contains("text 115,62 ポイントが足りません", Screen(o, 2));
+                Assert.Contains("text 118,189 季節イベントを1つ予約しました！", Screen(o, 3));
+                Assert.Contains("text 130,20 ← 2,995 →", Screen(o, 4));
+            }
+        }
     }
 }
