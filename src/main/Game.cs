@@ -42,6 +42,7 @@ namespace main
         int fever_;
         int humanId_;
         int seasonEvent_ = -1;
+        int seasonEventCustomers_;
         long yearCustomers_;
         long yearSatisfaction_;
 
@@ -132,7 +133,11 @@ namespace main
                 num *= 2;
             }
             if (rush_ || seasonEvent_ >= 0) {
-                num = num * (seasonEventNumMax_ ? 300 : SEASON_EVENT_RATE) / 100;
+                int n = num * (seasonEventNumMax_ ? 300 : SEASON_EVENT_RATE) / 100;
+                if (seasonEvent_ >= 0) {
+                    seasonEventCustomers_ += n - num;
+                }
+                num = n;
             }
             if (num <= 0) {
                 return;
@@ -236,10 +241,25 @@ namespace main
             if (apdat_.save_.ints[9] != season) {
                 apdat_.ChangeMapChipResource(apdat_.save_.ints[9]);
             }
+            // 終わった季節イベントの成果
+            if (seasonEvent_ >= 0) {
+                SeasonEventData held = apdat_.seasonEventData_[seasonEvent_];
+                apdat_.Push(SubForm.CreateSeasonEvent(held.id_, held.chara_, seasonEventCustomers_, seasonEventSpecialChara_ ? held.chara_ : -1));
+                seasonEventCustomers_ = 0;
+            }
             SeasonEventData ev = SeasonEventManager.GetInstance().StartMonth(apdat_.save_.ints[10]);
             seasonEvent_ = ev == null ? -1 : ev.id_;
             if (apdat_.frmGame_ != null) {
                 apdat_.frmGame_.StartMonthlyReport(month);
+            }
+            // 新しい季節: その季節の見つかったイベントを予約できる
+            if (apdat_.save_.ints[9] != season) {
+                foreach (SeasonEventData d in apdat_.seasonEventData_) {
+                    if (d.state_ == 1 && apdat_.GetSeason(d.month_ + 1) == apdat_.save_.ints[9]) {
+                        apdat_.Push(new SubForm(SubForm.TYPE_SEASON_EVENT_SELECT));
+                        break;
+                    }
+                }
             }
             brm.ResetIncome(BalanceRecordPeriod.Monthly);
             brm.ResetExpense(BalanceRecordPeriod.Monthly);
