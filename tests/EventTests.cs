@@ -134,5 +134,16 @@ namespace Game.Tests {
                 Assert.DoesNotContain("Exception", o);
             }
         }
+    
+        [Fact]
+        public void CustomerReachingLevelFiveMakesTheNews() {
+            using (GameRun run = new GameRun()) {
+                // Customers gain levels as they ride; the first to reach 5 runs its character event {15, 2}.
+                string o = run.Run(START + string.Concat(System.Linq.Enumerable.Repeat("frames 150;screen;", 16)));
+                Assert.Contains("はこにわ通信 1 / 1", o);
+                Assert.Contains("text 118,83 ひかり新聞", o);
+                Assert.Contains("さんが この駅の常連になりまし", o);
+            }
+        }
     }
 }
