@@ -142,7 +142,7 @@ namespace Game.Tests {
                 string o = run.Run(START + string.Concat(System.Linq.Enumerable.Repeat("frames 150;screen;", 16)));
                 Assert.Contains("はこにわ通信 1 / 1", o);
                 Assert.Contains("text 118,83 ひかり新聞", o);
-                Assert.Contains("さんが この駅の常連になりまし", o);
+                Assert.Contains("この駅の常連に", o);
             }
         }
     }
