@@ -46,12 +46,16 @@ namespace Game.Tests {
         [Fact]
         public void NewsMailOpensTheNewsAndIsDeleted() {
             using (GameRun run = new GameRun()) {
-                string o = run.Run(START + ALL_MAILS + MAIL_BOX + "tap 100 109;frames 3;key select;frames 5;screen;tap 67 253;frames 5;key right;frames 2;key select;frames 5;screen", debug: true);
+                string o = run.Run(START + ALL_MAILS + MAIL_BOX + "tap 100 109;frames 3;key select;frames 5;screen;tap 67 253;frames 5;key right;frames 2;key select;frames 5;screen;"
+                    + "key soft2;frames 5;tap 216 76;frames 10;screen", debug: true);
                 Assert.Contains("text 10,12 はこにわ通信 1 / 1", Screen(o, 1));
                 Assert.Contains("text 118,83 ひかり新聞", Screen(o, 1));
                 Assert.Contains("に新しい駅ができました！", Screen(o, 1));
                 Assert.Contains("text 10,12 メール 4通", Screen(o, 2));
                 Assert.DoesNotContain("はこにわ通信", Screen(o, 2));
+                // The mail box's help shows only the first time.
+                Assert.Contains("text 10,12 メール 4通", Screen(o, 3));
+                Assert.DoesNotContain("届いたメールはここで読めます。", Screen(o, 3));
             }
         }
 
