@@ -149,5 +149,21 @@ namespace Game.Tests {
                 Assert.Contains("この駅の常連に", o);
             }
         }
+    
+        [Fact]
+        public void RemovalRequestEventPaysAndOpeningEventCloses() {
+            using (GameRun run = new GameRun()) {
+                // Debug row 51 shows event message 4 (removal request, event kind 4), then message 6 (opening, kind 6).
+                string down = string.Concat(System.Linq.Enumerable.Repeat("key down;", 37));
+                string o = run.Run(START + "key 0;frames 3;" + DOWN21 + down.Substring(0, 30 * 9) + "key right;key right;key right;key right;key select;frames 45;screen;key select;frames 5;"
+                    + down.Replace("down", "up") + "screen;" + down + "key right;key right;key select;frames 60;screen;key select;frames 5;screen", debug: true);
+                Assert.Contains("text 10,12 撤去依頼", Screen(o, 1));
+                Assert.Contains("text 118,162 費用: 100", Screen(o, 1));
+                Assert.Contains("text 130,20 ← 2,900 →", Screen(o, 2));
+                Assert.StartsWith("SubForm", Screen(o, 3));
+                Assert.StartsWith("DebugForm", Screen(o, 4));
+                Assert.DoesNotContain("Exception", o);
+            }
+        }
     }
 }
