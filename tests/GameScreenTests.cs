@@ -19,8 +19,8 @@ namespace Game.Tests {
         public void MapViewShowsTheTopBarScrollsShowsFloorsAndOpensTheMiniMenu() {
             using (GameRun run = new GameRun()) {
                 string output = run.Run(START + "screen;"
-                    // the floor button shows the floor below, whose building is under 120,220
-                    + "tap 225 111;frames 2;tap 120 220;frames 2;screen;"
+                    // the floor buttons show the floor below and hide 1F, showing B1's stairs under 150,80; 1F back
+                    + "tap 225 111;frames 2;tap 235 90;frames 2;tap 150 80;frames 2;screen;tap 235 90;frames 2;"
                     // keys to the view's top left corner, then two drags of 180 bring the gate to 120,260
                     + "hold left 50;hold up 50;drag 200 200 20 200;drag 200 200 20 200;tap 120 260;frames 2;screen;"
                     + "tap 12 70;frames 5;screen");
@@ -30,7 +30,7 @@ namespace Game.Tests {
                 Assert.Contains("text 174,4 1\n", screens[1]);
                 Assert.Contains("text 143,22 3,000万", screens[1]);
                 Assert.Contains("text 157,37 10\n", screens[1]);
-                Assert.Contains("text 8,287 拡張予定地", screens[2]);
+                Assert.Contains("text 8,287 階段", screens[2]);
                 Assert.Contains("text 8,287 改札", screens[3]);
                 Assert.StartsWith("SubForm", screens[4]);
                 Assert.Contains("建設", screens[4]);
@@ -62,16 +62,20 @@ namespace Game.Tests {
         [Fact]
         public void BuildingInfoShowsForItsFramesOpensDetailsAndDestroys() {
             using (GameRun run = new GameRun()) {
-                string output = run.Run(START + "tap 180 80;frames 2;screen;tap 150 290;frames 3;screen;tap 214 15;frames 5;"
-                    + "tap 180 80;frames 100;screen;frames 200;screen;"
-                    + "tap 180 80;frames 2;tap 150 310;frames 3;tap 180 80;frames 2;screen");
+                // the shop: info, details, closed; destroyed (撤去, then a tap on it), so a tap there shows nothing
+                string output = run.Run(START + "tap 120 80;frames 2;screen;tap 150 290;frames 3;screen;tap 214 15;frames 5;"
+                    + "tap 120 80;frames 2;tap 150 310;frames 3;tap 120 80;frames 2;tap 120 80;frames 2;screen;"
+                    // the gate (moved, not destroyed) shows its info for its frames
+                    + "tap 180 80;frames 100;screen;frames 200;screen");
                 string[] screens = output.Split("form ");
-                Assert.Contains("text 8,287 改札", screens[1]);
+                Assert.Contains("text 8,287 売店", screens[1]);
                 Assert.Contains("text 199,311 撤去", screens[1]);
                 Assert.Contains("施設の情報", screens[2]);
-                Assert.Contains("改札", screens[3]);
-                Assert.DoesNotContain("改札", screens[4]);
-                Assert.StartsWith("GameForm", screens[5]);
+                Assert.Contains("売店", screens[2]);
+                Assert.StartsWith("GameForm", screens[3]);
+                Assert.DoesNotContain("売店", screens[3]);
+                Assert.Contains("text 8,287 改札", screens[4]);
+                Assert.Contains("text 199,311 移動", screens[4]);
                 Assert.DoesNotContain("改札", screens[5]);
             }
         }
@@ -209,18 +213,18 @@ namespace Game.Tests {
         public void AstarFindsTheShortestWalkableRouteAndNoneThroughAWall() {
             Map map = apdat_.map_;
             int floor = map.GetGroundFloorIndex() - 1;
-            // B1: floor and platform along row 3, track (a wall) along row 4
-            java.util.Vector<Node> route = map.astar_.SearchRoute(floor, 0, 3, 15, 3);
+            // B1: platform along row 3 from x 1 to 14 (empty edge chips beyond), track (a wall) along row 4
+            java.util.Vector<Node> route = map.astar_.SearchRoute(floor, 1, 3, 14, 3);
             int length = 0;
             for (int i = 1; i < route.Size(); i++) {
                 Node a = route.ElementAt(i - 1), b = route.ElementAt(i);
                 length += Math.Abs(a.xi_ - b.xi_) + Math.Abs(a.yi_ - b.yi_);
             }
-            Assert.Equal(15, length);
+            Assert.Equal(13, length);
             foreach (Node n in route.ToArray()) {
                 Assert.False(map.GetMapChipAt(floor, n.xi_, n.yi_).GetModel(false).Check(1 << 28));
             }
-            java.util.Vector<Node> wall = map.astar_.SearchRoute(floor, 0, 3, 5, 4);
+            java.util.Vector<Node> wall = map.astar_.SearchRoute(floor, 1, 3, 5, 4);
             Assert.True(wall == null || wall.Size() == 0);
         }
 
