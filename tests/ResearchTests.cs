@@ -98,12 +98,14 @@ namespace Game.Tests {
             }
         }
 
+        // The start's 10 points pay the subway car research (10), so the refusal is shown on 本屋 (50).
         [Fact]
-        public void TrainDevelopmentWithTooFewLampsIsRefused() {
+        public void DevelopmentWithTooFewLampsIsRefused() {
             using (GameRun run = new GameRun()) {
-                string output = run.Run(START + OpenMenus(true, 0) + RESEARCH_MENU + DEVELOP, debug: true);
+                string output = run.Run(START + OpenMenus(true, 0) + RESEARCH_MENU + "tap 150 100;frames 3;" + DEVELOP, debug: true);
+                Assert.Contains("text 93,93 本屋の研究", output);
                 Assert.Contains("ポイントが足りません", output);
-                Assert.DoesNotContain("車両の開発を開始しました", output);
+                Assert.DoesNotContain("設備の投資を開始しました", output);
             }
         }
 
