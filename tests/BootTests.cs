@@ -16,8 +16,8 @@ namespace Game.Tests {
         // Debug screen (key 0 with GAME_DEBUG=1), cursor on its money row.
         internal const string DEBUG_MONEY = ";key 0;frames 2" + ";key down;key down;key down;key down;key down;key down;key down"
             + ";key down;key down;key down;key down;key down;key down;key down;screen";
-        // Main menu opened at 情報, scrolled to タイトルへ, which is chosen.
-        internal const string BACK_TO_TITLE = ";tap 10 220;frames 10;key down;key down;key down;key down;frames 5;tap 50 175;key select;frames 60";
+        // Main menu opened at 情報, dragged to タイトルへ, which is chosen.
+        internal const string BACK_TO_TITLE = ";" + MenuTests.BACK_TO_TITLE;
 
         internal static void Corrupt(GameRun run, params string[] files) {
             foreach (string f in files) {
@@ -137,7 +137,7 @@ namespace Game.Tests {
         [Fact]
         public void SaveThenBackToTitleThenTapContinuesWithTheSameMoney() {
             using (GameRun run = new GameRun()) {
-                string o = run.Run(NEW_GAME + DEBUG_MONEY + ";key right;frames 2;key soft2;frames 2;key soft1;screen;frames 3;screen;key select;frames 3"
+                string o = run.Run(NEW_GAME + DEBUG_MONEY + ";key right;frames 2;key soft2;frames 2;key soft1;frames 1;screen;frames 3;screen;key select;frames 3"
                     + BACK_TO_TITLE + ";screen;tap 120 258;frames 100;screen" + DEBUG_MONEY, debug: true);
                 string[] parts = o.Split("form ");
                 Assert.Contains("text 115,62 ゲームセーブ中", parts[2]);

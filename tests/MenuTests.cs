@@ -7,6 +7,9 @@ namespace Game.Tests {
         const string INFO_TAB = "key soft2;frames 5;tap 16 208;frames 3;";
         // The info tab's list dragged to its end: items 4 to 8 (セーブ .. ゲーム終了) at y 57, 93, .. 201.
         const string INFO_END = INFO_TAB + "drag 57 230 57 40;frames 2;";
+        // タイトルへ (item 7 once dragged to the end) chosen: back at the title, its スタート shown.
+        const string TO_TITLE = "tap 57 175;frames 2;key select;frames 60;";
+        internal const string BACK_TO_TITLE = INFO_END + TO_TITLE;
         const string DEBUG_ROW = "key 0;frames 2;";
 
         [Fact]
@@ -43,7 +46,7 @@ namespace Game.Tests {
         [Fact]
         public void MainMenuListScrollsByDragToBackToTitle() {
             using (GameRun run = new GameRun()) {
-                string output = run.Run(TO_GAME + INFO_END + "screen;tap 57 175;frames 2;key select;frames 30;screen");
+                string output = run.Run(TO_GAME + INFO_END + "screen;" + TO_TITLE + "screen");
                 Assert.Contains("touch 41,201,32,32 786440", output);
                 Assert.Contains("form TitleForm", output.Substring(output.LastIndexOf("form ")));
             }
@@ -83,9 +86,9 @@ namespace Game.Tests {
         public void NewsDeleteAfterYesRemovesItsMail() {
             using (GameRun run = new GameRun()) {
                 string downs = string.Concat(System.Linq.Enumerable.Repeat("key down;", 76));
-                // Debug row 76 receives every mail; the mail icon opens the mailbox; row 2 is a news.
-                string output = run.Run(TO_GAME + DEBUG_ROW + downs + "key select;frames 5;tap 216 76;frames 45;key select;frames 3;"
-                        + "tap 100 109;frames 2;key select;frames 5;screen;tap 60 250;frames 3;tap 170 120;frames 2;key select;frames 5;screen", debug: true);
+                // Debug row 76 receives every mail; the mail icon opens the mailbox; row 2 is a news; tapping はい confirms.
+                string output = run.Run(TO_GAME + DEBUG_ROW + downs + "key select;frames 5;tap 216 76;frames 45;"
+                        + "tap 100 109;frames 2;key select;frames 5;screen;tap 60 250;frames 3;tap 170 120;frames 3;screen", debug: true);
                 Assert.Contains("text 8,103 WWWWWWWWWWに新しい駅ができました！", output);
                 string last = output.Substring(output.LastIndexOf("form "));
                 Assert.Contains("text 10,12 メール 4通", last);
