@@ -119,6 +119,18 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void LongPressAsksToStartOverAndYesOpensMapSelect() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(TITLE + ";press 120 100 32;frames 3;screen;tap 196 126;frames 3;screen"
+                    + ";press 120 100 32;frames 3;tap 70 126;frames 5;screen");
+                string[] parts = o.Split("form ");
+                Assert.Contains("text 115,54 ゲームを始めからプレイしますか？", parts[1]);
+                Assert.StartsWith("TitleForm 1", parts[2]);
+                Assert.Contains("地域のマップ 1/3", parts[3]);
+            }
+        }
+
+        [Fact]
         public void NewGameFromMapSelectStartsThatMapsGame() {
             using (GameRun run = new GameRun()) {
                 string o = run.Run(TITLE + ";tap 120 258;frames 30;key right;frames 10;key select;frames 50;screen;key select;frames 5;key left;frames 10"
