@@ -7,10 +7,11 @@ namespace Game.Tests {
         // Debug menu (GAME_DEBUG=1, key 0) row 76 全メール受信: every mail arrives.
         const string ALL_MAILS = "key 0;frames 3;key up;key up;key up;key up;key up;key up;key select;frames 5;";
         // The game screen's mail icon, then past the mail box's first-time help.
-        // Debug rows 21 全メニュー解放 and 28 ミッション条件値 1 (every mission's target is 1), then the main menu's
-        // アイテム tab, whose lower panel holds the daily mission, and its 挑戦する button.
+        // Debug rows 21 全メニュー解放 (the mission menu 24 opens no other way) and 28 ミッション条件値 1 (every
+        // mission's target is 1), then the main menu's アイテム tab, whose lower panel holds the daily mission; a long
+        // press on its 挑戦する button (key bit 25) starts it.
         const string MISSION = "key 0;frames 3;" + DOWN21 + "key select;key down;key down;key down;key down;key down;key down;key down;key right;key soft2;frames 5;"
-            + "tap 12 175;frames 10;screen;tap 120 296;frames 45;key select;frames 5;key soft2;frames 10;";
+            + "tap 12 175;frames 10;screen;press 120 296 35;frames 5;key soft2;frames 10;";
         const string DOWN21 = "key down;key down;key down;key down;key down;key down;key down;key down;key down;key down;key down;"
             + "key down;key down;key down;key down;key down;key down;key down;key down;key down;key down;";
         const string MAIL_BOX = "tap 216 76;frames 45;key select;frames 5;";
@@ -104,7 +105,7 @@ namespace Game.Tests {
         public void DailyMissionCompletesWithItsReward() {
             using (GameRun run = new GameRun()) {
                 // The target (customers, facilities or sales by the real date) is reached as the station runs.
-                string o = run.Run(START + MISSION + string.Concat(System.Linq.Enumerable.Repeat("frames 150;screen;", 14)), debug: true);
+                string o = run.Run(START + MISSION + string.Concat(System.Linq.Enumerable.Repeat("frames 150;screen;", 11)), debug: true);
                 Assert.Contains("text 10,312 ミッション達成！ <pic=", o);
             }
         }
@@ -128,12 +129,13 @@ namespace Game.Tests {
         [Fact]
         public void FoundChipAndCarComeThroughGetEvents() {
             using (GameRun run = new GameRun()) {
-                // Debug rows 67 施設発見 (chip 1) and 68 電車発見 (car 0) run the found scripts {29, id} and {28, id}.
+                // Debug rows 67 施設発見 (1) and 68 電車発見 (2) run the found scripts {29, research} and {28, research}:
+                // research 1 gives chip 看板, research 2 car 地下鉄3000形.
                 string o = run.Run(START + "key 0;frames 3;" + string.Concat(System.Linq.Enumerable.Repeat("key up;", 15))
-                    + "key right;key select;frames 45;screen;key select;frames 5;key down;key select;frames 45;screen;key select;frames 5;screen", debug: true);
+                    + "key right;key select;frames 45;screen;key select;frames 5;key down;key right;key right;key select;frames 45;screen;key select;frames 5;screen", debug: true);
                 Assert.Contains("text 10,12 ゲット", Screen(o, 1));
-                Assert.Contains("text 118,189 「地上」を建てられるようになりました！", Screen(o, 1));
-                Assert.Contains("text 118,189 車両「ひかり1000形」を手に入れました！", Screen(o, 2));
+                Assert.Contains("text 118,189 「看板」を建てられるようになりました！", Screen(o, 1));
+                Assert.Contains("text 118,189 車両「地下鉄3000形」を手に入れました！", Screen(o, 2));
                 Assert.StartsWith("DebugForm", Screen(o, 3));
                 Assert.DoesNotContain("Exception", o);
             }
