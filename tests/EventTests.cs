@@ -129,13 +129,12 @@ namespace Game.Tests {
         [Fact]
         public void FoundChipAndCarComeThroughGetEvents() {
             using (GameRun run = new GameRun()) {
-                // Debug rows 67 施設発見 (1) and 68 電車発見 (2) run the found scripts {29, research} and {28, research}:
-                // research 1 gives chip 看板, research 2 car 地下鉄3000形.
+                // Debug rows 67 施設発見 (chip 1) and 68 電車発見 (car 0) run the found scripts {29, id} and {28, id}.
                 string o = run.Run(START + "key 0;frames 3;" + string.Concat(System.Linq.Enumerable.Repeat("key up;", 15))
-                    + "key right;key select;frames 45;screen;key select;frames 5;key down;key right;key right;key select;frames 45;screen;key select;frames 5;screen", debug: true);
+                    + "key right;key select;frames 45;screen;key select;frames 5;key down;key select;frames 45;screen;key select;frames 5;screen", debug: true);
                 Assert.Contains("text 10,12 ゲット", Screen(o, 1));
-                Assert.Contains("text 118,189 「看板」を建てられるようになりました！", Screen(o, 1));
-                Assert.Contains("text 118,189 車両「地下鉄3000形」を手に入れました！", Screen(o, 2));
+                Assert.Contains("text 118,189 「地上」を建てられるようになりました！", Screen(o, 1));
+                Assert.Contains("text 118,189 車両「ひかり1000形」を手に入れました！", Screen(o, 2));
                 Assert.StartsWith("DebugForm", Screen(o, 3));
                 Assert.DoesNotContain("Exception", o);
             }

@@ -116,7 +116,7 @@ namespace Game.Tests {
             using (GameRun run = new GameRun()) {
                 string output = run.Run(START + OpenMenus(true, 60) + RESEARCH_MENU + "tap 150 100;frames 3;" + DEVELOP
                     + "key select;frames 30;key select;frames 50;key soft2;frames 20;key soft2;frames 20;" + Repeat("hold 4 100;frames 2;key select;frames 40;", 6)
-                    + "tap 210 70;frames 40;screen;key select;frames 40;key select;frames 40;screen", debug: true);
+                    + "tap 210 70;frames 40;key select;frames 40;screen;key select;frames 40;key select;frames 40;screen", debug: true);
                 Assert.Contains("設備の投資を開始しました", output);
                 Assert.Contains("text 96,65 研究報告", output);
                 Assert.Contains("「本屋」を建てられるようになりました！", output);

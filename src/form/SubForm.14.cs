@@ -181,9 +181,9 @@ namespace form
   			// Research type picks the script: 29 for type 1, 28 for type 0; type 2 applies town
   			// development rewards directly.
   			if (researchData.type_ == 1) {
-  				apdat_.ExecuteScript(new int[]{29, researchData.id_, newsId}, string.Empty, -1);
+  				apdat_.ExecuteScript(new int[]{29, researchData.dataId_, newsId}, string.Empty, -1);
   			} else if (researchData.type_ == 0) {
-  				apdat_.ExecuteScript(new int[]{28, researchData.id_, newsId}, string.Empty, -1);
+  				apdat_.ExecuteScript(new int[]{28, researchData.dataId_, newsId}, string.Empty, -1);
   			} else if (researchData.type_ == 2) {
   				// bonusValues_ positions: 0 is the bonus per character, 6 population, 3 route
   				// points, 2 a research to unlock or -1.

@@ -18,8 +18,8 @@ namespace main
             News = 15,          // {15, ニュースID}
             Route = 18,         // {18, 路線ID}
             Research = 27,      // {27, 研究ID}
-            Car = 28,           // {28, 研究ID, ニュースID} 研究の車両
-            Chip = 29,          // {29, 研究ID, ニュースID} 研究の施設
+            Car = 28,           // {28, 車両ID, ニュースID}
+            Chip = 29,          // {29, 施設ID, ニュースID}
             TownLevel = 30,     // 条件 {30, レベル}
             ItemTypeNum = 31,   // 条件 {31, 種類数}
             ItemNum = 32,       // 条件 {32, アイテムID, 個数}
