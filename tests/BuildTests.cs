@@ -8,10 +8,10 @@ namespace Game.Tests {
     public class BuildTests {
         // A new game on the first map, at the station (cursor on a free floor cell, 3000 money).
         const string START = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100";
-        // Main menu, its build item, and the catalogue's notice closed.
-        const string CATALOGUE = START + ";tap 220 340;frames 10;key select;frames 45;key select;frames 3";
+        // Main menu and its build item (the catalogue).
+        const string CATALOGUE = START + ";tap 220 340;frames 10;key select;frames 45";
         // The shop tab's first facility (売店, 20 money) in build mode.
-        const string SHOP = CATALOGUE + ";tap 140 38;frames 3;key select;frames 45;key select;frames 5";
+        const string SHOP = CATALOGUE + ";tap 140 38;frames 3;key select;frames 45";
         // The pad's debug key, then the debug menu's money row.
         const string DEBUG_MONEY = ";tap 20 318;frames 3;key down;key down;key down;key down;key down;key down;key down"
             + ";key down;key down;key down;key down;key down;key down;key down";
@@ -20,7 +20,7 @@ namespace Game.Tests {
         const string MENUS = START + ";tap 20 318;frames 3" + DOWN7 + DOWN7 + DOWN7 + ";key select;frames 2";
         const string DOWN7 = ";key down;key down;key down;key down;key down;key down;key down";
         // The main menu's 増築 item; the first addable area's expand screen.
-        const string ADD = ";tap 220 340;frames 10;tap 57 145;frames 2;key select;frames 60;key select;frames 5;key select;frames 5";
+        const string ADD = ";tap 220 340;frames 10;tap 57 145;frames 2;key select;frames 60;key select;frames 5";
 
         // Money (lngs[0]) of save slot 0.
         static long SavedMoney(GameRun run) {
@@ -32,13 +32,13 @@ namespace Game.Tests {
         [Fact]
         public void BuildPaysItsPriceRefusesAnOccupiedCellAndCancelsToTheCatalogue() {
             using (GameRun run = new GameRun()) {
-                string o = run.Run(SHOP + ";screen;key select;frames 3;key select;frames 3;screen"
-                    + ";key soft2;frames 50;key select;frames 3;screen;key soft2;frames 3");
+                string o = run.Run(SHOP + ";screen;key select;frames 3;key select;frames 3;screen;key soft2;frames 3;screen");
                 string[] s = o.Split("\nform ");
                 Assert.Contains("text 10,288 建てる場所を選んでください", s[s.Length - 3]);
                 Assert.Contains("ここには建てられません", s[s.Length - 2]);
                 Assert.Contains("text 10,12 建築", s[s.Length - 1]);
-                Assert.Equal(2980, SavedMoney(run));
+                // The top bar's money, shifted up on the catalogue.
+                Assert.Contains("text 143,2 2,980万", s[s.Length - 1]);
             }
         }
 
@@ -51,6 +51,7 @@ namespace Game.Tests {
                 Assert.Contains("text 130,174 ← -7,000 →", o);
                 Assert.Contains("text 115,54 お金が足りません", o);
                 Assert.Contains("コイン2枚で建てますか？", o);
+                Assert.Contains("text 223,37 8", o);
                 // Paid with coins: the cell is taken.
                 Assert.Contains("ここには建てられません", o.Substring(o.LastIndexOf("form GameForm")));
             }
@@ -59,32 +60,35 @@ namespace Game.Tests {
         [Fact]
         public void TrackIsLaidFromTheMarkedStartForItsCost() {
             using (GameRun run = new GameRun()) {
-                string o = run.Run(CATALOGUE + ";tap 170 75;frames 2;key select;frames 45;key select;frames 3"
-                    + ";hold left 8;hold up 11;key select;frames 3;screen;hold left 8;hold up 4;key select;frames 3;key soft1;frames 3");
+                // The floor item; a tap sets the start (the view centres on it), a tap four cells up-left the end.
+                string o = run.Run(CATALOGUE + ";tap 170 75;frames 2;key select;frames 45"
+                    + ";tap 60 120;frames 3;key select;frames 3;screen;tap 56 128;frames 3;key select;frames 3;key soft1;frames 3");
                 Assert.Contains("どこまで敷きますか?", o);
-                Assert.Equal(2997, SavedMoney(run));
+                Assert.Equal(2996, SavedMoney(run));
             }
         }
 
         [Fact]
         public void DemolitionRemovesAShopButNotTheTicketGate() {
             using (GameRun run = new GameRun()) {
-                string o = run.Run(CATALOGUE + ";key select;frames 3;hold right 8;hold up 4;key select;frames 2"
-                    + ";hold right 14;hold down 4;key select;frames 2;key soft2;frames 2;key select;frames 2;screen"
-                    + ";hold left 14;hold up 4;key select;frames 2;screen");
-                Assert.DoesNotContain("text 8,287 売店", o);
-                Assert.Contains("text 8,287 改札", o);
+                // A tap puts the cursor on the cell and centres the view on it: the shop (5,5), the gate (6,4).
+                string o = run.Run(CATALOGUE + ";key select;frames 3;tap 110 80;frames 3;key select;frames 3"
+                    + ";tap 180 170;frames 3;key select;frames 3;key soft2;frames 3;tap 50 170;frames 3;screen;tap 120 170;frames 3;screen");
+                string[] s = o.Split("\nform ");
+                Assert.DoesNotContain("text 8,287", s[s.Length - 2]);
+                Assert.Contains("text 8,287 改札", s[s.Length - 1]);
             }
         }
 
         [Fact]
         public void MoveTakesABuildingToAFreeCell() {
             using (GameRun run = new GameRun()) {
-                string o = run.Run(START + ";hold right 22;key select;frames 3;screen;tap 180 310;frames 3"
+                // The shop's info (a tap on it), its move button, a cell left-down, back to the old cell, then the new one.
+                string o = run.Run(START + ";tap 110 80;frames 3;screen;tap 115 290;frames 3"
                     + ";hold left 4;hold down 2;key select;frames 3;hold right 4;hold up 2;key select;frames 3;screen"
                     + ";hold left 4;hold down 2;key select;frames 3;screen");
                 string[] s = o.Split("form GameForm");
-                Assert.Contains("text 199,311 移動", s[1]);
+                Assert.Contains("text 127,291 移動", s[1]);
                 Assert.DoesNotContain("売店", s[2]);
                 Assert.Contains("text 8,287 売店", s[3]);
             }
@@ -93,10 +97,12 @@ namespace Game.Tests {
         [Fact]
         public void ExpandingAHiddenAreaPaysItsCost() {
             using (GameRun run = new GameRun()) {
+                // Taps to the 1F's hidden strip (the view follows each), the last one on the same cell chooses it.
                 string o = run.Run(MENUS + ";key soft2;frames 3;tap 220 340;frames 10;tap 57 109;frames 2;key select;frames 45;key select;frames 3"
-                    + ";hold right 22;hold down 15;key select;frames 5;screen;key select;frames 5" + DEBUG_MONEY + ";screen", debug: true);
-                Assert.Contains("text 115,54 フロアを拡張します", o);
-                Assert.Contains("text 130,174 ← 2,950 →", o);
+                    + ";tap 230 180;frames 12;tap 230 180;frames 12;tap 230 180;frames 12;tap 120 180;frames 5;screen;key select;frames 5;screen", debug: true);
+                string[] s = o.Split("\nform ");
+                Assert.Contains("text 115,54 フロアを拡張します", s[s.Length - 2]);
+                Assert.Contains("text 143,22 2,950万", s[s.Length - 1]);
             }
         }
 
@@ -105,11 +111,13 @@ namespace Game.Tests {
             using (GameRun run = new GameRun()) {
                 string o = run.Run(MENUS + ";key up;key up;key up;key up;key up;key up;key right;key soft2;frames 3" + ADD
                     + ";key right;frames 2;key select;frames 5;screen;key select;frames 50;key select;frames 5"
-                    + ";key select;frames 5;screen;key select;frames 5;key select;frames 5;screen", debug: true);
+                    + ";screen;key select;frames 5;key select;frames 5;screen", debug: true);
                 string[] s = o.Split("\nform ");
                 Assert.Contains("text 115,54 フロアを追加します", s[s.Length - 3]);
                 Assert.Contains("text 115,54 工事をすぐに終わらせますか？", s[s.Length - 2]);
                 Assert.DoesNotContain("工事をすぐに", s[s.Length - 1]);
+                // 10 coins less the 5 of the speed-up.
+                Assert.Contains("text 223,37 5", s[s.Length - 1]);
             }
         }
 
@@ -126,8 +134,8 @@ namespace Game.Tests {
         public void ItemIsUsedOnTheChosenFacilityOnly() {
             using (GameRun run = new GameRun()) {
                 string o = run.Run(MENUS + ";key soft2;frames 3;tap 220 340;frames 10;key down;frames 2;key down;frames 2;key select;frames 50"
-                    + ";key select;frames 5;tap 94 99;frames 2;key select;frames 2;tap 118 300;frames 5;screen;key select;frames 3;screen"
-                    + ";hold right 22;key select;frames 3;screen", debug: true);
+                    + ";tap 94 139;frames 2;tap 118 300;frames 5;screen;key select;frames 3;screen"
+                    + ";tap 110 80;frames 3;key select;frames 3;screen", debug: true);
                 string[] s = o.Split("\nform ");
                 Assert.Contains("text 10,312 在庫∞にする施設をタッチしてください", s[s.Length - 3]);
                 Assert.Contains("text 10,312 この施設には使えません", s[s.Length - 2]);

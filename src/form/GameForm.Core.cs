@@ -811,8 +811,10 @@ namespace form
 			}
 			if (!selectedMapChip_.Check(1 << 24) && state_ == STATE_MAIN) {
 				SubForm.DrawButton(g, "撤去", x + w - 98, y + 22, 94, 5, 0x10000 | 28, TouchOption.Create().Margin(2, 2, 2, 2));
-			} else if (state_ == STATE_MAIN) {
-				SubForm.DrawButton(g, "移動", x + w - 98, y + 22, 94, 5, 0x10000 | KEYID_BUILDING_MOVE_BUTTON, TouchOption.Create().Margin(2, 2, 2, 2));
+			}
+			// 移動 sits left of 詳細, clear of the name; 撤去 keeps the lower row
+			if (state_ == STATE_MAIN) {
+				SubForm.DrawButton(g, "移動", x + w - 146, y + 2, 46, 5, 0x10000 | KEYID_BUILDING_MOVE_BUTTON, TouchOption.Create().Margin(2, 2, 2, 2));
 			}
 		}
 
