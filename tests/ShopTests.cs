@@ -5,14 +5,17 @@ using Xunit;
 namespace Game.Tests {
     public class ShopTests {
         const string GAME = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100";
-        // main menu item tab → shop select (its notice closed)
-        const string SHOPS = GAME + ";tap 12 175;frames 20;tap 57 109;frames 5;key select;frames 45;key select;frames 5";
-        const string COIN_SHOP = SHOPS + ";tap 160 130;frames 3;key select;frames 45;key select;frames 5";
-        const string ITEM_BOX = GAME + ";tap 12 175;frames 20;key select;frames 45;key select;frames 5";
+        // main menu item tab → shop select
+        const string SHOPS = GAME + ";tap 12 175;frames 20;tap 57 109;frames 5;key select;frames 5";
+        const string COIN_SHOP = SHOPS + ";tap 160 130;frames 3;key select;frames 5";
+        const string ITEM_BOX = GAME + ";tap 12 175;frames 20;key select;frames 5";
         // the item box's use button, and the first map's ticket gate and shop (one cell left of the gate) on the first view
         const string USE = "tap 118 300";
         const string GATE = "tap 180 80";
         const string SHOP = "tap 110 80";
+        // the shop once a tap on the gate has centred the view on it (a tap places the map cursor the same under load,
+        // where held keys move it twice as far as the game doubles its updates)
+        const string SHOP_BY_GATE = "tap 60 180";
 
         static string[] Screens(string output) {
             return ("\n" + output).Split("\nform ").Skip(1).ToArray();
@@ -25,8 +28,8 @@ namespace Game.Tests {
         [Fact]
         public void ItemShopSellsTodaysItemsForPointsAndRefusesWhenPointsAndCoinsRunShort() {
             using (GameRun run = new GameRun()) {
-                string[] s = Screens(run.Run(SHOPS + ";key select;frames 45;key select;frames 5;key select;frames 5;key up;key select;frames 5;screen"
-                        + ";frames 40;key select;frames 5;key select;frames 10;key select;frames 5;screen;key select;frames 3;key select;frames 5;screen"));
+                string[] s = Screens(run.Run(SHOPS + ";key select;frames 5;key select;frames 5;key up;key select;frames 5;screen"
+                        + ";frames 40;key select;frames 5;key select;frames 10;screen;key select;frames 3;key select;frames 5;screen"));
                 Assert.Equal(DateTime.Now.DayOfWeek == DayOfWeek.Saturday, s[0].Contains("土曜のコイン袋"));
                 Assert.Contains("おこづかい を購入した", s[0]);
                 Assert.Contains("現在 4個", s[0]);
@@ -56,7 +59,7 @@ namespace Game.Tests {
         public void LevelUpTicketLevelsOnlyAFacilityChosenOnTheMap() {
             using (GameRun run = new GameRun()) {
                 string[] s = Screens(run.Run(ITEM_BOX + ";tap 117 99;frames 2;" + USE + ";frames 5;screen"
-                        + ";" + GATE + ";frames 3;key select;frames 3;screen;hold left 8;key select;frames 5;screen"));
+                        + ";" + GATE + ";frames 3;key select;frames 3;screen;" + SHOP_BY_GATE + ";frames 3;key select;frames 5;screen"));
                 Assert.Contains("レベルアップする施設をタッチしてください", s[0]);
                 Assert.Contains("この施設には使えません", s[1]);
                 Assert.Contains("text 8,287 売店", s[2]);
@@ -78,7 +81,7 @@ namespace Game.Tests {
         public void CoinShopSellsCoinsForMoneyUntilTheMoneyRunsShort() {
             using (GameRun run = new GameRun()) {
                 string[] s = Screens(run.Run(COIN_SHOP + ";tap 20 170;frames 2;key select;frames 5;screen"
-                        + ";frames 40;key select;frames 5;key select;frames 10;key select;frames 5;screen"));
+                        + ";frames 40;key select;frames 5;key select;frames 10;screen"));
                 Assert.Contains("コイン50枚 を購入した", s[0]);
                 Assert.Contains("現在 50枚", s[0]);
                 Assert.Contains("お金が足りません", s[1]);
@@ -91,7 +94,7 @@ namespace Game.Tests {
             using (GameRun run = new GameRun()) {
                 string output = run.Run(COIN_SHOP + ";tap 170 240;frames 2;key select;frames 5;screen;frames 45;key select;frames 5"
                         + ";tap 170 240;frames 2;key select;frames 5;screen"
-                        + ";tap 40 240;frames 2;key select;frames 45;key select;frames 5;screen;frames 45;key select;frames 5"
+                        + ";tap 40 240;frames 2;key select;frames 45;screen;frames 45;key select;frames 5"
                         + ";tap 40 240;frames 2;key select;frames 45;screen");
                 string[] s = Screens(output);
                 Assert.Contains("コインを5枚手に入れました！", s[0]);
@@ -106,7 +109,7 @@ namespace Game.Tests {
         [Fact]
         public void AdDialogShopCodeAndCaptureRunOffline() {
             using (GameRun run = new GameRun()) {
-                string[] s = Screens(run.Run(COIN_SHOP + ";tap 170 175;frames 2;key select;frames 5;screen;key right;key select;frames 45;key select;frames 5"
+                string[] s = Screens(run.Run(COIN_SHOP + ";tap 170 175;frames 2;key select;frames 5;screen;key right;key select;frames 45"
                         + ";key soft1;CODE123;frames 30;screen;key select;frames 5;tap 40 110;frames 2;key select;frames 5;screen"));
                 Assert.Contains("広告を表示しますか？", s[0]);
                 Assert.Contains("ｼｮｯﾌﾟｺｰﾄﾞを確認できませんでした", s[1]);
