@@ -4,7 +4,9 @@ using Xunit;
 
 namespace Game.Tests {
     public class ShopTests {
-        const string GAME = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100";
+        // few game frames, so the first map's rented shop has no tenant application yet (the first comes after 120
+        // ticks, and under load the game runs up to two ticks a frame) and selecting it shows its info
+        const string GAME = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 40";
         // main menu item tab → shop select
         const string SHOPS = GAME + ";tap 12 175;frames 20;tap 57 109;frames 5;key select;frames 5";
         const string COIN_SHOP = SHOPS + ";tap 160 130;frames 3;key select;frames 5";
@@ -48,7 +50,7 @@ namespace Game.Tests {
                         + ";tap 150 99;frames 2;" + USE + ";frames 5;screen;key up;key select;frames 5;screen"));
                 Assert.Contains("万円を手に入れました！", s[0]);
                 Assert.Contains("アイテムがありません。", s[1]);
-                Assert.Contains("を建てられるようになりました！", s[2]);
+                Assert.Contains("」を建てられる", s[2]); // a long facility name wraps the message's end
                 Assert.Contains("コインを", s[3]);
                 Assert.Contains("所持 2個", s[4]);
                 Assert.Equal(2, Count(s[5], "車両「"));
