@@ -7,23 +7,21 @@ namespace Game.Tests {
     public class TrainTests {
         // New game on the first map; the first look at the build menu opens the train menus.
         const string GAME = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100;"
-            + "tap 12 72;frames 20;key select;frames 50;key select;frames 10;key soft2;frames 10;";
+            + "tap 12 72;frames 20;key select;frames 50;key soft2;frames 10;";
         // The 運営 tab of the main menu.
         const string RUN_TAB = GAME + "tap 12 120;frames 20;";
         // 編成: the train-set list, its notice closed.
         const string TRAIN_SETS = RUN_TAB + "tap 57 109;frames 5;key select;frames 45;key select;frames 10;";
-        // 編成を変える on set 1, the editor's notice closed.
-        const string EDIT_SET1 = TRAIN_SETS + "tap 100 100;frames 10;key select;frames 20;tap 58 174;frames 45;key select;frames 10;";
+        // 編成を変える on set 1 (the editor opens with no notice now).
+        const string EDIT_SET1 = TRAIN_SETS + "tap 100 100;frames 10;key select;frames 20;tap 58 174;frames 20;";
         // From the list, 編成を変える on set 1 again.
-        const string EDIT_AGAIN = "tap 100 100;frames 10;key select;frames 20;tap 58 174;frames 45;key select;frames 10;";
+        const string EDIT_AGAIN = "tap 100 100;frames 10;key select;frames 20;tap 58 174;frames 20;";
         // Pick 特急ひかり号 (none in stock) into the empty slot: confirm, buy.
         const string BUY_EXPRESS = "key select;frames 30;key select;frames 30;";
         // 研究開発: recruit the first researcher, open 車両開発 and its confirm for the subway car.
-        const string DEVELOP = RUN_TAB + "tap 57 73;frames 5;key select;frames 45;key select;frames 10;"
-            + "tap 115 130;frames 5;key select;frames 45;key select;frames 10;key select;frames 30;"
-            + "frames 40;key select;frames 5;frames 40;key select;frames 5;frames 40;key select;frames 5;"
-            + "frames 45;key select;frames 5;tap 68 120;frames 5;key select;frames 45;key select;frames 10;"
-            + "key select;frames 20;";
+        const string DEVELOP = RUN_TAB + "tap 57 73;frames 5;key select;frames 45;tap 115 130;frames 5;key select;frames 45;"
+            + "key select;frames 10;key select;frames 30;key select;frames 30;key select;frames 45;key select;frames 10;"
+            + "tap 68 120;frames 5;key select;frames 20;key select;frames 20;key select;frames 20;";
 
         [Fact]
         public void EditorBuysCarsUpToTheMaximumAndAppliesTheSet() {
@@ -58,7 +56,7 @@ namespace Game.Tests {
         [Fact]
         public void LeavingIsRefusedWhileARoutedPlatformHasNoTrain() {
             using (GameRun run = new GameRun()) {
-                string output = run.Run(EDIT_SET1 + "tap 38 110;frames 3;tap 70 300;frames 5;tap 170 300;frames 45;key select;frames 5;"
+                string output = run.Run(EDIT_SET1 + "tap 38 110;frames 3;tap 70 300;frames 5;tap 170 300;frames 45;"
                     + "key soft2;frames 20;screen");
                 Assert.Contains("車両の編成 0/30 車両", output);
                 Assert.Contains("電車がないホームがあります。", output);
@@ -68,9 +66,9 @@ namespace Game.Tests {
         [Fact]
         public void PlacingANewSetSwapsOutTheOneOnThePlatform() {
             using (GameRun run = new GameRun()) {
-                string output = run.Run(TRAIN_SETS + "tap 100 160;frames 5;key select;frames 45;key select;frames 5;"
-                    + "tap 80 250;frames 5;key select;frames 30;key select;frames 30;tap 170 300;frames 45;key select;frames 10;"
-                    + "frames 45;key select;frames 5;tap 100 160;frames 5;key select;frames 20;tap 178 174;frames 20;"
+                string output = run.Run(TRAIN_SETS + "tap 100 160;frames 5;key select;frames 45;"
+                    + "tap 80 250;frames 5;key select;frames 30;key select;frames 30;tap 170 300;frames 45;"
+                    + "tap 100 160;frames 5;key select;frames 20;tap 178 174;frames 20;"
                     + "tap 100 120;frames 5;key select;frames 20;screen");
                 Assert.Contains("編成2を1番線に配置しました。", output);
                 Assert.Contains("text 80,83 未配置", output);
@@ -100,10 +98,10 @@ namespace Game.Tests {
         [Fact]
         public void TraderIsChosenOnlyFromTheApplicants() {
             using (GameRun run = new GameRun()) {
-                // The layout's shop, at the right edge once the map is dragged, seeks a tenant.
-                string[] screens = run.Run(GAME + "drag 200 150 140 150;frames 650;tap 236 188;frames 20;screen;"
-                    + "frames 45;key select;frames 5;tap 100 175;frames 5;key select;frames 20;screen;"
-                    + "tap 100 135;frames 5;key select;frames 20;tap 236 188;frames 20;screen").Split("form ");
+                // The layout's shop, one cell left of the ticket gate, seeks a tenant.
+                string[] screens = run.Run(GAME + "frames 650;tap 110 80;frames 20;screen;"
+                    + "tap 100 175;frames 5;key select;frames 20;screen;"
+                    + "tap 100 135;frames 5;key select;frames 20;tap 110 80;frames 20;screen").Split("form ");
                 Assert.Equal(4, screens.Length);
                 Assert.Contains("申請 1件", screens[1]);
                 Assert.Contains("まちかど商店", screens[1]);
@@ -119,8 +117,8 @@ namespace Game.Tests {
         public void PaidDevelopmentBringsTheNewCarByMail() {
             using (GameRun run = new GameRun()) {
                 string output = run.Run(DEVELOP + "tap 58 174;frames 45;screen;key select;frames 45;key select;frames 10;"
-                    + "key soft2;frames 10;key soft2;frames 700;tap 215 75;frames 20;frames 45;key select;frames 10;"
-                    + "key select;frames 30;tap 69 219;frames 5;key select;frames 30;screen");
+                    + "key soft2;frames 10;key soft2;frames 700;tap 215 75;frames 20;key select;frames 10;"
+                    + "tap 69 219;frames 5;key select;frames 30;screen");
                 Assert.Contains("車両の開発を開始しました", output);
                 Assert.Contains("車両「地下鉄3000形」を手に入れました！", output);
             }
