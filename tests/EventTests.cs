@@ -1,0 +1,170 @@
+using Xunit;
+
+namespace Game.Tests {
+    /// <summary>Mail, events, talks, news, tutorial, popups, season events and the daily mission, run as a player would.</summary>
+    public class EventTests {
+        const string START = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100;";
+        // Debug menu (GAME_DEBUG=1, key 0) row 76 全メール受信: every mail arrives.
+        const string ALL_MAILS = "key 0;frames 3;key up;key up;key up;key up;key up;key up;key select;frames 5;";
+        // The game screen's mail icon, then past the mail box's first-time help.
+        // Debug rows 21 全メニュー解放 (the mission menu 24 opens no other way) and 28 ミッション条件値 1 (every
+        // mission's target is 1), then the main menu's アイテム tab, whose lower panel holds the daily mission; a long
+        // press on its 挑戦する button (key bit 25) starts it.
+        const string MISSION = "key 0;frames 3;" + DOWN21 + "key select;key down;key down;key down;key down;key down;key down;key down;key right;key soft2;frames 5;"
+            + "tap 12 175;frames 10;screen;press 120 296 35;frames 5;key soft2;frames 10;";
+        const string DOWN21 = "key down;key down;key down;key down;key down;key down;key down;key down;key down;key down;key down;"
+            + "key down;key down;key down;key down;key down;key down;key down;key down;key down;key down;";
+        const string MAIL_BOX = "tap 216 76;frames 45;key select;frames 5;";
+
+        static string Screen(string output, int n) {
+            string[] parts = output.Split("form ");
+            return n < parts.Length ? parts[n] : string.Empty;
+        }
+
+        [Fact]
+        public void PopupsShowOnTheGameScreenAndGo() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(START + ALL_MAILS + "screen;frames 190;screen", debug: true);
+                Assert.Contains("text 28,216 お便りが届きました", Screen(o, 1));
+                Assert.Contains("ニュースが届きました", Screen(o, 1));
+                Assert.DoesNotContain("が届きました", Screen(o, 2));
+            }
+        }
+
+        [Fact]
+        public void PresentMailGivesItsItemOnce() {
+            using (GameRun run = new GameRun()) {
+                // The present (row 1) gives an item through the get event; the mail goes.
+                string o = run.Run(START + ALL_MAILS + MAIL_BOX + "screen;tap 100 87;frames 3;key select;frames 45;key select;frames 5;screen;frames 40;key select;frames 5;screen", debug: true);
+                Assert.Contains("text 10,12 メール 5通", Screen(o, 1));
+                Assert.Contains("text 96,87 プレゼント", Screen(o, 1));
+                Assert.Contains("アイテム「おこづかい」を手に入れました", Screen(o, 2));
+                Assert.Contains("text 10,12 メール 4通", Screen(o, 3));
+                Assert.DoesNotContain("プレゼント", Screen(o, 3));
+            }
+        }
+
+        [Fact]
+        public void NewsMailOpensTheNewsAndIsDeleted() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(START + ALL_MAILS + MAIL_BOX + "tap 100 109;frames 3;key select;frames 5;screen;tap 67 253;frames 5;key right;frames 2;key select;frames 5;screen;"
+                    + "key soft2;frames 5;tap 216 76;frames 10;screen", debug: true);
+                Assert.Contains("text 10,12 はこにわ通信 1 / 1", Screen(o, 1));
+                Assert.Contains("text 118,83 ひかり新聞", Screen(o, 1));
+                Assert.Contains("に新しい駅ができました！", Screen(o, 1));
+                Assert.Contains("text 10,12 メール 4通", Screen(o, 2));
+                Assert.DoesNotContain("はこにわ通信", Screen(o, 2));
+                // The mail box's help shows only the first time.
+                Assert.Contains("text 10,12 メール 4通", Screen(o, 3));
+                Assert.DoesNotContain("届いたメールはここで読めます。", Screen(o, 3));
+            }
+        }
+
+        [Fact]
+        public void TalkShowsItsLinesInTurn() {
+            using (GameRun run = new GameRun()) {
+                // Debug menu row 52 会話: talk 0.
+                string o = run.Run(START + "key 0;frames 3;" + string.Concat(System.Linq.Enumerable.Repeat("key down;", 52))
+                    + "key select;frames 30;screen;key select;frames 30;key select;frames 30;screen;key select;frames 30;key select;frames 5;screen", debug: true);
+                Assert.Contains("text 10,284 こんにちは！", Screen(o, 1));
+                Assert.Contains("text 10,284 この駅、気に入ってるよ。", Screen(o, 2));
+                Assert.StartsWith("DebugForm", Screen(o, 3));
+            }
+        }
+    
+        [Fact]
+        public void TutorialLeadsThroughItsMenusAndEnds() {
+            using (GameRun run = new GameRun()) {
+                // The greeting for 600 frames; then 建設 (opened from the first menu), then アイテム.
+                string o = run.Run(START + "screen;frames 600;screen;tap 12 79;frames 10;key select;frames 95;key select;frames 5;key soft2;frames 10;screen;"
+                    + "tap 12 175;frames 10;key select;frames 45;key select;frames 5;key soft2;frames 5;key soft2;frames 5;screen");
+                Assert.Contains("text 225,289 駅長さん、ようこそ！", Screen(o, 1));
+                Assert.Contains("text 225,289 「建設」メニューから床を建ててみましょう。", Screen(o, 2));
+                Assert.Contains("text 8,69 1", Screen(o, 2));
+                Assert.Contains("text 225,289 「アイテム」メニューを開いてみましょう。", Screen(o, 3));
+                Assert.StartsWith("GameForm", Screen(o, 4));
+                Assert.DoesNotContain("text 225,289", Screen(o, 4));
+            }
+        }
+    
+        [Fact]
+        public void DailyMissionStartsSuspendsAndResumes() {
+            using (GameRun run = new GameRun()) {
+                string o = run.Run(START + MISSION + "screen;tap 233 293;frames 5;screen;key left;key select;frames 5;screen;"
+                    + "tap 12 175;frames 10;screen;tap 120 296;frames 5;key soft2;frames 10;screen", debug: true);
+                Assert.Contains("text 122,296 挑戦する", Screen(o, 1));
+                Assert.Contains("text 219,301 0/1", Screen(o, 2));
+                Assert.Contains("今日のミッションを中断しますか？", Screen(o, 3));
+                Assert.DoesNotContain("0/1", Screen(o, 4));
+                Assert.Contains("text 122,296 再開する", Screen(o, 5));
+                Assert.Contains("text 219,301 0/1", Screen(o, 6));
+            }
+        }
+
+        [Fact]
+        public void DailyMissionCompletesWithItsReward() {
+            using (GameRun run = new GameRun()) {
+                // The target (customers, facilities or sales by the real date) is reached as the station runs.
+                string o = run.Run(START + MISSION + string.Concat(System.Linq.Enumerable.Repeat("frames 150;screen;", 11)), debug: true);
+                Assert.Contains("text 10,312 ミッション達成！ <pic=", o);
+            }
+        }
+    
+        [Fact]
+        public void SeasonEventSelectChecksAndPaysTheCost() {
+            using (GameRun run = new GameRun()) {
+                // Debug row 32 opens the winter's events: クリスマス (100 lamps, too many) and 初詣 (5万).
+                string rows = string.Concat(System.Linq.Enumerable.Repeat("key down;", 32));
+                string o = run.Run(START + "key 0;frames 3;" + rows + "key select;frames 10;screen;tap 100 120;key select;frames 3;tap 140 254;frames 5;screen;"
+                    + "key soft2;frames 2;key select;tap 100 160;key select;frames 3;tap 140 254;frames 45;screen;key select;frames 5;"
+                    + string.Concat(System.Linq.Enumerable.Repeat("key up;", 18)) + "screen", debug: true);
+                Assert.Contains("text 81,110 クリスマス", Screen(o, 1));
+                Assert.Contains("text 81,148 初詣", Screen(o, 1));
+                Assert.Contains("text 115,62 ポイントが足りません", Screen(o, 2));
+                Assert.Contains("text 118,189 季節イベントを1つ予約しました！", Screen(o, 3));
+                Assert.Contains("text 130,20 ← 2,995 →", Screen(o, 4));
+            }
+        }
+    
+        [Fact]
+        public void FoundChipAndCarComeThroughGetEvents() {
+            using (GameRun run = new GameRun()) {
+                // Debug rows 67 施設発見 (chip 1) and 68 電車発見 (car 0) run the found scripts {29, id} and {28, id}.
+                string o = run.Run(START + "key 0;frames 3;" + string.Concat(System.Linq.Enumerable.Repeat("key up;", 15))
+                    + "key right;key select;frames 45;screen;key select;frames 5;key down;key select;frames 45;screen;key select;frames 5;screen", debug: true);
+                Assert.Contains("text 10,12 ゲット", Screen(o, 1));
+                Assert.Contains("text 118,189 「地上」を建てられるようになりました！", Screen(o, 1));
+                Assert.Contains("text 118,189 車両「ひかり1000形」を手に入れました！", Screen(o, 2));
+                Assert.StartsWith("DebugForm", Screen(o, 3));
+                Assert.DoesNotContain("Exception", o);
+            }
+        }
+    
+        [Fact]
+        public void CustomerReachingLevelFiveMakesTheNews() {
+            using (GameRun run = new GameRun()) {
+                // Customers gain levels as they ride; the first to reach 5 runs its character event {15, 2}.
+                string o = run.Run(START + string.Concat(System.Linq.Enumerable.Repeat("frames 150;screen;", 16)));
+                Assert.Contains("はこにわ通信 1 / 1", o);
+                Assert.Contains("text 118,83 ひかり新聞", o);
+                Assert.Contains("この駅の常連に", o);
+            }
+        }
+    
+        [Fact]
+        public void RemovalRequestEventPaysAndOpeningEventCloses() {
+            using (GameRun run = new GameRun()) {
+                // Debug row 51 shows event message 4 (removal request, event kind 4), then message 6 (opening, kind 6).
+                string down = string.Concat(System.Linq.Enumerable.Repeat("key down;", 37));
+                string o = run.Run(START + "key 0;frames 3;" + DOWN21 + down.Substring(0, 30 * 9) + "key right;key right;key right;key right;key select;frames 45;screen;key select;frames 5;"
+                    + down.Replace("down", "up") + "screen;" + down + "key right;key right;key select;frames 60;screen;key select;frames 5;screen", debug: true);
+                Assert.Contains("text 10,12 撤去依頼", Screen(o, 1));
+                Assert.Contains("text 118,162 費用: 100", Screen(o, 1));
+                Assert.Contains("text 130,20 ← 2,900 →", Screen(o, 2));
+                Assert.StartsWith("SubForm", Screen(o, 3));
+                Assert.StartsWith("DebugForm", Screen(o, 4));
+                Assert.DoesNotContain("Exception", o);
+            }
+        }
+    }
+}
