@@ -10,7 +10,7 @@ namespace Game.Tests {
             + "tap 12 72;frames 20;key select;frames 50;key soft2;frames 10;";
         // The 運営 tab of the main menu.
         const string RUN_TAB = GAME + "tap 12 120;frames 20;";
-        // 編成: the train-set list, its notice closed.
+        // 編成: the train-set list, its event 105 box closed.
         const string TRAIN_SETS = RUN_TAB + "tap 57 109;frames 5;key select;frames 45;key select;frames 10;";
         // 編成を変える on set 1 (the editor opens with no notice now).
         const string EDIT_SET1 = TRAIN_SETS + "tap 100 100;frames 10;key select;frames 20;tap 58 174;frames 20;";
@@ -116,9 +116,10 @@ namespace Game.Tests {
         [Fact]
         public void PaidDevelopmentBringsTheNewCarByMail() {
             using (GameRun run = new GameRun()) {
+                // The mail box's first-time help is closed before the report is read.
                 string output = run.Run(DEVELOP + "tap 58 174;frames 45;screen;key select;frames 45;key select;frames 10;"
-                    + "key soft2;frames 10;key soft2;frames 700;tap 215 75;frames 20;key select;frames 10;"
-                    + "tap 69 219;frames 5;key select;frames 30;screen");
+                    + "key soft2;frames 10;key soft2;frames 700;tap 215 75;frames 40;key select;frames 10;"
+                    + "key select;frames 10;tap 69 219;frames 5;key select;frames 30;screen");
                 Assert.Contains("車両の開発を開始しました", output);
                 Assert.Contains("車両「地下鉄3000形」を手に入れました！", output);
             }
