@@ -75,7 +75,8 @@ namespace Game.Tests {
                 Assert.StartsWith("GameForm", screens[3]);
                 Assert.DoesNotContain("売店", screens[3]);
                 Assert.Contains("text 8,287 改札", screens[4]);
-                Assert.Contains("text 199,311 移動", screens[4]);
+                Assert.Contains("text 127,291 移動", screens[4]);
+                Assert.DoesNotContain("撤去", screens[4]);
                 Assert.DoesNotContain("改札", screens[5]);
             }
         }

@@ -24,7 +24,8 @@ namespace Game.Tests {
             using (GameRun run = new GameRun()) {
                 string output = run.Run(START + OpenMenus(true) + START_TOWN_RESEARCH + "screen;" + FINISH_NOW
                     + "key soft2;frames 30;key soft2;frames 30;screen;"
-                    + "tap 210 70;frames 40;key select;frames 40;key select;frames 60;screen", debug: true);
+                    // the mail icon, its first-time help closed, the mail opened and read
+                    + "tap 210 70;frames 40;key select;frames 40;key select;frames 40;key select;frames 60;screen", debug: true);
                 Assert.Contains("text 125,119 現在 町の開発を実施中", output);
                 Assert.Contains("すぐ完成させますか？", output);
                 Assert.Contains("報告が届きました", output);

@@ -777,6 +777,11 @@ namespace form
 			barGraph_.Draw(g, x, y);
 		}
 
+		public bool IsMonthlyReportShow()
+		{
+			return drawMethods_.Contains(DrawMonthlyReport);
+		}
+
 		public bool IsBuildingInfoShow()
 		{
 			return selectedMapChip_ != null && selectedMapChip_.building_ != null && buildingInfoFrame_ < BUILDING_INFO_FRAME_LENGTH;

@@ -47,6 +47,8 @@ namespace main
         long yearSatisfaction_;
         // 運賃は円, お金は万: 1 万に満たない分
         long fareYen_;
+        // 月末に出す画面 (季節イベントの成果と選択, 年間報告): 月報告が終わってから出す. 先に出すと GameForm が止まり月報告が進まない
+        Vector<SubForm> monthEndForms_ = new Vector<SubForm>();
 
         static readonly BalanceRecordPeriod[] PERIODS = { BalanceRecordPeriod.Daily, BalanceRecordPeriod.Monthly, BalanceRecordPeriod.Yearly };
 
@@ -92,6 +94,12 @@ namespace main
             Map map = apdat_.map_;
             if (map == null || apdat_.save_ == null) {
                 return;
+            }
+            if (monthEndForms_.Size() > 0 && (apdat_.frmGame_ == null || !apdat_.frmGame_.IsMonthlyReportShow())) {
+                foreach (SubForm f in monthEndForms_) {
+                    apdat_.Push(f);
+                }
+                monthEndForms_.RemoveAllElements();
             }
             int hour = apdat_.GetHour();
             apdat_.save_.ints[13] += Lib.ConvertFrameToTime(1);
@@ -253,7 +261,7 @@ namespace main
             // 終わった季節イベントの成果
             if (seasonEvent_ >= 0) {
                 SeasonEventData held = apdat_.seasonEventData_[seasonEvent_];
-                apdat_.Push(SubForm.CreateSeasonEvent(held.id_, held.chara_, seasonEventCustomers_, seasonEventSpecialChara_ ? held.chara_ : -1));
+                monthEndForms_.AddElement(SubForm.CreateSeasonEvent(held.id_, held.chara_, seasonEventCustomers_, seasonEventSpecialChara_ ? held.chara_ : -1));
                 seasonEventCustomers_ = 0;
             }
             SeasonEventData ev = SeasonEventManager.GetInstance().StartMonth(apdat_.save_.ints[10]);
@@ -266,7 +274,7 @@ namespace main
             if (apdat_.save_.ints[9] != season) {
                 foreach (SeasonEventData d in apdat_.seasonEventData_) {
                     if (d.state_ == 1 && apdat_.GetSeason(d.month_ + 1) == apdat_.save_.ints[9]) {
-                        apdat_.Push(new SubForm(SubForm.TYPE_SEASON_EVENT_SELECT));
+                        monthEndForms_.AddElement(new SubForm(SubForm.TYPE_SEASON_EVENT_SELECT));
                         break;
                     }
                 }
@@ -284,7 +292,7 @@ namespace main
             int sales = (int)brm.ComputeIncomeSubtotal(BalanceRecordPeriod.Yearly);
             int cost = (int)brm.ComputeExpenseSubtotal(BalanceRecordPeriod.Yearly);
             int[] results = { sales, cost, sales - cost, (int)yearCustomers_, apdat_.save_.ints[18], (int)yearSatisfaction_, apdat_.TotalProperty() };
-            apdat_.Push(SubForm.CreateYearlyReport(results));
+            monthEndForms_.AddElement(SubForm.CreateYearlyReport(results));
             apdat_.AddYear(1);
             brm.ResetIncome(BalanceRecordPeriod.Yearly);
             brm.ResetExpense(BalanceRecordPeriod.Yearly);
