@@ -1,5 +1,6 @@
 using System;
 using System.Buffers.Binary;
+using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -170,6 +171,20 @@ namespace Game.Tests {
                 // Without skip the first day's paper comes long after these 40 frames.
                 string o = run.Run(START + ";press 218 318 40;frames 2;screen", debug: true);
                 Assert.Contains("はこにわ通信", o);
+            }
+        }
+
+        [Fact]
+        public void PadHideKeyHidesTheDebugRowAndSlowKeyHeldRunsAFrameASecond() {
+            using (GameRun run = new GameRun()) {
+                // hide, then a tap on the hidden row's area shows it again; slow held for 20 frames
+                Stopwatch watch = Stopwatch.StartNew();
+                string o = run.Run(START + ";tap 218 303;frames 2;screen;tap 220 310;frames 2;screen;press 173 318 20", debug: true);
+                watch.Stop();
+                string[] s = o.Split("form ");
+                Assert.DoesNotContain("slow", s[1]);
+                Assert.Contains("text 173,318 slow", s[2]);
+                Assert.True(watch.Elapsed.TotalSeconds >= 20, watch.Elapsed.ToString());
             }
         }
 

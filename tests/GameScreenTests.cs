@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using data;
 using game;
 using java.io;
@@ -80,6 +81,29 @@ namespace Game.Tests {
                 Assert.DoesNotContain("改札", screens[5]);
             }
         }
+
+        static int Minutes(string screen) {
+            Match m = Regex.Match(screen, @"text \d+,1 (\d+):(\d\d)\n");
+            return int.Parse(m.Groups[1].Value) * 60 + int.Parse(m.Groups[2].Value);
+        }
+
+        [Fact]
+        public void HighSpeedModeRentedAndSwitchedOnRunsThreeTicksAFrameUntilTheNextStart() {
+            using (GameRun run = new GameRun()) {
+                // 50 coins from the coin shop (item tab, shop, coin shop); the main menu's speed button rents the mode
+                // for 20 and, tapped again, switches it on; back on the map, then saved
+                string[] s = run.Run(START + "tap 12 175;frames 20;tap 57 109;frames 5;key select;frames 5;tap 160 130;frames 3;key select;frames 5;"
+                    + "tap 20 170;frames 2;key select;frames 45;key select;frames 5;key soft2;frames 5;"
+                    + "tap 218 106;frames 3;key select;frames 3;key select;frames 5;tap 218 106;frames 3;key soft2;frames 5;screen;frames 100;screen;key soft1;frames 3")
+                    .Split("form ");
+                // 6 seconds a tick: 100 frames are 10 minutes, 20 when a loaded machine doubles them; 30 at three a frame
+                Assert.True(Minutes(s[2]) - Minutes(s[1]) >= 25, s[1] + s[2]);
+                Assert.Contains("text 207,37 30\n", s[2]);
+                // the next start ends the rental: the button asks again
+                string next = run.Run("frames 500;tap 120 258;frames 100;tap 220 340;frames 10;tap 218 106;frames 3;screen");
+                Assert.Contains("高速モードを使うには", next);
+            }
+        }
     }
 
     /// <summary>
@@ -99,6 +123,17 @@ namespace Game.Tests {
                 string[] screens = output.Split("form ");
                 Assert.DoesNotContain("text 8,287 改札", screens[1]);
                 Assert.Contains("text 8,287 改札", screens[2]);
+            }
+        }
+
+        [Fact]
+        public void FeverGaugeFilledByPlayShowsTheButtonThatStartsFever() {
+            using (GameRun run = new GameRun()) {
+                // debug fast-forward (key 6, 50 ticks a frame): customers' payments fill the gauge in about five months
+                string[] s = run.Run(START + "screen;hold 6 3300;screen;tap 214 71;frames 2;screen", debug: true).Split("form ");
+                Assert.DoesNotContain("フィーバー", s[1]);
+                Assert.Matches(@"text 214,7[01] フィーバー\n", s[2]);
+                Assert.Contains("フィーバー中！", s[3]);
             }
         }
 

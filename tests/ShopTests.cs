@@ -92,6 +92,20 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void HighSpeedModeOffersRentalAndPurchaseBothRefusedWithoutCoins() {
+            using (GameRun run = new GameRun()) {
+                // the main menu's speed button (no coins: the subscription's billing answers unpaid); レンタル for 20
+                // coins; then 購入 and はい for 500 coins
+                string[] s = Screens(run.Run(GAME + ";tap 220 340;frames 10;tap 218 106;frames 3;screen;key select;frames 3;key select;frames 5;screen"
+                        + ";key select;frames 3;tap 218 106;frames 3;key right;key select;frames 3;screen;key right;key select;frames 5;screen"));
+                Assert.Contains("高速モードを使うには", s[0]);
+                Assert.Contains("コインが足りません", s[1]);
+                Assert.Contains("高速モードを購入しますか?", s[2]);
+                Assert.Contains("コインが足りません", s[3]);
+            }
+        }
+
+        [Fact]
         public void FollowAndReviewOpenTheirAddressesAndRewardOnce() {
             using (GameRun run = new GameRun()) {
                 string output = run.Run(COIN_SHOP + ";tap 170 240;frames 2;key select;frames 5;screen;frames 45;key select;frames 5"
