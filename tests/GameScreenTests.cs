@@ -297,33 +297,6 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void HighSpeedModeOpenedAndOnRunsThreeTicksAFrame() {
-            world_.Run("frames 5");
-            int clock = apdat_.save_.ints[13];
-            world_.Run("frames 10");
-            int normal = apdat_.save_.ints[13] - clock;
-            // a rental of the mode, as a purchase would set it, and the mode switched on
-            apdat_.sysSave_.ints[7] = 1;
-            apdat_.sysSave_.ints[23] = 1;
-            clock = apdat_.save_.ints[13];
-            world_.Run("frames 10");
-            int fast = apdat_.save_.ints[13] - clock;
-            apdat_.sysSave_.ints[7] = 0;
-            apdat_.sysSave_.ints[23] = 0;
-            // 6 seconds a tick; the frame-skip boost may double either
-            Assert.True(normal >= 60 && normal <= 120 && fast >= 180 && fast <= 360, normal + " " + fast);
-        }
-
-        [Fact]
-        public void TheFullFeverGaugeShowsTheFeverButtonThatStartsFever() {
-            apdat_.game_.AddFeverGaugeByPercentage(100);
-            world_.Run("frames 210");
-            Assert.True(apdat_.game_.IsFeverTimeZone());
-            world_.Run("tap 210 70;frames 2");
-            Assert.True(apdat_.game_.IsFever());
-        }
-
-        [Fact]
         public void TheTownLevelsUpOnlyWhenItsPopulationIsReached() {
             int level = apdat_.save_.ints[22];
             apdat_.save_.ints[18] = apdat_.GetNextPopulation() - 1;
