@@ -1,4 +1,6 @@
-// Stand-in for the Lobi social SDK (chat and rankings): the player is never signed in, so nothing opens.
+// Stand-in for the Lobi social SDK (chat and rankings): the player is never signed in, so its screen only says so and closes.
+using bririlin.unity.ui;
+
 namespace lobi
 {
     public class MyLobi
@@ -16,9 +18,12 @@ namespace lobi
             return instance_;
         }
 
-        // type 0 chat, 1 ranking: the SDK shows them only to a signed-in player, so nothing opens.
+        // type 0 chat, 1 ranking: the SDK shows them only to a signed-in player.
         public void Open(int type, int number)
         {
+            Dialog d = new Dialog(Dialog.DIALOG_INFO, "Lobi");
+            d.SetText((type == 0 ? "チャット" : "ランキング") + ": ログインしていません");
+            d.Show();
         }
     }
 }
