@@ -160,6 +160,39 @@ namespace Game.Tests {
             }
         }
 
+        [Fact]
+        public void StationRenamedOnMapSelectShowsThereAndInTheGamesRanking() {
+            using (GameRun run = new GameRun()) {
+                // The rename button; the panel takes the next line as the typed name. Debug row 64 opens the national ranking.
+                string o = run.Run(TITLE + ";tap 120 258;frames 30;tap 196 40;あおば駅;frames 3;screen;tap 118 226;frames 30;key select;frames 100"
+                    + ";key 0;frames 2" + string.Concat(Enumerable.Repeat(";key down", 64)) + ";key select;frames 5;screen", debug: true);
+                string[] parts = o.Split("form ");
+                Assert.Contains("text 118,35 あおば駅", parts[1]);
+                Assert.Contains("text 53,342 あおば駅", parts[2]);
+            }
+        }
+
+        [Fact]
+        public void MapSelectMenuOfASavedMapRenamesContinuesAndRestarts() {
+            // The title's long press and はい open map select; 決定 opens the menu, its cursor on つづきから.
+            const string MENU = TITLE + ";press 120 100 32;frames 3;tap 70 126;frames 5;tap 118 226;frames 10";
+            using (GameRun run = new GameRun()) {
+                run.Run(NEW_GAME + DEBUG_MONEY + ";key right;frames 2;key soft2;frames 2;key soft1;frames 3", debug: true);
+                // 駅名を変える, then つづきから.
+                string o = run.Run(MENU + ";screen;key right;key select;みなみ駅;frames 3;screen;key left;key select;frames 100;screen");
+                string[] parts = o.Split("form ");
+                Assert.Contains("text 40,24 はじめから\ntext 40,42 やり直す\ntext 120,32 つづきから\ntext 200,24 駅名を", parts[1]);
+                Assert.Contains("text 118,35 みなみ駅", parts[2]);
+                Assert.StartsWith("GameForm 2", parts[3]);
+                Assert.Contains("text 127,22 13,000万", parts[3]);
+                // はじめからやり直す asks with the new name; はい starts the map anew.
+                o = run.Run(MENU + ";key left;key select;frames 3;screen;tap 192 126;frames 100;screen");
+                parts = o.Split("form ");
+                Assert.Contains("text 117,54 みなみ駅を最初から", parts[1]);
+                Assert.StartsWith("GameForm 2", parts[2]);
+                Assert.Contains("text 143,22 3,000万", parts[2]);
+            }
+        }
     }
 
     // Autosave and the slot's recovery: apart again, to run beside the others.
