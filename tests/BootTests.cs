@@ -193,6 +193,30 @@ namespace Game.Tests {
                 Assert.Contains("text 143,22 3,000万", parts[2]);
             }
         }
+
+        [Fact]
+        public void PaidRestartOfASavedMapTakesItsCoinsAndStartsItAnew() {
+            // Debug row 22 opens map select in the game; its 決定 opens the map's menu.
+            string mapSelect = ";key 0;frames 2" + string.Concat(Enumerable.Repeat(";key down", 22)) + ";key select;frames 5";
+            // The menu's select (saving the map left, whose 了解 closes it) loads the map chosen.
+            const string LOAD = ";tap 118 226;frames 10;key select;frames 30;key select;frames 60";
+            using (GameRun run = new GameRun()) {
+                // Rows 13 (every map opened), 15 (coins +20), 22: map 1 started; back to map 0 by つづきから
+                // after 13,000 on map 1 (row 14); then map 1's menu: its billing answers unpaid, so
+                // はじめから is offered for 20 coins, which はい pays.
+                string o = run.Run(NEW_GAME + ";key 0;frames 2" + string.Concat(Enumerable.Repeat(";key down", 13))
+                    + ";key select;key down;key down;key right;key right" + string.Concat(Enumerable.Repeat(";key down", 7)) + ";key select;frames 5"
+                    + ";key right;frames 10" + LOAD + DEBUG_MONEY + ";key right" + string.Concat(Enumerable.Repeat(";key down", 8)) + ";key select;frames 5"
+                    + ";key left;frames 10" + LOAD + mapSelect + ";key right;frames 10;tap 118 226;frames 10;screen"
+                    + ";key left;key select;frames 3;tap 192 126;frames 30;key select;frames 60;screen", debug: true);
+                string[] parts = o.Split("form ");
+                Assert.Contains("text 40,24 20で\ntext 40,42 やり直す\ntext 120,32 つづきから", parts[parts.Length - 2]);
+                Assert.Contains("text 207,17 20\n", parts[parts.Length - 2]);
+                Assert.StartsWith("GameForm 2", parts[parts.Length - 1]);
+                Assert.Contains("text 143,22 3,000万", parts[parts.Length - 1]);
+                Assert.Contains("text 223,37 0\n", parts[parts.Length - 1]);
+            }
+        }
     }
 
     // Autosave and the slot's recovery: apart again, to run beside the others.
