@@ -42,6 +42,30 @@ namespace Game.Tests {
             }
         }
 
+        // The frame of the building of a model at a cell, from the map in save slot 0 (-1: none there).
+        static int SavedFrame(GameRun run, int model, int floor, int x, int y) {
+            byte[] b = File.ReadAllBytes(Path.Combine(run.saveDir_, "rs0", "1.dat"));
+            for (int i = 0; i + 20 <= b.Length; i++) {
+                if (BinaryPrimitives.ReadInt32BigEndian(b.AsSpan(i)) == model && BinaryPrimitives.ReadInt32BigEndian(b.AsSpan(i + 4)) == floor
+                    && BinaryPrimitives.ReadInt32BigEndian(b.AsSpan(i + 8)) == x && BinaryPrimitives.ReadInt32BigEndian(b.AsSpan(i + 12)) == y) {
+                    return BinaryPrimitives.ReadInt32BigEndian(b.AsSpan(i + 16));
+                }
+            }
+            return -1;
+        }
+
+        [Fact]
+        public void DirectionButtonTurnsTheBuildingBeforeItIsBuilt() {
+            using (GameRun run = new GameRun()) {
+                // The 方向 button once, build at the cursor's cell (6,6) of the ground floor, done (saves).
+                string o = run.Run(SHOP + ";screen;tap 210 62;frames 3;key select;frames 3;key soft1;frames 3");
+                Assert.Contains("text 223,62 方向", o);
+                Assert.Equal(1, SavedFrame(run, 20, 3, 6, 6));
+                // The map's own shop keeps direction 0.
+                Assert.Equal(0, SavedFrame(run, 20, 3, 5, 5));
+            }
+        }
+
         [Fact]
         public void BuildWithTooLittleMoneyIsPaidWithCoins() {
             using (GameRun run = new GameRun()) {
@@ -103,6 +127,22 @@ namespace Game.Tests {
                 string[] s = o.Split("\nform ");
                 Assert.Contains("text 115,54 フロアを拡張します", s[s.Length - 2]);
                 Assert.Contains("text 143,22 2,950万", s[s.Length - 1]);
+            }
+        }
+
+        [Fact]
+        public void HiddenAreaBesideAPlatformExtendsThePlatform() {
+            using (GameRun run = new GameRun()) {
+                // B1 shown and the ground hidden (floor buttons), taps toward the hidden strip right of the
+                // B1 platform (12,3); the last tap on the same cell chooses it.
+                string o = run.Run(MENUS + ";key soft2;frames 3;tap 220 340;frames 10;tap 57 109;frames 2;key select;frames 45;key select;frames 3"
+                    + ";tap 210 104;frames 3;tap 210 83;frames 3;tap 230 200;frames 12;tap 230 200;frames 12;tap 150 240;frames 12"
+                    + ";tap 120 240;frames 5;screen;key select;frames 5;screen", debug: true);
+                string[] s = o.Split("\nform ");
+                Assert.Contains("text 115,54 ホームを拡張します", s[s.Length - 2]);
+                Assert.Contains("text 143,22 2,950万", s[s.Length - 1]);
+                // The debug line names the cursor's cell: now platform.
+                Assert.Contains("(12, 3), 316, ホーム", s[s.Length - 1]);
             }
         }
 

@@ -22,6 +22,8 @@ namespace form
 		private const int SCALE_MAX = 150;
 		private const int CURSOR_SPEED = 8;
 		private const int BUILDING_INFO_HEIGHT = 48;
+		// 建設中の向きを変えるボタン (GameForm.cs が読むキー 1<<30)
+		private const int KEYID_CHANGE_DIRECTION_BUTTON = 30;
 
 		// 静的な描画を次の描画で作り直す
 		public bool shouldDraw_;
@@ -212,7 +214,7 @@ namespace form
 			}
 		}
 
-		// カーソルの下のマス。visibleOnly なら表示中の階だけを上から探す
+		// カーソルの下のマス。visibleOnly なら表示中の階だけ、でなければ表示中の階と開いた階の隣の未開放の階を上から探す
 		private MapChip GetCursorChip(bool visibleOnly)
 		{
 			return GetChipAt(apdat_.save_.ints[1], apdat_.save_.ints[2], visibleOnly);
@@ -222,7 +224,7 @@ namespace form
 		{
 			Map map = apdat_.map_;
 			for (int floor = map.floor_.Length - 1; floor >= 0; floor--) {
-				if (visibleOnly ? !IsVisible(floor) : map.GetFloorState(floor) == 0) {
+				if (!IsVisible(floor) && (visibleOnly || map.GetFloorState(floor) != 1)) {
 					continue;
 				}
 				MapChip chip = map.GetMapChip(floor, x, y);
@@ -794,6 +796,9 @@ namespace form
 
 		private void DrawBuildingInfo(Graphics g)
 		{
+			if ((state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_REPLACE) && apdat_.IsTopForm(this) && !apdat_.chipModels_[buildNo_].Check(1 << 13)) {
+				SubForm.DrawButton(g, "方向", VIEW_W - 54, 50, 50, 5, 0x10000 | KEYID_CHANGE_DIRECTION_BUTTON, TouchOption.Create().Margin(2, 2, 2, 2));
+			}
 			if (!IsBuildingInfoShow() || !apdat_.IsTopForm(this)) {
 				return;
 			}

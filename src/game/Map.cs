@@ -430,6 +430,9 @@ namespace game {
                     c.view_ = 0;
                 }
             }
+            // the hidden area the strip lay in is built over
+            ExpandableArea a = SearchExpandableArea(GetMapChipAt(platform.floor_, xs, r.y).expandableAreaId_, platform.floor_);
+            if (a != null && a.state_ == 0) a.state_ = 2;
             platform.rect_ = new Rect(Math.Min(platform.rect_.x, xs), platform.rect_.y, platform.rect_.width + xe - xs, platform.rect_.height);
             AddConstruct(2, platform.areaId_, platform.floor_, new Rect(xs, r.y, xe - xs, r.height));
         }
