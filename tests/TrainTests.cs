@@ -6,12 +6,15 @@ namespace Game.Tests {
     /// </summary>
     public class TrainTests {
         // New game on the first map; the first look at the build menu opens the train menus.
-        const string GAME = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100;"
-            + "tap 12 72;frames 20;key select;frames 50;key soft2;frames 10;";
+        const string START = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100;";
+        const string GAME = START + "tap 12 72;frames 20;key select;frames 50;key soft2;frames 10;";
+        // The pad's debug key, the debug menu's money row turned down to -7,000 and its coin row up to 10.
+        const string MONEY_SHORT = "tap 20 318;frames 3;key down;key down;key down;key down;key down;key down;key down;key down"
+            + ";key down;key down;key down;key down;key down;key down;key left;frames 2;key down;key right;key soft2;frames 3;";
         // The 運営 tab of the main menu.
         const string RUN_TAB = GAME + "tap 12 120;frames 20;";
-        // 編成: the train-set list, its event 105 box closed.
-        const string TRAIN_SETS = RUN_TAB + "tap 57 109;frames 5;key select;frames 45;key select;frames 10;";
+        // 編成: the train-set list.
+        const string TRAIN_SETS = RUN_TAB + "tap 57 109;frames 5;key select;frames 45;";
         // 編成を変える on set 1 (the editor opens with no notice now).
         const string EDIT_SET1 = TRAIN_SETS + "tap 100 100;frames 10;key select;frames 20;tap 58 174;frames 20;";
         // From the list, 編成を変える on set 1 again.
@@ -35,6 +38,22 @@ namespace Game.Tests {
                 Assert.Contains("購入", screens[1]);
                 Assert.Contains("車両の編成 4/30 車両", screens[2]);
                 Assert.Contains("B1 1番線の編成が完了しました", screens[2]);
+            }
+        }
+
+        [Fact]
+        public void MissingCarIsPaidWithCoinsWhenMoneyIsShort() {
+            using (GameRun run = new GameRun()) {
+                // The express (50万, none in stock) into set 1's empty slot: confirm, then the coin offer (5) taken
+                // and the shortage notice closed; done.
+                string[] screens = run.Run(START + MONEY_SHORT + EDIT_SET1.Substring(START.Length) + "tap 130 250;frames 5;key select;frames 30;"
+                    + "key select;frames 30;screen;key select;frames 30;key select;frames 30;tap 170 300;frames 30;screen", debug: true).Split("form ");
+                Assert.Equal(3, screens.Length);
+                Assert.Contains("お金が足りません", screens[1]);
+                Assert.Contains("車両の編成 2/30 車両", screens[2]);
+                Assert.Contains("text 127,2 -7,000万", screens[2]);
+                // 10 coins less the 5 of the car.
+                Assert.Contains("text 223,17 5", screens[2]);
             }
         }
 
