@@ -106,6 +106,24 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void RouteOnAPlatformWithoutATrainMakesItsDefaultSet() {
+            using (GameRun run = new GameRun()) {
+                // The debug menu's 車両の編成 row (set 1's editor): its car removed, done, so the set is gone from 1番線.
+                string unset = "key 0;frames 3;" + string.Concat(System.Linq.Enumerable.Repeat("key up;", 25))
+                    + "key select;frames 20;tap 38 60;frames 3;tap 70 254;frames 5;tap 170 254;frames 45;key soft2;frames 5;";
+                // Then 路線: ひかり地下鉄 on 1番線 (platform select, はい), and the train-set list.
+                string[] screens = run.Run(START + unset + RUN_TAB.Substring(START.Length) + "tap 57 145;frames 5;key select;frames 45;"
+                    + "tap 100 175;frames 5;key select;frames 20;screen;tap 100 100;frames 5;key select;frames 20;tap 58 174;frames 20;screen;"
+                    + "frames 20;key select;frames 40;tap 220 340;frames 10;" + TRAIN_SETS.Substring(GAME.Length) + "screen", debug: true).Split("form ");
+                Assert.Equal(4, screens.Length);
+                Assert.Contains("新しく車両を配置する", screens[1]);
+                Assert.Contains("ひかり地下鉄を設定しました！", screens[2]);
+                Assert.Contains("車両の編成 1/30 車両", screens[3]);
+                Assert.Contains("text 148,83 編成2", screens[3]);
+            }
+        }
+
+        [Fact]
         public void CarListShowsTheCars() {
             using (GameRun run = new GameRun()) {
                 string output = run.Run(GAME + "tap 12 216;frames 10;tap 57 109;frames 5;key select;frames 60;screen");
