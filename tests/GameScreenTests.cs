@@ -214,14 +214,14 @@ namespace Game.Tests {
         public void AstarFindsTheShortestWalkableRouteAndNoneThroughAWall() {
             Map map = apdat_.map_;
             int floor = map.GetGroundFloorIndex() - 1;
-            // B1: platform along row 3 from x 1 to 14 (empty edge chips beyond), track (a wall) along row 4
-            java.util.Vector<Node> route = map.astar_.SearchRoute(floor, 1, 3, 14, 3);
+            // B1: platform along row 3 from x 1 to 10 (a hidden strip beyond), track (a wall) along row 4
+            java.util.Vector<Node> route = map.astar_.SearchRoute(floor, 1, 3, 10, 3);
             int length = 0;
             for (int i = 1; i < route.Size(); i++) {
                 Node a = route.ElementAt(i - 1), b = route.ElementAt(i);
                 length += Math.Abs(a.xi_ - b.xi_) + Math.Abs(a.yi_ - b.yi_);
             }
-            Assert.Equal(13, length);
+            Assert.Equal(9, length);
             foreach (Node n in route.ToArray()) {
                 Assert.False(map.GetMapChipAt(floor, n.xi_, n.yi_).GetModel(false).Check(1 << 28));
             }
