@@ -4,10 +4,10 @@ namespace data
 	public class SkillData : BaseData
 	{
 		public static readonly string[] EFFECT_TEXTS = {
-			"研究時間を<0>%短縮", "研究費を<0>%削減", "お客さんの満足度を<0>%アップ", "施設の品質を<0>%アップ",
-			"施設の在庫を<0>%アップ", "料金収入を<0>%アップ", "賃料収入を<0>%アップ", "列車の速度を<0>%アップ",
-			"列車の定員を<0>%アップ", "路線ポイントを<0>%アップ", "経験値を<0>%アップ", "集客を<0>%アップ",
-			"人口の伸びを<0>%アップ", "研究枠を<0>つ追加" };
+			"研究時間短縮", "研究費削減", "満足度アップ", "施設の品質アップ",
+			"施設の在庫アップ", "料金収入アップ", "賃料収入アップ", "列車の速度アップ",
+			"列車の定員アップ", "路線ポイントアップ", "経験値アップ", "集客アップ",
+			"人口の伸びアップ", "研究枠追加" };
 
 		public int type_;
 		public int levelMax_;
@@ -38,7 +38,8 @@ namespace data
 
 		public static string GetEffectChangeText(SkillData skill, int prevValue, int newValue)
 		{
-			return form.MyFormBase.LT(GetEffectText(skill), prevValue) + " → " + form.MyFormBase.LT(GetEffectText(skill), newValue);
+			string unit = skill.type_ == 13 ? string.Empty : "%";
+			return prevValue + unit + " → " + newValue + unit;
 		}
 	}
 }

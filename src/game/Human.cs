@@ -334,7 +334,7 @@ namespace game {
 			ChangeState(5);
 		}
 
-		/// <summary>施設を使う: 在庫を一つ減らし、利用料を払い、満足度と経験値が入る.</summary>
+		/// <summary>施設を使う: 在庫を一つ減らし、利用料を払い、満足度と経験値が入る. レベルの条件のキャラなら施設のレベルアップに近づく.</summary>
 		void Visit(Building b) {
 			AppData apdat = AppData.GetInstance();
 			if (b.GetStockMax() > 0) {
@@ -346,6 +346,12 @@ namespace game {
 				b.SubStock(1);
 			}
 			b.AddVisitor(id_);
+			ChipModel model = b.model_;
+			if (model.levelTermChara_ == characterIndex_ && model.level_ < model.levelMax_ && --model.remainingUseCountToLevelUp_ <= 0) {
+				model.level_++;
+				model.remainingUseCountToLevelUp_ = model.levelUpUseCount_;
+				apdat.Push(form.SubForm.MakeEvent(7, model.name_, new int[] { model.id_ }, false));
+			}
 			int charge = b.GetCharge();
 			apdat.game_.Earn(charge * (apdat.game_.IsFever() ? 2 : 1), BalanceRecordType.Tenant);
 			int q = b.GetQuality(true);

@@ -32,11 +32,14 @@ namespace bririlin.unity.util {
         }
 
         /// <summary>
-        /// "&lt;0&gt;", "&lt;1&gt;"... を args (タブ区切り) の各要素で置き換える。
+        /// "&lt;0&gt;", "&lt;1&gt;"... を args (タブ区切り) の各要素で置き換える。空の text は args そのもの (LT("", n) で n を表示する)。
         /// </summary>
         public static string Replace(string text, string args) {
             if (text == null || args == null) {
                 return text;
+            }
+            if (text.Length == 0) {
+                return args;
             }
             string[] a = args.Split('\t');
             for (int i = 0; i < a.Length; i++) {
