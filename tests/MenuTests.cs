@@ -120,5 +120,133 @@ namespace Game.Tests {
                 Assert.Contains("text 118,80 周辺設備からの相性", last);
             }
         }
+
+        // Debug row 21 opens every menu; the facility list (info tab item 2) and its first facility, the shop.
+        static readonly string FACILITY_INFO = DEBUG_ROW + string.Concat(System.Linq.Enumerable.Repeat("key down;", 21)) + "key select;frames 2;key soft2;frames 3;"
+                + INFO_TAB + "tap 57 140;frames 2;key select;frames 10;tap 100 110;frames 2;key select;frames 10;";
+        // The shop's trader chosen from the applicants once one has applied.
+        const string PICK_TRADER = "frames 650;tap 110 80;frames 20;tap 100 135;frames 5;key select;frames 20;";
+
+        [Fact]
+        public void FacilityInfoSlotEquipsThroughTheItemBoxAndRemoves() {
+            using (GameRun run = new GameRun()) {
+                // The first empty slot chosen opens the item box; its first item and 決定 equip it; the
+                // notice closed, the slot chosen again and 外す (soft key 1) removes it.
+                string[] s = run.Run(TO_GAME + FACILITY_INFO + "tap 22 183;frames 2;key select;frames 5;screen;tap 20 90;frames 2;tap 118 302;frames 5;screen;"
+                        + "key select;frames 10;tap 22 183;frames 2;key select;frames 3;screen;key soft1;frames 3;screen", debug: true).Split("form ");
+                Assert.Contains("アイテム 全2種", s[1]);
+                Assert.Contains("text 119,8 高級ショーケース をセット", s[2]);
+                Assert.Contains("text 189,99 8", s[2]);
+                Assert.Contains("text 21,344 外す", s[3]);
+                Assert.Contains("text 22,183 空き", s[4]);
+                Assert.Contains("text 189,99 7", s[4]);
+            }
+        }
+
+        [Fact]
+        public void FacilityLevelUpProgressCountsTheTermCustomersVisits() {
+            using (GameRun run = new GameRun()) {
+                // Game hours pass (debug key 4 held, news closed as it comes), then the shop's details.
+                string hours = string.Concat(System.Linq.Enumerable.Repeat("hold 4 100;frames 2;key select;frames 40;", 12));
+                string output = run.Run(TO_GAME + PICK_TRADER + "tap 120 80;frames 2;tap 150 290;frames 3;screen;tap 214 15;frames 5;"
+                        + hours + "tap 120 80;frames 2;tap 150 290;frames 3;screen", debug: true);
+                string[] s = output.Split("form ");
+                Assert.Contains("ブリリン君 があと<co=ff1e1e>30回</co>利用でレベルアップ", s[1]);
+                Assert.Contains("ブリリン君 があと<co=ff1e1e>", s[s.Length - 1]);
+                Assert.DoesNotContain("あと<co=ff1e1e>30回", s[s.Length - 1]);
+            }
+        }
+
+        [Fact]
+        public void TenantSearchPaysItsLampsAndSeeksTenantsAgain() {
+            using (GameRun run = new GameRun()) {
+                // Debug: lamps to 70 (row 16), town level 2 (row 18), so a second shop trader qualifies.
+                string debug = DEBUG_ROW + string.Concat(System.Linq.Enumerable.Repeat("key down;frames 1;", 16)) + string.Concat(System.Linq.Enumerable.Repeat("key right;frames 1;", 6))
+                        + "key down;frames 1;key down;frames 1;key right;frames 1;key soft2;frames 5;";
+                // The shop's details, then its ﾃﾅﾝﾄ再募集 button; an applicant comes again after a while.
+                string output = run.Run(TO_GAME + debug + PICK_TRADER + "tap 120 80;frames 2;tap 150 290;frames 3;screen;tap 47 253;frames 5;screen;"
+                        + "frames 300;tap 110 80;frames 20;screen", debug: true);
+                string[] s = output.Split("form ");
+                Assert.Contains("ﾃﾅﾝﾄ再募集", s[1]);
+                Assert.StartsWith("GameForm", s[2]);
+                Assert.Contains("text 157,37 20", s[2]);
+                Assert.Contains("業者の選択", s[3]);
+            }
+        }
+
+        [Fact]
+        public void CustomerListOpensTheCustomersInfo() {
+            using (GameRun run = new GameRun()) {
+                // お客一覧, its next page (children have none yet), its first customer.
+                string output = run.Run(TO_GAME + INFO_TAB + "tap 57 73;frames 2;key select;frames 10;key right;frames 3;tap 60 125;frames 2;key select;frames 10;screen");
+                Assert.Contains("text 10,60 お客さん情報", output);
+                Assert.Contains("text 52,79 ブリリン君", output);
+                Assert.Contains("text 163,79 学生", output);
+                Assert.Contains("text 116,163 ブリリン君の予定", output);
+            }
+        }
+
+        [Fact]
+        public void LevelUpItemStopsAtTheCapWhichLampsUnlock() {
+            using (GameRun run = new GameRun()) {
+                // Debug row 11 gives every item; the item box, 花束 chosen and used on ブリリン君 (the
+                // customer list's second page) ten times: nine level-ups, then the cap's dialog.
+                string items = DEBUG_ROW + string.Concat(System.Linq.Enumerable.Repeat("key down;frames 1;", 11)) + "key select;frames 2;key soft2;frames 5;"
+                        + "tap 12 175;frames 20;key select;frames 10;tap 80 90;frames 2;key select;frames 3;";
+                const string GIVE = "tap 118 300;frames 10;key right;frames 3;tap 60 125;frames 2;key select;frames 10;";
+                string given = string.Concat(System.Linq.Enumerable.Repeat(GIVE + "key select;frames 20;key select;frames 20;key select;frames 20;", 9));
+                // The unlock answered (10 lamps), its event closed, then 花束 again on the list.
+                string output = run.Run(TO_GAME + items + given + GIVE + "screen;key select;frames 40;screen;key select;frames 20;key select;frames 10;screen", debug: true);
+                string[] s = output.Split("form ");
+                Assert.Contains("text 115,102 レベルの上限をアップします", s[1]);
+                Assert.Contains("text 115,118 Lv10 → Lv20", s[1]);
+                Assert.Contains("text 173,17 0", s[2]);
+                Assert.Contains("レベルの上限が上がりました！", s[2]);
+                Assert.Contains("ブリリン君がLv11になりました！", s[3]);
+            }
+        }
+
+        [Fact]
+        public void AffinityListShowsEachPairAndItsEffect() {
+            using (GameRun run = new GameRun()) {
+                // Build mode with the shop (catalogue, shop tab's first facility), then its affinity shortcut.
+                string output = run.Run(TO_GAME + "tap 220 340;frames 10;key select;frames 45;tap 140 38;frames 3;key select;frames 45;tap 100 300;frames 3;screen");
+                Assert.Contains("text 10,15 売店の相性", output);
+                Assert.Contains("text 16,86 品質  +10%", output);
+                Assert.Contains("text 124,86 ベンチ", output);
+                Assert.Contains("text 16,154 集客  <co=ff0000>-10%</co>", output);
+                Assert.Contains("text 124,154 そば屋", output);
+            }
+        }
+
+        [Fact]
+        public void AddAreaMovesTheCameraThenAsksForThePlace() {
+            using (GameRun run = new GameRun()) {
+                // Debug row 21 opens every menu; the build tab's 増築.
+                string output = run.Run(TO_GAME + DEBUG_ROW + string.Concat(System.Linq.Enumerable.Repeat("key down;frames 1;", 21)) + "key select;frames 2;key soft2;frames 5;"
+                        + "key soft2;frames 5;tap 16 64;frames 3;tap 57 145;frames 2;key select;frames 3;screen;frames 30;screen", debug: true);
+                string[] s = output.Split("form ");
+                Assert.StartsWith("SubForm", s[1]);
+                Assert.DoesNotContain("text 10,60", s[1]);
+                Assert.StartsWith("GameForm", s[2]);
+                Assert.Contains("text 10,312 場所を選んでください", s[2]);
+            }
+        }
+
+        [Fact]
+        public void CaptureShutterTakesThePictureAndBackEndsIt() {
+            using (GameRun run = new GameRun()) {
+                // Item tab, shop, coin shop, its share item (capture mode); the shutter; capture mode again, 戻る.
+                const string CAPTURE = "tap 12 175;frames 20;tap 57 109;frames 5;key select;frames 5;tap 160 130;frames 3;key select;frames 5;tap 40 110;frames 2;key select;frames 5;";
+                string output = run.Run(TO_GAME + CAPTURE + "screen;tap 120 346;frames 3;screen;" + CAPTURE + "key soft2;frames 3;screen");
+                string[] s = output.Split("form ");
+                Assert.Contains("text 132,346 撮影", s[1]);
+                Assert.Contains("capture share", s[1]);
+                Assert.Contains("text 218,344 ﾒﾆｭｰ", s[2]);
+                Assert.DoesNotContain("撮影", s[2]);
+                Assert.Contains("text 218,344 ﾒﾆｭｰ", s[3]);
+                Assert.Equal(1, output.Split("capture share").Length - 1);
+            }
+        }
     }
 }

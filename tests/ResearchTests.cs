@@ -135,5 +135,76 @@ namespace Game.Tests {
                 Assert.Contains("text 12,322 ブリリン博士", output);
             }
         }
+
+        [Fact]
+        public void ResearcherLevelUpFeedsItemsAndTheLevelRises() {
+            using (GameRun run = new GameRun()) {
+                // ﾚﾍﾞﾙｱｯﾌﾟ; 追加 opens the items, the first five set, 決定 (key 25) back and 決定 feeds them.
+                string set = "";
+                for (int i = 0; i < 5; i++) {
+                    set += "tap " + (27 + 34 * i) + " 136;frames 2;key select;frames 3;";
+                }
+                string output = run.Run(START + OpenMenus(true, 0) + RESEARCH_MENU + "tap 160 200;frames 2;key select;frames 10;screen;key select;frames 5;" + set
+                    + "tap 172 272;frames 5;tap 118 272;frames 200;screen", debug: true);
+                string[] s = output.Split("form ");
+                Assert.Contains("text 171,173 1", s[1]);
+                Assert.Contains("text 171,173 2", s[2]);
+                Assert.Contains("1→2", s[2]);
+                Assert.Contains("5% → 6%", s[2]);
+            }
+        }
+
+        [Fact]
+        public void ReplaceRecruitsAnotherResearcherIntoTheSlot() {
+            using (GameRun run = new GameRun()) {
+                // 入れ替える; the offered researcher taken for money; the talk closed.
+                string output = run.Run(START + OpenMenus(true, 0) + RESEARCH_MENU + "tap 65 268;frames 2;key select;frames 10;screen;key select;frames 10;screen;"
+                    + "key select;frames 30;key select;frames 30;key select;frames 30;screen", debug: true);
+                string[] s = output.Split("form ");
+                Assert.Contains("ブリリン博士と入替", s[1]);
+                Assert.Contains("text 143,2 2,980万", s[1]);
+                Assert.Contains("ワイロ君さんを採用しました", s[2]);
+                Assert.Contains("text 143,2 2,970万", s[2]);
+                Assert.Contains("text 55,139 ワイロ君", s[3]);
+            }
+        }
+
+        // A target slot's box shows the customer's name and his generation by turns.
+        static bool ShowsTarget(string screen, int x, int y, string name, string generation) {
+            return screen.Contains("text " + x + "," + y + " " + name) || screen.Contains("text " + (x - 29) + "," + (y + 36) + " " + generation);
+        }
+        // Main menu, 運営, 動向調査.
+        const string TARGETS = "tap 12 79;frames 20;key down;frames 20;tap 57 181;frames 2;key select;frames 20;";
+
+        [Fact]
+        public void TargetSlotPicksFromTheCustomerListAndShowsInfoToChange() {
+            using (GameRun run = new GameRun()) {
+                // The empty first slot opens the list (pick mode); its second page's ブリリン君 chosen;
+                // the filled slot opens his info; ターゲット変更 opens the list again, and カッパ (third page).
+                string output = run.Run(START + OpenMenus(true, 0) + TARGETS + "key select;frames 10;key right;frames 3;tap 60 125;frames 2;key select;frames 10;screen;"
+                    + "key select;frames 10;screen;tap 118 300;frames 10;key right;frames 3;key right;frames 3;tap 60 125;frames 2;key select;frames 10;screen", debug: true);
+                string[] s = output.Split("form ");
+                Assert.True(ShowsTarget(s[1], 101, 119, "ブリリン君", "学生"));
+                Assert.Contains("text 10,60 お客さん情報", s[2]);
+                Assert.Contains("ターゲット変更", s[2]);
+                Assert.True(ShowsTarget(s[3], 101, 119, "カッパ", "大人"));
+                Assert.False(ShowsTarget(s[3], 101, 119, "ブリリン君", "学生"));
+            }
+        }
+
+        [Fact]
+        public void TargetAutoPickPaysLampsAndASlotIsCleared() {
+            using (GameRun run = new GameRun()) {
+                // おまかせ (5 lamps), its event closed while the recommendations attach; 外す clears slot 1.
+                string output = run.Run(START + OpenMenus(true, 0) + TARGETS + "tap 118 301;frames 40;key select;frames 40;screen;key soft1;frames 5;screen", debug: true);
+                string[] s = output.Split("form ");
+                Assert.Contains("text 173,17 5", s[1]);
+                Assert.True(ShowsTarget(s[1], 101, 119, "ブリリン君", "学生"));
+                Assert.True(ShowsTarget(s[1], 210, 119, "カッパ", "大人"));
+                Assert.Contains("text 21,344 外す", s[1]);
+                Assert.Contains("text 69,141 未設定", s[2]);
+                Assert.True(ShowsTarget(s[2], 210, 119, "カッパ", "大人"));
+            }
+        }
     }
 }

@@ -23,10 +23,11 @@ namespace form
         private const long CAPTURE_MILLIS = 1000L;
         private long captureTime_ = -CAPTURE_MILLIS;
 
-        // 画面撮影。撮影の間はデバッグ用のボタンを隠す (描画の代役は画素を持たないので画像は残らない)
+        // 画面撮影。撮影の間はデバッグ用のボタンを隠す (描画の代役は画素を持たないので画像は残らず、撮影したことを出力に記す)
         public void Capture(SurfaceBase surface, Action done, Action failed, bool withPad, bool share)
         {
             captureTime_ = JSystem.CurrentTimeMillis();
+            Console.WriteLine("capture" + (share ? " share" : string.Empty));
             if (done != null) {
                 done();
             }

@@ -80,12 +80,16 @@ namespace form
 			PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "撮影する場所を選んでください", true, string.Empty);
 		}
 
+		// シャッター: ボタンを隠して画面を撮り、シェアしたら元に戻す
 		public void Capture()
 		{
 			captured_ = true;
 			apdat_.PlaySe(1);
-			FinishCapture();
-			ChangeState(STATE_MAIN);
+			Action done = delegate {
+				FinishCapture();
+				ChangeState(STATE_MAIN);
+			};
+			formMan_.Capture(view_, done, done, false, true);
 		}
 
 		public void FinishCapture()
