@@ -206,5 +206,25 @@ namespace Game.Tests {
                 Assert.True(ShowsTarget(s[2], 210, 119, "カッパ", "大人"));
             }
         }
+
+        [Fact]
+        public void LockedTargetsLevelCapUnlocksFromItsInfoForLamps() {
+            using (GameRun run = new GameRun()) {
+                // Debug rows 11 (every item) and 21 (every menu); 花束 (item box) given nine times to
+                // ブリリン君 (the customer list's second page) brings him to the cap, Lv10.
+                const string GIVE = "tap 118 300;frames 10;key right;frames 3;tap 60 125;frames 2;key select;frames 10;key select;frames 20;key select;frames 20;key select;frames 20;";
+                string setup = "key 0;frames 3;" + Repeat("key down;frames 1;", 11) + "key select;frames 2;" + Repeat("key down;frames 1;", 10) + "key select;frames 2;key soft2;frames 5;"
+                    + "tap 12 175;frames 20;key select;frames 10;tap 80 90;frames 2;key select;frames 3;" + Repeat(GIVE, 9) + "key soft2;frames 5;";
+                // 動向調査: he fills the first slot; his info's レベル上限アップ, answered.
+                string output = run.Run(START + setup + "tap 16 112;frames 3;tap 57 181;frames 2;key select;frames 20;key select;frames 10;key right;frames 3;tap 60 125;frames 2;key select;frames 10;"
+                    + "key select;frames 10;screen;tap 60 300;frames 5;screen;key select;frames 40;screen", debug: true);
+                string[] s = output.Split("form ");
+                Assert.Contains("レベル上限アップ", s[1]);
+                Assert.Contains("text 115,118 Lv10 → Lv20", s[2]);
+                Assert.Contains("text 173,17 0", s[3]);
+                Assert.Contains("レベルの上限が上がりました！", s[3]);
+                Assert.DoesNotContain("レベル上限アップ", s[3]);
+            }
+        }
     }
 }
