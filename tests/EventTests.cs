@@ -166,5 +166,44 @@ namespace Game.Tests {
                 Assert.DoesNotContain("Exception", o);
             }
         }
+
+        [Fact]
+        public void ScriptedEventScreensGetTheirCharacter() {
+            using (GameRun run = new GameRun()) {
+                // Debug row 38 runs character event table 0's levels for character 11: level 30 is event 140, a present
+                // (event kind 3) from that customer; then row 27 runs event 3 (kind 2: customer 1 comes), the event a new
+                // platform's floor brings. Both screens draw the character their script names.
+                string o = run.Run(START + "key 0;frames 3;" + string.Concat(System.Linq.Enumerable.Repeat("key down;", 38))
+                    + "key select;frames 45;key select;frames 45;screen;key select;frames 45;screen;key select;frames 45;key select;frames 5;"
+                    + "key 0;frames 3;" + string.Concat(System.Linq.Enumerable.Repeat("key down;", 27)) + "key right;key right;key select;frames 45;screen", debug: true);
+                Assert.Contains("text 10,12 プレゼント", Screen(o, 1));
+                Assert.Contains("text 118,180 鉄道ファンからプレゼントをもらいました", Screen(o, 1));
+                Assert.Contains("アイテム「おこづかい」を手に入れました", Screen(o, 2));
+                Assert.Contains("text 10,12 お客さん", Screen(o, 3));
+                Assert.Contains("text 118,189 新しいお客さんが来るようになりました！", Screen(o, 3));
+                Assert.DoesNotContain("Exception", o);
+            }
+        }
+
+        [Fact]
+        public void ReservedSeasonEventRunsInItsMonthAndReportsAfterTheMonthlyReport() {
+            using (GameRun run = new GameRun()) {
+                // Debug rows 29 (every season event found) and 20 (month to 7, summer), then row 32's select reserves
+                // 花火大会 (August, 5万). The skip key (6) runs July and August: August's monthly report, then the
+                // autumn select over the results; the select closes by itself.
+                string o = run.Run(START + "key 0;frames 3;" + string.Concat(System.Linq.Enumerable.Repeat("key down;", 29)) + "key select;frames 2;"
+                    + string.Concat(System.Linq.Enumerable.Repeat("key up;", 9)) + string.Concat(System.Linq.Enumerable.Repeat("key right;", 6))
+                    + string.Concat(System.Linq.Enumerable.Repeat("key down;", 12)) + "key select;frames 10;tap 100 160;key select;frames 3;tap 140 254;frames 45;"
+                    + "key select;frames 5;key soft2;frames 5;" + string.Concat(System.Linq.Enumerable.Repeat("hold 6 40;screen;", 40)) + "frames 450;screen", debug: true);
+                string[] s = ("\n" + o).Split("\nform ");
+                int first = System.Array.FindIndex(s, x => x.StartsWith("SubForm"));
+                Assert.True(first > 0);
+                Assert.Contains("8月の報告", string.Concat(s[..first]));
+                Assert.Contains("text 81,125 紅葉まつり", s[first]);
+                Assert.Contains("花火大会開催のおかげで…", s[s.Length - 1]);
+                Assert.Contains("人ご乗車！", s[s.Length - 1]);
+                Assert.DoesNotContain("紅葉まつり", s[s.Length - 1]);
+            }
+        }
     }
 }

@@ -60,12 +60,16 @@ namespace Game.Tests {
         [Fact]
         public void LevelUpTicketLevelsOnlyAFacilityChosenOnTheMap() {
             using (GameRun run = new GameRun()) {
+                // the shop's level-up event (kind 7) shows the raised values, then the shop's info
                 string[] s = Screens(run.Run(ITEM_BOX + ";tap 117 99;frames 2;" + USE + ";frames 5;screen"
-                        + ";" + GATE + ";frames 3;key select;frames 3;screen;" + SHOP_BY_GATE + ";frames 3;key select;frames 5;screen"));
+                        + ";" + GATE + ";frames 3;key select;frames 3;screen;" + SHOP_BY_GATE + ";frames 3;key select;frames 45;screen;key select;frames 5;screen"));
                 Assert.Contains("レベルアップする施設をタッチしてください", s[0]);
                 Assert.Contains("この施設には使えません", s[1]);
-                Assert.Contains("text 8,287 売店", s[2]);
-                Assert.Contains("在庫 20/25", s[2]);
+                Assert.Contains("text 118,168 売店がLv2になりました！", s[2]);
+                Assert.Contains("text 130,188 在庫", s[2]);
+                Assert.Contains("text 220,188 +5", s[2]);
+                Assert.Contains("text 8,287 売店", s[3]);
+                Assert.Contains("在庫 20/25", s[3]);
             }
         }
 

@@ -5,7 +5,7 @@ namespace main
     {
         public enum Type
         {
-            Message = 0,        // {0, イベントメッセージID}
+            Message = 0,        // {0, イベントメッセージID, 画面の引数...}
             Money = 1,          // {1, 額}
             Point = 2,          // {2, ポイント}
             Coin = 3,           // {3, 枚数}
