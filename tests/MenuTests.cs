@@ -107,6 +107,17 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void DebugMapChangeStartsTheMapOnANeverSavedGame() {
+            using (GameRun run = new GameRun()) {
+                // Row 49 ﾏｯﾌﾟ変更 to map 1 before any save: a new game on みなと町 (the main menu's info tab names it).
+                string ups = string.Concat(System.Linq.Enumerable.Repeat("key up;", 33));
+                string output = run.Run(TO_GAME + DEBUG_ROW + ups + "key right;frames 2;key select;frames 40;screen;key soft2;frames 10;tap 16 208;frames 5;screen", debug: true);
+                Assert.Contains("text 225,289 駅長さん、ようこそ！", output);
+                Assert.Contains("text 68,262 みなと町", output);
+            }
+        }
+
+        [Fact]
         public void FacilityInfoFromFacilityListShowsBothPages() {
             using (GameRun run = new GameRun()) {
                 string downs = string.Concat(System.Linq.Enumerable.Repeat("key down;", 21));

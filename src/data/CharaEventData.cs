@@ -26,9 +26,12 @@ namespace data
 			return index < texts_.Length ? texts_[index] : string.Empty;
 		}
 
-		/// <summary>Fires the event of the character event charaEventId for reaching level, if there is one.</summary>
+		/// <summary>Fires the event of the character event charaEventId (-1 none) for reaching level, if there is one.</summary>
 		public static void ExecEvent(int level, int charaEventId, int charaId)
 		{
+			if (charaEventId < 0) {
+				return;
+			}
 			AppData ad = AppData.GetInstance();
 			CharaEventData ced = ad.charaEventData_[charaEventId];
 			int i = System.Array.IndexOf(EVENT_LEVELS, level);
