@@ -174,7 +174,7 @@ namespace Game.Tests {
                 // (event kind 3) from that customer; then row 27 runs event 3 (kind 2: customer 1 comes), the event a new
                 // platform's floor brings. Both screens draw the character their script names.
                 string o = run.Run(START + "key 0;frames 3;" + string.Concat(System.Linq.Enumerable.Repeat("key down;", 38))
-                    + "key select;frames 45;key select;frames 45;screen;key select;frames 45;screen;key select;frames 45;key select;frames 5;"
+                    + "key select;frames 45;screen;key select;frames 45;screen;key select;frames 45;key select;frames 45;key select;frames 5;"
                     + "key 0;frames 3;" + string.Concat(System.Linq.Enumerable.Repeat("key down;", 27)) + "key right;key right;key select;frames 45;screen", debug: true);
                 Assert.Contains("text 10,12 プレゼント", Screen(o, 1));
                 Assert.Contains("text 118,180 鉄道ファンからプレゼントをもらいました", Screen(o, 1));
