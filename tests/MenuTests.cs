@@ -118,6 +118,20 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void NationalRankingAfterTheYearlyReportClosesWithItsBonusKey() {
+            using (GameRun run = new GameRun()) {
+                // Row 63 年間報告; select goes on to the national ranking, whose left soft key ﾎﾞｰﾅｽ leaves it (rank 1: the bonus).
+                string ups = string.Concat(System.Linq.Enumerable.Repeat("key up;", 19));
+                string output = run.Run(TO_GAME + DEBUG_ROW + ups + "key select;frames 30;key select;frames 30;screen;key soft1;frames 10;screen", debug: true);
+                string[] s = output.Split("\nform ");
+                Assert.Contains("text 120,22 年間全国ランキング", s[s.Length - 2]);
+                Assert.Contains("text 21,344 ﾎﾞｰﾅｽ", s[s.Length - 2]);
+                Assert.DoesNotContain("年間全国ランキング", s[s.Length - 1]);
+                Assert.Contains("おこづかい", s[s.Length - 1]);
+            }
+        }
+
+        [Fact]
         public void FacilityInfoFromFacilityListShowsBothPages() {
             using (GameRun run = new GameRun()) {
                 string downs = string.Concat(System.Linq.Enumerable.Repeat("key down;", 21));
