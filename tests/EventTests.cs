@@ -168,6 +168,21 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void DebugEventBrowserSamplesShowTheirKinds() {
+            using (GameRun run = new GameRun()) {
+                // Debug row 51 gives messages 14 and 16 sample characters: character 2 (kind 2, new customer) and
+                // character 1 named フリーター (kind 3, present).
+                string rights = string.Concat(System.Linq.Enumerable.Repeat("key right;", 14));
+                string o = run.Run(START + "key 0;frames 3;" + string.Concat(System.Linq.Enumerable.Repeat("key up;", 31)) + rights
+                    + "key select;frames 45;screen;key select;frames 5;key right;key right;key select;frames 45;screen", debug: true);
+                Assert.Contains("text 10,12 新しいお客さん", Screen(o, 1));
+                Assert.Contains("text 118,189 カッパが来てくれました！", Screen(o, 1));
+                Assert.Contains("text 10,12 プレゼント", Screen(o, 2));
+                Assert.Contains("text 118,180 フリーターからプレゼントをもらいました", Screen(o, 2));
+            }
+        }
+
+        [Fact]
         public void ScriptedEventScreensGetTheirCharacter() {
             using (GameRun run = new GameRun()) {
                 // Debug row 38 runs character event table 0's levels for character 11: level 30 is event 140, a present

@@ -10,7 +10,7 @@ namespace data
 	public class EventData : BaseData
 	{
 		/// <summary>EventMessage ids of the "got it" events by kind: 0 money, 1 coins, 2 lamps, 3 car, 4 chip, 5 item.</summary>
-		public static readonly int[] GET_EVENT_MESSAGES = { 10, 12, 11, 13, 14, 22 };
+		public static readonly int[] GET_EVENT_MESSAGES = { 10, 12, 11, 13, 2, 22 };
 
 		public int[][] script_;
 		public int execNum_;
