@@ -24,13 +24,18 @@ namespace Game.Tests {
             using (Process p = Process.Start(info)) {
                 p.StandardInput.Write(commands.Replace(";", "\n") + "\nquit\n");
                 p.StandardInput.Close();
-                p.ErrorDataReceived += (s, e) => { };
+                // what the program logs (its exceptions too) follows the output
+                System.Text.StringBuilder log = new System.Text.StringBuilder();
+                p.ErrorDataReceived += (s, e) => { lock (log) { log.Append(e.Data).Append('\n'); } };
                 p.BeginErrorReadLine();
                 string output = p.StandardOutput.ReadToEnd();
                 if (!p.WaitForExit(120000)) {
                     p.Kill();
                 }
-                return output;
+                p.WaitForExit();
+                lock (log) {
+                    return output + log;
+                }
             }
         }
 

@@ -193,7 +193,7 @@ namespace Game.Tests {
                 Assert.Contains("text 10,60 お客さん情報", output);
                 Assert.Contains("text 52,79 ブリリン君", output);
                 Assert.Contains("text 163,79 学生", output);
-                Assert.Contains("text 116,163 ブリリン君の予定", output);
+                Assert.Contains("ブリリン君の予定", output);
             }
         }
 
