@@ -296,6 +296,38 @@ namespace Game.Tests {
             Assert.Equal(clock, apdat_.save_.ints[13]);
         }
 
+        // Route select (27) refuses a route for a platform without a train when all 30 set slots are used.
+        [Fact]
+        public void RouteForAPlatformWithoutATrainWhenEverySetSlotIsUsedShowsTheNoFreeSlotMessage() {
+            TrainManager tm = TrainManager.GetInstance();
+            StringWriter screen = new StringWriter();
+            TextWriter stdout = Console.Out;
+            apdat_.OnSaveGame(false);
+            try {
+                apdat_.PopAllSubForms();
+                // The set editor's removal of 1番線's set, then every free slot filled as route select fills one.
+                Platform platform = apdat_.map_.platforms_.FirstElement();
+                tm.RemoveTrainSet(tm.SearchTrainSet(platform.platformNo_));
+                for (int slot = tm.SearchEmptyTrainSetSlot(); slot != -1; slot = tm.SearchEmptyTrainSetSlot()) {
+                    tm.CreateTrainSet(slot, new[] { apdat_.carModels_[0] });
+                }
+                TrainSet[] sets = (TrainSet[])TrainSetManager.GetInstance().trainSetSlots_.Clone();
+                // The menu's 路線 row; ひかり地下鉄, platform select's 1番線, はい (the taps hit them
+                // at both window heights seen: as booted, and 15 points lower after the class's other tests).
+                apdat_.Push(form.SubForm.CreateRouteSelect(null));
+                Console.SetOut(screen);
+                world_.Run("frames 45;tap 100 135;frames 5;key select;frames 20;tap 100 60;frames 5;key select;frames 20;"
+                    + "tap 58 134;frames 20;screen");
+                Assert.Matches(@"text \d+,\d+ 編成の枠がいっぱいです。", screen.ToString());
+                Assert.Null(tm.SearchTrainSet(platform.platformNo_));
+                Assert.Equal(sets, TrainSetManager.GetInstance().trainSetSlots_);
+            } finally {
+                Console.SetOut(stdout);
+                apdat_.PopAllSubForms();
+                apdat_.LoadGame(AppData.currentSaveSlot_);
+            }
+        }
+
         [Fact]
         public void TheTownLevelsUpOnlyWhenItsPopulationIsReached() {
             int level = apdat_.save_.ints[22];
