@@ -328,6 +328,46 @@ namespace Game.Tests {
             }
         }
 
+        // Nothing in play opens these three (the monthly report's 詳細 reacts to nothing; the debug rows level
+        // up directly), so they are pushed as SubForm(type) and run.
+        [Fact]
+        public void StationProfitsListsOtherMapsAndTheLoadsLevelTheTownUpAndReturnToTheGame() {
+            bririlin.unity.util.Property other = apdat_.GetSysGame(1);
+            int[] kept = { other.ints[1], other.ints[4] };
+            int entrance = apdat_.map_.entranceLevel_, background = apdat_.map_.backgroundLevel_;
+            StringWriter screen = new StringWriter();
+            TextWriter stdout = Console.Out;
+            apdat_.OnSaveGame(false);
+            try {
+                apdat_.PopAllSubForms();
+                // みなと町's profile as its save leaves it (save date in ints[1]), with last year's profit of 350万.
+                other.ints[1] = 20260101;
+                other.ints[4] = 350;
+                Console.SetOut(screen);
+                apdat_.Push(new form.SubForm(form.SubForm.TYPE_STATION_PROFITS));
+                world_.Run("frames 20;screen;key soft2;frames 5;screen");   // soft2: 戻る
+                apdat_.Push(new form.SubForm(form.SubForm.TYPE_BACKGROUND_LOAD));
+                world_.Run("frames 5;screen;frames 20;screen");
+                apdat_.Push(new form.SubForm(form.SubForm.TYPE_ENTRANCE_LOAD));
+                world_.Run("frames 5;screen;frames 20;screen");
+                string[] screens = screen.ToString().Split("form ");
+                Assert.Matches(@"text \d+,\d+ 他の駅の売上\n(.*\n)*text \d+,\d+ みなと町\n.*\ntext \d+,\d+ 350万\n(.*\n)*text \d+,\d+ やまなみ町\n.*\ntext \d+,\d+ まだ開発していません…", screens[1]);
+                for (int i = 2; i <= 6; i += 2) {
+                    Assert.StartsWith("GameForm", screens[i]);
+                    Assert.DoesNotContain("読み込み中", screens[i]);
+                }
+                Assert.Contains("ただいま読み込み中…", screens[3]);
+                Assert.Contains("ただいま読み込み中…", screens[5]);
+                Assert.Equal(new[] { entrance + 1, background + 1 }, new[] { apdat_.map_.entranceLevel_, apdat_.map_.backgroundLevel_ });
+            } finally {
+                Console.SetOut(stdout);
+                other.ints[1] = kept[0];
+                other.ints[4] = kept[1];
+                apdat_.PopAllSubForms();
+                apdat_.LoadGame(AppData.currentSaveSlot_);
+            }
+        }
+
         [Fact]
         public void TheTownLevelsUpOnlyWhenItsPopulationIsReached() {
             int level = apdat_.save_.ints[22];
