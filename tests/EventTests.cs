@@ -127,13 +127,16 @@ namespace Game.Tests {
         }
     
         [Fact]
-        public void FoundChipAndCarComeThroughGetEvents() {
+        public void FoundChipAndCarShowTheNewBuildingAndNewTrainScreens() {
             using (GameRun run = new GameRun()) {
-                // Debug rows 67 施設発見 (chip 1) and 68 電車発見 (car 0) run the found scripts {29, id} and {28, id}.
+                // Debug rows 67 施設発見 (chip 172, not found yet) and 68 電車発見 (car 0, found at the start) run the found
+                // scripts {29, id} and {28, id}: the new building screen (kind 9) says 新発見, the new train screen (kind 10) 追加!.
                 string o = run.Run(START + "key 0;frames 3;" + string.Concat(System.Linq.Enumerable.Repeat("key up;", 15))
-                    + "key right;key select;frames 45;screen;key select;frames 5;key down;key select;frames 45;screen;key select;frames 5;screen", debug: true);
+                    + "key left;key select;frames 45;screen;key select;frames 5;key down;key select;frames 45;screen;key select;frames 5;screen", debug: true);
                 Assert.Contains("text 10,12 ゲット", Screen(o, 1));
-                Assert.Contains("text 118,189 「地上」を建てられるようになりました！", Screen(o, 1));
+                Assert.Contains("text 119,39 新発見", Screen(o, 1));
+                Assert.Contains("text 118,180 「記念塔」を建てられるようになりました\n", Screen(o, 1));
+                Assert.Contains("text 119,39 追加!", Screen(o, 2));
                 Assert.Contains("text 118,189 車両「ひかり1000形」を手に入れました！", Screen(o, 2));
                 Assert.StartsWith("DebugForm", Screen(o, 3));
                 Assert.DoesNotContain("Exception", o);
