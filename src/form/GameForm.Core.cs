@@ -390,10 +390,6 @@ namespace form
 				return;
 			}
 			item_.SubStock(1);
-			if (item_.type_ == 6) {
-				// 施設のレベルアップ画面
-				apdat_.ExecEvent(141, new int[] { chip.building_.model_.id_ }, string.Empty, -1);
-			}
 			ShowBuildingInfo(chip.building_.mapchip_);
 			ChangeState(STATE_MAIN);
 		}

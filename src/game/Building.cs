@@ -240,13 +240,19 @@ namespace game {
                     satisfactionUp_ += item.value_;
                     return true;
                 case 6:
-                    if (model_.level_ >= model_.levelMax_) return false;
-                    model_.level_++;
-                    model_.remainingUseCountToLevelUp_ = model_.levelUpUseCount_;
-                    AddStock(0);
-                    return true;
+                    return LevelUp();
             }
             return false;
+        }
+
+        /// <summary>The facility's kind one level up, with its level-up screen. False at levelMax_.</summary>
+        public bool LevelUp() {
+            if (model_.level_ >= model_.levelMax_) return false;
+            model_.level_++;
+            model_.remainingUseCountToLevelUp_ = model_.levelUpUseCount_;
+            AddStock(0);
+            AppData.GetInstance().Push(form.SubForm.MakeEvent(7, model_.name_, new int[] { model_.id_ }, false));
+            return true;
         }
 
         public int GetRewardValue() {

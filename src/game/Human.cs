@@ -348,9 +348,7 @@ namespace game {
 			b.AddVisitor(id_);
 			ChipModel model = b.model_;
 			if (model.levelTermChara_ == characterIndex_ && model.level_ < model.levelMax_ && --model.remainingUseCountToLevelUp_ <= 0) {
-				model.level_++;
-				model.remainingUseCountToLevelUp_ = model.levelUpUseCount_;
-				apdat.Push(form.SubForm.MakeEvent(7, model.name_, new int[] { model.id_ }, false));
+				b.LevelUp();
 			}
 			int charge = b.GetCharge();
 			apdat.game_.Earn(charge * (apdat.game_.IsFever() ? 2 : 1), BalanceRecordType.Tenant);
