@@ -3,7 +3,7 @@ using Xunit;
 namespace Game.Tests {
     /// <summary>Mail, events, talks, news, tutorial, popups, season events and the daily mission, run as a player would.</summary>
     public class EventTests {
-        const string START = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100;";
+        const string START = GameRun.NEW_GAME;
         // Debug menu (GAME_DEBUG=1, key 0) row 76 全メール受信: every mail arrives.
         const string ALL_MAILS = "key 0;frames 3;key up;key up;key up;key up;key up;key up;key select;frames 5;";
         // The game screen's mail icon, then past the mail box's first-time help.

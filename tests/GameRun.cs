@@ -8,6 +8,8 @@ namespace Game.Tests {
     /// own save folder.
     /// </summary>
     public class GameRun : IDisposable {
+        // Boot, title, map select, "この駅ではじめる": the new game's GameForm.
+        public const string NEW_GAME = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100;";
         public readonly string saveDir_ = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         // The folder of the program run (Game.dll and res/); a test may point it at a copy.
         public string programDir_ = AppContext.BaseDirectory;

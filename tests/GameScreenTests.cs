@@ -13,8 +13,7 @@ using Xunit;
 namespace Game.Tests {
     /// <summary>The game screen and the passing of time, run as a player would.</summary>
     public class GameScreenTests {
-        // Boot, title, map select, "この駅ではじめる": the new game's GameForm.
-        const string START = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100;";
+        const string START = GameRun.NEW_GAME;
 
         [Fact]
         public void MapViewShowsTheTopBarScrollsShowsFloorsAndOpensTheMiniMenu() {
@@ -111,7 +110,7 @@ namespace Game.Tests {
     /// from the last).
     /// </summary>
     public class GameScreenDebugTests {
-        const string START = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100;";
+        const string START = GameRun.NEW_GAME;
         // 人捕捉: 9 rows up, toggled, menu closed
         const string CATCH = "key 0;frames 3;key up;key up;key up;key up;key up;key up;key up;key up;key up;frames 2;key select;key soft2;frames 2;";
 

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests {
     public class MenuTests {
-        const string TO_GAME = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100;";
+        const string TO_GAME = GameRun.NEW_GAME;
         // Main menu, info tab (3).
         const string INFO_TAB = "key soft2;frames 5;tap 16 208;frames 3;";
         // The info tab's list dragged to its end: items 4 to 8 (セーブ .. ゲーム終了) at y 57, 93, .. 201.

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests {
     public class ResearchTests {
-        const string START = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100;";
+        const string START = GameRun.NEW_GAME;
         // Debug menu: row 15 adds 10 coins with right, row 21 opens every menu.
         static string OpenMenus(bool coins) {
             return "key 0;frames 3;" + string.Concat(Enumerable.Repeat("key down;frames 1;", 15))

@@ -6,7 +6,7 @@ namespace Game.Tests {
     /// </summary>
     public class TrainTests {
         // New game on the first map; the first look at the build menu opens the train menus.
-        const string START = "frames 700;tap 120 258;frames 30;tap 118 226;frames 30;key select;frames 100;";
+        const string START = GameRun.NEW_GAME;
         const string GAME = START + "tap 12 72;frames 20;key select;frames 50;key soft2;frames 10;";
         // The pad's debug key, the debug menu's money row turned down to -7,000 and its coin row up to 10.
         const string MONEY_SHORT = "tap 20 318;frames 3;key down;key down;key down;key down;key down;key down;key down;key down"
