@@ -38,6 +38,16 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void APinchZoomsTheMapWithinTheScaleLimits() {
+            using (GameRun run = new GameRun()) {
+                // the debug readout shows the scale: spread past the maximum springs back to it, pinched in stops at the minimum
+                string[] screens = run.Run(START + "pinch 120 200 40 100;screen;pinch 120 200 100 20;screen", true).Split("form ");
+                Assert.Contains("text 25,15 150%", screens[1]);
+                Assert.Contains("text 25,15 50%", screens[2]);
+            }
+        }
+
+        [Fact]
         public void TimePassesCustomersPayAndMonthEndsReportThenShowTheSeason() {
             using (GameRun run = new GameRun()) {
                 string cmds = START + "hold 6 1060;";

@@ -29,6 +29,11 @@ namespace form
 		public bool shouldDraw_;
 		private int touchX_ = -1;
 		private int touchY_ = -1;
+		// ピンチ: 二本目の指の位置、始めの指の間隔と拡大率
+		private int pinchX_;
+		private int pinchY_;
+		private int pinchDist_;
+		private int pinchStartScale_;
 
 		//----------------------------------
 		// 状態
@@ -540,6 +545,9 @@ namespace form
 			if (c == null || !apdat_.IsTopForm(this)) {
 				return true;
 			}
+			if (c.id == 19 && e.pointer == 1) {
+				return PinchMap(e);
+			}
 			if (c.id == 19) {
 				return TouchMap(e);
 			}
@@ -629,7 +637,11 @@ namespace form
 				touchDragCamera_ = false;
 				break;
 			case TouchEvent.TOUCH_SLIDE:
-				if (touchX_ >= 0 && (touchDragCamera_ || Math.Abs(e.x - touchX_) + Math.Abs(e.y - touchY_) > 4)) {
+				if (pinchDist_ > 0) {
+					touchX_ = e.x;
+					touchY_ = e.y;
+					PinchScale();
+				} else if (touchX_ >= 0 && (touchDragCamera_ || Math.Abs(e.x - touchX_) + Math.Abs(e.y - touchY_) > 4)) {
 					touchDragCamera_ = true;
 					SetCursor(apdat_.save_.ints[1] - (e.x - touchX_) * 100 / scale_, apdat_.save_.ints[2] - (e.y - touchY_) * 100 / scale_);
 					touchX_ = e.x;
@@ -647,6 +659,35 @@ namespace form
 				break;
 			}
 			return true;
+		}
+
+		// 二本の指の間隔で拡大率を変える。最大を 40 まで越えられ、指を離すと最大に戻る
+		private bool PinchMap(TouchEvent e)
+		{
+			pinchX_ = e.x;
+			pinchY_ = e.y;
+			if (e.type == TouchEvent.TOUCH_DOWN) {
+				pinchDist_ = Math.Max(1, PinchDistance());
+				pinchStartScale_ = scale_;
+				touchDragCamera_ = true;
+			} else if (e.type == TouchEvent.TOUCH_UP) {
+				pinchDist_ = 0;
+				SetScale(Math.Min(scale_, GetScaleMax()));
+			} else if (pinchDist_ > 0) {
+				PinchScale();
+			}
+			return true;
+		}
+
+		private int PinchDistance()
+		{
+			return (int)Math.Sqrt((pinchX_ - touchX_) * (pinchX_ - touchX_) + (pinchY_ - touchY_) * (pinchY_ - touchY_));
+		}
+
+		private void PinchScale()
+		{
+			isPinch_ = true;
+			SetScale(AppData.Clamp(pinchStartScale_ * PinchDistance() / pinchDist_, GetScaleMin(), GetScaleMax() + 40));
 		}
 
 		private void TapMap(int x, int y)

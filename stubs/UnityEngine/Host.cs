@@ -99,6 +99,9 @@ namespace UnityEngine
 			case "drag":
 				Drag(int.Parse(w[1]), int.Parse(w[2]), int.Parse(w[3]), int.Parse(w[4]));
 				break;
+			case "pinch":
+				Pinch(int.Parse(w[1]), int.Parse(w[2]), int.Parse(w[3]), int.Parse(w[4]));
+				break;
 			case "screen":
 				Screen();
 				break;
@@ -179,6 +182,22 @@ namespace UnityEngine
 				touchY_ = y1 + (y2 - y1) * i / DRAG_STEPS;
 				Frames(1);
 			}
+			Up();
+		}
+
+		// Two fingers on a line through (x, y), spread from d1 to d2 apart, then lifted.
+		private static void Pinch(int x, int y, int d1, int d2)
+		{
+			SurfaceManagerBase sm = Canvas.GetInstance().GetSurfaceManager();
+			Down(x - d1 / 2, y);
+			sm.SecondTouch(TouchEvent.TOUCH_DOWN, x + d1 / 2, y);
+			for (int i = 1; i <= DRAG_STEPS; i++) {
+				int d = d1 + (d2 - d1) * i / DRAG_STEPS;
+				touchX_ = x - d / 2;
+				sm.SecondTouch(TouchEvent.TOUCH_SLIDE, x + d / 2, y);
+				Frames(1);
+			}
+			sm.SecondTouch(TouchEvent.TOUCH_UP, x + d2 / 2, y);
 			Up();
 		}
 

@@ -142,7 +142,7 @@ namespace bririlin.unity.surface
 				return;
 			}
 			FormBase form = FormManagerBase.instance_ != null ? FormManagerBase.instance_.GetTopForm() : null;
-			if (form == null || !form.OnTouchEvent(e)) {
+			if (form == null || !form.OnTouchEvent(e) || e.pointer != 0) {
 				return;
 			}
 			TouchComponent c = e.component;

@@ -184,5 +184,16 @@ namespace bririlin.unity.surface
 			down_ = null;
 			over_ = null;
 		}
+
+		// A second finger while the first is down on a drag area: its down, slides and up go to
+		// that area with pointer 1, and are not applied as values.
+		public void SecondTouch(int type, int px, int py)
+		{
+			if (touching_ && down_ != null && down_.option.drag != null) {
+				TouchEvent e = new TouchEvent(down_, type, (int)downSurface_.ToSurfaceX(px), (int)downSurface_.ToSurfaceY(py));
+				e.pointer = 1;
+				downSurface_.Dispatch(e);
+			}
+		}
 	}
 }

@@ -14,6 +14,8 @@ namespace bririlin.unity.surface
 		public int type;
 		public int x;
 		public int y;
+		// 0 the first finger, 1 a second finger on the same area (a pinch).
+		public int pointer;
 
 		public TouchEvent(TouchComponent component, int type, int x, int y)
 		{
