@@ -25,7 +25,7 @@ namespace Game.Tests {
         public void PopupsShowOnTheGameScreenAndGo() {
             using (GameRun run = new GameRun()) {
                 string o = run.Run(START + ALL_MAILS + "screen;frames 190;screen", debug: true);
-                Assert.Contains("text 28,216 お便りが届きました", Screen(o, 1));
+                Assert.Contains("text 28,264 お便りが届きました", Screen(o, 1));
                 Assert.Contains("ニュースが届きました", Screen(o, 1));
                 Assert.DoesNotContain("が届きました", Screen(o, 2));
             }
@@ -34,28 +34,40 @@ namespace Game.Tests {
         [Fact]
         public void PresentMailGivesItsItemOnce() {
             using (GameRun run = new GameRun()) {
-                // The present (row 1) gives an item through the get event; the mail goes.
-                string o = run.Run(START + ALL_MAILS + MAIL_BOX + "screen;tap 100 87;frames 3;key select;frames 45;key select;frames 5;screen;frames 40;key select;frames 5;screen", debug: true);
-                Assert.Contains("text 10,12 メール 5通", Screen(o, 1));
-                Assert.Contains("text 96,87 プレゼント", Screen(o, 1));
+                // The present (row 2) gives an item through the get event; the mail goes.
+                string o = run.Run(START + ALL_MAILS + MAIL_BOX + "screen;tap 100 109;frames 3;key select;frames 45;key select;frames 5;screen;frames 40;key select;frames 5;screen", debug: true);
+                Assert.Contains("text 10,12 メール 6通", Screen(o, 1));
+                Assert.Contains("text 96,109 プレゼント", Screen(o, 1));
                 Assert.Contains("アイテム「おこづかい」を手に入れました", Screen(o, 2));
-                Assert.Contains("text 10,12 メール 4通", Screen(o, 3));
+                Assert.Contains("text 10,12 メール 5通", Screen(o, 3));
                 Assert.DoesNotContain("プレゼント", Screen(o, 3));
+            }
+        }
+
+        [Fact]
+        public void TownDevelopmentMailOfTheDebugRowShowsTheDevelopmentResult() {
+            using (GameRun run = new GameRun()) {
+                // Debug row 79 周辺開発完了ﾒｰﾙ受信: mail 16 for the town development, opened from the mail box.
+                string o = run.Run(START + "key 0;frames 3;key up;key up;key up;key select;frames 5;" + MAIL_BOX
+                    + "screen;tap 100 87;frames 3;key select;frames 60;key select;frames 10;key select;frames 10;screen", debug: true);
+                Assert.Contains("text 96,65 周辺開発完了", Screen(o, 1));
+                Assert.Contains("周辺への投資完了!!", Screen(o, 2));
+                Assert.Contains("text 165,200 1,500人", Screen(o, 2));
             }
         }
 
         [Fact]
         public void NewsMailOpensTheNewsAndIsDeleted() {
             using (GameRun run = new GameRun()) {
-                string o = run.Run(START + ALL_MAILS + MAIL_BOX + "tap 100 109;frames 3;key select;frames 5;screen;tap 67 253;frames 5;key right;frames 2;key select;frames 5;screen;"
+                string o = run.Run(START + ALL_MAILS + MAIL_BOX + "tap 100 131;frames 3;key select;frames 5;screen;tap 67 253;frames 5;key right;frames 2;key select;frames 5;screen;"
                     + "key soft2;frames 5;tap 216 76;frames 10;screen", debug: true);
                 Assert.Contains("text 10,12 はこにわ通信 1 / 1", Screen(o, 1));
                 Assert.Contains("text 118,83 ひかり新聞", Screen(o, 1));
                 Assert.Contains("に新しい駅ができました！", Screen(o, 1));
-                Assert.Contains("text 10,12 メール 4通", Screen(o, 2));
+                Assert.Contains("text 10,12 メール 5通", Screen(o, 2));
                 Assert.DoesNotContain("はこにわ通信", Screen(o, 2));
                 // The mail box's help shows only the first time.
-                Assert.Contains("text 10,12 メール 4通", Screen(o, 3));
+                Assert.Contains("text 10,12 メール 5通", Screen(o, 3));
                 Assert.DoesNotContain("届いたメールはここで読めます。", Screen(o, 3));
             }
         }
@@ -155,16 +167,16 @@ namespace Game.Tests {
         }
     
         [Fact]
-        public void RemovalRequestEventPaysAndOpeningEventCloses() {
+        public void RemovalRequestEventPaysAndTheLevelUpSampleCloses() {
             using (GameRun run = new GameRun()) {
-                // Debug row 51 shows event message 4 (removal request, event kind 4), then message 6 (opening, kind 6).
+                // Debug row 51 shows event message 4 (removal request, event kind 4), then message 6 (the sample facility わんわんパーク's level-up to Lv2, kind 7).
                 string down = string.Concat(System.Linq.Enumerable.Repeat("key down;", 37));
                 string o = run.Run(START + "key 0;frames 3;" + DOWN21 + down.Substring(0, 30 * 9) + "key right;key right;key right;key right;key select;frames 45;screen;key select;frames 5;"
                     + down.Replace("down", "up") + "screen;" + down + "key right;key right;key select;frames 60;screen;key select;frames 5;screen", debug: true);
                 Assert.Contains("text 10,12 撤去依頼", Screen(o, 1));
                 Assert.Contains("text 118,162 費用: 100", Screen(o, 1));
                 Assert.Contains("text 130,20 ← 2,900 →", Screen(o, 2));
-                Assert.StartsWith("SubForm", Screen(o, 3));
+                Assert.Contains("わんわんパークがLv2になりました！", Screen(o, 3));
                 Assert.StartsWith("DebugForm", Screen(o, 4));
                 Assert.DoesNotContain("Exception", o);
             }

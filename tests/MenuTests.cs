@@ -86,12 +86,12 @@ namespace Game.Tests {
         public void NewsDeleteAfterYesRemovesItsMail() {
             using (GameRun run = new GameRun()) {
                 string downs = string.Concat(System.Linq.Enumerable.Repeat("key down;", 76));
-                // Debug row 76 receives every mail; the mail icon opens the mailbox (select closes its first-time help); row 2 is a news; tapping はい confirms.
+                // Debug row 76 receives every mail; the mail icon opens the mailbox (select closes its first-time help); row 3 is a news; tapping はい confirms.
                 string output = run.Run(TO_GAME + DEBUG_ROW + downs + "key select;frames 5;tap 216 76;frames 45;key select;frames 2;"
-                        + "tap 100 109;frames 2;key select;frames 5;screen;tap 60 250;frames 3;tap 170 120;frames 3;screen", debug: true);
+                        + "tap 100 131;frames 2;key select;frames 5;screen;tap 60 250;frames 3;tap 170 120;frames 3;screen", debug: true);
                 Assert.Contains("text 8,103 WWWWWWWWWWに新しい駅ができました！", output);
                 string last = output.Substring(output.LastIndexOf("form "));
-                Assert.Contains("text 10,12 メール 4通", last);
+                Assert.Contains("text 10,12 メール 5通", last);
                 Assert.DoesNotContain("ひかり新聞", last);
             }
         }

@@ -251,7 +251,7 @@ namespace game {
             model_.level_++;
             model_.remainingUseCountToLevelUp_ = model_.levelUpUseCount_;
             AddStock(0);
-            AppData.GetInstance().Push(form.SubForm.MakeEvent(7, model_.name_, new int[] { model_.id_ }, false));
+            AppData.GetInstance().Push(form.SubForm.MakeEvent(6, model_.name_, new int[] { model_.id_ }, false));
             return true;
         }
 

@@ -29,9 +29,10 @@ namespace game {
 
 		void Set(int mailId, int charaId, int researchId) {
 			AppData apdat = AppData.GetInstance();
-			mailData_ = apdat.mailData_[mailId];
+			mailData_ = System.Array.Find(apdat.mailData_, m => m.id_ == mailId);
 			charaDataId_ = charaId;
-			charaData_ = charaId >= 0 && charaId < apdat.characters_.Length ? apdat.characters_[charaId] : null;
+			// 表にない送り主 (デバッグの 117 など) はシステムの送り主 0
+			charaData_ = apdat.characters_[charaId >= 0 && charaId < apdat.characters_.Length ? charaId : 0];
 			researchData_ = researchId >= 0 && researchId < apdat.researchData_.Length ? apdat.researchData_[researchId] : null;
 		}
 

@@ -16,7 +16,7 @@ namespace main
         public enum CHIP_MODEL
         {
             CAMPING_SITE = 1,
-            WANWAN_PARK = 2,
+            WANWAN_PARK = 25,
         }
     }
 }
