@@ -153,7 +153,7 @@ namespace Game.Tests {
                 string output = run.Run(START + "screen;key 0;frames 3;key up;key up;key up;key up;key up;key up;frames 2;key select;frames 3;screen", debug: true);
                 string[] screens = output.Split("form ");
                 Assert.DoesNotContain("text 230,66 ", screens[1]);
-                Assert.Contains("text 230,66 5\n", screens[2]);
+                Assert.Contains("text 230,66 6\n", screens[2]);
             }
         }
     }
