@@ -44,6 +44,18 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void ALockedMenuSaysSoUntilTheFirstBuildVisitReleasesIt() {
+            using (GameRun run = new GameRun()) {
+                // The build tab's 駅の拡張 is locked at the start; opening 建築 (event 35, then event 7) releases it.
+                const string BUILD_TAB = "key soft2;frames 5;tap 16 64;frames 3;";
+                string[] s = run.Run(TO_GAME + BUILD_TAB + "tap 57 109;frames 2;key select;frames 45;screen;key select;frames 5;"
+                    + "tap 57 73;frames 2;key select;frames 10;key soft3;frames 5;" + BUILD_TAB + "screen").Split("form ");
+                Assert.Contains("text 118,237 このメニューはまだ使えません。", s[1]);
+                Assert.Contains("text 61,109 駅の拡張", s[2]);
+            }
+        }
+
+        [Fact]
         public void MainMenuListScrollsByDragToBackToTitle() {
             using (GameRun run = new GameRun()) {
                 string output = run.Run(TO_GAME + INFO_END + "screen;" + TO_TITLE + "screen");
