@@ -106,9 +106,11 @@ namespace bririlin.unity.surface
 			return null;
 		}
 
-		private static void Send(SurfaceBase s, TouchComponent c, int type, int px, int py)
+		private static void Send(SurfaceBase s, TouchComponent c, int type, int px, int py, int pointer = 0)
 		{
-			s.Dispatch(new TouchEvent(c, type, (int)s.ToSurfaceX(px), (int)s.ToSurfaceY(py)));
+			TouchEvent e = new TouchEvent(c, type, (int)s.ToSurfaceX(px), (int)s.ToSurfaceY(py));
+			e.pointer = pointer;
+			s.Dispatch(e);
 		}
 
 		// ---- touches in canvas pixels, fed by the host
@@ -190,9 +192,7 @@ namespace bririlin.unity.surface
 		public void SecondTouch(int type, int px, int py)
 		{
 			if (touching_ && down_ != null && down_.option.drag != null) {
-				TouchEvent e = new TouchEvent(down_, type, (int)downSurface_.ToSurfaceX(px), (int)downSurface_.ToSurfaceY(py));
-				e.pointer = 1;
-				downSurface_.Dispatch(e);
+				Send(downSurface_, down_, type, px, py, 1);
 			}
 		}
 	}
