@@ -150,13 +150,19 @@ namespace Game.Tests {
         public void SaveThenBackToTitleThenTapContinuesWithTheSameMoney() {
             using (GameRun run = new GameRun()) {
                 string o = run.Run(NEW_GAME + DEBUG_MONEY + ";key right;frames 2;key soft2;frames 2;key soft1;frames 1;screen;frames 3;screen;key select;frames 3"
-                    + BACK_TO_TITLE + ";screen;tap 120 258;frames 100;screen" + DEBUG_MONEY, debug: true);
+                    + BACK_TO_TITLE + ";screen;tap 120 258;frames 100;screen" + DEBUG_MONEY
+                    // Back to the title again, and つづきから of the map select's menu: the map load
+                    // draws no game form left under the title; the info tab shows the saved population.
+                    + ";key soft2;frames 3" + BACK_TO_TITLE + ";press 120 100 32;frames 3;tap 70 126;frames 5;tap 118 226;frames 10;key select;frames 100"
+                    + ";key soft2;frames 5;tap 16 208;frames 3;screen", debug: true);
                 string[] parts = o.Split("form ");
                 Assert.Contains("text 115,62 ゲームセーブ中", parts[2]);
                 Assert.Contains("text 115,62 ゲームセーブ完了", parts[3]);
                 Assert.StartsWith("TitleForm 1", parts[4]);
                 Assert.StartsWith("GameForm 2", parts[5]);
                 Assert.Contains("text 130,174 ← 13,000 →", parts[6]);
+                Assert.Contains("text 61,274 1000人", parts[7]);
+                Assert.DoesNotContain("Exception", o);
             }
         }
 

@@ -22,7 +22,7 @@ namespace Game.Tests {
                     + ";key select;frames 10;screen;key select;frames 3;screen", debug: true);
                 string[] parts = o.Split("form ");
                 Assert.Contains("text 120,34 ひかり町", parts[1]);
-                Assert.Contains("text 120,49 3000人", parts[1]);
+                Assert.Contains("text 120,49 1500人", parts[1]);
                 Assert.StartsWith("GameForm 2", parts[2]);
                 Assert.Contains("text 223,37 5\n", parts[2]);
             }

@@ -113,7 +113,7 @@ namespace bririlin.unity.form
 			return true;
 		}
 
-		// Replaces the top form (finishing it when finish) with form, a main window.
+		// Replaces every form of the stack (finishing them when finish) with form, a main window.
 		public bool ChangeCurrentForm(FormBase form, bool finish = true)
 		{
 			pending_.Add(delegate { ChangeTo(form, finish); });
@@ -122,14 +122,13 @@ namespace bririlin.unity.form
 
 		private void ChangeTo(FormBase form, bool finish)
 		{
-			FormBase top = GetTopForm();
-			if (top != null && top != form) {
-				if (finish) {
+			while (formStack_.Size() > 0) {
+				FormBase top = GetTopForm();
+				formStack_.RemoveElementAt(formStack_.Size() - 1);
+				if (finish && top != form) {
 					top.Finish();
 				}
-				formStack_.RemoveElementAt(formStack_.Size() - 1);
 			}
-			Detach(form);
 			formStack_.Add(form);
 			Start(form, true);
 		}
