@@ -119,12 +119,14 @@ namespace Game.Tests {
             }
         }
 
+        // The main menu's 駅の拡張; taps to the 1F's hidden strip (the view follows each), the last one on the same cell chooses it.
+        const string EXPAND_1F = "tap 220 340;frames 10;tap 57 109;frames 2;key select;frames 45;key select;frames 3"
+            + ";tap 230 180;frames 12;tap 230 180;frames 12;tap 230 180;frames 12;tap 120 180;frames 5";
+
         [Fact]
         public void ExpandingAHiddenAreaPaysItsCost() {
             using (GameRun run = new GameRun()) {
-                // Taps to the 1F's hidden strip (the view follows each), the last one on the same cell chooses it.
-                string o = run.Run(MENUS + ";key soft2;frames 3;tap 220 340;frames 10;tap 57 109;frames 2;key select;frames 45;key select;frames 3"
-                    + ";tap 230 180;frames 12;tap 230 180;frames 12;tap 230 180;frames 12;tap 120 180;frames 5;screen;key select;frames 5;screen", debug: true);
+                string o = run.Run(MENUS + ";key soft2;frames 3;" + EXPAND_1F + ";screen;key select;frames 5;screen", debug: true);
                 string[] s = o.Split("\nform ");
                 Assert.Contains("text 115,54 フロアを拡張します", s[s.Length - 2]);
                 Assert.Contains("text 143,22 2,950万", s[s.Length - 1]);
@@ -137,8 +139,8 @@ namespace Game.Tests {
                 // B1 shown and the ground hidden (floor buttons), taps toward the hidden strip right of the
                 // B1 platform (12,3); the last tap on the same cell chooses it.
                 string o = run.Run(MENUS + ";key soft2;frames 3;tap 220 340;frames 10;tap 57 109;frames 2;key select;frames 45;key select;frames 3"
-                    + ";tap 210 104;frames 3;tap 210 83;frames 3;tap 230 200;frames 12;tap 230 200;frames 12;tap 150 240;frames 12"
-                    + ";tap 120 240;frames 5;screen;key select;frames 5;screen", debug: true);
+                    + ";tap 210 104;frames 3;tap 210 83;frames 3;tap 230 200;frames 12;tap 230 200;frames 12;tap 150 225;frames 12"
+                    + ";tap 120 225;frames 5;screen;key select;frames 5;screen", debug: true);
                 string[] s = o.Split("\nform ");
                 Assert.Contains("text 115,54 ホームを拡張します", s[s.Length - 2]);
                 Assert.Contains("text 143,22 2,950万", s[s.Length - 1]);
@@ -163,11 +165,19 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void AddedPlatformTurnsAndAsksItsCost() {
+        public void AddedPlatformTurnsAndWarnsWhenItsStairsMissTheGroundFloorPlatform() {
             using (GameRun run = new GameRun()) {
-                string o = run.Run(MENUS + ";key soft2;frames 3" + ADD + ";key select;frames 5;key right;frames 3;screen;key select;frames 3;screen", debug: true);
-                Assert.Contains("駅の端は後ろ向きに設定してください。", o);
-                Assert.Contains("text 115,54 ホームを追加します", o);
+                // The 1F's hidden strip expanded and given a platform (the station's end: it faces back); then B1's
+                // first area, with land below it, faces the other way until it is turned; the turned platform is built.
+                string o = run.Run(MENUS + ";key soft2;frames 3;" + EXPAND_1F + ";key select;frames 5" + ADD + ";key select;frames 5;key select;frames 3;key select;frames 5"
+                    + ADD + ";key select;frames 5;screen;key right;frames 3;screen;key select;frames 3;screen;key select;frames 5"
+                    + ";tap 120 250;frames 3;tap 120 280;frames 3;screen", debug: true);
+                string[] s = o.Split("\nform ");
+                Assert.Contains("text 10,312 この向きは1Fと階段がつながりません…", s[s.Length - 4]);
+                Assert.DoesNotContain("階段がつながりません", s[s.Length - 3]);
+                Assert.Contains("text 115,54 ホームを追加します", s[s.Length - 2]);
+                // Turned, the platform lies on the area's upper row.
+                Assert.Contains("(2, 5), 338, ホーム", s[s.Length - 1]);
             }
         }
 

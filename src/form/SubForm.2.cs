@@ -696,7 +696,7 @@ namespace form
                 for (int i = 0; i < map.floor_.Length; i++) {
                     if (map.GetFloorState(i) == 1) {
                         if (apdat_.map_.GetFloorState(i + 1) == 2 || apdat_.map_.GetFloorState(i - 1) == 2) {
-                            select_ = i;
+                            select_ = map.GetFloorsMaxNum() - 1 - i;
                             break;
                         }
                     }

@@ -486,16 +486,16 @@ namespace game {
             return 0;
         }
 
-        /// <summary>Builds a platform over (x, y, w, h) of the area; the area's other cells become track.</summary>
+        /// <summary>Builds a platform where the preview showed it (the area less its track row, the top one when dir is 2), else over (x, y, w, h); the area's other cells become track.</summary>
         public ConstructArea AddPlatform(int areaId, int floor, int x, int y, int w, int h, int dir) {
             ExpandableArea a = SearchExpandableArea(areaId, floor);
             Rect r = a != null ? a.rect_ : new Rect(x, y, w, h + 1);
             if (a != null) SetAreaColor(a, r, 0);
             previewAreaId_ = -1;
             int platformModel = FindModel(2), trackModel = FindModel(9);
-            Rect pr = new Rect(x, y, w, h);
-            for (int yi = Math.Min(r.y, y); yi < Math.Max(r.y + r.height, y + h); yi++) {
-                for (int xi = Math.Min(r.x, x); xi < Math.Max(r.x + r.width, x + w); xi++) {
+            Rect pr = a != null ? new Rect(a.xi, dir == 2 ? a.yi + 1 : a.yi, a.width, a.height - 1) : new Rect(x, y, w, h);
+            for (int yi = Math.Min(r.y, pr.y); yi < Math.Max(r.y + r.height, pr.y + pr.height); yi++) {
+                for (int xi = Math.Min(r.x, pr.x); xi < Math.Max(r.x + r.width, pr.x + pr.width); xi++) {
                     MapChip c = GetMapChipAt(floor, xi, yi);
                     if (c == null || c.building_ != null) continue;
                     c.SetModel(pr.Contains(xi, yi) ? platformModel : trackModel, pr.Contains(xi, yi) ? (yi == y ? 1 : yi == y + h - 1 ? 2 : 0) : dir);
@@ -503,7 +503,7 @@ namespace game {
                 }
             }
             if (a != null) a.state_ = 2;
-            platforms_.Add(new Platform(platforms_.Size(), floor, areaId, x, y, w, h, dir));
+            platforms_.Add(new Platform(platforms_.Size(), floor, areaId, pr.x, pr.y, pr.width, pr.height, dir));
             return AddConstruct(0, areaId, floor, r);
         }
 
