@@ -47,7 +47,7 @@ namespace Game.Tests {
         [Fact]
         public void FloorMailAddsTheFirstOpenableFloorAndKeepsTheNewspapers() {
             using (GameRun run = new GameRun()) {
-                // はじめまして's 階を増やす: the list starts on 地下2 (B2, beside the open B1); 決定, 決定, 増築, 決定.
+                // 駅の増築's 階を増やす: the list starts on 地下2 (B2, beside the open B1); 決定, 決定, 増築, 決定.
                 string o = run.Run(START + ALL_MAILS + MAIL_BOX + "tap 100 175;frames 3;key select;frames 30;tap 140 210;frames 3;key select;frames 10;screen;"
                     + "key select;frames 5;key select;frames 5;tap 172 149;frames 3;key select;frames 5;key select;frames 105;key select;frames 10;screen;"
                     + "tap 216 76;frames 10;screen", debug: true);
@@ -58,7 +58,7 @@ namespace Game.Tests {
                 // Only the floor mail goes.
                 Assert.Contains("text 10,12 メール 5通", Screen(o, 3));
                 Assert.Contains("text 96,131 ひかり新聞", Screen(o, 3));
-                Assert.DoesNotContain("はじめまして", Screen(o, 3));
+                Assert.DoesNotContain("駅の増築", Screen(o, 3));
             }
         }
 

@@ -15,7 +15,7 @@ namespace Game.Tests {
         const string ITEM_TAB = ";key soft2;frames 5;tap 16 160;frames 3";
 
         [Fact]
-        public void TownLevelUpShowsTheMapLevelUpAndItsCoinsAreGiven() {
+        public void TownLevelUpShowsTheMapLevelUpGivesItsCoinsAndBringsTheFloorMail() {
             using (GameRun run = new GameRun()) {
                 // Population row (17) raised to 4,000, then the town level-up row (24).
                 string o = run.Run(START + DebugRow(17) + ";key right;key right;key right" + string.Concat(Enumerable.Repeat(";key down", 7))
@@ -25,6 +25,8 @@ namespace Game.Tests {
                 Assert.Contains("text 120,49 1500人", parts[1]);
                 Assert.StartsWith("GameForm 2", parts[2]);
                 Assert.Contains("text 223,37 5\n", parts[2]);
+                // The grown town brings the floor mail (駅の増築).
+                Assert.Contains("text 28,312 お便りが届きました", parts[2]);
             }
         }
 
