@@ -153,16 +153,20 @@ namespace Game.Tests {
         [Fact]
         public void FacilityInfoSlotEquipsThroughTheItemBoxAndRemoves() {
             using (GameRun run = new GameRun()) {
-                // The first empty slot chosen opens the item box; its first item and 決定 equip it; the
-                // notice closed, the slot chosen again and 外す (soft key 1) removes it.
-                string[] s = run.Run(TO_GAME + FACILITY_INFO + "tap 22 183;frames 2;key select;frames 5;screen;tap 20 90;frames 2;tap 118 302;frames 5;screen;"
+                // The first empty slot chosen opens the item box; 戻る leaves the slot empty; chosen again,
+                // its first item and 決定 equip it; the notice closed, the slot chosen again and 外す
+                // (soft key 1) removes it.
+                string[] s = run.Run(TO_GAME + FACILITY_INFO + "tap 22 183;frames 2;key select;frames 5;screen;key soft2;frames 5;screen;"
+                        + "tap 22 183;frames 2;key select;frames 5;tap 20 90;frames 2;tap 118 302;frames 5;screen;"
                         + "key select;frames 10;tap 22 183;frames 2;key select;frames 3;screen;key soft1;frames 3;screen", debug: true).Split("form ");
                 Assert.Contains("アイテム 全2種", s[1]);
-                Assert.Contains("text 119,8 高級ショーケース をセット", s[2]);
-                Assert.Contains("text 189,99 8", s[2]);
-                Assert.Contains("text 21,344 外す", s[3]);
-                Assert.Contains("text 22,183 空き", s[4]);
-                Assert.Contains("text 189,99 7", s[4]);
+                Assert.Contains("text 22,183 空き", s[2]);
+                Assert.DoesNotContain("をセット", s[2]);
+                Assert.Contains("text 119,8 高級ショーケース をセット", s[3]);
+                Assert.Contains("text 189,99 8", s[3]);
+                Assert.Contains("text 21,344 外す", s[4]);
+                Assert.Contains("text 22,183 空き", s[5]);
+                Assert.Contains("text 189,99 7", s[5]);
             }
         }
 

@@ -97,11 +97,16 @@ namespace Game.Tests {
         [Fact]
         public void RouteIsSetThroughThePlatformSelect() {
             using (GameRun run = new GameRun()) {
-                string output = run.Run(RUN_TAB + "tap 57 145;frames 5;key select;frames 45;key select;frames 10;"
-                    + "tap 100 175;frames 5;key select;frames 20;screen;frames 25;key select;frames 5;tap 100 100;frames 5;key select;frames 20;"
-                    + "tap 58 174;frames 20;screen");
-                Assert.Contains("何番線に設定しましょう", output);
-                Assert.Contains("ひかり地下鉄を設定しました！", output);
+                // 戻る on the platform select goes back to the routes without asking for a platform.
+                string[] s = run.Run(RUN_TAB + "tap 57 145;frames 5;key select;frames 45;key select;frames 10;"
+                    + "tap 100 175;frames 5;key select;frames 20;screen;key soft2;frames 5;screen;"
+                    + "tap 100 175;frames 5;key select;frames 45;key select;frames 5;tap 100 100;frames 5;key select;frames 20;"
+                    + "tap 58 174;frames 20;screen").Split("form ");
+                Assert.Contains("何番線に設定しましょう", s[1]);
+                Assert.Contains("接続する路線", s[2]);
+                Assert.DoesNotContain("番線の選択", s[2]);
+                Assert.DoesNotContain("設定しますか", s[2]);
+                Assert.Contains("ひかり地下鉄を設定しました！", s[3]);
             }
         }
 
