@@ -180,15 +180,19 @@ namespace Game.Tests {
         public void TargetSlotPicksFromTheCustomerListAndShowsInfoToChange() {
             using (GameRun run = new GameRun()) {
                 // The empty first slot opens the list (pick mode); its second page's ブリリン君 chosen;
-                // the filled slot opens his info; ターゲット変更 opens the list again, and カッパ (third page).
+                // the filled slot opens his info; ターゲット変更 opens the list again, and カッパ (third page);
+                // 外す clears the slot.
                 string output = run.Run(START + OpenMenus(true, 0) + TARGETS + "key select;frames 10;key right;frames 3;tap 60 125;frames 2;key select;frames 10;screen;"
-                    + "key select;frames 10;screen;tap 118 300;frames 10;key right;frames 3;key right;frames 3;tap 60 125;frames 2;key select;frames 10;screen", debug: true);
+                    + "key select;frames 10;screen;tap 118 300;frames 10;key right;frames 3;key right;frames 3;tap 60 125;frames 2;key select;frames 10;screen;"
+                    + "key soft1;frames 5;screen", debug: true);
                 string[] s = output.Split("form ");
                 Assert.True(ShowsTarget(s[1], 101, 119, "ブリリン君", "学生"));
                 Assert.Contains("text 10,60 お客さん情報", s[2]);
                 Assert.Contains("ターゲット変更", s[2]);
                 Assert.True(ShowsTarget(s[3], 101, 119, "カッパ", "大人"));
                 Assert.False(ShowsTarget(s[3], 101, 119, "ブリリン君", "学生"));
+                Assert.Contains("text 21,344 外す", s[3]);
+                Assert.Contains("text 69,141 未設定", s[4]);
             }
         }
 
