@@ -131,9 +131,13 @@ namespace Game.Tests {
         [Fact]
         public void CarListShowsTheCars() {
             using (GameRun run = new GameRun()) {
-                string output = run.Run(GAME + "tap 12 216;frames 10;tap 57 109;frames 5;key select;frames 60;screen");
-                Assert.Contains("ひかり1000形", output);
-                Assert.Contains("100人", output);
+                // Left from the first page goes to the last of the catalogue's 8 pages.
+                string[] s = run.Run(GAME + "tap 12 216;frames 10;tap 57 109;frames 5;key select;frames 60;screen;key left;frames 3;screen").Split("form ");
+                Assert.Contains("ひかり1000形", s[1]);
+                Assert.Contains("100人", s[1]);
+                Assert.Contains("text 10,60 車両一覧 8/8", s[2]);
+                Assert.Contains("まだ発見されていません…", s[2]);
+                Assert.DoesNotContain("Exception", s[2]);
             }
         }
 

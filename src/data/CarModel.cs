@@ -4,13 +4,13 @@ using bririlin.unity.util;
 namespace data
 {
 	/// <summary>
-	/// A kind of train car. type_ 0 commuter, 1 express, 2 metro. FLAG_DUMMY (Check(1)): the
+	/// A kind of train car. type_ 0 commuter, 1 express, 2 metro, up to 7 (the catalogue's 8 pages). FLAG_DUMMY (Check(1)): the
 	/// placeholder entry IdDummy that lists no real car; Check(4): a lead car that carries no passengers.
 	/// customerAffinity_[generation][gender] are the customers it draws.
 	/// </summary>
 	public class CarModel : BaseData
 	{
-		public static readonly string[] TYPE_NAMES = { "通勤型", "特急型", "地下鉄型" };
+		public static readonly string[] TYPE_NAMES = { "通勤型", "特急型", "地下鉄型", "新幹線型", "路面電車型", "寝台型", "観光型", "リニア型" };
 		public const int FLAG_DUMMY = 1;
 		public static int IdDummy = -1;
 
