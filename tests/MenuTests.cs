@@ -132,10 +132,9 @@ namespace Game.Tests {
         [Fact]
         public void FacilityInfoFromFacilityListShowsBothPages() {
             using (GameRun run = new GameRun()) {
-                string downs = string.Concat(System.Linq.Enumerable.Repeat("key down;", 21));
-                // Debug row 21 opens every menu; info tab item 2 is the facility list.
-                string output = run.Run(TO_GAME + DEBUG_ROW + downs + "key select;frames 2;key soft2;frames 3;" + INFO_TAB
-                        + "tap 57 140;frames 2;key select;frames 10;tap 100 110;frames 2;key select;frames 10;screen;key down;frames 3;screen", debug: true);
+                // Info tab item 2, the facility list, is open in a new game.
+                string output = run.Run(TO_GAME + INFO_TAB
+                        + "tap 57 140;frames 2;key select;frames 10;tap 100 110;frames 2;key select;frames 10;screen;key down;frames 3;screen");
                 Assert.Contains("text 10,60 施設の情報 1 / 2", output);
                 Assert.Contains("text 135,85 売店", output);
                 string last = output.Substring(output.LastIndexOf("form "));
