@@ -13,9 +13,9 @@ namespace Game.Tests {
         static string Repeat(string s, int n) {
             return string.Concat(Enumerable.Repeat(s, n));
         }
-        // Main menu, 運営, 研究開発; recruit the researcher into slot 0; its menu, 周辺開発, the first
-        // town research, its 決定 (paid in money), and the start's event closed.
-        static readonly string START_TOWN_RESEARCH = RESEARCH_MENU + "tap 50 174;frames 3;" + Repeat("key select;frames 50;", 6);
+        // Main menu, 運営, 研究開発; recruit the researcher into slot 0; its menu, 周辺開発 (its list
+        // shown), the first town research, its 決定 (paid in money), and the start's event closed.
+        static readonly string START_TOWN_RESEARCH = RESEARCH_MENU + "tap 50 174;frames 3;key select;frames 50;screen;" + Repeat("key select;frames 50;", 4);
         // The running slot's すぐ完成 dialog, answered.
         const string FINISH_NOW = "tap 100 120;frames 3;key select;frames 30;screen;key select;frames 40;";
 
@@ -40,6 +40,9 @@ namespace Game.Tests {
         public void FinishNowWithTooFewCoinsIsRefused() {
             using (GameRun run = new GameRun()) {
                 string output = run.Run(START + OpenMenus(false) + START_TOWN_RESEARCH + FINISH_NOW + "screen", debug: true);
+                string list = output.Split("form ")[1];
+                Assert.Contains("text 10,60 周辺の開発", list);
+                Assert.DoesNotContain("を開催しました", list);
                 Assert.Contains("text 125,119 現在 町の開発を実施中", output);
                 Assert.Contains("text 115,110 コインが足りません", output);
                 Assert.DoesNotContain("報告が届きました", output);
