@@ -129,12 +129,14 @@ namespace Game.Tests {
         [Fact]
         public void AdDialogShopCodeAndCaptureRunOffline() {
             using (GameRun run = new GameRun()) {
-                string[] s = Screens(run.Run(COIN_SHOP + ";tap 170 175;frames 2;key select;frames 5;screen;key right;key select;frames 45"
+                // はい starts the 24 hours of ads, counted down on the cell.
+                string[] s = Screens(run.Run(COIN_SHOP + ";tap 170 175;frames 2;key select;frames 5;screen;key right;key select;frames 45;screen"
                         + ";key soft1;CODE123;frames 30;screen;key select;frames 5;tap 40 110;frames 2;key select;frames 5;screen"));
                 Assert.Contains("広告を表示しますか？", s[0]);
-                Assert.Contains("ｼｮｯﾌﾟｺｰﾄﾞを確認できませんでした", s[1]);
-                Assert.StartsWith("GameForm", s[2]);
-                Assert.Contains("text 132,346 撮影", s[2]);
+                Assert.Contains("text 170,201 残り 23時間59分", s[1]);
+                Assert.Contains("ｼｮｯﾌﾟｺｰﾄﾞを確認できませんでした", s[2]);
+                Assert.StartsWith("GameForm", s[3]);
+                Assert.Contains("text 132,346 撮影", s[3]);
             }
         }
     }

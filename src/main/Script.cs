@@ -15,6 +15,7 @@ namespace main
             Chara = 7,          // {7, キャラID}
             Event = 8,          // {8, イベントID}
             DelayEvent = 9,     // {9, イベントID}
+            Ad = 10,            // {10} 24時間の広告を始める
             News = 15,          // {15, ニュースID}
             Route = 18,         // {18, 路線ID}
             Research = 27,      // {27, 研究ID}
