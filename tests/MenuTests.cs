@@ -184,6 +184,18 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void TenantSearchWithOneApplicantSaysNoOtherTraderApplies() {
+            using (GameRun run = new GameRun()) {
+                // Only the shop's own trader qualifies: ﾃﾅﾝﾄ再募集 says so, takes no lamps and the details stay.
+                string[] s = run.Run(TO_GAME + PICK_TRADER + "tap 120 80;frames 2;tap 150 290;frames 3;tap 47 253;frames 45;screen;key select;frames 10;screen").Split("form ");
+                Assert.Contains("text 118,189 他に応募する業者がいません。", s[1]);
+                Assert.Contains("text 157,17 10", s[1]);
+                Assert.DoesNotContain("応募する業者", s[2]);
+                Assert.Contains("ﾃﾅﾝﾄ再募集", s[2]);
+            }
+        }
+
+        [Fact]
         public void TenantSearchPaysItsLampsAndSeeksTenantsAgain() {
             using (GameRun run = new GameRun()) {
                 // Debug: lamps to 70 (row 16), town level 2 (row 18), so a second shop trader qualifies.
