@@ -132,10 +132,9 @@ namespace Game.Tests {
         [Fact]
         public void FacilityInfoFromFacilityListShowsBothPages() {
             using (GameRun run = new GameRun()) {
-                string downs = string.Concat(System.Linq.Enumerable.Repeat("key down;", 21));
-                // Debug row 21 opens every menu; info tab item 2 is the facility list.
-                string output = run.Run(TO_GAME + DEBUG_ROW + downs + "key select;frames 2;key soft2;frames 3;" + INFO_TAB
-                        + "tap 57 140;frames 2;key select;frames 10;tap 100 110;frames 2;key select;frames 10;screen;key down;frames 3;screen", debug: true);
+                // Info tab item 2, the facility list, is open in a new game.
+                string output = run.Run(TO_GAME + INFO_TAB
+                        + "tap 57 140;frames 2;key select;frames 10;tap 100 110;frames 2;key select;frames 10;screen;key down;frames 3;screen");
                 Assert.Contains("text 10,60 施設の情報 1 / 2", output);
                 Assert.Contains("text 135,85 売店", output);
                 string last = output.Substring(output.LastIndexOf("form "));
@@ -153,16 +152,20 @@ namespace Game.Tests {
         [Fact]
         public void FacilityInfoSlotEquipsThroughTheItemBoxAndRemoves() {
             using (GameRun run = new GameRun()) {
-                // The first empty slot chosen opens the item box; its first item and 決定 equip it; the
-                // notice closed, the slot chosen again and 外す (soft key 1) removes it.
-                string[] s = run.Run(TO_GAME + FACILITY_INFO + "tap 22 183;frames 2;key select;frames 5;screen;tap 20 90;frames 2;tap 118 302;frames 5;screen;"
+                // The first empty slot chosen opens the item box; 戻る leaves the slot empty; chosen again,
+                // its first item and 決定 equip it; the notice closed, the slot chosen again and 外す
+                // (soft key 1) removes it.
+                string[] s = run.Run(TO_GAME + FACILITY_INFO + "tap 22 183;frames 2;key select;frames 5;screen;key soft2;frames 5;screen;"
+                        + "tap 22 183;frames 2;key select;frames 5;tap 20 90;frames 2;tap 118 302;frames 5;screen;"
                         + "key select;frames 10;tap 22 183;frames 2;key select;frames 3;screen;key soft1;frames 3;screen", debug: true).Split("form ");
                 Assert.Contains("アイテム 全2種", s[1]);
-                Assert.Contains("text 119,8 高級ショーケース をセット", s[2]);
-                Assert.Contains("text 189,99 8", s[2]);
-                Assert.Contains("text 21,344 外す", s[3]);
-                Assert.Contains("text 22,183 空き", s[4]);
-                Assert.Contains("text 189,99 7", s[4]);
+                Assert.Contains("text 22,183 空き", s[2]);
+                Assert.DoesNotContain("をセット", s[2]);
+                Assert.Contains("text 119,8 高級ショーケース をセット", s[3]);
+                Assert.Contains("text 189,99 8", s[3]);
+                Assert.Contains("text 21,344 外す", s[4]);
+                Assert.Contains("text 22,183 空き", s[5]);
+                Assert.Contains("text 189,99 7", s[5]);
             }
         }
 
@@ -177,6 +180,18 @@ namespace Game.Tests {
                 Assert.Contains("ブリリン君 があと<co=ff1e1e>30回</co>利用でレベルアップ", s[1]);
                 Assert.Contains("ブリリン君 があと<co=ff1e1e>", s[s.Length - 1]);
                 Assert.DoesNotContain("あと<co=ff1e1e>30回", s[s.Length - 1]);
+            }
+        }
+
+        [Fact]
+        public void TenantSearchWithOneApplicantSaysNoOtherTraderApplies() {
+            using (GameRun run = new GameRun()) {
+                // Only the shop's own trader qualifies: ﾃﾅﾝﾄ再募集 says so, takes no lamps and the details stay.
+                string[] s = run.Run(TO_GAME + PICK_TRADER + "tap 120 80;frames 2;tap 150 290;frames 3;tap 47 253;frames 45;screen;key select;frames 10;screen").Split("form ");
+                Assert.Contains("text 118,189 他に応募する業者がいません。", s[1]);
+                Assert.Contains("text 157,17 10", s[1]);
+                Assert.DoesNotContain("応募する業者", s[2]);
+                Assert.Contains("ﾃﾅﾝﾄ再募集", s[2]);
             }
         }
 

@@ -13,9 +13,9 @@ namespace Game.Tests {
         static string Repeat(string s, int n) {
             return string.Concat(Enumerable.Repeat(s, n));
         }
-        // Main menu, 運営, 研究開発; recruit the researcher into slot 0; its menu, 周辺開発, the first
-        // town research, its 決定 (paid in money), and the start's event closed.
-        static readonly string START_TOWN_RESEARCH = RESEARCH_MENU + "tap 50 174;frames 3;" + Repeat("key select;frames 50;", 6);
+        // Main menu, 運営, 研究開発; recruit the researcher into slot 0; its menu, 周辺開発 (its list
+        // shown), the first town research, its 決定 (paid in money), and the start's event closed.
+        static readonly string START_TOWN_RESEARCH = RESEARCH_MENU + "tap 50 174;frames 3;key select;frames 50;screen;" + Repeat("key select;frames 50;", 4);
         // The running slot's すぐ完成 dialog, answered.
         const string FINISH_NOW = "tap 100 120;frames 3;key select;frames 30;screen;key select;frames 40;";
 
@@ -40,6 +40,9 @@ namespace Game.Tests {
         public void FinishNowWithTooFewCoinsIsRefused() {
             using (GameRun run = new GameRun()) {
                 string output = run.Run(START + OpenMenus(false) + START_TOWN_RESEARCH + FINISH_NOW + "screen", debug: true);
+                string list = output.Split("form ")[1];
+                Assert.Contains("text 10,60 周辺の開発", list);
+                Assert.DoesNotContain("を開催しました", list);
                 Assert.Contains("text 125,119 現在 町の開発を実施中", output);
                 Assert.Contains("text 115,110 コインが足りません", output);
                 Assert.DoesNotContain("報告が届きました", output);
@@ -180,15 +183,19 @@ namespace Game.Tests {
         public void TargetSlotPicksFromTheCustomerListAndShowsInfoToChange() {
             using (GameRun run = new GameRun()) {
                 // The empty first slot opens the list (pick mode); its second page's ブリリン君 chosen;
-                // the filled slot opens his info; ターゲット変更 opens the list again, and カッパ (third page).
+                // the filled slot opens his info; ターゲット変更 opens the list again, and カッパ (third page);
+                // 外す clears the slot.
                 string output = run.Run(START + OpenMenus(true, 0) + TARGETS + "key select;frames 10;key right;frames 3;tap 60 125;frames 2;key select;frames 10;screen;"
-                    + "key select;frames 10;screen;tap 118 300;frames 10;key right;frames 3;key right;frames 3;tap 60 125;frames 2;key select;frames 10;screen", debug: true);
+                    + "key select;frames 10;screen;tap 118 300;frames 10;key right;frames 3;key right;frames 3;tap 60 125;frames 2;key select;frames 10;screen;"
+                    + "key soft1;frames 5;screen", debug: true);
                 string[] s = output.Split("form ");
                 Assert.True(ShowsTarget(s[1], 101, 119, "ブリリン君", "学生"));
                 Assert.Contains("text 10,60 お客さん情報", s[2]);
                 Assert.Contains("ターゲット変更", s[2]);
                 Assert.True(ShowsTarget(s[3], 101, 119, "カッパ", "大人"));
                 Assert.False(ShowsTarget(s[3], 101, 119, "ブリリン君", "学生"));
+                Assert.Contains("text 21,344 外す", s[3]);
+                Assert.Contains("text 69,141 未設定", s[4]);
             }
         }
 

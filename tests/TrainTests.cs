@@ -97,11 +97,16 @@ namespace Game.Tests {
         [Fact]
         public void RouteIsSetThroughThePlatformSelect() {
             using (GameRun run = new GameRun()) {
-                string output = run.Run(RUN_TAB + "tap 57 145;frames 5;key select;frames 45;key select;frames 10;"
-                    + "tap 100 175;frames 5;key select;frames 20;screen;frames 25;key select;frames 5;tap 100 100;frames 5;key select;frames 20;"
-                    + "tap 58 174;frames 20;screen");
-                Assert.Contains("何番線に設定しましょう", output);
-                Assert.Contains("ひかり地下鉄を設定しました！", output);
+                // 戻る on the platform select goes back to the routes without asking for a platform.
+                string[] s = run.Run(RUN_TAB + "tap 57 145;frames 5;key select;frames 45;key select;frames 10;"
+                    + "tap 100 175;frames 5;key select;frames 20;screen;key soft2;frames 5;screen;"
+                    + "tap 100 175;frames 5;key select;frames 45;key select;frames 5;tap 100 100;frames 5;key select;frames 20;"
+                    + "tap 58 174;frames 20;screen").Split("form ");
+                Assert.Contains("何番線に設定しましょう", s[1]);
+                Assert.Contains("接続する路線", s[2]);
+                Assert.DoesNotContain("番線の選択", s[2]);
+                Assert.DoesNotContain("設定しますか", s[2]);
+                Assert.Contains("ひかり地下鉄を設定しました！", s[3]);
             }
         }
 
@@ -126,9 +131,13 @@ namespace Game.Tests {
         [Fact]
         public void CarListShowsTheCars() {
             using (GameRun run = new GameRun()) {
-                string output = run.Run(GAME + "tap 12 216;frames 10;tap 57 109;frames 5;key select;frames 60;screen");
-                Assert.Contains("ひかり1000形", output);
-                Assert.Contains("100人", output);
+                // Left from the first page goes to the last of the catalogue's 8 pages.
+                string[] s = run.Run(GAME + "tap 12 216;frames 10;tap 57 109;frames 5;key select;frames 60;screen;key left;frames 3;screen").Split("form ");
+                Assert.Contains("ひかり1000形", s[1]);
+                Assert.Contains("100人", s[1]);
+                Assert.Contains("text 10,60 車両一覧 8/8", s[2]);
+                Assert.Contains("まだ発見されていません…", s[2]);
+                Assert.DoesNotContain("Exception", s[2]);
             }
         }
 
