@@ -187,8 +187,9 @@ namespace Game.Tests {
         [Fact]
         public void ShortcutsOpenDetailAndAffinityAndBuild() {
             using (GameRun run = new GameRun()) {
-                string o = run.Run(SHOP + ";tap 120 300;frames 3;screen;key soft2;frames 3;tap 100 300;frames 3;screen;key soft2;frames 3"
-                    + ";tap 150 300;frames 3;key soft1;frames 3");
+                // 相性, 詳細 and 決定 side by side, each tapped at its middle.
+                string o = run.Run(SHOP + ";tap 120 277;frames 3;screen;key soft2;frames 3;tap 64 277;frames 3;screen;key soft2;frames 3"
+                    + ";tap 175 277;frames 3;key soft1;frames 3");
                 Assert.Contains("施設の情報", o);
                 Assert.Contains("売店の相性", o);
                 Assert.Equal(2980, SavedMoney(run));

@@ -139,10 +139,13 @@ namespace Game.Tests {
         public void FeverGaugeFilledByPlayShowsTheButtonThatStartsFever() {
             using (GameRun run = new GameRun()) {
                 // debug fast-forward (key 6, 50 ticks a frame): customers' payments fill the gauge in about five months
-                string[] s = run.Run(START + "screen;hold 6 3300;screen;tap 214 71;frames 2;screen", debug: true).Split("form ");
+                // the mail icon beside the button opens the mail box (its help closed), then the button
+                string[] s = run.Run(START + "screen;hold 6 3300;screen;tap 216 76;frames 40;screen;key select;frames 10;key soft2;frames 10;"
+                    + "tap 164 70;frames 2;screen", debug: true).Split("form ");
                 Assert.DoesNotContain("フィーバー", s[1]);
-                Assert.Matches(@"text 214,7[01] フィーバー\n", s[2]);
-                Assert.Contains("フィーバー中！", s[3]);
+                Assert.Matches(@"text 164,7[01] フィーバー\n", s[2]);
+                Assert.Contains("text 10,12 メール\n", s[3]);
+                Assert.Contains("フィーバー中！", s[4]);
             }
         }
 

@@ -233,7 +233,7 @@ namespace Game.Tests {
         public void AffinityListShowsEachPairAndItsEffect() {
             using (GameRun run = new GameRun()) {
                 // Build mode with the shop (catalogue, shop tab's first facility), then its affinity shortcut.
-                string output = run.Run(TO_GAME + "tap 220 340;frames 10;key select;frames 45;tap 140 38;frames 3;key select;frames 45;tap 100 300;frames 3;screen");
+                string output = run.Run(TO_GAME + "tap 220 340;frames 10;key select;frames 45;tap 140 38;frames 3;key select;frames 45;tap 64 277;frames 3;screen");
                 Assert.Contains("text 10,15 売店の相性", output);
                 Assert.Contains("text 16,86 品質  +10%", output);
                 Assert.Contains("text 124,86 ベンチ", output);

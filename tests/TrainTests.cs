@@ -73,6 +73,20 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void TapInANewSetsEditorReachesNotTheListUnderIt() {
+            using (GameRun run = new GameRun()) {
+                // Set 2's editor: a tap on a blank spot over the list's row of set 3, then 決定 on the first car.
+                string output = run.Run(TRAIN_SETS + "tap 100 160;frames 5;key select;frames 45;tap 150 200;frames 5;screen;"
+                    + "key select;frames 10;screen");
+                string[] screens = output.Split("form ");
+                Assert.DoesNotContain("Exception", output);
+                Assert.Equal(3, screens.Length);
+                Assert.Contains("text 197,302 編成完了", screens[1]);
+                Assert.Contains("車両の入替え", screens[2]);
+            }
+        }
+
+        [Fact]
         public void LeavingIsRefusedWhileARoutedPlatformHasNoTrain() {
             using (GameRun run = new GameRun()) {
                 string output = run.Run(EDIT_SET1 + "tap 38 110;frames 3;tap 70 300;frames 5;tap 170 300;frames 45;"
@@ -98,7 +112,7 @@ namespace Game.Tests {
         public void RouteIsSetThroughThePlatformSelect() {
             using (GameRun run = new GameRun()) {
                 string output = run.Run(RUN_TAB + "tap 57 145;frames 5;key select;frames 45;key select;frames 10;"
-                    + "tap 100 175;frames 5;key select;frames 20;screen;frames 25;key select;frames 5;tap 100 100;frames 5;key select;frames 20;"
+                    + "tap 100 175;frames 5;key select;frames 20;screen;frames 25;key select;frames 5;"
                     + "tap 58 174;frames 20;screen");
                 Assert.Contains("何番線に設定しましょう", output);
                 Assert.Contains("ひかり地下鉄を設定しました！", output);

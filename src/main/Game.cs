@@ -377,6 +377,8 @@ namespace main
             if (!IsFeverTimeZone()) {
                 return;
             }
+            // ボタンは x で終わり、右のメールアイコンにかからない
+            x -= 50;
             g.SetColor(AppData.ColorRed);
             g.FillRect(x, y, 50, 20);
             g.PushFont(10);

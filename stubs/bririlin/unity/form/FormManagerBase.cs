@@ -230,8 +230,9 @@ namespace bririlin.unity.form
 			Drawn();
 		}
 
-		// From the highest main window (or the bottom with drawall_) up to the top.
-		internal void DrawForms(Graphics g)
+		// From the highest main window (or the bottom with drawall_) up to the top; of the areas
+		// they register on surface, only the top form's take touches.
+		internal void DrawForms(Graphics g, SurfaceBase surface = null)
 		{
 			int from = 0;
 			if (!drawall_) {
@@ -247,6 +248,9 @@ namespace bririlin.unity.form
 				shown[i] = formStack_.ElementAt(from + i);
 			}
 			foreach (FormBase f in shown) {
+				if (surface != null && f == shown[shown.Length - 1]) {
+					surface.BeginTouchFrame();
+				}
 				f.Draw(g);
 			}
 		}

@@ -79,7 +79,7 @@ namespace bririlin.unity.surface
 						g.SetRenderRect(s.GetX(), s.GetY(), s.GetWidth(), s.GetHeight());
 						g.Scale(s.GetScaleRatio());
 						g.SetOrigin(0, 0);
-						forms.DrawForms(g);
+						forms.DrawForms(g, s);
 					}
 					g.Scale(100);
 					g.ClearRenderRect();

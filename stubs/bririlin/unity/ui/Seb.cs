@@ -5,6 +5,10 @@ namespace bririlin.unity.ui
 	{
 		public const int FRAMES = 8;
 
+		// Seb 2 (the build-mode shortcut buttons of the game pack) has one frame a button, of the
+		// sizes Shortcut.Textures gives them.
+		private static readonly int[][] SIZES_2 = { new int[] { 90, 90 }, new int[] { 132, 90 }, new int[] { 90, 90 } };
+
 		private readonly ResourceManager manager_;
 		private readonly int image_;
 		private int curFrame_;
@@ -20,10 +24,9 @@ namespace bririlin.unity.ui
 			return manager_;
 		}
 
-		// Seb 2 (the build-mode shortcut buttons of the game pack) has one frame a button.
 		public int GetMaxFrame()
 		{
-			return image_ == 2 ? 3 : FRAMES;
+			return image_ == 2 ? SIZES_2.Length : FRAMES;
 		}
 
 		public int GetLayersNum()
@@ -52,6 +55,9 @@ namespace bririlin.unity.ui
 		public int[] GetSprite(int frame, int layer)
 		{
 			int s = Image.PLACEHOLDER_SIZE;
+			if (image_ == 2 && frame < SIZES_2.Length) {
+				return new int[] { 0, image_, 0, 0, SIZES_2[frame][0], SIZES_2[frame][1], 0, 0 };
+			}
 			return new int[] { 0, image_, 0, 0, s, s, 0, 0 };
 		}
 
