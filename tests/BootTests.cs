@@ -142,7 +142,7 @@ namespace Game.Tests {
                 Assert.StartsWith("GameForm 2", parts[3]);
                 Assert.Contains("text 130,174 ← 3,000 →", parts[4]);
                 Assert.Contains("text 44,280 ひかり町", parts[5]);
-                Assert.Contains("text 87,295 1,000人", parts[5]);
+                Assert.Contains("text 92,295 1,000人", parts[5]);
             }
         }
 

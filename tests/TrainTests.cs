@@ -114,8 +114,7 @@ namespace Game.Tests {
                 // 戻る on the platform select goes back to the routes without asking for a platform.
                 string[] s = run.Run(RUN_TAB + "tap 57 145;frames 5;key select;frames 45;key select;frames 10;"
                     + "tap 100 175;frames 5;key select;frames 20;screen;key soft2;frames 5;screen;"
-                    + "tap 100 175;frames 5;key select;frames 45;key select;frames 5;tap 100 100;frames 5;key select;frames 20;"
-                    + "tap 58 174;frames 20;screen").Split("form ");
+                    + "tap 100 175;frames 5;key select;frames 45;key select;frames 5;tap 58 174;frames 20;screen").Split("form ");
                 Assert.Contains("何番線に設定しましょう", s[1]);
                 Assert.Contains("接続する路線", s[2]);
                 Assert.DoesNotContain("番線の選択", s[2]);
