@@ -22,7 +22,7 @@ namespace Game.Tests {
             brm.AddIncome(BalanceRecordPeriod.Monthly, BalanceRecordType.Fare, 500);
             brm.AddIncome(BalanceRecordPeriod.Monthly, BalanceRecordType.Tenant, 300);
             brm.AddIncome(BalanceRecordPeriod.Yearly, BalanceRecordType.Fare, 9000);
-            brm.AddExpense(BalanceRecordPeriod.Monthly, BalanceRecordType.Salary, 1000);
+            brm.AddExpense(BalanceRecordPeriod.Monthly, BalanceRecordType.Research, 1000);
 
             Assert.Equal(500, brm.GetIncome(BalanceRecordPeriod.Monthly, BalanceRecordType.Fare));
             Assert.Equal(0, brm.GetIncome(BalanceRecordPeriod.Daily, BalanceRecordType.Fare));

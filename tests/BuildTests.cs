@@ -33,13 +33,30 @@ namespace Game.Tests {
         [Fact]
         public void BuildPaysItsPriceRefusesAnOccupiedCellAndCancelsToTheCatalogue() {
             using (GameRun run = new GameRun()) {
-                string o = run.Run(SHOP + ";screen;key select;frames 3;key select;frames 3;screen;key soft2;frames 3;screen");
+                // Then the main menu's 収支報告, its 今年 page.
+                string o = run.Run(SHOP + ";screen;key select;frames 3;key select;frames 3;screen;key soft2;frames 3;screen"
+                    + ";key soft2;frames 5;key soft2;frames 5;tap 16 208;frames 3;tap 57 181;frames 2;key select;frames 5;key right;frames 3;screen");
                 string[] s = o.Split("\nform ");
-                Assert.Contains("text 10,288 建てる場所を選んでください", s[s.Length - 3]);
-                Assert.Contains("ここには建てられません", s[s.Length - 2]);
-                Assert.Contains("text 10,12 建築", s[s.Length - 1]);
+                Assert.Contains("text 10,288 建てる場所を選んでください", s[s.Length - 4]);
+                Assert.Contains("ここには建てられません", s[s.Length - 3]);
+                Assert.Contains("text 10,12 建築", s[s.Length - 2]);
                 // The top bar's money, shifted up on the catalogue.
-                Assert.Contains("text 143,2 2,980万", s[s.Length - 1]);
+                Assert.Contains("text 143,2 2,980万", s[s.Length - 2]);
+                // The year's books have the price in the 建設 row.
+                Assert.Contains("text 17,84 今年", s[s.Length - 1]);
+                Assert.Contains("text 225,165 20万", s[s.Length - 1]);
+            }
+        }
+
+        [Fact]
+        public void InSpringTheSaleHalvesTheBuildPrice() {
+            using (GameRun run = new GameRun()) {
+                // Debug row 20 sets the month to March: spring, the facilities' sale.
+                string o = run.Run(START + ";key 0;frames 2" + string.Concat(System.Linq.Enumerable.Repeat(";key down", 20))
+                    + ";key right;key right;frames 2;key soft2;frames 3" + SHOP.Substring(START.Length) + ";key select;frames 3;key soft2;frames 3;screen", debug: true);
+                Assert.Contains("text 55,253 春の 50%OFF セール中!", o);
+                Assert.Contains("text 24,95 10万", o);
+                Assert.Contains("text 143,2 2,990万", o);
             }
         }
 

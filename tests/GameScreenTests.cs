@@ -58,7 +58,7 @@ namespace Game.Tests {
                 Assert.DoesNotContain("Exception", output);
                 // two months: the month shows 3, money rose, customers are on the map
                 Assert.Contains("text 201,4 3\n", output);
-                Assert.Matches(@"text \d+,22 ([4-9]|\d\d),\d\d\d万", output);
+                Assert.Matches(@"text \d+,22 3,(0[1-9]\d|[1-9]\d\d)万", output);
                 Assert.Matches(@"text 1\d\d,11 [1-9]\d*人", output);
                 Assert.Contains("2月の報告", output);
                 Assert.Matches(@"売上\ntext \d+,\d+ <pic=money>[1-9][\d,]*万", output);
@@ -66,6 +66,24 @@ namespace Game.Tests {
                 Assert.Contains("今月は黒字でした。", output);
                 Assert.Contains("text 120,112 季節", output);
                 Assert.Contains("50%OFF", output);
+            }
+        }
+
+        [Fact]
+        public void MonthlyReportsDetailOpensTheOtherStationsProfits() {
+            using (GameRun run = new GameRun()) {
+                // A month on the first map (its profit kept at the month end); debug rows 13 (every map opened)
+                // and 22 (map select): みなと町 started, saving the first map; row 60 starts the monthly report.
+                string o = run.Run(START + "hold 6 600;key 0;frames 2;" + string.Concat(Enumerable.Repeat("key down;", 13)) + "key select;"
+                    + string.Concat(Enumerable.Repeat("key down;", 9)) + "key select;frames 5;key right;frames 10;tap 118 226;frames 10;key select;frames 30;key select;frames 60;"
+                    + "key 0;frames 2;" + string.Concat(Enumerable.Repeat("key down;", 60)) + "key select;frames 10;screen;tap 199 251;frames 20;screen;key soft2;frames 5;screen", debug: true);
+                string[] screens = o.Split("form ");
+                Assert.Contains("text 31,251 駅ごとの利益", screens[1]);
+                Assert.Contains("text 199,252 詳細", screens[1]);
+                Assert.StartsWith("SubForm", screens[2]);
+                Assert.Matches(@"text \d+,\d+ 他の駅の売上\n(.*\n)*text \d+,\d+ ひかり町\n.*\ntext \d+,\d+ [1-9][\d,]*万\n(.*\n)*text \d+,\d+ やまなみ町\n.*\ntext \d+,\d+ まだ開発していません…", screens[2]);
+                Assert.StartsWith("GameForm", screens[3]);
+                Assert.Contains("月の報告", screens[3]);
             }
         }
 
@@ -337,41 +355,32 @@ namespace Game.Tests {
             }
         }
 
-        // Nothing in play opens these three (the monthly report's 詳細 reacts to nothing; the debug rows level
-        // up directly), so they are pushed as SubForm(type) and run.
+        // Nothing in play opens these two (the debug rows level up directly), so they are pushed as SubForm(type) and run.
         [Fact]
-        public void StationProfitsListsOtherMapsAndTheLoadsLevelTheTownUpAndReturnToTheGame() {
-            bririlin.unity.util.Property other = apdat_.GetSysGame(1);
-            int[] kept = { other.ints[1], other.ints[4] };
+        public void TheLoadsLevelTheTownUpAndReturnToTheGame() {
             int entrance = apdat_.map_.entranceLevel_, background = apdat_.map_.backgroundLevel_;
             StringWriter screen = new StringWriter();
             TextWriter stdout = Console.Out;
             apdat_.OnSaveGame(false);
             try {
+                // the forms that other tests' updates pushed arrive at the next frame
+                world_.Run("frames 1");
                 apdat_.PopAllSubForms();
-                // みなと町's profile as its save leaves it (save date in ints[1]), with last year's profit of 350万.
-                other.ints[1] = 20260101;
-                other.ints[4] = 350;
                 Console.SetOut(screen);
-                apdat_.Push(new form.SubForm(form.SubForm.TYPE_STATION_PROFITS));
-                world_.Run("frames 20;screen;key soft2;frames 5;screen");   // soft2: 戻る
                 apdat_.Push(new form.SubForm(form.SubForm.TYPE_BACKGROUND_LOAD));
                 world_.Run("frames 5;screen;frames 20;screen");
                 apdat_.Push(new form.SubForm(form.SubForm.TYPE_ENTRANCE_LOAD));
                 world_.Run("frames 5;screen;frames 20;screen");
                 string[] screens = screen.ToString().Split("form ");
-                Assert.Matches(@"text \d+,\d+ 他の駅の売上\n(.*\n)*text \d+,\d+ みなと町\n.*\ntext \d+,\d+ 350万\n(.*\n)*text \d+,\d+ やまなみ町\n.*\ntext \d+,\d+ まだ開発していません…", screens[1]);
-                for (int i = 2; i <= 6; i += 2) {
+                for (int i = 2; i <= 4; i += 2) {
                     Assert.StartsWith("GameForm", screens[i]);
                     Assert.DoesNotContain("読み込み中", screens[i]);
                 }
+                Assert.Contains("ただいま読み込み中…", screens[1]);
                 Assert.Contains("ただいま読み込み中…", screens[3]);
-                Assert.Contains("ただいま読み込み中…", screens[5]);
                 Assert.Equal(new[] { entrance + 1, background + 1 }, new[] { apdat_.map_.entranceLevel_, apdat_.map_.backgroundLevel_ });
             } finally {
                 Console.SetOut(stdout);
-                other.ints[1] = kept[0];
-                other.ints[4] = kept[1];
                 apdat_.PopAllSubForms();
                 apdat_.LoadGame(AppData.currentSaveSlot_);
             }

@@ -39,6 +39,9 @@ namespace Game.Tests {
                 Assert.Contains("text 57,73 お客一覧", output);
                 Assert.Contains("text 57,181 収支報告", output);
                 Assert.Contains("text 95,84 収入", output);
+                // Five kinds and 小計 between the table's lines, 合計 below them.
+                Assert.Contains("text 29,105 運賃\ntext 29,125 家賃\ntext 29,145 施設\ntext 29,165 建設\ntext 29,185 研究\ntext 29,205 小計\n", output);
+                Assert.Contains("text 29,225 合計", output);
                 Assert.DoesNotContain("Exception", output);
             }
         }
@@ -177,6 +180,23 @@ namespace Game.Tests {
                 Assert.Contains("ブリリン君 があと<co=ff1e1e>30回</co>利用でレベルアップ", s[1]);
                 Assert.Contains("ブリリン君 があと<co=ff1e1e>", s[s.Length - 1]);
                 Assert.DoesNotContain("あと<co=ff1e1e>30回", s[s.Length - 1]);
+            }
+        }
+
+        [Fact]
+        public void AShopsChargesInYenFillItsGaugeWhichSelectingItCollectsIntoTheFacilityRow() {
+            using (GameRun run = new GameRun()) {
+                // The item box's 在庫無限チケット used on the shop; game hours pass with the cursor on the shop, whose
+                // select collects its gauge; then the balance report's 今年 page.
+                string ticket = "tap 12 175;frames 20;key select;frames 5;tap 90 135;frames 2;tap 118 300;frames 5;tap 110 80;frames 3;key select;frames 45;key select;frames 5;";
+                string hours = string.Concat(System.Linq.Enumerable.Repeat("hold 4 100;frames 2;key select;frames 40;", 12));
+                string output = run.Run(TO_GAME + PICK_TRADER + ticket + hours + "tap 120 80;frames 3;key soft2;frames 5;" + INFO_TAB
+                        + "tap 57 181;frames 2;key select;frames 5;key right;frames 3;screen", debug: true);
+                string last = output.Substring(output.LastIndexOf("form "));
+                Assert.Contains("text 17,84 今年", last);
+                // Some 150円 uses make 万 in the 施設 row; the top bar's money was not raised by 万 a use.
+                Assert.Matches(@"text 135,145 [1-9]\d*万\n", last);
+                Assert.Matches(@"text 143,2 3,[01]\d\d万\n", last);
             }
         }
 

@@ -40,13 +40,18 @@ namespace Game.Tests {
                 string report = parts.Last(p => p.Contains("1年目の年間報告書"));
                 string total = System.Text.RegularExpressions.Regex.Match(report, @"text 229,246 (\d+)\n").Groups[1].Value;
                 Assert.NotEqual("", total);
+                // December's population growth, a tenth of its customers, is the year's 人口増加.
+                System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(report, @"text 174,139 ([\d,]+)人\ntext 174,155 ([\d,]+)人");
+                Assert.Equal(int.Parse(m.Groups[1].Value, System.Globalization.NumberStyles.AllowThousands) / 10, int.Parse(m.Groups[2].Value, System.Globalization.NumberStyles.AllowThousands));
                 string ranking = parts[parts.Length - 3];
                 Assert.Contains("text 120,22 年間全国ランキング", ranking);
                 Assert.Contains("text 10,342 1\ntext 53,342 はこにわ駅\ntext 230,342 " + int.Parse(total).ToString("#,0") + "pt", ranking);
                 Assert.Contains("text 218,344 ﾎﾞｰﾅｽ", ranking);
+                // First place gets the 1位 row: 10 coins, 1,000万.
                 Assert.Contains("text 135,-11 ランクインボーナス", parts[parts.Length - 2]);
+                Assert.Contains("text 40,58 1,000万", parts[parts.Length - 2]);
                 Assert.Contains("text 118,189 車両「特急ひかり号」を手に入れました！", parts[parts.Length - 1]);
-                Assert.Contains("text 223,17 1\n", parts[parts.Length - 1]);
+                Assert.Contains("text 207,17 10\n", parts[parts.Length - 1]);
             }
         }
 

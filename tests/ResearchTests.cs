@@ -47,14 +47,21 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void BalanceReportShowsMonthThenYear() {
+        public void BalanceReportShowsMonthThenYearWithTheResearchPaymentsInTheResearchRow() {
             using (GameRun run = new GameRun()) {
-                string output = run.Run(START + "tap 12 79;frames 20;key down;frames 5;key down;frames 5;key down;frames 20;tap 55 180;frames 3;key select;frames 40;key select;frames 30;screen;key right;frames 5;screen");
-                Assert.Contains("text 10,60 収支一覧 1/2", output);
-                Assert.Contains("text 17,84 今月", output);
-                Assert.Contains("text 10,60 収支一覧 2/2", output);
-                Assert.Contains("text 17,84 今年", output);
-                Assert.Contains("text 29,185 研究", output);
+                // The researcher hired (20) and the town research paid (200); its message closed, the main menu's
+                // 情報 tab, 収支報告.
+                string output = run.Run(START + OpenMenus(false) + START_TOWN_RESEARCH + "key select;frames 30;key soft2;frames 30;"
+                    + "tap 16 208;frames 3;tap 57 181;frames 2;key select;frames 5;screen;key right;frames 5;screen", debug: true);
+                string[] s = output.Split("form ");
+                Assert.Contains("text 10,60 収支一覧 1/2", s[1]);
+                Assert.Contains("text 17,84 今月", s[1]);
+                Assert.Contains("text 10,60 収支一覧 2/2", s[2]);
+                Assert.Contains("text 17,84 今年", s[2]);
+                for (int i = 1; i <= 2; i++) {
+                    Assert.Contains("text 29,185 研究", s[i]);
+                    Assert.Contains("text 225,165 0万\ntext 225,185 220万\n", s[i]);
+                }
                 Assert.DoesNotContain("Exception", output);
             }
         }

@@ -74,7 +74,7 @@ namespace data
 
 		public int GetPrice()
 		{
-			return price_;
+			return main.AppData.GetInstance().GetSalePrice(price_, 2);
 		}
 
 		public int GetStock()

@@ -93,7 +93,7 @@ namespace data
 
 		public int GetPrice()
 		{
-			return price_;
+			return main.AppData.GetInstance().GetSalePrice(price_, 0);
 		}
 
 		public int GetParam(int i)

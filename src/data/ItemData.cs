@@ -56,7 +56,7 @@ namespace data
 
 		public int GetPrice()
 		{
-			return price_;
+			return shopType_ == 0 ? main.AppData.GetInstance().GetSalePrice(price_, 1) : price_;
 		}
 
 		public int GetStock()

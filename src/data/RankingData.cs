@@ -1,6 +1,6 @@
 namespace data
 {
-	/// <summary>A ranking reward step: score 100 - id_ or better gets coin_, prize_ money, point_ lamps and items_ (item ids, -1 none).</summary>
+	/// <summary>A ranking reward step: rank 100 - id_ or better (GetRankingData takes the last such row) gets coin_, prize_ money, point_ lamps and items_ (item ids, -1 none).</summary>
 	public class RankingData : BaseData
 	{
 		public int coin_;

@@ -619,6 +619,10 @@ namespace form
 			}
 			if (monthlyReportStep_ == 0)
 			{
+				if (canvas_.CheckKeyPulse(1 << KEYID_STATION_PROFITS_BUTTON))
+				{
+					Push(new SubForm(SubForm.TYPE_STATION_PROFITS));
+				}
 				if (canvas_.CheckKeyPulse(1048576))
 				{
 					if (monthlyReportFrame_ < 120)
@@ -821,6 +825,7 @@ namespace form
 				Color(11, 164, 172, 255),
 				Color(42, 213, 222, 255)
 			});
+			GameView.AddTouch(g, 6, x + 160, y + 3, 28, 18, 0x10000 | KEYID_STATION_PROFITS_BUTTON);
 			g.PopFont();
 			string text = YEN("万", num);
 			int num3 = 16 + apdat_.GetNumImageWidth(text, 26);

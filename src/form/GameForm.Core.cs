@@ -24,6 +24,8 @@ namespace form
 		private const int BUILDING_INFO_HEIGHT = 48;
 		// 建設中の向きを変えるボタン (GameForm.cs が読むキー 1<<30)
 		private const int KEYID_CHANGE_DIRECTION_BUTTON = 30;
+		// 月報告の駅ごとの利益の詳細ボタン (キー 1<<29)
+		private const int KEYID_STATION_PROFITS_BUTTON = 29;
 
 		// 静的な描画を次の描画で作り直す
 		public bool shouldDraw_;
@@ -183,9 +185,12 @@ namespace form
 			return false;
 		}
 
-		// 業者の申請が来ているテナント募集中の施設は業者の選択へ、ほかは施設の情報を出す
+		// ゲージにたまった利用料を受け取り、業者の申請が来ているテナント募集中の施設は業者の選択へ、ほかは施設の情報を出す
 		private void SelectBuilding(Building building)
 		{
+			if (building.GetRewardValue() > 0) {
+				apdat_.CollectReward(building, true);
+			}
 			if (building.IsWanted() && building.GetAppliedNum() > 0) {
 				Push(SubForm.CreateTraderSelect(building));
 				return;

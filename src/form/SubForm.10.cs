@@ -705,7 +705,7 @@ namespace form {
 				}
 			}
 
-			if(apdat_.PayCost(cost, currency)) {
+			if(apdat_.PayCost(cost, currency, null, (game.BalanceRecordType)value3_)) {
 				OnPaidCost(true);
 				return Pop();
 			} else {

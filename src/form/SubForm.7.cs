@@ -55,7 +55,7 @@ namespace form
                             ResearchManager.GetInstance().StartResearch(value1_, d.id_);
                             apdat_.ExecEvent(0x78, null, "", -1);
                             Push(CreateMessageBox(BUILD_DEVELOP_START_MESSAGE));
-                        }
+                        }, BalanceRecordType.Research
                         );
                         return true;
                     }
@@ -72,7 +72,7 @@ namespace form
                                 apdat_.ExecEvent(0x15, null, "", -1);
                                 apdat_.ExecEvent(0x78, null, "", -1);
                                 Push(CreateMessageBox(BUILD_DEVELOP_START_MESSAGE));
-                            }
+                            }, BalanceRecordType.Research
                             );
                         }
                         else

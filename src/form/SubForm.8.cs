@@ -507,7 +507,7 @@ namespace form
 
                         chara.new_ = false;
                         Pop();
-                    });
+                    }, BalanceRecordType.Research);
                 }
                 return true;
             }

@@ -136,7 +136,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 						game.ResearchManager.GetInstance().StartResearch(value1_, research_.id_);
 						apdat_.ExecEvent(120);
 						Push(CreateMessageBox(TRAIN_DEVELOP_START_MESSAGE));
-				});
+				}, BalanceRecordType.Research);
 				return true;
 			}
 			else
@@ -151,7 +151,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 							apdat_.ExecEvent(21);
 							apdat_.ExecEvent(120);
 							Push(CreateMessageBox(TRAIN_DEVELOP_START_MESSAGE));
-					});
+					}, BalanceRecordType.Research);
 					
 				}
 				else {
@@ -470,7 +470,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 					game.ResearchManager.GetInstance().StartResearch(value1_, research_.id_);
 					apdat_.ExecEvent(120);
 					Push(CreateMessageBox(TOWN_DEVELOP_START_MESSAGE));
-				});
+				}, BalanceRecordType.Research);
 				return true;
 			}
 			else
@@ -484,7 +484,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 						apdat_.ExecEvent(21);
 						apdat_.ExecEvent(120);
 						Push(CreateMessageBox(TOWN_DEVELOP_START_MESSAGE));
-					});
+					}, BalanceRecordType.Research);
 				}
 				else {
 					apdat_.ExecNotEnoughEvent(2);

@@ -1,6 +1,6 @@
 namespace game {
     /// <summary>
-    /// 収支の種類
+    /// 収支の種類 (収支一覧の表に入る 5 行. 研究員の給料は研究)
     /// </summary>
     public enum BalanceRecordType {
         Fare,
@@ -8,7 +8,5 @@ namespace game {
         Facility,
         Construction,
         Research,
-        Salary,
-        Other,
     }
 }

@@ -334,7 +334,7 @@ namespace game {
 			ChangeState(5);
 		}
 
-		/// <summary>施設を使う: 在庫を一つ減らし、利用料を払い、満足度と経験値が入る. レベルの条件のキャラなら施設のレベルアップに近づく.</summary>
+		/// <summary>施設を使う: 在庫を一つ減らし、利用料 (円) を施設のゲージに払い、満足度と経験値が入る. レベルの条件のキャラなら施設のレベルアップに近づく.</summary>
 		void Visit(Building b) {
 			AppData apdat = AppData.GetInstance();
 			if (b.GetStockMax() > 0) {
@@ -351,7 +351,11 @@ namespace game {
 				b.LevelUp();
 			}
 			int charge = b.GetCharge();
-			apdat.game_.Earn(charge * (apdat.game_.IsFever() ? 2 : 1), BalanceRecordType.Tenant);
+			b.AddReward(charge * (apdat.game_.IsFever() ? 2 : 1));
+			// 利用はフィーバーのゲージもためる (お金の入りと同じ 1%)
+			if (charge > 0 && !apdat.game_.IsFever()) {
+				apdat.game_.AddFeverGaugeByPercentage(1);
+			}
 			int q = b.GetQuality(true);
 			satisfaction_ += q;
 			apdat.game_.AddSatisfaction(q);

@@ -37,6 +37,7 @@ namespace main
 
         public long customersTotal_;
         public long salesTotal_;
+        public int yearPopulation_;
         int feverGauge_;
         int feverGaugeAdd_;
         int fever_;
@@ -45,8 +46,9 @@ namespace main
         int seasonEventCustomers_;
         long yearCustomers_;
         long yearSatisfaction_;
-        // 運賃は円, お金は万: 1 万に満たない分
+        // 運賃と利用料は円, お金は万: 1 万に満たない分
         long fareYen_;
+        long chargeYen_;
         // 月末に出す画面 (季節イベントの成果と選択, 年間報告): 月報告が終わってから出す. 先に出すと GameForm が止まり月報告が進まない
         Vector<SubForm> monthEndForms_ = new Vector<SubForm>();
 
@@ -80,6 +82,14 @@ namespace main
             foreach (BalanceRecordPeriod p in PERIODS) {
                 BalanceRecordManager.GetInstance().AddExpense(p, type, n);
             }
+        }
+
+        /// <summary>施設のゲージから受け取った利用料 (円).</summary>
+        public void EarnCharge(int yen)
+        {
+            chargeYen_ += yen;
+            Earn(chargeYen_ / 10000, BalanceRecordType.Facility);
+            chargeYen_ %= 10000;
         }
 
         public void AddSatisfaction(int n)
@@ -243,9 +253,11 @@ namespace main
             }
             Earn(rent * (100 + ResearchManager.GetInstance().GetSkillValue(6)) / 100, BalanceRecordType.Tenant);
             int salary = ResearchManager.GetInstance().TotalSalary();
-            Spend(salary, BalanceRecordType.Salary);
+            Spend(salary, BalanceRecordType.Research);
             int month = apdat_.save_.ints[10];
             brm.RecordProfit(month);
+            // この駅の利益をプロフィールに残す: 他の駅の月報告の駅ごとの利益になる
+            apdat_.GetMapLastProfits(apdat_.GetCurrentMapDataId());
             int population = apdat_.save_.ints[26] / 10 * (100 + ResearchManager.GetInstance().GetSkillValue(12)) / 100;
             apdat_.AddPopulation(population, false);
             apdat_.save_.ints[26] = 0;
@@ -291,7 +303,7 @@ namespace main
             BalanceRecordManager brm = BalanceRecordManager.GetInstance();
             int sales = (int)brm.ComputeIncomeSubtotal(BalanceRecordPeriod.Yearly);
             int cost = (int)brm.ComputeExpenseSubtotal(BalanceRecordPeriod.Yearly);
-            int[] results = { sales, cost, sales - cost, (int)yearCustomers_, apdat_.save_.ints[18], (int)yearSatisfaction_, apdat_.TotalProperty() };
+            int[] results = { sales, cost, sales - cost, (int)yearCustomers_, yearPopulation_, (int)yearSatisfaction_, apdat_.TotalProperty() };
             monthEndForms_.AddElement(SubForm.CreateYearlyReport(results));
             apdat_.AddYear(1);
             brm.ResetIncome(BalanceRecordPeriod.Yearly);
@@ -299,6 +311,7 @@ namespace main
             brm.ResetProfits();
             yearCustomers_ = 0;
             yearSatisfaction_ = 0;
+            yearPopulation_ = 0;
         }
 
         //---------------------------------- フィーバー
@@ -414,6 +427,8 @@ namespace main
             StreamUtil.WriteLong(os, yearSatisfaction_);
             StreamUtil.WriteInt(os, rush_ ? 1 : 0);
             StreamUtil.WriteLong(os, fareYen_);
+            StreamUtil.WriteLong(os, chargeYen_);
+            StreamUtil.WriteInt(os, yearPopulation_);
         }
 
         public void Deserialize(InputStream s)
@@ -432,6 +447,8 @@ namespace main
             yearSatisfaction_ = StreamUtil.ReadLong(s);
             rush_ = StreamUtil.ReadInt(s) != 0;
             fareYen_ = StreamUtil.ReadLong(s);
+            chargeYen_ = StreamUtil.ReadLong(s);
+            yearPopulation_ = StreamUtil.ReadInt(s);
         }
 
         /// <summary>全マップ共通: 費用の割合.</summary>
