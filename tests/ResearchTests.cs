@@ -56,12 +56,12 @@ namespace Game.Tests {
                 // 情報 tab, 収支報告.
                 string output = run.Run(START + OpenMenus(false) + START_TOWN_RESEARCH + "key select;frames 30;key soft2;frames 30;"
                     + "tap 16 208;frames 3;tap 57 181;frames 2;key select;frames 5;screen;key right;frames 5;screen", debug: true);
-                string[] s = output.Split("form ");
-                Assert.Contains("text 10,60 収支一覧 1/2", s[1]);
-                Assert.Contains("text 17,84 今月", s[1]);
-                Assert.Contains("text 10,60 収支一覧 2/2", s[2]);
-                Assert.Contains("text 17,84 今年", s[2]);
-                for (int i = 1; i <= 2; i++) {
+                string[] s = output.Split("form ")[^2..];
+                Assert.Contains("text 10,60 収支一覧 1/2", s[0]);
+                Assert.Contains("text 17,84 今月", s[0]);
+                Assert.Contains("text 10,60 収支一覧 2/2", s[1]);
+                Assert.Contains("text 17,84 今年", s[1]);
+                for (int i = 0; i <= 1; i++) {
                     Assert.Contains("text 29,185 研究", s[i]);
                     Assert.Contains("text 225,165 0万\ntext 225,185 220万\n", s[i]);
                 }
