@@ -87,9 +87,15 @@ namespace main
         /// <summary>施設のゲージから受け取った利用料 (円).</summary>
         public void EarnCharge(int yen)
         {
-            chargeYen_ += yen;
-            Earn(chargeYen_ / 10000, BalanceRecordType.Facility);
-            chargeYen_ %= 10000;
+            EarnYen(ref chargeYen_, yen, BalanceRecordType.Facility);
+        }
+
+        // 円を万にして入れ、1 万に満たない分は rest に残す
+        void EarnYen(ref long rest, long yen, BalanceRecordType type)
+        {
+            rest += yen;
+            Earn(rest / 10000, type);
+            rest %= 10000;
         }
 
         public void AddSatisfaction(int n)
@@ -164,9 +170,7 @@ namespace main
             }
             int fare = (route.GetFareMin() + route.GetFareMax()) / 2;
             fare = fare * (100 + ResearchManager.GetInstance().GetSkillValue(5)) / 100;
-            fareYen_ += (long)fare * num;
-            Earn(fareYen_ / 10000, BalanceRecordType.Fare);
-            fareYen_ %= 10000;
+            EarnYen(ref fareYen_, (long)fare * num, BalanceRecordType.Fare);
             customersTotal_ += num;
             yearCustomers_ += num;
             apdat_.save_.ints[26] += num;
