@@ -54,5 +54,25 @@ namespace Game.Tests {
             Assert.Equal(70, brm.GetExpense(BalanceRecordPeriod.Monthly, BalanceRecordType.Construction));
             Assert.Equal(-70, brm.GetProfit(11));
         }
+
+        [Fact]
+        public void BooksFromASaveWithFewerKindsTakeTheNewKinds() {
+            // Three periods of three kinds each: a save written before 建設 and 研究 were kinds.
+            ByteArrayOutputStream os = new ByteArrayOutputStream();
+            bririlin.unity.util.StreamUtil.WriteInt(os, 3);
+            for (int k = 0; k < 6; k++) {
+                bririlin.unity.util.StreamUtil.WriteInt(os, 3);
+                for (int i = 0; i < 3; i++) {
+                    bririlin.unity.util.StreamUtil.WriteLong(os, 5);
+                }
+            }
+            bririlin.unity.util.StreamUtil.WriteArray(os, new int[12], 4);
+            BalanceRecordManager brm = BalanceRecordManager.GetInstance();
+            brm.Deserialize(os.ToByteArray());
+            brm.AddIncome(BalanceRecordPeriod.Monthly, BalanceRecordType.Research, 7);
+            brm.AddExpense(BalanceRecordPeriod.Yearly, BalanceRecordType.Construction, 9);
+            Assert.Equal(22, brm.ComputeIncomeSubtotal(BalanceRecordPeriod.Monthly));
+            Assert.Equal(24, brm.ComputeExpenseSubtotal(BalanceRecordPeriod.Yearly));
+        }
     }
 }

@@ -123,6 +123,18 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void StairBuildModeChecksTheCellsByTheMapEdge() {
+            using (GameRun run = new GameRun()) {
+                // Debug row 9 finds every chip; the 通路 tab's 階段 in build mode. The cursor's cells lie one row
+                // above the ground floor's lower edge, so the cell two behind the stair is off the map.
+                string o = run.Run(START + ";tap 20 318;frames 3" + DOWN7 + ";key down;key down;key select;frames 2;key soft2;frames 3"
+                    + ";tap 220 340;frames 10;key select;frames 45;tap 60 190;frames 3;key select;frames 45;screen", debug: true);
+                Assert.Contains("text 10,288 建てる場所を選んでください", o);
+                Assert.DoesNotContain("Exception", o);
+            }
+        }
+
+        [Fact]
         public void MoveTakesABuildingToAFreeCell() {
             using (GameRun run = new GameRun()) {
                 // The shop's info (a tap on it), its move button, a cell left-down, back to the old cell, then the new one.

@@ -155,6 +155,21 @@ namespace Game.Tests {
                 Assert.Contains("text 130,20 ← 2,995 →", Screen(o, 4));
             }
         }
+
+        [Fact]
+        public void SeasonEventSelectChecksTheEventsCostTogether() {
+            using (GameRun run = new GameRun()) {
+                // Debug rows 16 (points to 160), 20 (month to 3, spring), 29 (every season event found) and 32: 花見まつり
+                // (100) and 新生活フェア (150) are each affordable, both together are not.
+                string o = run.Run(START + "key 0;frames 3;" + string.Concat(System.Linq.Enumerable.Repeat("key down;", 16))
+                    + string.Concat(System.Linq.Enumerable.Repeat("key right;", 15)) + "key down;key down;key down;key down;key right;key right;"
+                    + string.Concat(System.Linq.Enumerable.Repeat("key down;", 9)) + "key select;frames 2;key down;key down;key down;key select;frames 10;"
+                    + "tap 100 120;key select;tap 100 160;key select;frames 3;tap 140 254;frames 5;screen", debug: true);
+                Assert.Contains("text 81,148 新生活フェア", Screen(o, 1));
+                Assert.Contains("text 115,62 ポイントが足りません", Screen(o, 1));
+                Assert.DoesNotContain("予約しました", o);
+            }
+        }
     
         [Fact]
         public void FoundChipAndCarShowTheNewBuildingAndNewTrainScreens() {

@@ -37,6 +37,17 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void TownDevelopWithNothingLeftToResearchTakesNoOK() {
+            using (GameRun run = new GameRun()) {
+                // The town research finished for coins; the slot's menu, 周辺開発 again and its 決定.
+                string output = run.Run(START + OpenMenus(true) + START_TOWN_RESEARCH + FINISH_NOW
+                    + "key select;frames 10;tap 50 174;frames 3;key select;frames 20;key select;frames 10;screen", debug: true);
+                Assert.Contains("text 10,60 周辺の開発", output.Split("form ").Last());
+                Assert.DoesNotContain("Exception", output);
+            }
+        }
+
+        [Fact]
         public void FinishNowWithTooFewCoinsIsRefused() {
             using (GameRun run = new GameRun()) {
                 string output = run.Run(START + OpenMenus(false) + START_TOWN_RESEARCH + FINISH_NOW + "screen", debug: true);
@@ -161,6 +172,17 @@ namespace Game.Tests {
                 Assert.Contains("text 171,173 2", s[2]);
                 Assert.Contains("1→2", s[2]);
                 Assert.Contains("5% → 6%", s[2]);
+            }
+        }
+
+        [Fact]
+        public void ResearcherFedJustALevelsExperienceLevelsUp() {
+            using (GameRun run = new GameRun()) {
+                // 在庫補充セット alone: its 20 experience are the 20 of level 1.
+                string output = run.Run(START + OpenMenus(true, 0) + RESEARCH_MENU + "tap 160 200;frames 2;key select;frames 10;key select;frames 5;"
+                    + "tap 61 136;frames 2;key select;frames 3;tap 172 272;frames 5;tap 118 272;frames 200;screen", debug: true);
+                Assert.Contains("text 153,294 2", output);
+                Assert.Contains("1→2", output);
             }
         }
 

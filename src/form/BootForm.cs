@@ -737,34 +737,33 @@ namespace form
 								apdat_.destructChip_ = m.id_;
 							}
 						}
-						// Only the first missing chip kind in this chain is defaulted to 0; later
-						// ones that are also missing stay at -1.
+						// Each missing chip kind is defaulted to 0.
 						if (apdat_.hideChip_ == -1)
 						{
 							apdat_.hideChip_ = 0;
 							Log.Println("[BootForm.Load] 未開拓床チップが見つかりません。");
 						}
-						else if (apdat_.wildChip_ == -1)
+						if (apdat_.wildChip_ == -1)
 						{
 							apdat_.wildChip_ = 0;
 							Log.Println("[BootForm.Load] 未開拓チップが見つかりません。");
 						}
-						else if (apdat_.expandableChip_ == -1)
+						if (apdat_.expandableChip_ == -1)
 						{
 							apdat_.expandableChip_ = 0;
 							Log.Println("[BootForm.Load] 拡張可能チップが見つかりません。");
 						}
-						else if (apdat_.floorChip_ == -1)
+						if (apdat_.floorChip_ == -1)
 						{
 							apdat_.floorChip_ = 0;
 							Log.Println("[BootForm.Load] 床チップが見つかりません。");
 						}
-						else if (apdat_.atriumChip_ == -1)
+						if (apdat_.atriumChip_ == -1)
 						{
 							apdat_.atriumChip_ = 0;
 							Log.Println("[BootForm.Load] 吹き抜けチップが見つかりません。");
 						}
-						else if (apdat_.destructChip_ == -1)
+						if (apdat_.destructChip_ == -1)
 						{
 							apdat_.destructChip_ = 0;
 							Log.Println("[BootForm.Load] 撤去チップが見つかりません。");
@@ -1026,7 +1025,7 @@ namespace form
 					int avI = r.GetSizeAvailable() - RecordStore.GetRecordInfoSize();
 					// Prints kilobytes with two fractional digits; e.g. 1536 bytes shows as
 					// 1.50kb.
-					Log.Info("セーブデータ領域:" + avI + "byte (" + avI / 1024 + "." + avI % 1024 * 100 / 1024 + "kb)", null);
+					Log.Info("セーブデータ領域:" + avI + "byte (" + avI / 1024 + "." + (avI % 1024 * 100 / 1024).ToString("D2") + "kb)", null);
 				}
 			}
 			finally

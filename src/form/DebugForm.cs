@@ -1189,7 +1189,7 @@ namespace form
 
                 if (apdat_.IsPushSoftLabel(/*SOFT_KEY_SELECT*/3))
                 {
-                    ChangeState(STATE_MAIN);
+                    state_ = STATE_MAIN;
                 }
             }
             else if (state_ == STATE_ATLAS)

@@ -188,9 +188,10 @@ namespace form
                     }
                 }
             } catch(Exception) {
+                return false;
             } finally {
                 // Runs even after an exception, so the current form is always cleared. The method
-                // reports true in every case.
+                // reports false only when an exception was thrown.
                 currentForm_ = null;
             }
             return true;

@@ -317,11 +317,11 @@ namespace form
                                 }
                                 if (a.GetParent().yi_ == chip.yi_)
                                 {
-                                    apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, seb2, 10, drawX, drawY, 0, 255, color);
+                                    apdat_.InsertZSortObject(chip.landId_, 4, depth + 1, seb2, 10, drawX, drawY, 0, 255, color);
                                 }
                                 else
                                 {
-                                    apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, seb2, 11, drawX, drawY, 0, 255, color);
+                                    apdat_.InsertZSortObject(chip.landId_, 4, depth + 1, seb2, 11, drawX, drawY, 0, 255, color);
                                 }
                             }
                             a = map.GetMapChipAt(floor, chip.xi_, chip.yi_ + 1);
@@ -418,9 +418,7 @@ namespace form
                             if (a == null || (!a.GetModel(false).Check(0x0020) && a.GetModelType(false) != 7))
                             {
                                 int dir = 0;
-                                // b and d are read without a null check here, so a chip on the map
-                                // border with a null b or d neighbour would throw.
-                                if (!b.GetModel(false).Check(0x0020)) dir = 4;
+                                if (b == null || !b.GetModel(false).Check(0x0020)) dir = 4;
                                 apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, edgeSeb, dir, drawX, drawY);
                             }
                             if (b == null || !b.GetModel(false).Check(0x0020))
@@ -440,7 +438,7 @@ namespace form
                                     depth = chip.GetParent().depth_;
                                 }
                                 int dir = 2;
-                                if (!d.GetModel(false).Check(0x0020)) dir = 6;
+                                if (d == null || !d.GetModel(false).Check(0x0020)) dir = 6;
                                 apdat_.InsertZSortObject(chip.landId_, 4, depth + 997, edgeSeb, dir, drawX, drawY);
                             }
                             if (d == null || !d.GetModel(false).Check(0x0020))
@@ -790,8 +788,7 @@ namespace form
             if (floor >= map.GetFloorsNum()) return;
             if (IsVisible(floor)) return;
             ChipModel model = apdat_.chipModels_[buildNo_];
-            // width and height are absolute loop limits starting at 0, so every tile from the map
-            // origin up to the offset plus reach is tested.
+            // width and height are absolute loop limits; the loops start at the stair offset.
             int[] stairOffset = Map.GetUpFloorStairOffset(model, buildDir_);
             int sx = parentChip.xi_ + stairOffset[0];
             int sy = parentChip.yi_ + stairOffset[1];
@@ -853,14 +850,12 @@ namespace form
                 width = sx + 2;
                 height = sy + 2;
             }
-            // Chips are added without a Contains check, so one already in the view list can be
-            // queued twice.
-            for (int y = 0; y < height; y++)
+            for (int y = sy; y < height; y++)
             {
-                for (int x = 0; x < width; x++)
+                for (int x = sx; x < width; x++)
                 {
                     MapChip upChip = map.GetMapChipAt(floor, x, y);
-                    if (IsInScreen(upChip))
+                    if (IsInScreen(upChip) && !viewMapChips.Contains(upChip))
                     {
                         viewMapChips.Add(upChip);
                     }

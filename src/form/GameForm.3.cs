@@ -310,7 +310,7 @@ namespace form
 				int num = (buildDir + 2) % 4;
 				int[] array = Map.DIRECT[num];
 				MapChip neighborChip = map.GetNeighborChip(chip, array[0] * 2, array[1] * 2);
-				if (neighborChip.GetModelType() == 6)
+				if (neighborChip != null && neighborChip.GetModelType() == 6)
 				{
 					int frame = neighborChip.GetFrame();
 					if (frame % 2 == 0 && !isUpperFloor)

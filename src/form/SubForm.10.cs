@@ -295,10 +295,12 @@ namespace form {
 				return Pop();
 			} else if(canvas_.CheckKeyPulse(67108864)) {
 				game.SeasonEventManager mgr = game.SeasonEventManager.GetInstance();
+				long[] costs = new long[3];
 				for(int i = 0; i < array1_.Length; i++) {
 					if(array1_[i] == 0) {
 						data.SeasonEventData season = ary1_.ElementAt(i) as data.SeasonEventData;
-						if(!apdat_.CheckCost(mgr.GetCost(season), season.costType_)) {
+						costs[season.costType_] += mgr.GetCost(season);
+						if(!apdat_.CheckCost(costs[season.costType_], season.costType_)) {
 							apdat_.ExecNotEnoughEvent(season.costType_);
 							return true;
 						}

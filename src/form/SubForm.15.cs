@@ -295,6 +295,8 @@ namespace form {
 								apdat_.resCom_.DrawSeb(g, bx + DLGID_IOS_HIGHSPEED_MODE_BUY + 2 + (loopCounter_ / 10) % 2, by + 2, 139);
 							}
 						}
+					} else {
+						g.PopFont();
 					}
 				} else {
 				int bx = x + 1;

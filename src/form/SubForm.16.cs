@@ -522,7 +522,7 @@ namespace form
 			}
 			else if (BitUtil.Check(anchor, 64))
 			{
-				y += h - g.GetFont(null).StringWidth(str);
+				y += h - g.GetFont(null).GetHeight();
 			}
 			g.SetColor(color);
 			g.DrawStringBold(str, x, y, outlineColor, anchor);

@@ -140,8 +140,8 @@ namespace form
 							apdat_.resCom_.DrawSebAnchor(g, (tx + 111) - wx - 3, ty - 1, 34, 4);
 						}
 					}
+					g.PopFont();
 				}
-				g.PopFont();
 				x = 4;
 				y = 115;
 				int bwidth2 = showQuality ? 221 : 228;

@@ -496,7 +496,8 @@ namespace form
 					// already holds a set, so sets stay contiguous.
 					if (select_ == 0 || manager.GetTrainSet(select_ - 1) != null)
 					{
-						return Push(CreateTrainSet(select_));
+						dialog_ = CreateTrainSet(select_);
+						return Push(dialog_);
 					}
 				}
 				else

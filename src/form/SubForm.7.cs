@@ -641,7 +641,7 @@ namespace form
                 {
                     frame2_ = 0;
                 }
-                if ((frame_ > 20) && (frame2_ == -1))
+                if ((frame_ > 30) && (frame2_ == -1))
                 {
                     frame_ = 0;
                     if (researcher_.GetLevel() > value4_)
@@ -790,7 +790,7 @@ namespace form
                     string changedText = data.SkillData.GetEffectChangeText(skill, prevValue, newValue);
                     int nameWidth = ext.util.Lib.StringWidth(g, MyFormBase.LT(skill.name_) + " " + levelText);
                     int effectWidth = ext.util.Lib.StringWidth(g, effectText + " " + changedText);
-                    g.DrawString(skill.name_, winW_ / 2 - nameWidth / 2, y + 128);
+                    g.DrawString(MyFormBase.LT(skill.name_), winW_ / 2 - nameWidth / 2, y + 128);
                     g.DrawString(levelText, winW_ / 2 + nameWidth / 2, y + 128, 4);
                     g.DrawString(effectText, winW_ / 2 - effectWidth / 2, (y + 128) + 16);
                     g.DrawString(changedText, winW_ / 2 + effectWidth / 2, (y + 128) + 16, 4);

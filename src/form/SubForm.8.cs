@@ -299,6 +299,8 @@ namespace form
                 g.PopOrigin();
 
                 g.PopOrigin();
+
+                g.PopOrigin();
             }
 
             private void InitNationalRanking()
@@ -450,6 +452,7 @@ namespace form
                 {
                     apdat_.ExecEvent(15, null, String.Empty, -1);
                     Pop();
+                    return;
                 }
 
                 if (mode_ == 0)

@@ -446,9 +446,9 @@ bool UpdateItemBox()
 			} else {
 				for (int i = 0; i < size; i++) {
 					string[] str = ary1_.ElementAt(i) as string[];
-					// Entries are 80 px apart and centred on x 112: with size 3 they sit at 22,
-					// 102 and 182.
-					int x = 112 - (size - 1) * 90 / 2 + i * 90 - i * 10;
+					// Entries are 80 px apart and centred on x 112: with size 3 they sit at 32,
+					// 112 and 192.
+					int x = 112 - (size - 1) * 80 / 2 + i * 90 - i * 10;
 					int winY = y + 25;
 					g.SetColor(main.AppData.ColorWhite);
 					g.DrawStringBold(str[0], x, winY, main.AppData.ColorBlack, 4);

@@ -314,6 +314,10 @@ namespace form
 				{
 					bx = 48;
 				}
+				else
+				{
+					bx = 36;
+				}
 
 				if (select_ == i)
 				{

@@ -30,6 +30,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 		{
 			if (page_ == 0)
 			{
+				if (ary1_.IsEmpty()) return true;
 				ResearchData research = ary1_.ElementAt(select_) as ResearchData;
 				return Push(CreateTrainDevelopConfirm(value1_, research));
 			}
@@ -281,6 +282,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 		{
 			if (page_ == 0)
 			{
+				if (ary1_.IsEmpty()) return true;
 				ResearchData research = ary1_.ElementAt(select_) as ResearchData;
 				return Push(CreateTownDevelopConfirm(value1_, research));
 			}

@@ -426,7 +426,7 @@ namespace form
 
 			g.SetColor (main.AppData.ColorBlack);
 			g.DrawString (LT ("<0>がLv<1>になりました！", chipModel.name_ + "\t" + chipModel.level_), x + 114, y + 8, 2);
-			int cx = 25;
+			int cx = x + 21;
 			int cy = y + TYPE_RESEARCH;
 			for (int i = 0; i < ary1_.Size (); ++i) {
 				string[] ary = ary1_.ElementAt (i) as string[];

@@ -155,14 +155,11 @@ namespace game {
                         }
                     // ロールと壁のフラグを持つ場合は、寝台。左右の壁に挟まれている時通れないようにしている。
                     } else if (chipModel.Check(4) && chipModel.Check(32)) {
-                        // A bed tile is passable only when both horizontal neighbors carry flag
-                        // 32. The map edge counts as blocked.
+                        // A bed tile is blocked when both horizontal neighbors carry the wall flag
+                        // 32.
                         MapChip right = map_.GetMapChipAt(floor, xi + 1, yi);
-                        if (right == null || !right.GetModel(false).Check(32)) {
-                            nd.cost_ = 5000;
-                        }
                         MapChip left = map_.GetMapChipAt(floor, xi - 1, yi);
-                        if (left == null || !left.GetModel(false).Check(32)) {
+                        if (right != null && right.GetModel(false).Check(32) && left != null && left.GetModel(false).Check(32)) {
                             nd.cost_ = 5000;
                         }
                     }

@@ -58,7 +58,7 @@ namespace game {
             for (int i = 0; i < cou; i++) {
                 long val = StreamUtil.ReadLong(stream);
                 // Each key is the read position cast to BalanceRecordType. Enum values missing
-                // from an older save are left without an entry.
+                // from an older save get a zero entry below.
                 incomes_.Add((BalanceRecordType)i, val);
             }
             expenses_ = new System.Collections.Generic.Dictionary<BalanceRecordType, long>();
@@ -66,6 +66,10 @@ namespace game {
             for (int i = 0; i < cou; i++) {
                 long val = StreamUtil.ReadLong(stream);
                 expenses_.Add((BalanceRecordType)i, val);
+            }
+            foreach (BalanceRecordType type in System.Enum.GetValues(typeof(BalanceRecordType))) {
+                incomes_.TryAdd(type, 0);
+                expenses_.TryAdd(type, 0);
             }
         }
     }

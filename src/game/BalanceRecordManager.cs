@@ -101,9 +101,9 @@ namespace game
 
 		#region 利益収録
 		public void RecordProfit(int month){
-			// Stores the monthly net, cast to int; month must be 0 to 11 or the array index
-			// throws.
-			profits_[month] = (int)ComputeTotal(BalanceRecordPeriod.Monthly);
+			// Stores the monthly net, held within the int range; month must be 0 to 11 or the
+			// array index throws.
+			profits_[month] = (int)Math.Clamp(ComputeTotal(BalanceRecordPeriod.Monthly), int.MinValue, int.MaxValue);
 		}
 		
 		public int GetProfit(int month){

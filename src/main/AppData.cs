@@ -262,8 +262,9 @@ namespace main
                     }
 
                     byte[] ba = sysSave_.ToByteArray();
-                    // The store is opened again on the same variable; the finally block closes
-                    // only the handle opened here.
+                    // The first handle is closed before the store is opened again; the finally
+                    // block closes the second.
+                    rs.CloseRecordStore();
                     rs = RecordStore.OpenRecordStore(0);
                     rs.WriteRecord(0, ba);
                     // The same bytes go to the main record 0, mirror record 22 and the "sys"
