@@ -364,37 +364,37 @@ namespace surface {
 						// missing colour stays 0, which the checks below treat as "not given".
 						if (label != null) {
 							// キャッシュにないなら処理してキャッシュに入れる
-							object[] o = null;
-							if (!dicLabels_.TryGetValue(label, out o)) {
-								string[] sts = label.Split('|');
-								string[][] fonable = new string[sts.Length][];
+							object[] cached = null;
+							if (!dicLabels_.TryGetValue(label, out cached)) {
+								string[] parts = label.Split('|');
+								string[][] fields = new string[parts.Length][];
 								int[] colors = new int[2];
-								for (int j = 0; j < fonable.Length; j++) {
-									fonable [j] = sts [j].Split (',');
+								for (int j = 0; j < fields.Length; j++) {
+									fields [j] = parts [j].Split (',');
 									if (j > 0) {
-										if (fonable [j].Length == 3) {
-											colors [j - 1] = Graphics.GetColorOfRGB (int.Parse (fonable [j] [0]), int.Parse (fonable [j] [1]), int.Parse (fonable [j] [2]));
-										} else if (fonable [j].Length == 4) {
-											colors [j - 1] = Graphics.GetColorOfRGB (int.Parse (fonable [j] [0]), int.Parse (fonable [j] [1]), int.Parse (fonable [j] [2]), int.Parse (fonable [j] [3]));
+										if (fields [j].Length == 3) {
+											colors [j - 1] = Graphics.GetColorOfRGB (int.Parse (fields [j] [0]), int.Parse (fields [j] [1]), int.Parse (fields [j] [2]));
+										} else if (fields [j].Length == 4) {
+											colors [j - 1] = Graphics.GetColorOfRGB (int.Parse (fields [j] [0]), int.Parse (fields [j] [1]), int.Parse (fields [j] [2]), int.Parse (fields [j] [3]));
 										}
 									}
 								}
-								dicLabels_[label] = o = new object[] { fonable, colors };
+								dicLabels_[label] = cached = new object[] { fields, colors };
 							}
-							string[][] fonables = (string[][])o [0];
-							int[] colors_ = (int[])o [1];
-							label = fonables [0] [0];
+							string[][] labelFields = (string[][])cached [0];
+							int[] labelColors = (int[])cached [1];
+							label = labelFields [0] [0];
 							
 							int color = Graphics.GetColorOfRGB(255, 255, 255);
 							// A parsed colour of 0 counts as absent, and white is used instead.
-							if (0 < colors_.Length && colors_[0] > 0) {
-								color = colors_[0];
+							if (0 < labelColors.Length && labelColors[0] > 0) {
+								color = labelColors[0];
 							}
-							if (1 < colors_.Length && colors_[1] > 0) {
+							if (1 < labelColors.Length && labelColors[1] > 0) {
 								// The fill is painted only while the pressed image is not shown,
 								// so it never covers the pressed state.
 								if (CheckFirstTouch(id) == false || c[C_TEX_ON] == -1) {
-									g.SetColor (colors_ [1]);
+									g.SetColor (labelColors [1]);
 									g.FillRect(x + t[T_X] + 1, y + t[T_Y] + 1, t[T_W] - 3, t[T_H] - 3);
 								}
 							}
