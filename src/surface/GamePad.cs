@@ -430,17 +430,17 @@ namespace surface {
 							// A disabled soft 3, 4 or M shows its disabled image only when the
 							// canvas has a label for it. Returning here means disabled buttons
 							// never get a hit area.
-							bool check1 = c[C_TEX_HIDE] != -1;
-							if (check1) {
+							bool showDisabled = c[C_TEX_HIDE] != -1;
+							if (showDisabled) {
 								if (i == ID_SOFT3) {
-									check1 = canvas_.GetSoftLabel(2) != null;
+									showDisabled = canvas_.GetSoftLabel(2) != null;
 								} else if (i == ID_SOFT4) {
-									check1 = canvas_.GetSoftLabel(3) != null;
+									showDisabled = canvas_.GetSoftLabel(3) != null;
 								} else if (i == ID_SOFTM) {
-									check1 = canvas_.GetSoftLabel(2) != null || canvas_.GetSoftLabel(3) != null;
+									showDisabled = canvas_.GetSoftLabel(2) != null || canvas_.GetSoftLabel(3) != null;
 								}
 							}
-							if (check1) {
+							if (showDisabled) {
 								DrawImage(g, x, y, c[C_TEX_HIDE]);
 							}
 							return;
@@ -931,19 +931,19 @@ namespace surface {
 			// This is the space left for the screen after two soft-key columns, relative to 240.
 			// In overlap mode, under 0.9 counts as a small side view. For example, a width of 340
 			// gives 176/240, about 0.73.
-			float ssv = (gv.GetGameWidth() - SOFT_W * 2) / 240f;
-			if (GetMode() == MODE_OVERLAP && ssv < 0.9f) {
-				return ssv;
+			float ratio = (gv.GetGameWidth() - SOFT_W * 2) / 240f;
+			if (GetMode() == MODE_OVERLAP && ratio < 0.9f) {
+				return ratio;
 			}
 			return 0;
 		}
 
 		public int GetSideSize() {
 			int w = SOFT_W;
-			float ssvr = GetSideViewRatio();
-			if (0 < ssvr) {
+			float ratio = GetSideViewRatio();
+			if (0 < ratio) {
 				// With a ratio of 0.73, the side size becomes 82 × 0.73, which truncates to 59.
-				w = (int)(w * ssvr);
+				w = (int)(w * ratio);
 			}
 			return w;
 		}
