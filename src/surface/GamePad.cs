@@ -400,8 +400,8 @@ namespace surface {
 							}
 
 							// テキスト描画
-							float tx = x + (t [5] + t [1]) / 2.0f - 1;
-							float ty = y + (t [6] + t [2]) / 2.0f - 1;
+							float tx = x + (t [T_W] + t [T_X]) / 2.0f - 1;
+							float ty = y + (t [T_H] + t [T_Y]) / 2.0f - 1;
 
 							if (i == ID_WEB) {
 								DrawImage(g, tx - 22, ty - 10, (JSystem.CurrentTimeMillis() % 800L < 400L) ? TEX_BRIRILIN1 : TEX_BRIRILIN2);
@@ -410,7 +410,7 @@ namespace surface {
 							}
 							// Components whose normal texture is 6 are the small debug buttons, so
 							// they get a smaller font.
-							if (c[4] == 6) {
+							if (c[C_TEX] == TEX_SBUTTON) {
 								Font f = g.GetFont(null);
 								f.SetSize(8, true);
 								g.PushFont(f);
@@ -456,8 +456,8 @@ namespace surface {
 					// The hit rectangle is the pressed texture grown by the component's margins.
 					// For Soft1 (L10, R-7, T10, B10, texture 80x56 at 0,0), this gives w 83, h 76,
 					// origin x-10, y-10.
-					float w = t[T_W] + c[C_L] + c[C_R] - t[1];
-					float h = t[T_H] + c[C_T] + c[C_B] - t[2];
+					float w = t[T_W] + c[C_L] + c[C_R] - t[T_X];
+					float h = t[T_H] + c[C_T] + c[C_B] - t[T_Y];
 					float px = x - c[C_L] + t[T_X];
 					float py = y - c[C_T] + t[T_Y];
 					
@@ -728,7 +728,7 @@ namespace surface {
 				int topSpace = sf.GetY() - GetY();// 画面上のスペース
 				int bottomSpace = (GetY() + GetHeight()) - (sf.GetY() + sf.GetHeight());// 画面下のスペース
 				if (topSpace > 0) {
-					int size = TEXTURES[TEX_BG_HIDE2_TOP][6];
+					int size = TEXTURES[TEX_BG_HIDE2_TOP][T_H];
 					// If the gap is at least the strip height, the strip stretches to fill it.
 					// Otherwise it keeps its full height and is shifted up so that its bottom edge
 					// meets the screen.
@@ -741,7 +741,7 @@ namespace surface {
 				if (mode_ == MODE_FULL) {
 				} else if (mode_ == MODE_PLAIN) {
 					if (bottomSpace > 0) {
-						int size = TEXTURES[TEX_BG_HIDE2_BOTTOM][6];
+						int size = TEXTURES[TEX_BG_HIDE2_BOTTOM][T_H];
 						int y = GetHeight() - bottomSpace;
 						if (size <= bottomSpace) {
 							// The strip starts one pixel higher and is one pixel taller so that it
@@ -1017,8 +1017,8 @@ namespace surface {
 			}
 
 			// テキスト描画
-			float tx = x + (t [5] + t [1]) * ratio / 2.0f - 1;
-			float ty = y + (t [6] + t [2]) * ratio / 2.0f - 1;
+			float tx = x + (t [T_W] + t [T_X]) * ratio / 2.0f - 1;
+			float ty = y + (t [T_H] + t [T_Y]) * ratio / 2.0f - 1;
 
 			if (id == ID_WEB) {
 				// The linear filter is forced on for the scaled icon, then restored to its prior
@@ -1041,8 +1041,8 @@ namespace surface {
 	
 			if (enable && c[C_TEX_ON] != -1) {
 				t = TEXTURES[c[C_TEX_ON]];
-				float w = t[T_W] + c[C_L] + c[C_R] - t[1];
-				float h = t[T_H] + c[C_T] + c[C_B] - t[2];
+				float w = t[T_W] + c[C_L] + c[C_R] - t[T_X];
+				float h = t[T_H] + c[C_T] + c[C_B] - t[T_Y];
 				float px = x - c[C_L] + t[T_X];
 				float py = y - c[C_T] + t[T_Y];
 
@@ -1062,12 +1062,12 @@ namespace surface {
 
 		private void DrawSoftLabelImage(Graphics g, float x, float y, int imgId) {
 			int[] t = TEXTURES[imgId];
-			Image img = images_[t[0]];
+			Image img = images_[t[T_IMG]];
 			float ratio = GetSideViewRatio();
 			int scaleW = (int)(t[T_W] * ratio);
 			int scaleH = (int)(t[T_H] * ratio);
-			float zoom = img.GetWidth() / (float)IMAGE_WIDTH[t[0]];
-			g.DrawScaledImage(img, x + t[1], y + t[2], scaleW, scaleH, (int)(t[3] * zoom + 0.5f), (int)(t[4] * zoom + 0.5f), (int)(t[5] * zoom + 0.5f), (int)(t[6] * zoom + 0.5f));
+			float zoom = img.GetWidth() / (float)IMAGE_WIDTH[t[T_IMG]];
+			g.DrawScaledImage(img, x + t[T_X], y + t[T_Y], scaleW, scaleH, (int)(t[T_U] * zoom + 0.5f), (int)(t[T_V] * zoom + 0.5f), (int)(t[T_W] * zoom + 0.5f), (int)(t[T_H] * zoom + 0.5f));
 		}
 
 		private void DrawImage(Graphics g, float x, float y, int imgId) {
@@ -1077,9 +1077,9 @@ namespace surface {
 
 		private void DrawScaledImage(Graphics g, float x, float y, float w, float h, int imgId) {
 			int[] t = TEXTURES[imgId];
-			Image img = images_[t[0]];
-			float zoom = img.GetWidth() / (float)IMAGE_WIDTH[t[0]];
-			g.DrawScaledImage(img, x + t[1], y + t[2], w, h, (int)(t[3] * zoom + 0.5f), (int)(t[4] * zoom + 0.5f), (int)(t[5] * zoom + 0.5f), (int)(t[6] * zoom + 0.5f));
+			Image img = images_[t[T_IMG]];
+			float zoom = img.GetWidth() / (float)IMAGE_WIDTH[t[T_IMG]];
+			g.DrawScaledImage(img, x + t[T_X], y + t[T_Y], w, h, (int)(t[T_U] * zoom + 0.5f), (int)(t[T_V] * zoom + 0.5f), (int)(t[T_W] * zoom + 0.5f), (int)(t[T_H] * zoom + 0.5f));
 		}
 
 		public override void RotateClear() {
