@@ -424,7 +424,7 @@ namespace surface {
 					} else {
 						// In full mode a disabled middle soft key draws nothing and registers no
 						// touch.
-						if (i == ID_SOFTM && mode_ == GamePad.MODE_FULL) {
+						if (i == ID_SOFTM && mode_ == MODE_FULL) {
 							return;
 						} else {
 							// A disabled soft 3, 4 or M shows its disabled image only when the
@@ -465,14 +465,14 @@ namespace surface {
 					if (id == ID_DIALOG) {
 						option = TouchOption.Create(TouchOption.OPTION_JOINT_UP);
 					}
-					if(id == ID_SKIP && mode_ == GamePad.MODE_FULL) {
+					if(id == ID_SKIP && mode_ == MODE_FULL) {
 						option = TouchOption.Create(TouchOption.OPTION_JOINT_UP);
 					}
 					if (option == null) {
 						option = TouchOption.Create();
 					}
 					// Outside overlap mode, the touch may overlap the game screen area.
-					if (mode_ != GamePad.MODE_OVERLAP) {
+					if (mode_ != MODE_OVERLAP) {
 						option.Flag(option.flag | TouchOption.OPTION_SCREEN_OVERLAP);
 					}
 					string softLabel = canvas_.GetSoftLabelR();
@@ -480,7 +480,7 @@ namespace surface {
 						FormBase topmost = FormManager.GetInstance().GetTopForm();
 						// In overlap mode, Soft2 gets a hit area extended 10 left and 30 up when
 						// it shows softLabels_[3] over a top form with id 3 or 4.
-						if(mode_ == GamePad.MODE_OVERLAP &&  id == ID_SOFT2 && softLabel.Equals(AppData.softLabels_[3])) {
+						if(mode_ == MODE_OVERLAP &&  id == ID_SOFT2 && softLabel.Equals(AppData.softLabels_[3])) {
 							if (topmost.GetId() == 4 || topmost.GetId() == 3) {
 								px -= 10;w += 10;
 								py -= 30;h += 30;
@@ -570,7 +570,7 @@ namespace surface {
 				}
 				if (type == TouchEvent.TOUCH_CLICK) {
 					AppData ad = AppData.GetInstance();
-					int mode = (id == ID_PAD_ON) ? GamePad.MODE_FULL : GamePad.MODE_PLAIN;
+					int mode = (id == ID_PAD_ON) ? MODE_FULL : MODE_PLAIN;
 					SetMode(mode);
 					// The chosen pad mode is persisted in system save slot 11. A failed save is
 					// ignored, and the mode still applies for this session.
