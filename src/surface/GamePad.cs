@@ -296,7 +296,6 @@ namespace surface {
 			}
 			try {
 				if (g != null) {
-					int i = id;
 					if (enable) {
 						// ---------------------------------------------------
 
@@ -312,25 +311,25 @@ namespace surface {
 
 						// ソフトラベルの描画
 						string label = null;
-						if (i == ID_SOFT1 || i == ID_WEB) {
+						if (id == ID_SOFT1 || id == ID_WEB) {
 							label = canvas_.GetSoftLabelL();
-						} else if (i == ID_SOFT2) {
+						} else if (id == ID_SOFT2) {
 							label = canvas_.GetSoftLabelR();
-						} else if (i == ID_SOFT3) {
+						} else if (id == ID_SOFT3) {
 							label = canvas_.GetSoftLabel(2);
-						} else if (i == ID_SOFT4) {
+						} else if (id == ID_SOFT4) {
 							label = canvas_.GetSoftLabel(3);
-						} else if (i == ID_DEBUG) {
+						} else if (id == ID_DEBUG) {
 							label = "debug|200,0,0";
-						} else if (i == ID_SKIP) {
+						} else if (id == ID_SKIP) {
 							label = "skip|255,255,255";
-						} else if (i == ID_DIALOG) {
+						} else if (id == ID_DIALOG) {
 							label = "dialog|0,255,0,64";
-						} else if (i == ID_HITTEST) {
+						} else if (id == ID_HITTEST) {
 							label = "hittest";
-						} else if (i == ID_SLOW) {
+						} else if (id == ID_SLOW) {
 							label = "slow|255,255,255";
-						} else if (i == ID_OPTION) {
+						} else if (id == ID_OPTION) {
 							// The page label string is rebuilt only when the page changes, so it
 							// also serves as a stable key into dicLabels_.
 							if (optionCachePage_ != optionPage_) {
@@ -338,24 +337,24 @@ namespace surface {
 							}
 							optionCachePage_ = optionPage_;
 							label = optionCacheLabel_;
-						} else if (i == ID_LAYOUT) {
+						} else if (id == ID_LAYOUT) {
 							label = "layout";
-						} else if (i == ID_PAUSE) {
+						} else if (id == ID_PAUSE) {
 							label = FormManager.GetInstance().IsPause() ? "play" : "pause";
-						} else if (i == ID_CAPTCHA) {
+						} else if (id == ID_CAPTCHA) {
 							label = "captcha";
-						} else if (i == ID_HIDE) {
+						} else if (id == ID_HIDE) {
 							label = "hide";
-						} else if (i == ID_TEXTRECT) {
+						} else if (id == ID_TEXTRECT) {
 							label = "text";
-						} else if (i == ID_SOFTM) {
+						} else if (id == ID_SOFTM) {
 							label = canvas_.GetSoftLabel(2);
 							if (label == null) {
 								label = canvas_.GetSoftLabel(3);
 							}
-						} else if (i == ID_PAD_ON) {
+						} else if (id == ID_PAD_ON) {
 							DrawImage(g, x + 10, y + 4, TEX_PAD_ON);
-						} else if (i == ID_PAD_OFF) {
+						} else if (id == ID_PAD_OFF) {
 							DrawImage(g, x + 10, y + 4, TEX_PAD_OFF);
 						}
 
@@ -403,7 +402,7 @@ namespace surface {
 							float tx = x + (t [T_W] + t [T_X]) / 2.0f - 1;
 							float ty = y + (t [T_H] + t [T_Y]) / 2.0f - 1;
 
-							if (i == ID_WEB) {
+							if (id == ID_WEB) {
 								DrawImage(g, tx - 22, ty - 10, (JSystem.CurrentTimeMillis() % 800L < 400L) ? TEX_BRIRILIN1 : TEX_BRIRILIN2);
 								// WEBラベルが一字足りないのでずらし
 								tx += 12;
@@ -424,7 +423,7 @@ namespace surface {
 					} else {
 						// In full mode a disabled middle soft key draws nothing and registers no
 						// touch.
-						if (i == ID_SOFTM && mode_ == MODE_FULL) {
+						if (id == ID_SOFTM && mode_ == MODE_FULL) {
 							return;
 						} else {
 							// A disabled soft 3, 4 or M shows its disabled image only when the
@@ -432,11 +431,11 @@ namespace surface {
 							// never get a hit area.
 							bool showDisabled = c[C_TEX_HIDE] != -1;
 							if (showDisabled) {
-								if (i == ID_SOFT3) {
+								if (id == ID_SOFT3) {
 									showDisabled = canvas_.GetSoftLabel(2) != null;
-								} else if (i == ID_SOFT4) {
+								} else if (id == ID_SOFT4) {
 									showDisabled = canvas_.GetSoftLabel(3) != null;
-								} else if (i == ID_SOFTM) {
+								} else if (id == ID_SOFTM) {
 									showDisabled = canvas_.GetSoftLabel(2) != null || canvas_.GetSoftLabel(3) != null;
 								}
 							}
