@@ -686,7 +686,7 @@ namespace surface {
 		/// restored in finally.
 		/// </summary>
 		public override void Draw(Graphics g) {
-			SurfaceBase sf = SurfaceManager.view_;
+			SurfaceBase view = SurfaceManager.view_;
 			FormManager fm = FormManager.GetInstance();
 			Font oldFont = g.GetFont(null);
 			try {
@@ -701,8 +701,8 @@ namespace surface {
 					Canvas cv = Canvas.GetInstance();
 					IApplication app = IApplication.GetCurrentApp();
 					int realHeight = cv.GetHeight() - GameDefines.GetAdHeight();// 広告を除いた縦
-					float height = app.GetScaleRatio(false);
-					int virtualHeight = (int)(240.0f * height / 100.0f);// 仮想縦
+					float scaleRatio = app.GetScaleRatio(false);
+					int virtualHeight = (int)(240.0f * scaleRatio / 100.0f);// 仮想縦
 					// The full pad size is used only if the height left after the ad and the
 					// virtual 240-unit screen still fits SIZE_FULL at the pad's scale.
 					normalPadSize = (realHeight - virtualHeight) >= SIZE_FULL * GetScaleRatio() / 100.0f;
@@ -724,8 +724,8 @@ namespace surface {
 				// 150 gives 320.
 				int MY_WIDTH = (int) (GetWidth() * 100 / GetScaleRatio());
 				int MY_HEIGHT = (int) (GetHeight() * 100 / GetScaleRatio());
-				int topSpace = sf.GetY() - GetY();// 画面上のスペース
-				int bottomSpace = (GetY() + GetHeight()) - (sf.GetY() + sf.GetHeight());// 画面下のスペース
+				int topSpace = view.GetY() - GetY();// 画面上のスペース
+				int bottomSpace = (GetY() + GetHeight()) - (view.GetY() + view.GetHeight());// 画面下のスペース
 				if (topSpace > 0) {
 					int size = TEXTURES[TEX_BG_HIDE2_TOP][T_H];
 					// If the gap is at least the strip height, the strip stretches to fill it.
