@@ -842,20 +842,20 @@ namespace surface {
 								}
 								// The debug row sits 21 units above the bottom of the gap.
 								int py = bottomSpace - 21;
-								int optionFlag = -1;
+								int keyValue = -1;
 								if (id == ID_SLOW) {
-									optionFlag = 1024;
+									keyValue = 1024;
 								}
 								if (id == ID_SKIP) {
-									optionFlag = 16;
+									keyValue = 16;
 								}
 								if (id == ID_DEBUG) {
-									optionFlag = 1;
+									keyValue = 1;
 								}
-								if (optionFlag == -1) {
+								if (keyValue == -1) {
 									AddTouch (g, px, py, id);
 								} else {
-									AddTouch (g, px, py, id, optionFlag);
+									AddTouch (g, px, py, id, keyValue);
 								}
 							}
 						}
