@@ -1086,7 +1086,7 @@ namespace surface {
 
 		// ---------------------------------------------------------------------
 
-		private float[] getEvenlyDivisionArea_tmp_ = new float[3];
+		private float[] divisionArea_ = new float[3];
 		/// <summary>
 		/// The same array is returned on every call, so callers must read the values before calling
 		/// again. The index is clamped to max - 1.
@@ -1094,19 +1094,19 @@ namespace surface {
 		private float[] GetDivisionArea(float left, float right, float padding, int index, int max) {
 			index = AppData.ClampMax(index, max - 1);
 			if (max == 1) {
-				getEvenlyDivisionArea_tmp_[0] = left;
-				getEvenlyDivisionArea_tmp_[1] = right;
+				divisionArea_[0] = left;
+				divisionArea_[1] = right;
 			} else {
 				// 横幅は、端から余白の数を除いて均等割した値
 				float width = (right - left - padding * (max - 1)) / max;
 				// 開始位置は、横幅（後ろの余白を含む）に番号を掛けた値
-				getEvenlyDivisionArea_tmp_[0] = left + (int)(index * (width + padding) + 0.1f);
+				divisionArea_[0] = left + (int)(index * (width + padding) + 0.1f);
 				// 終了位置は、開始位置から横幅を加算した値
-				getEvenlyDivisionArea_tmp_[1] = left + (int)(index * (width + padding) + width + 0.1f);
+				divisionArea_[1] = left + (int)(index * (width + padding) + width + 0.1f);
 			}
 			// 中央位置は、開始位置から、終了位置の半分を加算した値
-			getEvenlyDivisionArea_tmp_[2] = getEvenlyDivisionArea_tmp_[0] + (getEvenlyDivisionArea_tmp_[1] - getEvenlyDivisionArea_tmp_[0]) / 2.0f;
-			return getEvenlyDivisionArea_tmp_;
+			divisionArea_[2] = divisionArea_[0] + (divisionArea_[1] - divisionArea_[0]) / 2.0f;
+			return divisionArea_;
 		}
 		
 		public void SetLayoutMode(int mode) {
