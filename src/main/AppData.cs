@@ -249,9 +249,9 @@ namespace main
                         rs.WriteRecord(11, data);
                     } catch (Exception) {}
 
-                    BririlinService ks = BririlinService.GetInstance();
-                    if (ks.IsInit()) {
-                        sysSave_.bins[0] = ks.Write();
+                    BririlinService service = BririlinService.GetInstance();
+                    if (service.IsInit()) {
+                        sysSave_.bins[0] = service.Write();
                     }
                     sysSave_.bins[11] = SerializeImageAtlas();
 
@@ -431,8 +431,7 @@ namespace main
                 UpdateCharasCurrentNum();
                 ResearchManager.GetInstance().UpdateSkillValues();
 
-                BririlinService ks = BririlinService.GetInstance();
-                ks.LoadGame(save_.bins[15]);
+                BririlinService.GetInstance().LoadGame(save_.bins[15]);
                 sysSave_.lngs[7] = GetTimeMillis();
 
                 ChangeResolution();
@@ -624,8 +623,7 @@ namespace main
                 save_.bins[17] = bos.ToByteArray();
                 saveLine_++;
 
-                BririlinService ks = BririlinService.GetInstance();
-                save_.bins[15] = ks.WriteGame();
+                save_.bins[15] = BririlinService.GetInstance().WriteGame();
                 saveLine_++;
 
                 long time = GetTimeMillis();
