@@ -394,8 +394,8 @@ namespace main
 
                 delayEvents_ = new Vector<DelayEvent>();
                 bis = new ByteArrayInputStream(save_.bins[16]);
-                int num = StreamUtil.ReadInt(bis);
-                for (int i = 0; i < num; i++) {
+                int count = StreamUtil.ReadInt(bis);
+                for (int i = 0; i < count; i++) {
                     DelayEvent e = new DelayEvent();
                     e.Deserialize(bis);
                     delayEvents_.Add(e);
@@ -409,8 +409,8 @@ namespace main
                 // 住人が未設定なので兼ねる。
                 map_.allHumans_ = new Vector<Human>();
                 bis = new ByteArrayInputStream(save_.bins[17]);
-                num = StreamUtil.ReadInt(bis);
-                for (int i = 0; i < num; i++) {
+                count = StreamUtil.ReadInt(bis);
+                for (int i = 0; i < count; i++) {
                     Human human = new Human(map_);
                     human.Deserialize(bis);
                     map_.allHumans_.Add(human);
@@ -442,9 +442,9 @@ namespace main
                 // value from the pop event selected by ints[22]; ints[22] must be at least 1 or
                 // the index is -1.
                 if (save_.ints[18] <= md.population_) {
-                    int num_ = save_.ints[22];
-                    PopEventData data_ = popEventData_[num_-1];
-                    save_.ints[18] = data_.population_[md.id_];
+                    int townLevel = save_.ints[22];
+                    PopEventData popEvent = popEventData_[townLevel-1];
+                    save_.ints[18] = popEvent.population_[md.id_];
                 }
 
                 if (save_.ints[3] == 0) {
@@ -664,8 +664,8 @@ namespace main
                 if (Config.PRINT) {
                     // Size log only; serializing again here means ToByteArray runs a second time,
                     // so this cost exists only when Config.PRINT is set.
-                    int si = save_.ToByteArray().Length;
-                    Log.Info("save:" + si + "byte (" + (si / 1024) + "." + (si % 1024 * 100 / 1024)  + "kb)", null);
+                    int size = save_.ToByteArray().Length;
+                    Log.Info("save:" + size + "byte (" + (size / 1024) + "." + (size % 1024 * 100 / 1024)  + "kb)", null);
                 }
                 saveLine_++;
 
@@ -725,8 +725,8 @@ namespace main
                     // Each property.bins[index] must hold the count/index/length layout written by
                     // SerializeData; an empty or short buffer makes the reads fail, and the data
                     // type is logged before rethrowing.
-                    int num = StreamUtil.ReadShort(bis);
-                    for (int j = 0; j < num; j++) {
+                    int count = StreamUtil.ReadShort(bis);
+                    for (int j = 0; j < count; j++) {
                         int k = StreamUtil.ReadShort(bis);
                         int size = StreamUtil.ReadInt(bis);
 
@@ -768,16 +768,16 @@ namespace main
                     continue;
                 }
                 bos.Reset();
-                int num = 0;
+                int count = 0;
                 for (int j = 0; j < data.Length; j++) {
                     if (data[j] != null) {
-                        num++;
+                        count++;
                     }
                 }
                 // Entry count first, then for each non-null element: short index, int byte length,
                 // payload. The length lets the reader skip elements it has no slot for. Count and
                 // index are shorts, so arrays above 32767 elements would not round-trip.
-                StreamUtil.WriteShort(bos, (short)num);
+                StreamUtil.WriteShort(bos, (short)count);
                 for (int j = 0; j < data.Length; j++) {
                     if (data[j] == null) {
                         continue;
@@ -939,7 +939,7 @@ namespace main
 
         public static string Unit(Int64 value, bool cs)
         {
-            bool a = (value < 0);
+            bool negative = (value < 0);
 
             // For long.MinValue the absolute value cannot be represented in a long.
             string num = JString.ValueOf(JMath.Abs(value));
@@ -966,7 +966,7 @@ namespace main
             }
 
             // マイナスの値
-            if (a)
+            if (negative)
             {
                 num = "-" + num;
             }
