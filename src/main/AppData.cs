@@ -670,7 +670,7 @@ namespace main
                 saveLine_++;
 
                 if (GameDefines.ISSaveOut) {
-                    Assets.Scripts.data.MonkeyData.SaveDataToAndroidExternDir(save_.ToByteArray());
+                    MonkeyData.SaveDataToAndroidExternDir(save_.ToByteArray());
                 }
                 
                 Log.Info("save count max = " + saveLine_, null);
@@ -802,12 +802,12 @@ namespace main
         private byte[] SerializeImageAtlas()
         {
             ByteArrayOutputStream bos = new ByteArrayOutputStream();
-            bririlin.unity.ui.ImageAtlasManager im = bririlin.unity.ui.ImageAtlasManager.GetInstance();
+            ImageAtlasManager im = ImageAtlasManager.GetInstance();
 
             int count = im.GetAtlasCount();
             StreamUtil.WriteInt(bos, count);
             for (int i = 0; i < count; i++) {
-                bririlin.unity.ui.ImageAtlas ia = im.GetAtlas(i);
+                ImageAtlas ia = im.GetAtlas(i);
                 StreamUtil.WriteInt(bos, i);
                 StreamUtil.WriteString(bos, ia.GetHint());
             }

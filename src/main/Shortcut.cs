@@ -141,7 +141,7 @@ namespace main {
 				int[] sprite = s.GetSprite(frame, 0);
 				int imageId = sprite[1];
 				Image image = apdat_.resGame2_.img[imageId];
-				System.Single[] args = 
+				float[] args = 
 					{ width   / 2f
 					, height  / 2f
 					, sprite[2]
@@ -152,7 +152,7 @@ namespace main {
 					args[0] = args[0] * apdat_.frmGame_.scale_ / 100;
 					args[1] = args[1] * apdat_.frmGame_.scale_ / 100;
 				}
-				surface.TouchEffect effect = view_.AddEffect(surface.TouchEffect.ID_BUTTON, comp.x, comp.y, -1, null);
+				TouchEffect effect = view_.AddEffect(TouchEffect.ID_BUTTON, comp.x, comp.y, -1, null);
 				effect.arg_ = new object[]{ image, args };
 			}
 		}
