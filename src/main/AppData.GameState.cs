@@ -81,7 +81,7 @@ namespace main {
 				}
 				StreamingData data = StreamingData.GetInstance();
 				if (data.CheckIfHaveBanWord(name)) {
-					Push1("不可使用禁用词，请重试");
+					PushMessageDialog("不可使用禁用词，请重试");
 					return;
 				}
 				if (GetStationName(mapDataId).Equals(name)) {
@@ -107,7 +107,7 @@ namespace main {
 				}
 				StreamingData data = StreamingData.GetInstance();
 				if (data.CheckIfHaveBanWord(name)) {
-					Push1("不可使用禁用词，请重试");
+					PushMessageDialog("不可使用禁用词，请重试");
 					return;
 				}
 				if (trainSet.name_.Equals(name)) {
@@ -117,7 +117,7 @@ namespace main {
 			});
 		}
 
-		internal bool Push1(string text) {
+		internal bool PushMessageDialog(string text) {
 			return Push(SubForm.MakeDialog(text,
 					"了解", 0, "メッセージ"));
 		}
@@ -367,8 +367,8 @@ namespace main {
 		/// matches, or null if none does.
 		/// </summary>
 		public AffinityData SearchChipModelAffinity(int modelId1, int modelId2) {
-			int[] a = affinityTable_[modelId1];
-			foreach (int dataId in a) {
+			int[] dataIds = affinityTable_[modelId1];
+			foreach (int dataId in dataIds) {
 				AffinityData data = affinityData_[dataId];
 				if (data.chipModel2_ == modelId2) {
 					return data;
@@ -461,20 +461,20 @@ namespace main {
 		/// filled. With no platform or route, every entry stays 0.
 		/// </summary>
 		public int[] GetGroundUnderAffinities(int[] carModelIds, int platformNo, bool checkRoute, bool checkFloor) {
-			int[] aries = new int[carModels_.Length];
-			Lib.InitArray(aries, 0);
+			int[] affinities = new int[carModels_.Length];
+			Lib.InitArray(affinities, 0);
 
 			Platform platform = map_.GetPlatform(platformNo);
 			if (platform == null || platform.Route == -1) {
-				return aries;
+				return affinities;
 			}
 			RouteData route = apdat_.routeData_[platform.Route];
 			bool isMetroRoute = route.Check(2);
 			bool isUnderground = platform.floor_ < map_.GetGroundFloorIndex();
 			for (int n = 0; n < carModelIds.Length; n++) {
-				aries[n] = GetGroundUnderAffinity(carModelIds[n], isMetroRoute, isUnderground, checkRoute, checkFloor);
+				affinities[n] = GetGroundUnderAffinity(carModelIds[n], isMetroRoute, isUnderground, checkRoute, checkFloor);
 			}
-			return aries;
+			return affinities;
 		}
 
 		public Image GetImage(Seb seb, int frame) {
@@ -584,11 +584,11 @@ namespace main {
 			}
 			int neighborMountModelType = neighborChip.GetModelType(true);
 			if (neighborMountModelType == 6) {
-				int neighborRampDir = neighborChip.GetFrame();
+				int neighborRampFrame = neighborChip.GetFrame();
 				// The ramp frame holds two frames per direction, so halving it gives the
 				// direction.
-				int neighborRampDirLeft = neighborRampDir / 2;
-				if (neighborRampDirLeft == dir) {
+				int neighborRampDir = neighborRampFrame / 2;
+				if (neighborRampDir == dir) {
 					return false;
 				}
 			}
