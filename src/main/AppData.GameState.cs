@@ -424,7 +424,7 @@ namespace main {
 		/// </summary>
 		public int GetGroundUnderAffinity(int carModelId, bool isMetroRoute, bool isUnderground, bool checkRoute, bool checkFloor) {
 			CarModel carModel = carModels_[carModelId];
-			if (carModel.Check(1)) {
+			if (carModel.Check(CarModel.FLAG_DUMMY)) {
 				return 0;
 			}
 
@@ -442,7 +442,7 @@ namespace main {
 
 		public int GetGroundUnderAffinity(int carModelId, int platformNo) {
 			CarModel carModel = carModels_[carModelId];
-			if (carModel.Check(1)) {
+			if (carModel.Check(CarModel.FLAG_DUMMY)) {
 				return 0;
 			}
 
@@ -642,9 +642,9 @@ namespace main {
 			}
 			foreach (Human human in map_.allHumans_) {
 				if (Lib.Hits(humanDrawCutRatio)) {
-					human.BitOff(32768);
+					human.BitOff(Human.FLAG_HIDE);
 				} else {
-					human.BitOn(32768);
+					human.BitOn(Human.FLAG_HIDE);
 				}
 			}
 		}

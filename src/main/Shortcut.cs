@@ -131,7 +131,7 @@ namespace main {
 			}
 			// On event type 5 a button effect is shown at full texture size. The half-size offsets
 			// are scaled by the form scale only.
-			if(e.type == 5){
+			if(e.type == TouchEvent.TOUCH_CLICK){
 				int[] info = Textures[(int)shortcut.type_];
 				int seb = info[(int)TextureElement.Seb];
 				int width = info[(int)TextureElement.Width];
