@@ -154,29 +154,29 @@ namespace main
                 return;
             }
             RouteData route = apdat_.routeData_[p.Route];
-            int num = t.getOffNum_;
+            int customers = t.getOffNum_;
             if (fever_ > 0) {
-                num *= 2;
+                customers *= 2;
             }
             if (rush_ || seasonEvent_ >= 0) {
-                int n = num * (seasonEventNumMax_ ? 300 : SEASON_EVENT_RATE) / 100;
+                int n = customers * (seasonEventNumMax_ ? 300 : SEASON_EVENT_RATE) / 100;
                 if (seasonEvent_ >= 0) {
-                    seasonEventCustomers_ += n - num;
+                    seasonEventCustomers_ += n - customers;
                 }
-                num = n;
+                customers = n;
             }
-            if (num <= 0) {
+            if (customers <= 0) {
                 return;
             }
             int fare = (route.GetFareMin() + route.GetFareMax()) / 2;
             fare = fare * (100 + ResearchManager.GetInstance().GetSkillValue(5)) / 100;
-            EarnYen(ref fareYen_, (long)fare * num, BalanceRecordType.Fare);
-            customersTotal_ += num;
-            yearCustomers_ += num;
-            apdat_.save_.ints[26] += num;
+            EarnYen(ref fareYen_, (long)fare * customers, BalanceRecordType.Fare);
+            customersTotal_ += customers;
+            yearCustomers_ += customers;
+            apdat_.save_.ints[26] += customers;
             int[][] rates = map.GetRouteAffiniies(t.platformNo_);
             int room = HUMANS_MAX - map.allHumans_.Size();
-            for (int i = 0; i < num && i < room; i++) {
+            for (int i = 0; i < customers && i < room; i++) {
                 MapChip chip = map.GetMapChipAt(p.floor_, p.rect_.x + AppData.Random(System.Math.Max(p.rect_.width, 1)), p.rect_.y + AppData.Random(System.Math.Max(p.rect_.height, 1)));
                 int chara = ChooseCharacter(rates);
                 if (chip == null || chara < 0) {
@@ -377,14 +377,14 @@ namespace main
         public void DrawFeverGauge(Graphics g, int width, int y)
         {
             int x = width - 58;
-            int rate = fever_ > 0 ? fever_ * 100 / FEVER_FRAMES : GetFeverGaudeRateForDraw();
+            int rate = fever_ > 0 ? fever_ * 100 / FEVER_FRAMES : GetFeverGaugeRateForDraw();
             g.SetColor(AppData.ColorDarkGray);
             g.FillRect(x, y, 52, 6);
             g.SetColor(fever_ > 0 ? AppData.ColorRed : AppData.ColorYellow);
             g.FillRect(x + 1, y + 1, 50 * rate / 100, 4);
         }
 
-        int GetFeverGaudeRateForDraw()
+        int GetFeverGaugeRateForDraw()
         {
             return GetFeverGaugeRate();
         }
