@@ -865,12 +865,12 @@ namespace main
             sysSave_.lngs[2] = score;
         }
 
-        public long GettMoneyNetHighScore()
+        public long GetMoneyNetHighScore()
         {
             return sysSave_.lngs[3];
         }
 
-        public void SettMoneyNetHighScore(long score)
+        public void SetMoneyNetHighScore(long score)
         {
             sysSave_.lngs[3] = score;
         }
@@ -1149,7 +1149,7 @@ namespace main
             GetInstance().resCom_.DrawSeb(g, x + width - 4, y + height / 2 - 4, (int)ComSeb.ComSebId.FINGER_RIGHT);
         }
 
-        public static string GetRightAlingNumString(int num, int columnMax)
+        public static string GetRightAlignNumString(int num, int columnMax)
         {
             string str = string.Empty;
 
