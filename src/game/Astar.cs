@@ -84,71 +84,71 @@ namespace game {
             }
             int w = map_.GetWidthNum(floor);
             int h = map_.GetHeightNum(floor);
-            MapChip[][] ch = map_.floor_[floor].mapchips_;
-            Node[] ar = new Node[w * h];
+            MapChip[][] mapchips = map_.floor_[floor].mapchips_;
+            Node[] nodes = new Node[w * h];
             for (int yi = 0; yi < h; yi++) {
                 for (int xi = 0; xi < w; xi++) {
-                    Node nd = new Node(xi, yi);
+                    Node node = new Node(xi, yi);
 
-                    MapChip mch = ch[yi][xi];
-                    data.ChipModel chipModel = mch.GetModel();
-                    nd.cost_ = chipModel.cost_;
+                    MapChip chip = mapchips[yi][xi];
+                    data.ChipModel chipModel = chip.GetModel();
+                    node.cost_ = chipModel.cost_;
 
                     // 棚 -> 通路として使う
-                    if (mch.GetModel(false).type_ == 2 && mch.GetFrame(false) != 0) {
+                    if (chip.GetModel(false).type_ == 2 && chip.GetFrame(false) != 0) {
                     } else if (chipModel.type_ == 6) {
-                        int frame = mch.GetFrame();
+                        int frame = chip.GetFrame();
                         // Cost 5000 makes a node very expensive rather than impassable, so it is
                         // only used when no other route exists. Odd frames block the whole chip.
                         // Even frames block two tiles of the building, chosen by frame / 2.
                         if (frame % 2 == 1) {
-                            nd.cost_ = 5000;
+                            node.cost_ = 5000;
                         } else {
                             int index = frame / 2;
-                            MapChip[][] tiles = mch.building_.mapchips_;
+                            MapChip[][] tiles = chip.building_.mapchips_;
                             if (index == 0) {
-                                if (mch == tiles[0][0] || mch == tiles[1][0]) {
-                                    nd.cost_ = 5000;
+                                if (chip == tiles[0][0] || chip == tiles[1][0]) {
+                                    node.cost_ = 5000;
                                 }
                             } else if (index == 1) {
-                                if (mch == tiles[0][0] || mch == tiles[0][1]) {
-                                    nd.cost_ = 5000;
+                                if (chip == tiles[0][0] || chip == tiles[0][1]) {
+                                    node.cost_ = 5000;
                                 }
                             } else if (index == 2) {
-                                if (mch == tiles[0][0] || mch == tiles[1][0]) {
-                                    nd.cost_ = 5000;
+                                if (chip == tiles[0][0] || chip == tiles[1][0]) {
+                                    node.cost_ = 5000;
                                 }
                             } else if (index == 3) {
-                                if (mch == tiles[0][0] || mch == tiles[0][1]) {
-                                    nd.cost_ = 5000;
+                                if (chip == tiles[0][0] || chip == tiles[0][1]) {
+                                    node.cost_ = 5000;
                                 }
                             }
                         }
                     } else if (chipModel.type_ == 5) {
-                        int w2 = chipModel.sizeWidth_;
-                        int h2 = chipModel.sizeHeight_;
-                        if (mch.building_ != null) {
-                            if (w2 > 1 || h2 > 1) {
-                                MapChip[][] tiles = mch.building_.mapchips_;
+                        int sizeWidth = chipModel.sizeWidth_;
+                        int sizeHeight = chipModel.sizeHeight_;
+                        if (chip.building_ != null) {
+                            if (sizeWidth > 1 || sizeHeight > 1) {
+                                MapChip[][] tiles = chip.building_.mapchips_;
                                 MapChip left_upper = tiles[0][0];
-                                if (w2 == 2 && h2 == 2) {
-                                    int frame = mch.GetFrame();
+                                if (sizeWidth == 2 && sizeHeight == 2) {
+                                    int frame = chip.GetFrame();
                                     // 右辺・左辺
                                     if (frame == 1 || frame == 2) {
                                         // For 2x2 and 4x4 buildings, every tile except the last
                                         // row and last column is blocked. For 2x2 on frames other
                                         // than 1 and 2, only the bottom-right tile is blocked.
-                                        if (mch.xi_ < left_upper.xi_ + w2 - 1 && mch.yi_ < left_upper.yi_ + h2 - 1) {
-                                            nd.cost_ = 5000;
+                                        if (chip.xi_ < left_upper.xi_ + sizeWidth - 1 && chip.yi_ < left_upper.yi_ + sizeHeight - 1) {
+                                            node.cost_ = 5000;
                                         }
                                     } else {
-                                        if (mch.xi_ == left_upper.xi_ + w2 - 1 && mch.yi_ == left_upper.yi_ + h2 - 1) {
-                                            nd.cost_ = 5000;
+                                        if (chip.xi_ == left_upper.xi_ + sizeWidth - 1 && chip.yi_ == left_upper.yi_ + sizeHeight - 1) {
+                                            node.cost_ = 5000;
                                         }
                                     }
-                                } else if (w2 == 4 && h2 == 4) {
-                                    if (mch.xi_ < left_upper.xi_ + w2 - 1 && mch.yi_ < left_upper.yi_ + h2 - 1) {
-                                        nd.cost_ = 5000;
+                                } else if (sizeWidth == 4 && sizeHeight == 4) {
+                                    if (chip.xi_ < left_upper.xi_ + sizeWidth - 1 && chip.yi_ < left_upper.yi_ + sizeHeight - 1) {
+                                        node.cost_ = 5000;
                                     }
                                 }
                             }
@@ -160,13 +160,13 @@ namespace game {
                         MapChip right = map_.GetMapChipAt(floor, xi + 1, yi);
                         MapChip left = map_.GetMapChipAt(floor, xi - 1, yi);
                         if (right != null && right.GetModel(false).Check(32) && left != null && left.GetModel(false).Check(32)) {
-                            nd.cost_ = 5000;
+                            node.cost_ = 5000;
                         }
                     }
-                    ar[xi + yi * w] = nd;
+                    nodes[xi + yi * w] = node;
                 }
             }
-            nodes_.Add(floor, ar);
+            nodes_.Add(floor, nodes);
             // Neighbors are linked only after the whole array is in nodes_, because AddNeighbor
             // looks nodes up through GetNode.
             ConnectNeighbors(floor);
@@ -234,29 +234,29 @@ namespace game {
             openList_.RemoveAllElements();
             closeList_.RemoveAllElements();
             // 初期条件設定(A*用の初期化。経路計算ごとに初期化する)
-            Node[] ar = nodes_[floor];
+            Node[] nodes = nodes_[floor];
             // Costs and parents live on the shared nodes, so every search has to reset the whole
             // floor first.
-            foreach (Node nd in ar) {
-                nd.g_ = Node.COST_MAX;
-                nd.h_ = Node.COST_MAX;
-                nd.parent_ = null;
-                nd.hasDone_ = false;
+            foreach (Node node in nodes) {
+                node.g_ = Node.COST_MAX;
+                node.h_ = Node.COST_MAX;
+                node.parent_ = null;
+                node.hasDone_ = false;
             }
-            Node sta = GetNode(floor, startX, startY);
-            Node goa = GetNode(floor, goalX, goalY);
+            Node start = GetNode(floor, startX, startY);
+            Node goal = GetNode(floor, goalX, goalY);
             // When start equals goal, the route is goal then start. Routes are built from the goal
             // back to the start.
             if (startX == goalX && startY == goalY) {
-                route_.Add(goa);
-                route_.Add(sta);
+                route_.Add(goal);
+                route_.Add(start);
                 return route_;
             }
 
-            sta.parent_ = null;
+            start.parent_ = null;
             // リストに「始点」を入れる。
-            sta.CalculateCost(goa);
-            openList_.Add(sta);
+            start.CalculateCost(goal);
+            openList_.Add(start);
 
             while (!openList_.IsEmpty()) {
                 // コストを含めた値をチェックし、一番低いものを求めている。
@@ -264,7 +264,7 @@ namespace game {
                 int mincost = int.MaxValue;
                 // Linear scan for the lowest g+h among open nodes not yet processed. Processed
                 // nodes stay in openList_ and are skipped here.
-                for (int cou = openList_.Size(), i = 0; i < cou; ++i) {
+                for (int size = openList_.Size(), i = 0; i < size; ++i) {
                     Node n = openList_.ElementAt(i);
                     // 処理済みのノードの場合はスキップ
                     if (n.hasDone_) {
@@ -279,12 +279,12 @@ namespace game {
                 }
 
                 // 目的地に到着した。目的地からの流れを、経路取得の結果として返す。
-                if (current_ == goa || hasReachedTheGoal) {
-                    for (Node it = goa; it.parent_ != null; ) {
+                if (current_ == goal || hasReachedTheGoal) {
+                    for (Node it = goal; it.parent_ != null; ) {
                         route_.Add(it);
                         it = it.parent_;
                     }
-                    route_.Add(sta);
+                    route_.Add(start);
                     return route_;
                 }
 
@@ -301,7 +301,7 @@ namespace game {
                 Node[] neighbors = current_.neighbors_;
                 foreach (Node n in neighbors) {
                     // 経路完成判定
-                    if (n == goa) {
+                    if (n == goal) {
                         hasReachedTheGoal = true;
                         n.parent_ = current_;
                         break;
@@ -313,11 +313,11 @@ namespace game {
                     // Step cost is the Manhattan distance plus the cost of the node being left, so
                     // a node with cost 5000 is expensive to walk out of.
                     int move_cost = JMath.Abs(n.xi_ - current_.xi_) + JMath.Abs(n.yi_ - current_.yi_) + current_.cost_;
-                    int h_cost = JMath.Abs(n.xi_ - goa.xi_) + JMath.Abs(n.yi_ - goa.yi_);
+                    int h_cost = JMath.Abs(n.xi_ - goal.xi_) + JMath.Abs(n.yi_ - goal.yi_);
                     int new_cost = current_.g_ + move_cost + h_cost;
                     if (new_cost < n.g_ + n.h_) {
                         n.parent_ = current_;
-                        n.CalculateCost(goa);
+                        n.CalculateCost(goal);
 
                         if (openList_.IndexOf(n) == -1) {
                             openList_.AddElement(n);
@@ -369,22 +369,22 @@ namespace game {
                     if (xi == nodeX + 1 && yi == nodeY - 1) continue;
                     if (xi == nodeX - 1 && yi == nodeY + 1) continue;
                     if (xi == nodeX + 1 && yi == nodeY + 1) continue;
-                    Node node_n = GetNode(floor, xi, yi);
-                    if (node_n == null) {
+                    Node neighbor = GetNode(floor, xi, yi);
+                    if (neighbor == null) {
                         continue;
                     }
-                    MapChip mch = mapchips[yi][xi];
+                    MapChip chip = mapchips[yi][xi];
                     // Empty chips and chips whose model has flag 268435456 are never linked as
                     // neighbors.
-                    if (mch.IsEmptyChip()) {
+                    if (chip.IsEmptyChip()) {
                         continue;
                     }
-                    data.ChipModel nmodel = mch.GetModel();
+                    data.ChipModel nmodel = chip.GetModel();
                     if (nmodel.Check(268435456)  ||
-                            mch.GetModel(false).Check(268435456)) {
+                            chip.GetModel(false).Check(268435456)) {
                         continue;
                     }
-                    temp_.Add(node_n);
+                    temp_.Add(neighbor);
                 }
             }
             node.neighbors_ = new Node[temp_.Size()];
@@ -404,8 +404,8 @@ namespace game {
             if (xi < 0 || yi < 0 || xi >= map_.GetWidthNum(floor) || yi >= map_.GetHeightNum(floor)) {
                 return null;
             }
-            Node[] ar = nodes_[floor];
-            return ar[xi + yi * map_.GetWidthNum(floor)];
+            Node[] nodes = nodes_[floor];
+            return nodes[xi + yi * map_.GetWidthNum(floor)];
         }
 
         /// <summary>
