@@ -21,8 +21,8 @@ namespace game {
             this.incomes_ = new System.Collections.Generic.Dictionary<BalanceRecordType, long>();
             this.expenses_ = new System.Collections.Generic.Dictionary<BalanceRecordType, long>();
             // Both maps start with a zero entry for every BalanceRecordType value.
-            var names = System.Enum.GetValues(typeof(BalanceRecordType));
-            foreach (BalanceRecordType type in names) {
+            var types = System.Enum.GetValues(typeof(BalanceRecordType));
+            foreach (BalanceRecordType type in types) {
                 incomes_.Add(type, 0);
                 expenses_.Add(type, 0);
             }
@@ -38,13 +38,11 @@ namespace game {
             // 2 in dictionary order.
             StreamUtil.WriteInt(stream, incomes_.Count);
             foreach (var pair in incomes_) {
-                long val = pair.Value;
-                StreamUtil.WriteLong(stream, val);
+                StreamUtil.WriteLong(stream, pair.Value);
             }
             StreamUtil.WriteInt(stream, expenses_.Count);
             foreach (var pair in expenses_) {
-                long val = pair.Value;
-                StreamUtil.WriteLong(stream, val);
+                StreamUtil.WriteLong(stream, pair.Value);
             }
         }
 
@@ -54,16 +52,16 @@ namespace game {
         /// <param name="stream">読み込み先のストリーム</param>
         public void Deserialize(InputStream stream) {
             incomes_ = new System.Collections.Generic.Dictionary<BalanceRecordType, long>();
-            int cou = StreamUtil.ReadInt(stream);
-            for (int i = 0; i < cou; i++) {
+            int count = StreamUtil.ReadInt(stream);
+            for (int i = 0; i < count; i++) {
                 long val = StreamUtil.ReadLong(stream);
                 // Each key is the read position cast to BalanceRecordType. Enum values missing
                 // from an older save get a zero entry below.
                 incomes_.Add((BalanceRecordType)i, val);
             }
             expenses_ = new System.Collections.Generic.Dictionary<BalanceRecordType, long>();
-            cou = StreamUtil.ReadInt(stream);
-            for (int i = 0; i < cou; i++) {
+            count = StreamUtil.ReadInt(stream);
+            for (int i = 0; i < count; i++) {
                 long val = StreamUtil.ReadLong(stream);
                 expenses_.Add((BalanceRecordType)i, val);
             }

@@ -124,8 +124,7 @@ namespace game
 			// Records are written in dictionary enumeration order and read back keyed 0, 1, 2...,
 			// so the two orders must match.
 			foreach(KeyValuePair<BalanceRecordPeriod, BalanceRecord> pair in balanceRecords_){
-				BalanceRecord item = pair.Value;
-				item.Serialize(os);
+				pair.Value.Serialize(os);
 			}
 			
 			StreamUtil.WriteArray(os,profits_,4);
