@@ -97,8 +97,8 @@ namespace game {
                 }
             }
             for (int f = 0; f < n; f++) {
-                int num = md.bottomFloor_ + f;
-                floor_[f].opened_ = num >= md.initBottomFloor_ && num <= md.initTopFloor_;
+                int floorNo = md.bottomFloor_ + f;
+                floor_[f].opened_ = floorNo >= md.initBottomFloor_ && floorNo <= md.initTopFloor_;
             }
         }
 
