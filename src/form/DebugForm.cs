@@ -7,9 +7,9 @@ using ext.util;
 using data;
 using game;
 
-using kview_ui = bririlin.unity.ui;
-using kview_surface = bririlin.unity.surface;
-using kcfg = bririlin.common.cfg.Config;
+using bririlin.unity.ui;
+using bririlin.unity.surface;
+using bririlin.common.cfg;
 
 namespace form
 {
@@ -210,7 +210,7 @@ namespace form
 
             // Starts the platform toggle from the current APPLI_TYPE. Any value other than 2 is
             // shown as iOS.
-            platform_ = kcfg.APPLI_TYPE == 2 ? PLATFORM_ANDROID : PLATFORM_IOS;
+            platform_ = Config.APPLI_TYPE == 2 ? PLATFORM_ANDROID : PLATFORM_IOS;
 
             SetSoftLabel(softLabels_[/*SOFT_KEY_BACK*/0], softLabels_[/*SOFT_KEY_SELECT*/3], null, null);
 
@@ -262,7 +262,7 @@ namespace form
                             // This is written on every frame while this row is selected, even when
                             // no key was pressed. APPLI_TYPE therefore follows platform_ as soon
                             // as the cursor reaches this row.
-                            kcfg.APPLI_TYPE = PLATFORMS[platform_];
+                            Config.APPLI_TYPE = PLATFORMS[platform_];
                         }
                         else
                         {
@@ -1194,7 +1194,7 @@ namespace form
             }
             else if (state_ == STATE_ATLAS)
             {
-                kview_ui.ImageAtlasManager aMan = kview_ui.ImageAtlasManager.GetInstance();
+                ImageAtlasManager aMan = ImageAtlasManager.GetInstance();
                 // The index changes only when at least one atlas exists, so the modulo never
                 // divides by zero.
                 if (aMan.GetAtlasCount() > 0)
@@ -1236,14 +1236,14 @@ namespace form
             return true;
         }
 
-        public override void Draw(kview_ui.Graphics g)
+        public override void Draw(Graphics g)
         {
             base.Draw(g);
 
             var texts = GetText();
 
             // The whole view is cleared to black first. Every state then draws over this.
-            g.SetColor(kview_ui.Graphics.GetColorOfRGB(0, 0, 0));
+            g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
             g.FillRect(0, 0, view_.GetGameWidth(), view_.GetGameHeight());
 
             if (state_ == STATE_MAIN)
@@ -1266,7 +1266,7 @@ namespace form
                     // The touch value is the 1 << 17 tag combined with the row number in the low
                     // bits. GetTouchValue and SetTouchValue strip those bits before matching the
                     // tag.
-                    surface.GameView.AddTouch(g, 12, 5, 20 + i * 14, 220, 11, (1 << 17) | (fieldNo), kview_surface.TouchOption.Create(16));
+                    surface.GameView.AddTouch(g, 12, 5, 20 + i * 14, 220, 11, (1 << 17) | (fieldNo), TouchOption.Create(16));
                 }
                 
                 g.PopFont();
@@ -1307,17 +1307,17 @@ namespace form
 
                 // Scroll bar bound to scrollValue_ through the 1 << 18 tag, sized for all rows
                 // with 12 visible at a time.
-                surface.GameView.AddTouch(g, 13, 232, 21, 5, 170, 1 << 18, kview_surface.TouchOption.Create(texts[state_].Length, 12, (1 << 17)).Flag(512));
+                surface.GameView.AddTouch(g, 13, 232, 21, 5, 170, 1 << 18, TouchOption.Create(texts[state_].Length, 12, (1 << 17)).Flag(512));
 
                 int y2 = view_.GetGameHeight() - 20;
 
                 // The four arrow buttons wobble by 1 pixel every 10 frames. The fifth argument
                 // picks the arrow image, and the sixth is the key bit it sends (16 = left, 17 =
                 // up, 19 = down, 18 = right).
-                surface.GameView.AddTouch(g, 25, 20 - frame_ / 10 % 2 * 1, y2, apdat_.resCom_.seb[8], 3, 16, kview_surface.TouchOption.Create().Margin(30, 10, 20, 20));
-                surface.GameView.AddTouch(g, 38, 60, y2 - frame_ / 10 % 2 * 1, apdat_.resCom_.seb[8], 2, 17, kview_surface.TouchOption.Create().Margin(15, 15, 20, 20));
-                surface.GameView.AddTouch(g, 38, 100, y2 + frame_ / 10 % 2 * 1, apdat_.resCom_.seb[8], 0, 19, kview_surface.TouchOption.Create().Margin(15, 15, 20, 20));
-                surface.GameView.AddTouch(g, 25, 140 + frame_ / 10 % 2 * 1, y2, apdat_.resCom_.seb[8], 1, 18, kview_surface.TouchOption.Create().Margin(10, 20, 20, 20));
+                surface.GameView.AddTouch(g, 25, 20 - frame_ / 10 % 2 * 1, y2, apdat_.resCom_.seb[8], 3, 16, TouchOption.Create().Margin(30, 10, 20, 20));
+                surface.GameView.AddTouch(g, 38, 60, y2 - frame_ / 10 % 2 * 1, apdat_.resCom_.seb[8], 2, 17, TouchOption.Create().Margin(15, 15, 20, 20));
+                surface.GameView.AddTouch(g, 38, 100, y2 + frame_ / 10 % 2 * 1, apdat_.resCom_.seb[8], 0, 19, TouchOption.Create().Margin(15, 15, 20, 20));
+                surface.GameView.AddTouch(g, 25, 140 + frame_ / 10 % 2 * 1, y2, apdat_.resCom_.seb[8], 1, 18, TouchOption.Create().Margin(10, 20, 20, 20));
 
                 DrawSelectButton(g);
             }
@@ -1384,24 +1384,24 @@ namespace form
 
                 // Only left and right buttons are shown here, because this screen only cycles
                 // characters.
-                surface.GameView.AddTouch(g, 25, 20 - frame_ / 10 % 2 * 1, y2, apdat_.resCom_.seb[8], 3, 16, kview_surface.TouchOption.Create().Margin(30, 10, 20, 20));
-                surface.GameView.AddTouch(g, 25, 140 + frame_ / 10 % 2 * 1, y2, apdat_.resCom_.seb[8], 1, 18, kview_surface.TouchOption.Create().Margin(10, 20, 20, 20));
+                surface.GameView.AddTouch(g, 25, 20 - frame_ / 10 % 2 * 1, y2, apdat_.resCom_.seb[8], 3, 16, TouchOption.Create().Margin(30, 10, 20, 20));
+                surface.GameView.AddTouch(g, 25, 140 + frame_ / 10 % 2 * 1, y2, apdat_.resCom_.seb[8], 1, 18, TouchOption.Create().Margin(10, 20, 20, 20));
             }
             else if (state_ == STATE_ATLAS)
             {
-                g.SetColor(kview_ui.Graphics.GetColorOfRGB(128, 128, 128));
+                g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
                 g.FillRect(0, 0, view_.GetGameWidth(), view_.GetGameHeight());
-                g.SetColor(kview_ui.Graphics.GetColorOfRGB(255, 255, 255));
-                g.DrawString("アトラスID  << " + atlasIndex_ + "/" + kview_ui.ImageAtlasManager.GetInstance().GetAtlasCount() + " >>", 20, 10);
+                g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
+                g.DrawString("アトラスID  << " + atlasIndex_ + "/" + ImageAtlasManager.GetInstance().GetAtlasCount() + " >>", 20, 10);
 
-                surface.GameView.AddTouch(g, 26, 90 - frame_ / 5 % 2, 15, apdat_.resCom_.seb[8], 0, (1 << 17) | select_, kview_surface.TouchOption.Create(4));
-                surface.GameView.AddTouch(g, 27, 150 + frame_ / 5 % 2, 15, apdat_.resCom_.seb[8], 1, (1 << 17) | select_, kview_surface.TouchOption.Create(4).Margin(10, -30, 0, 0));
+                surface.GameView.AddTouch(g, 26, 90 - frame_ / 5 % 2, 15, apdat_.resCom_.seb[8], 0, (1 << 17) | select_, TouchOption.Create(4));
+                surface.GameView.AddTouch(g, 27, 150 + frame_ / 5 % 2, 15, apdat_.resCom_.seb[8], 1, (1 << 17) | select_, TouchOption.Create(4).Margin(10, -30, 0, 0));
 
-                kview_ui.ImageAtlasManager aMan = kview_ui.ImageAtlasManager.GetInstance();
+                ImageAtlasManager aMan = ImageAtlasManager.GetInstance();
                 if (aMan.GetAtlasCount() > 0)
                 {
-                    kview_ui.ImageAtlas atlas = aMan.GetAtlas(atlasIndex_);
-                    kview_ui.Image atlasImage = atlas.GetImage();
+                    ImageAtlas atlas = aMan.GetAtlas(atlasIndex_);
+                    Image atlasImage = atlas.GetImage();
 
                     int width = 240;
                     int height = 240;
@@ -1478,8 +1478,8 @@ namespace form
 
                 int y2 = view_.GetGameHeight() - 20;
 
-                surface.GameView.AddTouch(g, 25, 20 - frame_ / 10 % 2 * 1, y2, apdat_.resCom_.seb[8], 3, 16, kview_surface.TouchOption.Create().Margin(30, 10, 20, 20));
-                surface.GameView.AddTouch(g, 25, 140 + frame_ / 10 % 2 * 1, y2, apdat_.resCom_.seb[8], 1, 18, kview_surface.TouchOption.Create().Margin(10, 20, 20, 20));
+                surface.GameView.AddTouch(g, 25, 20 - frame_ / 10 % 2 * 1, y2, apdat_.resCom_.seb[8], 3, 16, TouchOption.Create().Margin(30, 10, 20, 20));
+                surface.GameView.AddTouch(g, 25, 140 + frame_ / 10 % 2 * 1, y2, apdat_.resCom_.seb[8], 1, 18, TouchOption.Create().Margin(10, 20, 20, 20));
             }
             else if (state_ == STATE_FUKIDASHI2)
             {
@@ -1510,12 +1510,12 @@ namespace form
 
                 int y2 = view_.GetGameHeight() - 20;
 
-                surface.GameView.AddTouch(g, 25, 20 - frame_ / 10 % 2 * 1, y2, apdat_.resCom_.seb[8], 3, 16, kview_surface.TouchOption.Create().Margin(30, 10, 20, 20));
-                surface.GameView.AddTouch(g, 25, 140 + frame_ / 10 % 2 * 1, y2, apdat_.resCom_.seb[8], 1, 18, kview_surface.TouchOption.Create().Margin(10, 20, 20, 20));
+                surface.GameView.AddTouch(g, 25, 20 - frame_ / 10 % 2 * 1, y2, apdat_.resCom_.seb[8], 3, 16, TouchOption.Create().Margin(30, 10, 20, 20));
+                surface.GameView.AddTouch(g, 25, 140 + frame_ / 10 % 2 * 1, y2, apdat_.resCom_.seb[8], 1, 18, TouchOption.Create().Margin(10, 20, 20, 20));
             }
         }
 
-        void DrawSelectButton(kview_ui.Graphics g)
+        void DrawSelectButton(Graphics g)
         {
             int width = 60;
             int height = 30;
@@ -1533,7 +1533,7 @@ namespace form
 
             ext.util.Lib.DrawString2(g, "決定", x, y, width, height, 34);
             // The touch on this button sends key 20, which is decide.
-            surface.GameView.AddTouch(g, 5, x, y, width, height, 20, kview_surface.TouchOption.Create().Margin(0, 0, 0, 0));
+            surface.GameView.AddTouch(g, 5, x, y, width, height, 20, TouchOption.Create().Margin(0, 0, 0, 0));
         }
 
         public override bool Resume()
