@@ -22,7 +22,7 @@ namespace form
     {
         public void PlatformMode(int areaId, int floor, bool addFloor)
         {
-            ChangeState(6);
+            ChangeState(STATE_PLATFORM);
             platformAddFloor_ = addFloor;
             Map map = apdat_.maps_[0];
             int num = map.GetGroundFloorIndex();
@@ -61,7 +61,7 @@ namespace form
 			ChipModel model = chip.GetModel();
 			buildNo_ = model.id_;
 			replaceBuilding_ = chip.building_;
-			ChangeState(7);
+			ChangeState(STATE_REPLACE);
 			buildBlinkWait_ = 0;
 			focus_ = null;
 			trackingFocus_ = false;
@@ -82,7 +82,7 @@ namespace form
 		public void ChipSelectMode(ItemData item)
 		{
 			item_ = item;
-			ChangeState(8);
+			ChangeState(STATE_CHIP_SELECT);
 		}
 
 		private bool IsOverlapStairFront(MapChip chip)
@@ -248,7 +248,7 @@ namespace form
 				}
 				else
 				{
-					if (state_ == 7 && this.selectedMapChip_ != null && selectedMapChip_.building_ == chip.building_)
+					if (state_ == STATE_REPLACE && this.selectedMapChip_ != null && selectedMapChip_.building_ == chip.building_)
 					{
 						return true;
 					}
@@ -509,7 +509,7 @@ namespace form
 			{
 				return;
 			}
-			if (state_ != 0)
+			if (state_ != STATE_MAIN)
 			{
 				return;
 			}
@@ -573,7 +573,7 @@ namespace form
 			{
 				return;
 			}
-			if (state_ != 0)
+			if (state_ != STATE_MAIN)
 			{
 				return;
 			}
@@ -613,7 +613,7 @@ namespace form
 		
 		private bool UpdateMonthlyReport()
 		{
-			if (state_ != 0)
+			if (state_ != STATE_MAIN)
 			{
 				return false;
 			}
@@ -680,7 +680,7 @@ namespace form
 		
 		private void DrawMonthlyReport(Graphics g)
 		{
-			if (state_ != 0)
+			if (state_ != STATE_MAIN)
 			{
 				return;
 			}
@@ -850,12 +850,12 @@ namespace form
 		
 		private bool UpdateBuildingInfo()
 		{
-			if ((this.selectedMapChip_ == null || this.selectedMapChip_.building_ == null) && state_ != 1 && state_ != 2 && state_ != 7)
+			if ((this.selectedMapChip_ == null || this.selectedMapChip_.building_ == null) && state_ != STATE_BUILD && state_ != STATE_BUILD_ROAD && state_ != STATE_REPLACE)
 			{
 				drawMethods_.Remove(DrawBuildingInfo);
 				return true;
 			}
-			if (state_ != 1 && state_ != 2 && state_ != 7)
+			if (state_ != STATE_BUILD && state_ != STATE_BUILD_ROAD && state_ != STATE_REPLACE)
 			{
 				if (canvas_.CheckKeyPulse(268435456) && !selectedMapChip_.Check(16777216))
 				{
@@ -875,7 +875,7 @@ namespace form
 			if (buildingInfoFrame_ >= 240)
 			{
 				buildingInfoFrame_ = 240;
-				if (state_ != 1 && state_ != 7)
+				if (state_ != STATE_BUILD && state_ != STATE_REPLACE)
 				{
 					drawMethods_.Remove(DrawBuildingInfo);
 					selectedMapChip_ = null;

@@ -324,7 +324,7 @@ namespace form
 
 		private void DrawVisibleFloorButtons(Graphics g)
 		{
-			if (this.state_ == 9)
+			if (this.state_ == STATE_CAPTURE)
 			{
 				return;
 			}
@@ -363,7 +363,7 @@ namespace form
 			int fBsc = this.GetFloorButtonScale();
 			bool flag = this.visibleFloor_[floor];
 			this.apdat_.resGame_.DrawSebScaleLine(g, x, y, 12, num, (!flag) ? 0 : 1, fBsc);
-			if (this.state_ == 5)
+			if (this.state_ == STATE_EXPAND)
 			{
 				int num2 = (!flag) ? 18 : 25;
 				num2 = num2 * fBsc / 100;
@@ -396,7 +396,7 @@ namespace form
 
 		private void DrawBuildModeButtons(Graphics g)
 		{
-			if (!this.apdat_.IsTopForm(this) || (this.state_ != 1 && this.state_ != 2 && this.state_ != 7 && this.state_ != 3))
+			if (!this.apdat_.IsTopForm(this) || (this.state_ != STATE_BUILD && this.state_ != STATE_BUILD_ROAD && this.state_ != STATE_REPLACE && this.state_ != STATE_DESTRUCT))
 			{
 				return;
 			}
@@ -456,7 +456,7 @@ namespace form
 
 		private void DrawPopup(Graphics g)
 		{
-			if (this.state_ == 9 || !this.apdat_.IsTopForm(this))
+			if (this.state_ == STATE_CAPTURE || !this.apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -472,11 +472,11 @@ namespace form
 			{
 				num += this.GetBuildingInfoOffsetY();
 			}
-			if (this.state_ == 0 && game.MissionManager.GetInstance().IsChallenging())
+			if (this.state_ == STATE_MAIN && game.MissionManager.GetInstance().IsChallenging())
 			{
 				num -= 32;
 			}
-			if (this.state_ == 2)
+			if (this.state_ == STATE_BUILD_ROAD)
 			{
 				num = GameForm.VIEW_H - 65;
 			}
@@ -485,7 +485,7 @@ namespace form
 
 		public void DrawMissionFrame(Graphics g)
 		{
-			if (this.state_ != 0 || !this.apdat_.IsTopForm(this))
+			if (this.state_ != STATE_MAIN || !this.apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -523,7 +523,7 @@ namespace form
 
 		private void DrawTutorialFrame(Graphics g)
 		{
-			if (this.state_ != 0 || !this.apdat_.IsTopForm(this))
+			if (this.state_ != STATE_MAIN || !this.apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -555,7 +555,7 @@ namespace form
 
 		private void DrawCustomerLevelUp(Graphics g)
 		{
-			if (this.state_ != 0 || !this.apdat_.IsTopForm(this))
+			if (this.state_ != STATE_MAIN || !this.apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -564,7 +564,7 @@ namespace form
 
 		private void DrawFareUpPopup(Graphics g)
 		{
-			if (this.state_ != 0 || !this.apdat_.IsTopForm(this))
+			if (this.state_ != STATE_MAIN || !this.apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -573,7 +573,7 @@ namespace form
 
 		public void DrawFeverGauge(Graphics g)
 		{
-			if (this.state_ == 9)
+			if (this.state_ == STATE_CAPTURE)
 			{
 				return;
 			}
@@ -584,7 +584,7 @@ namespace form
 
 		public void DrawFeverButton(Graphics g)
 		{
-			if (this.state_ == 9)
+			if (this.state_ == STATE_CAPTURE)
 			{
 				return;
 			}
@@ -599,7 +599,7 @@ namespace form
 
 		public void DrawFeverMeter(Graphics g)
 		{
-			if (this.state_ != 0 || !this.apdat_.IsTopForm(this))
+			if (this.state_ != STATE_MAIN || !this.apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -610,7 +610,7 @@ namespace form
 
 		public void DrawParticles(Graphics g)
 		{
-			if (this.state_ != 0 || !this.apdat_.IsTopForm(this))
+			if (this.state_ != STATE_MAIN || !this.apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -619,7 +619,7 @@ namespace form
 
 		public void DrawCaptureButton(Graphics g)
 		{
-			if (this.captured_ || this.state_ != 9 || !this.apdat_.IsTopForm(this))
+			if (this.captured_ || this.state_ != STATE_CAPTURE || !this.apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -630,7 +630,7 @@ namespace form
 
 		private void DrawVipButton(Graphics g)
 		{
-			if (this.state_ != 0 || !this.apdat_.IsTopForm(this))
+			if (this.state_ != STATE_MAIN || !this.apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -662,7 +662,7 @@ namespace form
 
 		private void DrawFrontCutButton(Graphics g)
 		{
-			if ((this.state_ != 1 && this.state_ != 2 && this.state_ != 7 && this.state_ != 3) || !this.apdat_.IsTopForm(this))
+			if ((this.state_ != STATE_BUILD && this.state_ != STATE_BUILD_ROAD && this.state_ != STATE_REPLACE && this.state_ != STATE_DESTRUCT) || !this.apdat_.IsTopForm(this))
 			{
 				return;
 			}

@@ -46,10 +46,10 @@ namespace form
             {
                 MapChip chip = chips.ElementAt(i);
                 // Chips flagged 16384 are left out entirely while state_ is 0, 4, 6 or 9.
-                if (chip.Check(16384) && (state_ == 0 || state_ == 4 || state_ == 6 || state_ == 9)) continue;
+                if (chip.Check(16384) && (state_ == STATE_MAIN || state_ == STATE_CATCH || state_ == STATE_PLATFORM || state_ == STATE_CAPTURE)) continue;
                 // In states 1 and 7, type 1 chips and model 58 are skipped on every floor except
                 // the ground floor.
-                if (chip.floor_ != map.GetGroundFloorIndex() && (chip.GetModelType() == 1 || chip.GetModelId() == 58) && (state_ == 1 || state_ == 7)) continue;
+                if (chip.floor_ != map.GetGroundFloorIndex() && (chip.GetModelType() == 1 || chip.GetModelId() == 58) && (state_ == STATE_BUILD || state_ == STATE_REPLACE)) continue;
                 ChipModel m;
                 Seb s;
                 int cx = offsetX + chip.drawX_;
@@ -136,7 +136,7 @@ namespace form
             }
             // While placing a type 6 or 8 model, chips on the floor above the cursor are added
             // too, so the stair or elevator footprint can be seen there.
-            if (state_ == 1 || state_ == 7)
+            if (state_ == STATE_BUILD || state_ == STATE_REPLACE)
             {
                 ChipModel m = apdat_.chipModels_[buildNo_];
                 if (m.type_ == 6 || m.type_ == 8)
@@ -156,11 +156,11 @@ namespace form
                 int color = -1;
                 // Alpha 128 dims chips where the current model cannot be built in build states 1,
                 // 2 and 7, and chips with view flag 2 in state 0.
-                if (((state_ == 1 || state_ == 2 || state_ == 7) && !IsBuildPossibleOn(chip, buildNo_, null, -1, false)) || (state_ == 0 && chip.CheckView(2)))
+                if (((state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_REPLACE) && !IsBuildPossibleOn(chip, buildNo_, null, -1, false)) || (state_ == STATE_MAIN && chip.CheckView(2)))
                 {
                     alpha = 128;
                 }
-                if (state_ == 1 || state_ == 2 || state_ == 7)
+                if (state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_REPLACE)
                 {
                     if (!IsVisible(chip.floor_))
                     {
@@ -171,7 +171,7 @@ namespace form
                 // only above ground.
                 if (apdat_.GetPriority() == 0)
                 {
-                    if (state_ == 0 || state_ == 9)
+                    if (state_ == STATE_MAIN || state_ == STATE_CAPTURE)
                     {
                         if (m.Check(65536) && !underground)
                         {
@@ -201,7 +201,7 @@ namespace form
                     // In state 5, view-flag-1 chips that match the current expand mode show the
                     // hide chip instead. They are marked hidden so the wild-ground swap below does
                     // not override them.
-                    if (state_ == 5 && chip.CheckView(1))
+                    if (state_ == STATE_EXPAND && chip.CheckView(1))
                     {
                         if (expandMode_ == 1 && m.id_ == apdat_.expandableChip_
                             || expandMode_ == 0 && (m.id_ == apdat_.hideChip_ || m.id_ == 54 || m.id_ == 59))
@@ -457,7 +457,7 @@ namespace form
                     // floor whose top-left chip is past the cursor in x or y are skipped.
                     if (isFrontCut_)
                     {
-                        if (state_ == 1 || state_ == 2 || state_ == 7 || state_ == 3)
+                        if (state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_REPLACE || state_ == STATE_DESTRUCT)
                         {
                             MapChip c = GetCursorChip(true);
                             if (c != null)
@@ -514,7 +514,7 @@ namespace form
                         int seb = bm.seb_;
                         int frame = chip.GetFrame();
                         bool showLight = true;
-                        if (state_ == 5 && expandMode_ == 0 && chip.CheckView(1))
+                        if (state_ == STATE_EXPAND && expandMode_ == 0 && chip.CheckView(1))
                         {
                             ChipModel hideChipModel = apdat_.chipModels_[apdat_.hideChip_];
                             seb = hideChipModel.seb_;
@@ -556,7 +556,7 @@ namespace form
                         {
                             color = Color(128, 128, 128, 255);
                         }
-                        if (state_ == 1 || state_ == 3 || state_ == 7)
+                        if (state_ == STATE_BUILD || state_ == STATE_DESTRUCT || state_ == STATE_REPLACE)
                         {
                             if (bm.type_ == 6)
                             {
@@ -925,7 +925,7 @@ namespace form
         {
             // No visitor list in state 9. Models need both flags 16 and 0x20000 and a positive
             // capacity.
-            if (state_ == 9) return;
+            if (state_ == STATE_CAPTURE) return;
             if (!chip.GetModel().Check(16) || !chip.GetModel().Check(0x00020000)) return;
             int capacity = chip.GetModel().capacity_;
             if (capacity <= 0) return;

@@ -216,7 +216,7 @@ namespace form
 			pinchScaleValue_ = 120;
 			InitOffscreen();
 			SetCursor(apdat_.save_.ints[1], apdat_.save_.ints[2]);
-			ChangeState(0);
+			ChangeState(STATE_MAIN);
 			// NOWセーブ中はVision的にはロードし直して表示変更は無いので、
 			// ここで方向を変えるようにしました。
 			app_.SetOrientation(apdat_.sysSave_.ints[9]);
@@ -557,7 +557,7 @@ namespace form
 							int expandDir = platform.LookUpDirInExpandableRect(chip.xi_, chip.yi_);
 							chip.map_.ExpandArea(platform, expandDir);
 							apdat_.save_.ints[23]++;
-							ChangeState(0);
+							ChangeState(STATE_MAIN);
 						});
 						return true;
 					}
@@ -573,7 +573,7 @@ namespace form
 							int expandDir = expandableArea.LookUpDirInExpandableRect(chip.xi_, chip.yi_);
 							chip.map_.ExpandArea(expandableArea, expandDir);
 							apdat_.save_.ints[23]++;
-							ChangeState(0);
+							ChangeState(STATE_MAIN);
 						});
 						return true;
 					}
@@ -634,7 +634,7 @@ namespace form
 							{
 								apdat_.ExecEvent(104, null, string.Empty, -1);
 							}
-							ChangeState(0);
+							ChangeState(STATE_MAIN);
 						});
 						return true;
 					}
@@ -728,7 +728,7 @@ namespace form
 				{
 					if (state_ == STATE_CATCH)
 					{
-						ChangeState(0);
+						ChangeState(STATE_MAIN);
 					}
 					else
 					{
@@ -789,7 +789,7 @@ namespace form
 				}
 				else if (apdat_.IsPushSoftLabel(22))
 				{
-					ChangeState(0);
+					ChangeState(STATE_MAIN);
 					if (apdat_.sysSave_.ints[36] == 0)
 					{
 						apdat_.OnSaveGame(true);
