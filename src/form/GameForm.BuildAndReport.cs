@@ -25,8 +25,8 @@ namespace form
             ChangeState(STATE_PLATFORM);
             platformAddFloor_ = addFloor;
             Map map = apdat_.maps_[0];
-            int num = map.GetGroundFloorIndex();
-            if (floor < num)
+            int groundFloor = map.GetGroundFloorIndex();
+            if (floor < groundFloor)
             {
                 for (int i = map.floor_.Length, j = 0; j < i; j++)
                 {
@@ -35,17 +35,16 @@ namespace form
             }
             visibleFloor_[floor] = true;
             platformArea_ = map.SearchExpandableArea(areaId, floor);
-            bool flag = map.IsLastPlatformArea(platformArea_);
-            platformDir_ = ((!flag) ? 2 : 0);
+            bool isLastArea = map.IsLastPlatformArea(platformArea_);
+            platformDir_ = ((!isLastArea) ? 2 : 0);
             if (platformArea_ != null)
             {
-                MapChip[][] array = map.floor_[platformArea_.floor_].mapchips_;
-                MapChip mapChip = array[platformArea_.rect_.y][platformArea_.rect_.x];
+                MapChip mapChip = map.floor_[platformArea_.floor_].mapchips_[platformArea_.rect_.y][platformArea_.rect_.x];
                 SetCursor(mapChip.drawX_ + 60, mapChip.drawY_ - 15 - 58);
                 map.PreviewExpandPlatform(platformArea_.id_, floor, platformDir_);
             }
             PopupSystem instance = PopupSystem.GetInstance();
-            if (flag)
+            if (isLastArea)
             {
                 instance.CreatePopup(Popup.Type.Assist, 28, "駅の端は後ろ向きに設定してください。", true, string.Empty, new object[0]);
             }
@@ -96,15 +95,15 @@ namespace form
 					{
 						neighborChip = neighborChip.building_.mapchip_;
 						int frame = neighborChip.GetFrame();
-						int num = frame / 2;
+						int stairDir = frame / 2;
 						if (frame % 2 == 0)
 						{
-							if ((i == 0 && num == 2) || (i == 1 && num == 3) || (i == 2 && num == 0) || (i == 3 && num == 1))
+							if ((i == 0 && stairDir == 2) || (i == 1 && stairDir == 3) || (i == 2 && stairDir == 0) || (i == 3 && stairDir == 1))
 							{
 								return true;
 							}
 						}
-						else if (i == num)
+						else if (i == stairDir)
 						{
 							return true;
 						}
@@ -128,43 +127,41 @@ namespace form
 			}
 			int x = area[0];
 			int y = area[1];
-			int num = area[2];
-			int num2 = area[3];
-			if (!CheckMapChips(floor, x, y, num, num2, (MapChip c) => !IsOverlapStairFront(c)))
+			int width = area[2];
+			int height = area[3];
+			if (!CheckMapChips(floor, x, y, width, height, (MapChip c) => !IsOverlapStairFront(c)))
 			{
 				array[0] = false;
 			}
-			if (!CheckMapChips(floor + 1, x, y, num, num2, (MapChip c) => !IsOverlapStairFront(c)))
+			if (!CheckMapChips(floor + 1, x, y, width, height, (MapChip c) => !IsOverlapStairFront(c)))
 			{
 				array[1] = false;
 			}
-			if (CheckMapChipsAny(floor, x, y, num, num2, (MapChip c) => c.GetModelType(false) == 2 && c.GetFrame(false) != 0))
+			if (CheckMapChipsAny(floor, x, y, width, height, (MapChip c) => c.GetModelType(false) == 2 && c.GetFrame(false) != 0))
 			{
 				array[0] = false;
 			}
-			if (CheckMapChipsAny(floor + 1, x, y, num, num2, (MapChip c) => c.GetModelType(false) == 2 && c.GetFrame(false) != 0))
+			if (CheckMapChipsAny(floor + 1, x, y, width, height, (MapChip c) => c.GetModelType(false) == 2 && c.GetFrame(false) != 0))
 			{
 				array[1] = false;
 			}
-			if (!CheckMapChips(floor, x, y, num, num2, (MapChip c) => c.Check(4096)))
+			if (!CheckMapChips(floor, x, y, width, height, (MapChip c) => c.Check(4096)))
 			{
 				array[0] = false;
 			}
-			if (!CheckMapChips(floor + 1, x, y, num, num2, (MapChip c) => c.Check(4096)))
+			if (!CheckMapChips(floor + 1, x, y, width, height, (MapChip c) => c.Check(4096)))
 			{
 				array[1] = false;
 			}
-			if (CheckMapChips(floor, x, y, num, num2, (MapChip c) => c.GetModelType() == 8) && CheckMapChips(floor + 1, x, y, num, num2, (MapChip c) => c.GetModelType() == 8))
+			if (CheckMapChips(floor, x, y, width, height, (MapChip c) => c.GetModelType() == 8) && CheckMapChips(floor + 1, x, y, width, height, (MapChip c) => c.GetModelType() == 8))
 			{
 				array[0] = false;
 				array[1] = false;
 			}
 			if (floor + 1 < map.floor_.Length)
 			{
-				MapChip[][] mapchips_ = map.floor_[floor].mapchips_;
-				MapChip[][] mapchips_2 = map.floor_[floor + 1].mapchips_;
-				MapChip mapChip = mapchips_[y][x];
-				MapChip mapChip2 = mapchips_2[y][x];
+				MapChip mapChip = map.floor_[floor].mapchips_[y][x];
+				MapChip mapChip2 = map.floor_[floor + 1].mapchips_[y][x];
 				Building building = mapChip.building_;
 				Building building2 = mapChip2.building_;
 				ChipModel chipModel = (building != null) ? building.model_ : null;
@@ -174,7 +171,7 @@ namespace form
 					if (mapChip.GetFrame() == buildDir_)
 					{
 						MapChip parent = mapChip.GetParent();
-						if (building != null && building.mapchip_ == parent && CheckMapChips(floor + 1, x, y, num, num2, (MapChip c) => c.Check(4096)))
+						if (building != null && building.mapchip_ == parent && CheckMapChips(floor + 1, x, y, width, height, (MapChip c) => c.Check(4096)))
 						{
 							array[0] = true;
 						}
@@ -188,7 +185,7 @@ namespace form
 				{
 					if (mapChip2.GetFrame() == buildDir_)
 					{
-						if (building2 != null && building2.mapchip_ == mapChip2 && CheckMapChips(floor, x, y, num, num2, (MapChip c) => c.Check(4096)))
+						if (building2 != null && building2.mapchip_ == mapChip2 && CheckMapChips(floor, x, y, width, height, (MapChip c) => c.Check(4096)))
 						{
 							array[1] = true;
 						}
@@ -206,21 +203,21 @@ namespace form
 		{
 			ChipModel chipModel = apdat_.chipModels_[modelId];
 			Map map = apdat_.maps_[0];
-			int num = area[0];
-			int num2 = area[1];
-			int num3 = area[2];
-			int num4 = area[3];
-			for (int i = 0; i < num4; i++)
+			int x = area[0];
+			int y = area[1];
+			int width = area[2];
+			int height = area[3];
+			for (int i = 0; i < height; i++)
 			{
-				for (int j = 0; j < num3; j++)
+				for (int j = 0; j < width; j++)
 				{
-					int num5 = num - j;
-					int num6 = num2 - i;
-					if (!map.CheckLot(floor, num5, num6))
+					int xi = x - j;
+					int yi = y - i;
+					if (!map.CheckLot(floor, xi, yi))
 					{
 						return false;
 					}
-					MapChip mapChipAt = map.GetMapChipAt(floor, num5, num6);
+					MapChip mapChipAt = map.GetMapChipAt(floor, xi, yi);
 					if (!IsBuildPossibleOn(mapChipAt, modelId, area, buildDir_, isUpperFloor))
 					{
 						return false;
@@ -307,16 +304,16 @@ namespace form
 			}
 			if (chipModel.type_ == 6 && buildDir != -1)
 			{
-				int num = (buildDir + 2) % 4;
-				int[] array = Map.DIRECT[num];
-				MapChip neighborChip = map.GetNeighborChip(chip, array[0] * 2, array[1] * 2);
+				int backDir = (buildDir + 2) % 4;
+				int[] backOffset = Map.DIRECT[backDir];
+				MapChip neighborChip = map.GetNeighborChip(chip, backOffset[0] * 2, backOffset[1] * 2);
 				if (neighborChip != null && neighborChip.GetModelType() == 6)
 				{
 					int frame = neighborChip.GetFrame();
 					if (frame % 2 == 0 && !isUpperFloor)
 					{
-						int num2 = frame / 2;
-						if (num2 == num)
+						int stairDir = frame / 2;
+						if (stairDir == backDir)
 						{
 							return false;
 						}
@@ -339,17 +336,17 @@ namespace form
 
 		private bool CheckMapChips(int floor, int xi, int yi, int width, int height, Func<MapChip, bool> predicate)
 		{
-			Floor[] floor_ = apdat_.map_.floor_;
-			if (floor < 0 || floor >= floor_.Length)
+			Floor[] floors = apdat_.map_.floor_;
+			if (floor < 0 || floor >= floors.Length)
 			{
 				return false;
 			}
-			MapChip[][] mapchips_ = floor_[floor].mapchips_;
+			MapChip[][] mapchips = floors[floor].mapchips_;
 			for (int i = 0; i < height; i++)
 			{
 				for (int j = 0; j < width; j++)
 				{
-					if (!predicate(mapchips_[yi - i][xi - j]))
+					if (!predicate(mapchips[yi - i][xi - j]))
 					{
 						return false;
 					}
@@ -360,17 +357,17 @@ namespace form
 
 		private bool CheckMapChipsAny(int floor, int xi, int yi, int width, int height, Func<MapChip, bool> predicate)
 		{
-			Floor[] floor_ = apdat_.map_.floor_;
-			if (floor < 0 || floor >= floor_.Length)
+			Floor[] floors = apdat_.map_.floor_;
+			if (floor < 0 || floor >= floors.Length)
 			{
 				return false;
 			}
-			MapChip[][] mapchips_ = floor_[floor].mapchips_;
+			MapChip[][] mapchips = floors[floor].mapchips_;
 			for (int i = 0; i < height; i++)
 			{
 				for (int j = 0; j < width; j++)
 				{
-					if (predicate(mapchips_[yi - i][xi - j]))
+					if (predicate(mapchips[yi - i][xi - j]))
 					{
 						return true;
 					}
@@ -400,21 +397,21 @@ namespace form
 			if (buildRoadLast != null)
 			{
 				ChipModel chipModel = apdat_.chipModels_[buildNo_];
-				int sizeWidth_ = chipModel.sizeWidth_;
-				int sizeHeight_ = chipModel.sizeHeight_;
-				int[][] array = new int[sizeWidth_ * sizeHeight_][];
-				for (int i = 0; i < sizeHeight_; i++)
+				int width = chipModel.sizeWidth_;
+				int height = chipModel.sizeHeight_;
+				int[][] locations = new int[width * height][];
+				for (int i = 0; i < height; i++)
 				{
-					for (int j = 0; j < sizeWidth_; j++)
+					for (int j = 0; j < width; j++)
 					{
-						int num = j + i * sizeWidth_;
-						array[num] = new int[3];
-						array[num][0] = buildRoadLast.xi_ - j;
-						array[num][1] = buildRoadLast.yi_ - i;
-						array[num][2] = buildRoadLast.floor_;
+						int index = j + i * width;
+						locations[index] = new int[3];
+						locations[index][0] = buildRoadLast.xi_ - j;
+						locations[index][1] = buildRoadLast.yi_ - i;
+						locations[index][2] = buildRoadLast.floor_;
 					}
 				}
-				return array;
+				return locations;
 			}
 			return null;
 		}
@@ -433,23 +430,23 @@ namespace form
 			{
 				return null;
 			}
-			int num = Math.Abs(selChip.xi_ - buildRoadStartX_);
-			int num2 = Math.Abs(selChip.yi_ - buildRoadStartY_);
-			int xi = (num > num2) ? selChip.xi_ : buildRoadStartX_;
-			int yi = (num2 > num) ? selChip.yi_ : buildRoadStartY_;
-			return GetBuildRoadLocations((int)selChip.floor_, buildRoadStartX_, buildRoadStartY_, xi, yi, buildNo_);
+			int dx = Math.Abs(selChip.xi_ - buildRoadStartX_);
+			int dy = Math.Abs(selChip.yi_ - buildRoadStartY_);
+			int xi = (dx > dy) ? selChip.xi_ : buildRoadStartX_;
+			int yi = (dy > dx) ? selChip.yi_ : buildRoadStartY_;
+			return GetBuildRoadLocations(selChip.floor_, buildRoadStartX_, buildRoadStartY_, xi, yi, buildNo_);
 		}
 
 		private Vector<int[]> GetBuildRoadLocations(int floor, int startX, int startY, int endX, int endY, int chipModelId)
 		{
 			buildRoadLocations_tmp.RemoveAllElements();
-			int num = Lib.Min(startX, endX);
-			int num2 = Lib.Min(startY, endY);
-			int num3 = Lib.Max(startX, endX);
-			int num4 = Lib.Max(startY, endY);
-			for (int i = num2; i <= num4; i++)
+			int minX = Lib.Min(startX, endX);
+			int minY = Lib.Min(startY, endY);
+			int maxX = Lib.Max(startX, endX);
+			int maxY = Lib.Max(startY, endY);
+			for (int i = minY; i <= maxY; i++)
 			{
-				for (int j = num; j <= num3; j++)
+				for (int j = minX; j <= maxX; j++)
 				{
 					MapChip mapChipAt = apdat_.map_.GetMapChipAt(floor, j, i);
 					if (IsBuildPossibleOn(mapChipAt, chipModelId))
@@ -470,17 +467,17 @@ namespace form
 			int[] array = apdat_.TransormTopView(tx, ty);
 			tx = array[0];
 			ty = array[1];
-			int num = 2000 / scale_;
+			int margin = 2000 / scale_;
 			array = apdat_.GetIsometric(xi, yi);
 			array[0] += 30;
 			array[1] -= Map.GetFloorHeight(floor);
-			int[] array2 = apdat_.TransormTopView(array[0], array[1] - num);
-			int num2 = array2[0];
-			int num3 = array2[1];
-			array2 = apdat_.TransormTopView(array[0], array[1] + 30 + num);
-			int num4 = array2[0];
-			int num5 = array2[1];
-			return BririlinMath.CheckHitPointRect(tx, ty, num2, num3, num4 - num2, num5 - num3);
+			int[] array2 = apdat_.TransormTopView(array[0], array[1] - margin);
+			int left = array2[0];
+			int top = array2[1];
+			array2 = apdat_.TransormTopView(array[0], array[1] + 30 + margin);
+			int right = array2[0];
+			int bottom = array2[1];
+			return BririlinMath.CheckHitPointRect(tx, ty, left, top, right - left, bottom - top);
 		}
 
 		private void UpdateMiniMenu()
