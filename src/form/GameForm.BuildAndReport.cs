@@ -513,52 +513,52 @@ namespace form
 			Seb seb = apdat_.resCom_.seb[13];
 			int originX = g.GetOriginX();
 			int originY = g.GetOriginY();
-			int num = apdat_.IsPortrait() ? 12 : 0;
-			int num2 = view_.GetGameHeight() - (apdat_.IsPortrait() ? MINI_MENU_W : 0);
-			int[] array = main.AppData.SetOffsetPos(g, 0, 204, num, num2, Lib.ANCHOR_HEIGHT_CENTER);
+			int offsetY = apdat_.IsPortrait() ? 12 : 0;
+			int areaHeight = view_.GetGameHeight() - (apdat_.IsPortrait() ? MINI_MENU_W : 0);
+			int[] array = main.AppData.SetOffsetPos(g, 0, 204, offsetY, areaHeight, Lib.ANCHOR_HEIGHT_CENTER);
 			int[] sprite = seb.GetSprite(0, 0);
 			int num3 = sprite[4];
 			int num4 = sprite[5];
-			bool flag = !view_.CheckFirstTouch(19);
-			int num5 = apdat_.IsPortrait() ? 100 : 80;
-			int num6 = 0;
-			int num7 = 0;
-			int num8 = num7 + 177 * num5 / 100;
-			Extensions.DrawSebScale(apdat_.resCom_, g, num6, num8 + 12, 13, 4, num5 / 2);
-			if (flag)
+			bool touchable = !view_.CheckFirstTouch(19);
+			int scale = apdat_.IsPortrait() ? 100 : 80;
+			int toggleX = 0;
+			int top = 0;
+			int toggleY = top + 177 * scale / 100;
+			Extensions.DrawSebScale(apdat_.resCom_, g, toggleX, toggleY + 12, 13, 4, scale / 2);
+			if (touchable)
 			{
-				int w = 8 * num5 / 100;
-				int h = 28 * num5 / 100;
-				GameView.AddTouch(g, 5, num6, num8 + 12, w, h, 1572864 | (hideMiniMenu_ ? 1 : 0), TouchOption.Create(8).Margin(0, KEYID_BUILDING_MOVE_BUTTON, 10, 10));
+				int w = 8 * scale / 100;
+				int h = 28 * scale / 100;
+				GameView.AddTouch(g, 5, toggleX, toggleY + 12, w, h, 1572864 | (hideMiniMenu_ ? 1 : 0), TouchOption.Create(8).Margin(0, KEYID_BUILDING_MOVE_BUTTON, 10, 10));
 			}
 			if (hideMiniMenu_ && miniMenuFrame_ >= 5)
 			{
 				g.SetOrigin(originX, originY);
 				return;
 			}
-			int num9 = 48 * num5 / 100;
+			int itemHeight = 48 * scale / 100;
 			for (int i = 0; i < SubForm.MAIN_MENU.Length; i++)
 			{
-				int num10 = miniMenuOffsetX_;
-				int num11 = i * num9;
-				Extensions.DrawSebScale(apdat_.resCom_, g, num10, num11, 13, i, num5 / 2);
+				int x = miniMenuOffsetX_;
+				int y = i * itemHeight;
+				Extensions.DrawSebScale(apdat_.resCom_, g, x, y, 13, i, scale / 2);
 				int subMenuNewNum = apdat_.GetSubMenuNewNum(i);
 				if (subMenuNewNum > 0)
 				{
-					apdat_.DrawNumberCircle(g, num10, num11 - 4, subMenuNewNum, num5);
+					apdat_.DrawNumberCircle(g, x, y - 4, subMenuNewNum, scale);
 				}
 				if (apdat_.IsMainMenuNew(i))
 				{
-					Extensions.DrawSebScale(apdat_.resCom_, g, num10, num11 + 24, 65, num5);
+					Extensions.DrawSebScale(apdat_.resCom_, g, x, y + 24, 65, scale);
 				}
 				TutorialManager instance = TutorialManager.GetInstance();
 				if (instance.IsTutoring() && i == apdat_.GetMainMenu(instance.GetTargetMenu()))
 				{
-					Extensions.DrawSebScale(apdat_.resCom_, g, num10 + 18 + loopCounter_ / 10 % 2, num11 + 6, 139, num5);
+					Extensions.DrawSebScale(apdat_.resCom_, g, x + 18 + loopCounter_ / 10 % 2, y + 6, 139, scale);
 				}
-				if (flag && !hideMiniMenu_)
+				if (touchable && !hideMiniMenu_)
 				{
-					GameView.AddTouch(g, 5, num10, num11 - 10, 25, num9, 1638400 | i, TouchOption.Create(8).Margin(0, 10, 0, 0));
+					GameView.AddTouch(g, 5, x, y - 10, 25, itemHeight, 1638400 | i, TouchOption.Create(8).Margin(0, 10, 0, 0));
 				}
 			}
 			g.SetOrigin(originX, originY);
@@ -580,17 +580,17 @@ namespace form
 		public void StartMonthlyReport(int month)
 		{
 			BalanceRecordManager instance = BalanceRecordManager.GetInstance();
-			int[] array = new int[month + 1];
-			for (int i = 0; i < array.Length; i++)
+			int[] profits = new int[month + 1];
+			for (int i = 0; i < profits.Length; i++)
 			{
-				array[i] = instance.GetProfit(i);
+				profits[i] = instance.GetProfit(i);
 			}
-			barGraph_.ChangeValues(array);
+			barGraph_.ChangeValues(profits);
 			barGraph_.SetHighlightValueIndex(month);
 			barGraph_.ResetFrame();
 			monthlyReportFrame_ = 0;
 			monthlyReportStep_ = 0;
-			int num = apdat_.save_.ints[9];
+			int season = apdat_.save_.ints[9];
 			seasonTargets_.RemoveAllElements();
 			for (int j = 0; j < 6; j++)
 			{
@@ -598,7 +598,7 @@ namespace form
 				if (targetCustomerId != -1)
 				{
 					Character character = apdat_.characters_[targetCustomerId];
-					if (character.season_ == num)
+					if (character.season_ == season)
 					{
 						seasonTargets_.Add(character);
 					}
@@ -641,11 +641,11 @@ namespace form
 				if (monthlyReportFrame_ > 160)
 				{
 					apdat_.LevelTownUp();
-					int num = apdat_.save_.ints[10];
-					int num2 = (apdat_.save_.ints[10] - 1 + 12) % 12;
-					int season = apdat_.GetSeason(num + 1);
-					int season2 = apdat_.GetSeason(num2 + 1);
-					if (season != season2)
+					int month = apdat_.save_.ints[10];
+					int prevMonth = (apdat_.save_.ints[10] - 1 + 12) % 12;
+					int season = apdat_.GetSeason(month + 1);
+					int prevSeason = apdat_.GetSeason(prevMonth + 1);
+					if (season != prevSeason)
 					{
 						monthlyReportFrame_ = 0;
 						monthlyReportStep_ = 1;
@@ -689,59 +689,59 @@ namespace form
 			if (monthlyReportStep_ == 0)
 			{
 				g.SetColor(AppData.ColorWhite);
-				int num3 = apdat_.save_.ints[10];
-				num3 = ((num3 != 0) ? num3 : 12);
-				g.DrawString(LT("<0>月の報告", num3), num + 95, num2 - 9, 2);
-				int num4 = monthlyReports_[0];
-				int num5 = monthlyReports_[1];
-				int num6 = monthlyReports_[2];
-				int num7 = monthlyReportFrame_ - 10;
-				int num8 = Graph.Easing(-5, 0, 5, num7, 80);
-				int alpha_ = Graph.Easing(0, 255, 5, num7, 80);
-				int value = Graph.Easing(0, num4, 10, num7 - 5, 80);
-				g.SetRenderMode(1, alpha_);
+				int month = apdat_.save_.ints[10];
+				month = ((month != 0) ? month : 12);
+				g.DrawString(LT("<0>月の報告", month), num + 95, num2 - 9, 2);
+				int sales = monthlyReports_[0];
+				int salary = monthlyReports_[1];
+				int population = monthlyReports_[2];
+				int frame = monthlyReportFrame_ - 10;
+				int slideY = Graph.Easing(-5, 0, 5, frame, 80);
+				int alpha = Graph.Easing(0, 255, 5, frame, 80);
+				int value = Graph.Easing(0, sales, 10, frame - 5, 80);
+				g.SetRenderMode(1, alpha);
 				g.SetColor(AppData.ColorBlue);
-				g.DrawString("売上", num + 11, num2 + 9 + num8);
+				g.DrawString("売上", num + 11, num2 + 9 + slideY);
 				g.SetColor(AppData.ColorBlack);
-				g.DrawString("<pic=money>" + YEN("万", value), num + 181, num2 + 9 + num8, 4);
+				g.DrawString("<pic=money>" + YEN("万", value), num + 181, num2 + 9 + slideY, 4);
 				g.SetRenderMode();
-				num7 = monthlyReportFrame_ - 20;
-				num8 = Graph.Easing(-5, 0, 5, num7, 80);
-				alpha_ = Graph.Easing(0, 255, 5, num7, 80);
-				value = Graph.Easing(0, num5, 10, num7 - 5, 80);
-				g.SetRenderMode(1, alpha_);
+				frame = monthlyReportFrame_ - 20;
+				slideY = Graph.Easing(-5, 0, 5, frame, 80);
+				alpha = Graph.Easing(0, 255, 5, frame, 80);
+				value = Graph.Easing(0, salary, 10, frame - 5, 80);
+				g.SetRenderMode(1, alpha);
 				g.SetColor(AppData.ColorBlue);
-				g.DrawString("研究員月給", num + 11, num2 + 25 + num8);
+				g.DrawString("研究員月給", num + 11, num2 + 25 + slideY);
 				g.SetColor(AppData.ColorBlack);
-				g.DrawString("<pic=money>" + YEN("万", value), num + 181, num2 + 25 + num8, 4);
+				g.DrawString("<pic=money>" + YEN("万", value), num + 181, num2 + 25 + slideY, 4);
 				g.SetRenderMode();
-				num7 = monthlyReportFrame_ - 30;
-				num8 = Graph.Easing(-5, 0, 5, num7, 80);
-				alpha_ = Graph.Easing(0, 255, 5, num7, 80);
-				value = Graph.Easing(0, num6, 10, num7 - 5, 80);
-				g.SetRenderMode(1, alpha_);
+				frame = monthlyReportFrame_ - 30;
+				slideY = Graph.Easing(-5, 0, 5, frame, 80);
+				alpha = Graph.Easing(0, 255, 5, frame, 80);
+				value = Graph.Easing(0, population, 10, frame - 5, 80);
+				g.SetRenderMode(1, alpha);
 				g.SetColor(AppData.ColorBlue);
 				g.DrawString("街の人口", num + 11, num2 + 41);
-				apdat_.DrawHorizontalMeter(g, apdat_.resGame_, 50, num + 74, num2 + 43 + num8, apdat_.GetPopulationRate());
-				int num9 = apdat_.DrawNumImage(g, LT("<0>人", Comma(apdat_.save_.ints[18])), 26, num + 76, num2 + 41, 1, false);
-				apdat_.DrawNumImage(g, "+" + value, 99, num + 76 + num9 + 3, num2 + 44, 1, false);
+				apdat_.DrawHorizontalMeter(g, apdat_.resGame_, 50, num + 74, num2 + 43 + slideY, apdat_.GetPopulationRate());
+				int populationWidth = apdat_.DrawNumImage(g, LT("<0>人", Comma(apdat_.save_.ints[18])), 26, num + 76, num2 + 41, 1, false);
+				apdat_.DrawNumImage(g, "+" + value, 99, num + 76 + populationWidth + 3, num2 + 44, 1, false);
 				g.SetRenderMode();
 				DrawBalanceGraph(g, num + 3, num2 + 55);
-				bool flag = num4 - num5 >= 0;
-				int num10 = 41;
+				bool isSurplus = sales - salary >= 0;
+				int motion = 41;
 				if (monthlyReportFrame_ > 120)
 				{
-					num10 = (flag ? 43 : 91);
+					motion = (isSurplus ? 43 : 91);
 				}
 				g.PushClip(num + 39, num2 + 98, 17, 17);
-				apdat_.DrawChara(g, num + 47, num2 + 123, num10, 0, 28, 100);
+				apdat_.DrawChara(g, num + 47, num2 + 123, motion, 0, 28, 100);
 				g.PopClip();
 				g.PushFont(10);
 				g.SetColor(AppData.ColorBlack);
 				string text = "今月は…";
 				if (monthlyReportFrame_ > 120)
 				{
-					text = LT("今月は<0>でした。", flag ? "黒字" : "赤字");
+					text = LT("今月は<0>でした。", isSurplus ? "黒字" : "赤字");
 				}
 				g.DrawString(text, num + 58, num2 + 104);
 				g.PopFont();
@@ -759,38 +759,38 @@ namespace form
 					Color(139, 183, 151, 255),
 					Color(255, 241, 223, 255)
 				});
-				int num12 = apdat_.save_.ints[9];
-				apdat_.resGame2_.DrawSeb(g, x + 2, y + 2, 17, num12);
-				int num13 = seasonTargets_.Size();
-				if (num13 > 0)
+				int season = apdat_.save_.ints[9];
+				apdat_.resGame2_.DrawSeb(g, x + 2, y + 2, 17, season);
+				int targetCount = seasonTargets_.Size();
+				if (targetCount > 0)
 				{
 					g.ClipRect(x + 2, y + 76, 98f, 29f);
-					int num14 = num13 * 16 - 16;
-					int num15 = x + 51;
-					int num16 = y + 112;
-					for (int i = 0; i < num13; i++)
+					int rowWidth = targetCount * 16 - 16;
+					int centerX = x + 51;
+					int bottomY = y + 112;
+					for (int i = 0; i < targetCount; i++)
 					{
-						int cx = num15 - num14 / 2 + i * 16;
-						int cy = num16;
+						int cx = centerX - rowWidth / 2 + i * 16;
+						int cy = bottomY;
 						Character chara = seasonTargets_.ElementAt(i);
 						apdat_.DrawHuman(g, cx, cy, 1, loopCounter_, chara, 100);
 					}
 					g.PopClip();
-					SubForm.DrawFukidashi(g, "好きな季節", num15, y + 87 + loopCounter_ / 10 % 2, Color(0, 78, 255, 255));
+					SubForm.DrawFukidashi(g, "好きな季節", centerX, y + 87 + loopCounter_ / 10 % 2, Color(0, 78, 255, 255));
 				}
-				int num17 = x + 101;
-				int num18 = y + 73;
-				Lib.FillBox(g, num17, num18, 79, 32, new int[2]
+				int saleX = x + 101;
+				int saleY = y + 73;
+				Lib.FillBox(g, saleX, saleY, 79, 32, new int[2]
 				{
 					Color(234, 192, 135, 255),
 					Color(237, 255, 120, 255)
 				});
-				apdat_.resCom_.DrawSeb(g, num17, num18, 107);
-				int num19 = main.Game.SALE_SEASON_COST_TYPES[num12];
+				apdat_.resCom_.DrawSeb(g, saleX, saleY, 107);
+				int costType = main.Game.SALE_SEASON_COST_TYPES[season];
 				g.PushFont(10);
 				g.SetColor(107, 100, 89);
-				g.DrawString(main.Game.COST_NAMES[num19], num17 + 42, num18 + 18, 4);
-				g.DrawString(LT("50%OFF"), num17 + 77, num18 + 18, 4);
+				g.DrawString(main.Game.COST_NAMES[costType], saleX + 42, saleY + 18, 4);
+				g.DrawString(LT("50%OFF"), saleX + 77, saleY + 18, 4);
 				g.PopFont();
 			}
 			g.PopOrigin();
@@ -798,8 +798,8 @@ namespace form
 		
 		private void DrawStationProfitsBox(Graphics g, int x, int y)
 		{
-			int num = apdat_.TotalOtherMapLastProfits(40);
-			if (num <= 0)
+			int profits = apdat_.TotalOtherMapLastProfits(40);
+			if (profits <= 0)
 			{
 				return;
 			}
@@ -810,12 +810,12 @@ namespace form
 				Color(48, 97, 199, 255)
 			});
 			g.PushFont(10);
-			string[] array = LT("駅ごとの利益<pic=monster>", 4).Split('\n');
-			int num2 = array.Length;
+			string[] lines = LT("駅ごとの利益<pic=monster>", 4).Split('\n');
+			int lineCount = lines.Length;
 			g.SetColor(AppData.ColorWhite);
-			for (int i = 0; i < num2; i++)
+			for (int i = 0; i < lineCount; i++)
 			{
-				g.DrawStringBold(array[i], x + 6, y + 12 - (num2 - 1) * 12 + i * 12, AppData.ColorBlack, 32);
+				g.DrawStringBold(lines[i], x + 6, y + 12 - (lineCount - 1) * 12 + i * 12, AppData.ColorBlack, 32);
 			}
 			Lib.DrawButtonBox(g, "詳細", x + 160, y + 3, 28, 18, AppData.ColorWhite, 1, new int[2]
 			{
@@ -824,10 +824,10 @@ namespace form
 			});
 			GameView.AddTouch(g, 6, x + 160, y + 3, 28, 18, 0x10000 | KEYID_STATION_PROFITS_BUTTON);
 			g.PopFont();
-			string text = YEN("万", num);
-			int num3 = 16 + apdat_.GetNumImageWidth(text, 26);
-			apdat_.DrawNumImage(g, text, 26, x + 95 + num3 / 2, y + 26, 2, false);
-			apdat_.resCom_.DrawSeb(g, x + 95 - num3 / 2, y + 25, 34);
+			string text = YEN("万", profits);
+			int width = 16 + apdat_.GetNumImageWidth(text, 26);
+			apdat_.DrawNumImage(g, text, 26, x + 95 + width / 2, y + 26, 2, false);
+			apdat_.resCom_.DrawSeb(g, x + 95 - width / 2, y + 25, 34);
 		}
 		
 		private void ShowBuildingInfo(MapChip chip)
