@@ -43,7 +43,7 @@ namespace form
 					int r = Graph.Easing(t[3][0], t[0][0], 3600, num, 0);
 					int g2 = Graph.Easing(t[3][1], t[0][1], 3600, num, 0);
 					int b = Graph.Easing(t[3][2], t[0][2], 3600, num, 0);
-					this.timeZoneColors_[index] = MyFormBase.Color(r, g2, b, 255);
+					this.timeZoneColors_[index] = Color(r, g2, b, 255);
 					this.lightAlpha_ = Graph.Easing(255, 0, 3600, num, 0);
 					break;
 				}
@@ -56,7 +56,7 @@ namespace form
 					int r = Graph.Easing(t[0][0], t[1][0], 3600, num, 0);
 					int g2 = Graph.Easing(t[0][1], t[1][1], 3600, num, 0);
 					int b = Graph.Easing(t[0][2], t[1][2], 3600, num, 0);
-					this.timeZoneColors_[index] = MyFormBase.Color(r, g2, b, 255);
+					this.timeZoneColors_[index] = Color(r, g2, b, 255);
 					this.lightAlpha_ = 0;
 					break;
 				}
@@ -66,7 +66,7 @@ namespace form
 					int r = t[1][0];
 					int g2 = t[1][1];
 					int b = t[1][2];
-					this.timeZoneColors_[index] = MyFormBase.Color(r, g2, b, 255);
+					this.timeZoneColors_[index] = Color(r, g2, b, 255);
 					this.lightAlpha_ = 0;
 					break;
 				}
@@ -78,7 +78,7 @@ namespace form
 					int r = Graph.Easing(t[1][0], t[2][0], 3600, num, 0);
 					int g2 = Graph.Easing(t[1][1], t[2][1], 3600, num, 0);
 					int b = Graph.Easing(t[1][2], t[2][2], 3600, num, 0);
-					this.timeZoneColors_[index] = MyFormBase.Color(r, g2, b, 255);
+					this.timeZoneColors_[index] = Color(r, g2, b, 255);
 					this.lightAlpha_ = 0;
 					break;
 				}
@@ -91,7 +91,7 @@ namespace form
 					int r = Graph.Easing(t[2][0], t[3][0], 3600, num, 0);
 					int g2 = Graph.Easing(t[2][1], t[3][1], 3600, num, 0);
 					int b = Graph.Easing(t[2][2], t[3][2], 3600, num, 0);
-					this.timeZoneColors_[index] = MyFormBase.Color(r, g2, b, 255);
+					this.timeZoneColors_[index] = Color(r, g2, b, 255);
 					this.lightAlpha_ = Graph.Easing(0, 255, 3600, num, 0);
 					break;
 				}
@@ -101,7 +101,7 @@ namespace form
 					int r = t[3][0];
 					int g2 = t[3][1];
 					int b = t[3][2];
-					this.timeZoneColors_[index] = MyFormBase.Color(r, g2, b, 255);
+					this.timeZoneColors_[index] = Color(r, g2, b, 255);
 					break;
 				}
 				}
@@ -174,20 +174,20 @@ namespace form
 			}
 			else
 			{
-				GameView.AddTouch(g, 19, GameForm.VIEW_X, GameForm.VIEW_Y, GameForm.VIEW_W, GameForm.VIEW_H, 0, TouchOption.Drag(1, 1));
+				GameView.AddTouch(g, 19, VIEW_X, VIEW_Y, VIEW_W, VIEW_H, 0, TouchOption.Drag(1, 1));
 			}
 			// The view size is read after the touch above is added, so that touch uses the size
 			// from the previous frame.
-			GameForm.VIEW_W = view_.GetGameWidth() - GameForm.VIEW_X;
-			GameForm.VIEW_H = view_.GetGameHeight() - GameForm.VIEW_Y;
+			VIEW_W = view_.GetGameWidth() - VIEW_X;
+			VIEW_H = view_.GetGameHeight() - VIEW_Y;
 			// The static render is rebuilt only when the view size changes. oldWidth_ and
 			// oldHeight_ must be updated after this comparison, never before it.
-			if (GameForm.VIEW_W != this.oldWidth_ || GameForm.VIEW_H != this.oldHeight_)
+			if (VIEW_W != this.oldWidth_ || VIEW_H != this.oldHeight_)
 			{
 				this.UpdateStaticRender();
 			}
-			this.oldWidth_ = GameForm.VIEW_W;
-			this.oldHeight_ = GameForm.VIEW_H;
+			this.oldWidth_ = VIEW_W;
+			this.oldHeight_ = VIEW_H;
 			// errFunc_ and errLine_ mark progress through the frame for the debug log in the catch
 			// block. errFunc_ goes back to -1 only when the frame completes.
 			this.errFunc_ = 2;
@@ -261,7 +261,7 @@ namespace form
 
 		private void DrawOffscreen(Graphics g)
 		{
-			g.DrawScaledImage(GameForm.offscreen_.Image, GameForm.VIEW_X, GameForm.VIEW_Y, GameForm.VIEW_W, GameForm.VIEW_H, GameForm.VIEW_X, GameForm.VIEW_Y, this.GetGameWidth(), this.GetGameHeight());
+			g.DrawScaledImage(offscreen_.Image, VIEW_X, VIEW_Y, VIEW_W, VIEW_H, VIEW_X, VIEW_Y, this.GetGameWidth(), this.GetGameHeight());
 		}
 
 		private void DrawTopBar(Graphics g)
@@ -272,7 +272,7 @@ namespace form
 				// must mirror this same condition.
 				g.PushOrigin(0, -20, false);
 			}
-			this.apdat_.DrawSebScale(g, GameForm.VIEW_W, 0, this.apdat_.resCom_.seb[5], 0, 128, 50);
+			this.apdat_.DrawSebScale(g, VIEW_W, 0, this.apdat_.resCom_.seb[5], 0, 128, 50);
 			int num = this.apdat_.save_.ints[13];
 			int num2 = num / 3600;
 			int num3 = num / 60 % 60;
@@ -281,32 +281,32 @@ namespace form
 			// at 3:30 it sits at (180+30)*6/12 = 105.
 			matrix.SetRotate(num3 * 6, 1.5f, 9f);
 			g.PushMatrix(matrix);
-			this.apdat_.DrawSebScale(g, GameForm.VIEW_W - 114, 10, this.apdat_.resCom_.seb[57], 0, 50);
+			this.apdat_.DrawSebScale(g, VIEW_W - 114, 10, this.apdat_.resCom_.seb[57], 0, 50);
 			g.PopMatrix();
 			matrix.SetRotate((num2 * 60 + num3) * 6 / 12, 1.5f, 9f);
 			g.PushMatrix(matrix);
-			this.apdat_.DrawSebScale(g, GameForm.VIEW_W - 114, 10, this.apdat_.resCom_.seb[57], 1, 50);
+			this.apdat_.DrawSebScale(g, VIEW_W - 114, 10, this.apdat_.resCom_.seb[57], 1, 50);
 			g.PopMatrix();
 			this.apdat_.DrawNumImage(g, string.Concat(new object[]
 			{
 				num2,
 				":",
 				StringUtil.FormatString("" + num3, 2, '0')
-			}), 23, GameForm.VIEW_W - 76, 1, 4, false, 50);
-			this.apdat_.DrawNumImage(g, MyFormBase.LT("<0>人", (long)this.apdat_.map_.TotalCustomers()), 143, GameForm.VIEW_W - 74, 11, 4, false, 50);
+			}), 23, VIEW_W - 76, 1, 4, false, 50);
+			this.apdat_.DrawNumImage(g, LT("<0>人", this.apdat_.map_.TotalCustomers()), 143, VIEW_W - 74, 11, 4, false, 50);
 			// Year and month are stored zero-based and shown one-based.
-			this.apdat_.DrawNumImage(g, (long)(this.apdat_.GetYear() + 1), 22, GameForm.VIEW_W - 50, 4, 4, false, 50);
-			this.apdat_.DrawNumImage(g, (long)(this.apdat_.save_.ints[10] + 1), 22, GameForm.VIEW_W - 23, 4, 4, false, 50);
-			this.apdat_.DrawSebScale(g, GameForm.VIEW_W - 1 - 15, 2, this.apdat_.resCom_.seb[120], this.apdat_.save_.ints[9], 50);
+			this.apdat_.DrawNumImage(g, this.apdat_.GetYear() + 1, 22, VIEW_W - 50, 4, 4, false, 50);
+			this.apdat_.DrawNumImage(g, this.apdat_.save_.ints[10] + 1, 22, VIEW_W - 23, 4, 4, false, 50);
+			this.apdat_.DrawSebScale(g, VIEW_W - 1 - 15, 2, this.apdat_.resCom_.seb[120], this.apdat_.save_.ints[9], 50);
 			long money = this.apdat_.GetMoney();
 			// A negative balance switches the number image set from 6 to 121.
 			int num4 = (money >= 0L) ? 6 : 121;
 			// DrawNumImage returns the drawn width, which places the icon just to the left of the
 			// right-aligned amount.
-			int num5 = this.apdat_.DrawNumImage(g, MyFormBase.Jp() ? MyFormBase.YEN("万", money) : MyFormBase.YEN("万", money), num4, GameForm.VIEW_W - 1, 22, 4, true, 50);
-			this.apdat_.DrawSebScale(g, GameForm.VIEW_W - 3 - num5 - 11, 22, this.apdat_.resCom_.seb[21], 0, 11, 11);
-			this.apdat_.DrawNumImage(g, MyFormBase.Comma(this.apdat_.GetPoint()), 6, GameForm.VIEW_W - 51, 37, 4, false, 50);
-			this.apdat_.DrawNumImage(g, MyFormBase.Comma(this.apdat_.sysSave_.ints[16]), 6, GameForm.VIEW_W - 1, 37, 4, false, 50);
+			int num5 = this.apdat_.DrawNumImage(g, Jp() ? YEN("万", money) : YEN("万", money), num4, VIEW_W - 1, 22, 4, true, 50);
+			this.apdat_.DrawSebScale(g, VIEW_W - 3 - num5 - 11, 22, this.apdat_.resCom_.seb[21], 0, 11, 11);
+			this.apdat_.DrawNumImage(g, Comma(this.apdat_.GetPoint()), 6, VIEW_W - 51, 37, 4, false, 50);
+			this.apdat_.DrawNumImage(g, Comma(this.apdat_.sysSave_.ints[16]), 6, VIEW_W - 1, 37, 4, false, 50);
 			if (!this.apdat_.IsTopForm(this))
 			{
 				g.PopOrigin();
@@ -340,12 +340,12 @@ namespace form
 			{
 				if (map.GetFloorState(i) == 2)
 				{
-					this.DrawVisibleFloorToggleButton(g, i, GameForm.VIEW_W, num2);
+					this.DrawVisibleFloorToggleButton(g, i, VIEW_W, num2);
 					num2 += num3;
 				}
 			}
-			this.apdat_.resGame_.DrawSebScaleLine(g, GameForm.VIEW_W, num2, 12, 7, 1, fBsc);
-			GameView.AddButton(g, 2, GameForm.VIEW_W - 25, num2, 25, 14, 9, 12, 7, 0, -1, new int[]
+			this.apdat_.resGame_.DrawSebScaleLine(g, VIEW_W, num2, 12, 7, 1, fBsc);
+			GameView.AddButton(g, 2, VIEW_W - 25, num2, 25, 14, 9, 12, 7, 0, -1, new int[]
 			{
 				20,
 				0,
@@ -376,11 +376,11 @@ namespace form
 				int num7 = 2 * fBsc / 100;
 				if (this.expandMode_ == 0)
 				{
-					this.apdat_.DrawNumImage(g, (long)map.GetExpandableAreaNum(floor), 26, num4 + num3 + num6, num5 + num7, 4, false, fBsc);
+					this.apdat_.DrawNumImage(g, map.GetExpandableAreaNum(floor), 26, num4 + num3 + num6, num5 + num7, 4, false, fBsc);
 				}
 				else if (this.expandMode_ == 1)
 				{
-					this.apdat_.DrawNumImage(g, (long)map.GetAddableAreaNum(floor), 26, num4 + num3 + num6, num5 + num7, 4, false, fBsc);
+					this.apdat_.DrawNumImage(g, map.GetAddableAreaNum(floor), 26, num4 + num3 + num6, num5 + num7, 4, false, fBsc);
 				}
 			}
 			game.TutorialManager instance = game.TutorialManager.GetInstance();
@@ -419,8 +419,8 @@ namespace form
 			}
 			// The buttons are laid out as one row centred horizontally, each using half its sprite
 			// width.
-			int num2 = (GameForm.VIEW_W - num) / 2;
-			int num3 = GameForm.VIEW_H - array2[0] - 25;
+			int num2 = (VIEW_W - num) / 2;
+			int num3 = VIEW_H - array2[0] - 25;
 			if (this.apdat_.IsPortrait())
 			{
 				num3 -= 35;
@@ -463,7 +463,7 @@ namespace form
 			// The popup baseline stacks the same offsets as the mission frame: the portrait bar
 			// (35), the building-info offset, and the 32-pixel mission frame. State 2 overrides
 			// all of these.
-			int num = GameForm.VIEW_H;
+			int num = VIEW_H;
 			if (this.apdat_.IsPortrait())
 			{
 				num -= 35;
@@ -478,7 +478,7 @@ namespace form
 			}
 			if (this.state_ == STATE_BUILD_ROAD)
 			{
-				num = GameForm.VIEW_H - 65;
+				num = VIEW_H - 65;
 			}
 			PopupSystem.GetInstance().Draw(g, num);
 		}
@@ -504,7 +504,7 @@ namespace form
 			{
 				num2 += this.GetBuildingInfoOffsetY();
 			}
-			this.apdat_.resCom_.DrawSeb(g, (float)num, (float)num2, 131);
+			this.apdat_.resCom_.DrawSeb(g, num, num2, 131);
 			g.PushFont(10);
 			instance.DrawProgressGauge(g, num + 15, num2 + 4);
 			int num3 = this.apdat_.DrawNumImage(g, string.Concat(new object[]
@@ -513,11 +513,11 @@ namespace form
 				"/",
 				this.apdat_.GetRealDay()
 			}), 133, num + 5, num2 + 1, 1, false, 100);
-			this.apdat_.resCom_.DrawSeb(g, (float)(num + 5 + num3 + 1), (float)(num2 + 1), 132);
+			this.apdat_.resCom_.DrawSeb(g, num + 5 + num3 + 1, num2 + 1, 132);
 			g.SetColor(AppData.ColorWhite);
-			g.DrawString(instance.MakeTodayMissionTermText(), (float)(num + 113), (float)(num2 + 18), 2);
+			g.DrawString(instance.MakeTodayMissionTermText(), num + 113, num2 + 18, 2);
 			g.PopFont();
-			this.apdat_.resCom_.DrawSeb(g, (float)(num + 222), (float)(num2 - 3), 134);
+			this.apdat_.resCom_.DrawSeb(g, num + 222, num2 - 3, 134);
 			GameView.AddButton(g, 0, num + 222, num2 - 3, 7, 7, 3, 134, 0, 0, -1, null);
 		}
 
@@ -646,8 +646,8 @@ namespace form
 			// The VIP button sits below the floor buttons. Its height allows one row per floor
 			// plus the toggle, even for floors that are not drawn.
 			int num2 = 83 + bottomMargin * (num + 1) + 5;
-			int num3 = GameForm.VIEW_W;
-			this.apdat_.resGame_.DrawSebAnchor(g, (float)num3, (float)num2, 68, 4);
+			int num3 = VIEW_W;
+			this.apdat_.resGame_.DrawSebAnchor(g, num3, num2, 68, 4);
 			g.ClipRect(num3 - 40, num2, 40f, 23f, true);
 			this.apdat_.DrawHuman(g, num3 - 9, num2 + 28, 2, 0, human.GetCharacter(), 100, -1);
 			g.PopClip();
@@ -726,7 +726,7 @@ namespace form
 				", ",
 				this.touchedChip_.GetModel().name_
 			});
-			g.DrawStringBold(text, 0f, (float)(view_.GetGameHeight() - 20), AppData.ColorBlack);
+			g.DrawStringBold(text, 0f, view_.GetGameHeight() - 20, AppData.ColorBlack);
 			g.PopFont();
 		}
 
