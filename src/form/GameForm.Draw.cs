@@ -36,27 +36,27 @@ namespace form
 				case 0:
 				{
 					// Zone 0 eases from key 3 back to key 0 over the hour starting at 21600
-					// (6:00). For example, at 6:30 num is 1800, halfway through the 3600 duration,
+					// (6:00). For example, at 6:30 elapsed is 1800, halfway through the 3600 duration,
 					// while the light fades from 255 toward 0.
-					int num = apdat_.save_.ints[13];
-					num -= 21600;
-					int r = Graph.Easing(t[3][0], t[0][0], 3600, num, 0);
-					int g2 = Graph.Easing(t[3][1], t[0][1], 3600, num, 0);
-					int b = Graph.Easing(t[3][2], t[0][2], 3600, num, 0);
-					this.timeZoneColors_[index] = Color(r, g2, b, 255);
-					this.lightAlpha_ = Graph.Easing(255, 0, 3600, num, 0);
+					int elapsed = apdat_.save_.ints[13];
+					elapsed -= 21600;
+					int r = Graph.Easing(t[3][0], t[0][0], 3600, elapsed, 0);
+					int g = Graph.Easing(t[3][1], t[0][1], 3600, elapsed, 0);
+					int b = Graph.Easing(t[3][2], t[0][2], 3600, elapsed, 0);
+					this.timeZoneColors_[index] = Color(r, g, b, 255);
+					this.lightAlpha_ = Graph.Easing(255, 0, 3600, elapsed, 0);
 					break;
 				}
 				case 1:
 				{
 					// Zone 1 eases from key 0 to key 1 over the hour starting at 25200 (7:00),
 					// with the light off.
-					int num = apdat_.save_.ints[13];
-					num -= 25200;
-					int r = Graph.Easing(t[0][0], t[1][0], 3600, num, 0);
-					int g2 = Graph.Easing(t[0][1], t[1][1], 3600, num, 0);
-					int b = Graph.Easing(t[0][2], t[1][2], 3600, num, 0);
-					this.timeZoneColors_[index] = Color(r, g2, b, 255);
+					int elapsed = apdat_.save_.ints[13];
+					elapsed -= 25200;
+					int r = Graph.Easing(t[0][0], t[1][0], 3600, elapsed, 0);
+					int g = Graph.Easing(t[0][1], t[1][1], 3600, elapsed, 0);
+					int b = Graph.Easing(t[0][2], t[1][2], 3600, elapsed, 0);
+					this.timeZoneColors_[index] = Color(r, g, b, 255);
 					this.lightAlpha_ = 0;
 					break;
 				}
@@ -64,21 +64,21 @@ namespace form
 				{
 					// Zone 2 holds key 1 unchanged, so nothing animates in this zone.
 					int r = t[1][0];
-					int g2 = t[1][1];
+					int g = t[1][1];
 					int b = t[1][2];
-					this.timeZoneColors_[index] = Color(r, g2, b, 255);
+					this.timeZoneColors_[index] = Color(r, g, b, 255);
 					this.lightAlpha_ = 0;
 					break;
 				}
 				case 3:
 				{
 					// Zone 3 eases from key 1 to key 2 over the hour starting at 57600 (16:00).
-					int num = apdat_.save_.ints[13];
-					num -= 57600;
-					int r = Graph.Easing(t[1][0], t[2][0], 3600, num, 0);
-					int g2 = Graph.Easing(t[1][1], t[2][1], 3600, num, 0);
-					int b = Graph.Easing(t[1][2], t[2][2], 3600, num, 0);
-					this.timeZoneColors_[index] = Color(r, g2, b, 255);
+					int elapsed = apdat_.save_.ints[13];
+					elapsed -= 57600;
+					int r = Graph.Easing(t[1][0], t[2][0], 3600, elapsed, 0);
+					int g = Graph.Easing(t[1][1], t[2][1], 3600, elapsed, 0);
+					int b = Graph.Easing(t[1][2], t[2][2], 3600, elapsed, 0);
+					this.timeZoneColors_[index] = Color(r, g, b, 255);
 					this.lightAlpha_ = 0;
 					break;
 				}
@@ -86,22 +86,22 @@ namespace form
 				{
 					// Zone 4 eases from key 2 to key 3 over the hour starting at 68400 (19:00),
 					// and the light fades back in from 0 to 255.
-					int num = apdat_.save_.ints[13];
-					num -= 68400;
-					int r = Graph.Easing(t[2][0], t[3][0], 3600, num, 0);
-					int g2 = Graph.Easing(t[2][1], t[3][1], 3600, num, 0);
-					int b = Graph.Easing(t[2][2], t[3][2], 3600, num, 0);
-					this.timeZoneColors_[index] = Color(r, g2, b, 255);
-					this.lightAlpha_ = Graph.Easing(0, 255, 3600, num, 0);
+					int elapsed = apdat_.save_.ints[13];
+					elapsed -= 68400;
+					int r = Graph.Easing(t[2][0], t[3][0], 3600, elapsed, 0);
+					int g = Graph.Easing(t[2][1], t[3][1], 3600, elapsed, 0);
+					int b = Graph.Easing(t[2][2], t[3][2], 3600, elapsed, 0);
+					this.timeZoneColors_[index] = Color(r, g, b, 255);
+					this.lightAlpha_ = Graph.Easing(0, 255, 3600, elapsed, 0);
 					break;
 				}
 				case 5:
 				{
 					// Zone 5 holds key 3 and leaves lightAlpha_ at the 255 set above.
 					int r = t[3][0];
-					int g2 = t[3][1];
+					int g = t[3][1];
 					int b = t[3][2];
-					this.timeZoneColors_[index] = Color(r, g2, b, 255);
+					this.timeZoneColors_[index] = Color(r, g, b, 255);
 					break;
 				}
 				}
@@ -194,10 +194,10 @@ namespace form
 			this.errLine_ = 0;
 			// The scale may exceed GetScaleMax by up to 40, which leaves room for overshoot beyond
 			// the maximum.
-			int num = AppData.Clamp(this.scale_, this.GetScaleMin(), this.GetScaleMax() + 40);
-			if (num != this.scale_)
+			int scale = AppData.Clamp(this.scale_, this.GetScaleMin(), this.GetScaleMax() + 40);
+			if (scale != this.scale_)
 			{
-				this.SetScale(num);
+				this.SetScale(scale);
 			}
 			apdat_.ChangeViewport();
 			try
@@ -273,25 +273,25 @@ namespace form
 				g.PushOrigin(0, -20, false);
 			}
 			this.apdat_.DrawSebScale(g, VIEW_W, 0, this.apdat_.resCom_.seb[5], 0, 128, 50);
-			int num = this.apdat_.save_.ints[13];
-			int num2 = num / 3600;
-			int num3 = num / 60 % 60;
+			int time = this.apdat_.save_.ints[13];
+			int hour = time / 3600;
+			int minute = time / 60 % 60;
 			Matrix matrix = new Matrix();
 			// Minute hand: 6 degrees per minute. Hour hand: 0.5 degrees per minute of the day, so
 			// at 3:30 it sits at (180+30)*6/12 = 105.
-			matrix.SetRotate(num3 * 6, 1.5f, 9f);
+			matrix.SetRotate(minute * 6, 1.5f, 9f);
 			g.PushMatrix(matrix);
 			this.apdat_.DrawSebScale(g, VIEW_W - 114, 10, this.apdat_.resCom_.seb[57], 0, 50);
 			g.PopMatrix();
-			matrix.SetRotate((num2 * 60 + num3) * 6 / 12, 1.5f, 9f);
+			matrix.SetRotate((hour * 60 + minute) * 6 / 12, 1.5f, 9f);
 			g.PushMatrix(matrix);
 			this.apdat_.DrawSebScale(g, VIEW_W - 114, 10, this.apdat_.resCom_.seb[57], 1, 50);
 			g.PopMatrix();
 			this.apdat_.DrawNumImage(g, string.Concat(new object[]
 			{
-				num2,
+				hour,
 				":",
-				StringUtil.FormatString("" + num3, 2, '0')
+				StringUtil.FormatString("" + minute, 2, '0')
 			}), 23, VIEW_W - 76, 1, 4, false, 50);
 			this.apdat_.DrawNumImage(g, LT("<0>人", this.apdat_.map_.TotalCustomers()), 143, VIEW_W - 74, 11, 4, false, 50);
 			// Year and month are stored zero-based and shown one-based.
@@ -300,11 +300,11 @@ namespace form
 			this.apdat_.DrawSebScale(g, VIEW_W - 1 - 15, 2, this.apdat_.resCom_.seb[120], this.apdat_.save_.ints[9], 50);
 			long money = this.apdat_.GetMoney();
 			// A negative balance switches the number image set from 6 to 121.
-			int num4 = (money >= 0L) ? 6 : 121;
+			int numberSet = (money >= 0L) ? 6 : 121;
 			// DrawNumImage returns the drawn width, which places the icon just to the left of the
 			// right-aligned amount.
-			int num5 = this.apdat_.DrawNumImage(g, Jp() ? YEN("万", money) : YEN("万", money), num4, VIEW_W - 1, 22, 4, true, 50);
-			this.apdat_.DrawSebScale(g, VIEW_W - 3 - num5 - 11, 22, this.apdat_.resCom_.seb[21], 0, 11, 11);
+			int amountWidth = this.apdat_.DrawNumImage(g, Jp() ? YEN("万", money) : YEN("万", money), numberSet, VIEW_W - 1, 22, 4, true, 50);
+			this.apdat_.DrawSebScale(g, VIEW_W - 3 - amountWidth - 11, 22, this.apdat_.resCom_.seb[21], 0, 11, 11);
 			this.apdat_.DrawNumImage(g, Comma(this.apdat_.GetPoint()), 6, VIEW_W - 51, 37, 4, false, 50);
 			this.apdat_.DrawNumImage(g, Comma(this.apdat_.sysSave_.ints[16]), 6, VIEW_W - 1, 37, 4, false, 50);
 			if (!this.apdat_.IsTopForm(this))
@@ -329,23 +329,23 @@ namespace form
 				return;
 			}
 			Map map = this.apdat_.map_;
-			int num = map.floor_.Length;
+			int floorsNum = map.floor_.Length;
 			int fBsc = this.GetFloorButtonScale();
-			int num2 = 83;
+			int y = 83;
 			// At scale 150 each row is 14*150/100 = 21 pixels high.
-			int num3 = 14 * fBsc / 100;
+			int rowHeight = 14 * fBsc / 100;
 			// The loop walks floors from top to bottom so the highest floor gets the first row.
 			// Only floors in state 2 take a row.
-			for (int i = num - 1; i >= 0; i--)
+			for (int i = floorsNum - 1; i >= 0; i--)
 			{
 				if (map.GetFloorState(i) == 2)
 				{
-					this.DrawVisibleFloorToggleButton(g, i, VIEW_W, num2);
-					num2 += num3;
+					this.DrawVisibleFloorToggleButton(g, i, VIEW_W, y);
+					y += rowHeight;
 				}
 			}
-			this.apdat_.resGame_.DrawSebScaleLine(g, VIEW_W, num2, 12, 7, 1, fBsc);
-			GameView.AddButton(g, 2, VIEW_W - 25, num2, 25, 14, 9, 12, 7, 0, -1, new int[]
+			this.apdat_.resGame_.DrawSebScaleLine(g, VIEW_W, y, 12, 7, 1, fBsc);
+			GameView.AddButton(g, 2, VIEW_W - 25, y, 25, 14, 9, 12, 7, 0, -1, new int[]
 			{
 				20,
 				0,
@@ -359,28 +359,28 @@ namespace form
 			Map map = this.apdat_.map_;
 			MapData mapData = this.apdat_.mapList_[map.dataId_];
 			// Subtracting -2 adds 2 to the floor index when choosing the sprite row.
-			int num = mapData.bottomFloor_ + floor - -2;
+			int frame = mapData.bottomFloor_ + floor - -2;
 			int fBsc = this.GetFloorButtonScale();
-			bool flag = this.visibleFloor_[floor];
-			this.apdat_.resGame_.DrawSebScaleLine(g, x, y, 12, num, (!flag) ? 0 : 1, fBsc);
+			bool visible = this.visibleFloor_[floor];
+			this.apdat_.resGame_.DrawSebScaleLine(g, x, y, 12, frame, (!visible) ? 0 : 1, fBsc);
 			if (this.state_ == STATE_EXPAND)
 			{
-				int num2 = (!flag) ? 18 : 25;
-				num2 = num2 * fBsc / 100;
-				int num3 = 28 * fBsc / 100;
+				int buttonWidth = (!visible) ? 18 : 25;
+				buttonWidth = buttonWidth * fBsc / 100;
+				int markWidth = 28 * fBsc / 100;
 				// loopCounter_/10%2 makes the marker bob by 1 pixel every 10 frames.
-				int num4 = x - num2 - num3 + 4 + this.loopCounter_ / 10 % 2;
-				int num5 = y;
-				this.apdat_.resGame_.DrawSebScale(g, num4, num5, 57, 0, fBsc);
-				int num6 = -9 * fBsc / 100;
-				int num7 = 2 * fBsc / 100;
+				int markX = x - buttonWidth - markWidth + 4 + this.loopCounter_ / 10 % 2;
+				int markY = y;
+				this.apdat_.resGame_.DrawSebScale(g, markX, markY, 57, 0, fBsc);
+				int numDx = -9 * fBsc / 100;
+				int numDy = 2 * fBsc / 100;
 				if (this.expandMode_ == 0)
 				{
-					this.apdat_.DrawNumImage(g, map.GetExpandableAreaNum(floor), 26, num4 + num3 + num6, num5 + num7, 4, false, fBsc);
+					this.apdat_.DrawNumImage(g, map.GetExpandableAreaNum(floor), 26, markX + markWidth + numDx, markY + numDy, 4, false, fBsc);
 				}
 				else if (this.expandMode_ == 1)
 				{
-					this.apdat_.DrawNumImage(g, map.GetAddableAreaNum(floor), 26, num4 + num3 + num6, num5 + num7, 4, false, fBsc);
+					this.apdat_.DrawNumImage(g, map.GetAddableAreaNum(floor), 26, markX + markWidth + numDx, markY + numDy, 4, false, fBsc);
 				}
 			}
 			game.TutorialManager instance = game.TutorialManager.GetInstance();
@@ -403,29 +403,29 @@ namespace form
 			g.PushOrigin(0, 0, false);
 			Seb seb = this.apdat_.resGame2_.seb[2];
 			int maxFrame = seb.GetMaxFrame();
-			// This code assumes the sprite has no more frames than the three array3 rows, because
-			// array3 is indexed by frame.
-			int[] array = new int[seb.GetMaxFrame()];
-			int[] array2 = new int[seb.GetMaxFrame()];
+			// This code assumes the sprite has no more frames than the three shortcuts rows, because
+			// shortcuts is indexed by frame.
+			int[] widths = new int[seb.GetMaxFrame()];
+			int[] heights = new int[seb.GetMaxFrame()];
 			for (int i = 0; i < maxFrame; i++)
 			{
-				array[i] = seb.GetSprite(i, 0)[4] / 2;
-				array2[i] = seb.GetSprite(i, 0)[5] / 2;
+				widths[i] = seb.GetSprite(i, 0)[4] / 2;
+				heights[i] = seb.GetSprite(i, 0)[5] / 2;
 			}
-			int num = 0;
+			int totalWidth = 0;
 			for (int i = 0; i < maxFrame; i++)
 			{
-				num += array[i];
+				totalWidth += widths[i];
 			}
 			// The buttons are laid out as one row centred horizontally, each using half its sprite
 			// width.
-			int num2 = (VIEW_W - num) / 2;
-			int num3 = VIEW_H - array2[0] - 25;
+			int x = (VIEW_W - totalWidth) / 2;
+			int y = VIEW_H - heights[0] - 25;
 			if (this.apdat_.IsPortrait())
 			{
-				num3 -= 35;
+				y -= 35;
 			}
-			int[][] array3 = new int[][]
+			int[][] shortcuts = new int[][]
 			{
 				new int[]
 				{
@@ -446,10 +446,10 @@ namespace form
 			ChipModel chipModel = this.apdat_.chipModels_[this.buildNo_];
 			for (int i = 0; i < maxFrame; i++)
 			{
-				int num4 = array[i];
-				global::main.Shortcut.Type type = (global::main.Shortcut.Type)array3[i][0];
-				global::main.Shortcut.AddShortcut(g, type, num2, num3, array3[i][1], false, null);
-				num2 += num4;
+				int width = widths[i];
+				global::main.Shortcut.Type type = (global::main.Shortcut.Type)shortcuts[i][0];
+				global::main.Shortcut.AddShortcut(g, type, x, y, shortcuts[i][1], false, null);
+				x += width;
 			}
 			g.PopOrigin();
 		}
@@ -463,24 +463,24 @@ namespace form
 			// The popup baseline stacks the same offsets as the mission frame: the portrait bar
 			// (35), the building-info offset, and the 32-pixel mission frame. State 2 overrides
 			// all of these.
-			int num = VIEW_H;
+			int y = VIEW_H;
 			if (this.apdat_.IsPortrait())
 			{
-				num -= 35;
+				y -= 35;
 			}
 			if (this.IsBuildingInfoShow())
 			{
-				num += this.GetBuildingInfoOffsetY();
+				y += this.GetBuildingInfoOffsetY();
 			}
 			if (this.state_ == STATE_MAIN && game.MissionManager.GetInstance().IsChallenging())
 			{
-				num -= 32;
+				y -= 32;
 			}
 			if (this.state_ == STATE_BUILD_ROAD)
 			{
-				num = VIEW_H - 65;
+				y = VIEW_H - 65;
 			}
-			PopupSystem.GetInstance().Draw(g, num);
+			PopupSystem.GetInstance().Draw(g, y);
 		}
 
 		public void DrawMissionFrame(Graphics g)
@@ -494,31 +494,31 @@ namespace form
 			{
 				return;
 			}
-			int num = (view_.GetGameWidth() - 240) / 2 + 8;
-			int num2 = view_.GetGameHeight() - 32;
+			int x = (view_.GetGameWidth() - 240) / 2 + 8;
+			int y = view_.GetGameHeight() - 32;
 			if (this.apdat_.IsPortrait())
 			{
-				num2 -= 35;
+				y -= 35;
 			}
 			if (this.IsBuildingInfoShow())
 			{
-				num2 += this.GetBuildingInfoOffsetY();
+				y += this.GetBuildingInfoOffsetY();
 			}
-			this.apdat_.resCom_.DrawSeb(g, num, num2, 131);
+			this.apdat_.resCom_.DrawSeb(g, x, y, 131);
 			g.PushFont(10);
-			instance.DrawProgressGauge(g, num + 15, num2 + 4);
-			int num3 = this.apdat_.DrawNumImage(g, string.Concat(new object[]
+			instance.DrawProgressGauge(g, x + 15, y + 4);
+			int dateWidth = this.apdat_.DrawNumImage(g, string.Concat(new object[]
 			{
 				this.apdat_.GetRealMonth(),
 				"/",
 				this.apdat_.GetRealDay()
-			}), 133, num + 5, num2 + 1, 1, false, 100);
-			this.apdat_.resCom_.DrawSeb(g, num + 5 + num3 + 1, num2 + 1, 132);
+			}), 133, x + 5, y + 1, 1, false, 100);
+			this.apdat_.resCom_.DrawSeb(g, x + 5 + dateWidth + 1, y + 1, 132);
 			g.SetColor(AppData.ColorWhite);
-			g.DrawString(instance.MakeTodayMissionTermText(), num + 113, num2 + 18, 2);
+			g.DrawString(instance.MakeTodayMissionTermText(), x + 113, y + 18, 2);
 			g.PopFont();
-			this.apdat_.resCom_.DrawSeb(g, num + 222, num2 - 3, 134);
-			GameView.AddButton(g, 0, num + 222, num2 - 3, 7, 7, 3, 134, 0, 0, -1, null);
+			this.apdat_.resCom_.DrawSeb(g, x + 222, y - 3, 134);
+			GameView.AddButton(g, 0, x + 222, y - 3, 7, 7, 3, 134, 0, 0, -1, null);
 		}
 
 		private void DrawTutorialFrame(Graphics g)
@@ -532,10 +532,10 @@ namespace form
 			{
 				return;
 			}
-			int num = view_.GetGameHeight() - 56;
+			int y = view_.GetGameHeight() - 56;
 			if (this.apdat_.IsPortrait())
 			{
-				num -= 35;
+				y -= 35;
 			}
 			int popupsNum = PopupSystem.GetInstance().GetPopupsNum();
 			// Without an active mission, one fewer popup slot is counted, and the count is floored
@@ -546,11 +546,11 @@ namespace form
 			}
 			if (this.IsBuildingInfoShow())
 			{
-				num += this.GetBuildingInfoOffsetY();
+				y += this.GetBuildingInfoOffsetY();
 			}
 			// The tutorial rises 24 pixels for each counted popup.
-			num -= popupsNum * 24;
-			instance.Draw(g, (view_.GetGameWidth() - 240) / 2 + 10, num);
+			y -= popupsNum * 24;
+			instance.Draw(g, (view_.GetGameWidth() - 240) / 2 + 10, y);
 		}
 
 		private void DrawCustomerLevelUp(Graphics g)
@@ -589,12 +589,12 @@ namespace form
 				return;
 			}
 			int x = view_.GetGameWidth() - 58 + 7;
-			int num = 60;
+			int y = 60;
 			if (this.apdat_.game_.IsFeverTimeZone())
 			{
-				num += this.loopCounter_ / 10 % 2;
+				y += this.loopCounter_ / 10 % 2;
 			}
-			this.apdat_.game_.DrawFeverButton(g, x, num);
+			this.apdat_.game_.DrawFeverButton(g, x, y);
 		}
 
 		public void DrawFeverMeter(Graphics g)
@@ -640,18 +640,18 @@ namespace form
 			{
 				return;
 			}
-			int num = map.floor_.Length;
+			int floorsNum = map.floor_.Length;
 			int fBsc = this.GetFloorButtonScale();
 			int bottomMargin = 14 * fBsc / 100;
 			// The VIP button sits below the floor buttons. Its height allows one row per floor
 			// plus the toggle, even for floors that are not drawn.
-			int num2 = 83 + bottomMargin * (num + 1) + 5;
-			int num3 = VIEW_W;
-			this.apdat_.resGame_.DrawSebAnchor(g, num3, num2, 68, 4);
-			g.ClipRect(num3 - 40, num2, 40f, 23f, true);
-			this.apdat_.DrawHuman(g, num3 - 9, num2 + 28, 2, 0, human.GetCharacter(), 100, -1);
+			int y = 83 + bottomMargin * (floorsNum + 1) + 5;
+			int x = VIEW_W;
+			this.apdat_.resGame_.DrawSebAnchor(g, x, y, 68, 4);
+			g.ClipRect(x - 40, y, 40f, 23f, true);
+			this.apdat_.DrawHuman(g, x - 9, y + 28, 2, 0, human.GetCharacter(), 100, -1);
 			g.PopClip();
-			GameView.AddButton(g, 3, num3 - 40, num2, 40, 26, 9, 68, 0, 0, -1, new int[]
+			GameView.AddButton(g, 3, x - 40, y, 40, 26, 9, 68, 0, 0, -1, new int[]
 			{
 				10,
 				0,
@@ -666,10 +666,10 @@ namespace form
 			{
 				return;
 			}
-			int state_ = (this.isFrontCut_ ? 1 : 0);
+			int frame = (this.isFrontCut_ ? 1 : 0);
 			g.PushOrigin(0, 0, false);
-			this.apdat_.resGame2_.DrawSeb(g, 2f, 2f, 69, state_);
-			GameView.AddButton(g, 4, 2, 2, 32, 32, 19, 69, state_, 0, -1, null);
+			this.apdat_.resGame2_.DrawSeb(g, 2f, 2f, 69, frame);
+			GameView.AddButton(g, 4, 2, 2, 32, 32, 19, 69, frame, 0, -1, null);
 			g.PopOrigin();
 		}
 
