@@ -389,7 +389,7 @@ namespace form
 					g.PushFont(10);
 
 					g.SetColor(AppData.ColorWhite);
-					g.DrawStringBold(MyFormBase.LT("しばらくお待ちください") + " " + ds[loop_ % ds.Length],
+					g.DrawStringBold(LT("しばらくお待ちください") + " " + ds[loop_ % ds.Length],
 						     width / 2, 189, AppData.ColorBlack, 2);
 
 					g.PopFont();
@@ -673,7 +673,7 @@ namespace form
 						// テーブルにデータをセットします。
 						loadLine = m;
 
-						if (MyFormBase.En())
+						if (En())
 						{
 							sa[m] = sa[m].Replace("\\u00E9", "é");
 						}

@@ -835,7 +835,7 @@ namespace form
                                 else if (canvas_.CheckKeyRepeat(/*PAD_BUTTON_LEFT*/1 << 16)) talkIndex_ = (talkIndex_ - 1 + apdat_.talks_.Length) % apdat_.talks_.Length;
                                 else if (canvas_.CheckKeyPulse(/*PAD_BUTTON_DECIDE*/1 << 20))
                                 {
-                                    return Push(SubForm.MakeTalkForm(talkIndex_, (string)null));
+                                    return Push(SubForm.MakeTalkForm(talkIndex_, null));
                                 }
                             }
                             else if (select_ == its++)
@@ -1414,21 +1414,21 @@ namespace form
                     int y = view_.GetGameHeight() - height - 20;
 
                     int pixel = 8;
-                    int num = 0;
-                    // 8-pixel checkerboard behind the image, so transparent areas show up. num
+                    int tile = 0;
+                    // 8-pixel checkerboard behind the image, so transparent areas show up. tile
                     // starts from the row number and increases per tile, which alternates the
                     // shade in both directions.
                     for (int j = 0; j < height; j += pixel)
                     {
-                        num = j / pixel;
+                        tile = j / pixel;
                         for (int i = 0; i < width; i += pixel)
                         {
                             int drawX = x + i;
                             int drawY = y + j;
-                            if ((num % 2) == 0) g.SetColor(255, 255, 255);
+                            if ((tile % 2) == 0) g.SetColor(255, 255, 255);
                             else g.SetColor(240, 240, 240);
                             g.FillRect(drawX, drawY, pixel, pixel);
-                            ++num;
+                            ++tile;
                         }
                     }
 
