@@ -681,17 +681,17 @@ namespace form
 			{
 				return;
 			}
-			int num = 0;
-			int num2 = 0;
+			int left = 0;
+			int top = 0;
 			int[] anchorPos = Lib.GetAnchorPos(190, 117);
 			g.PushOrigin(anchorPos[0], anchorPos[1]);
-			apdat_.resGame2_.DrawSeb(g, num, num2, 16);
+			apdat_.resGame2_.DrawSeb(g, left, top, 16);
 			if (monthlyReportStep_ == 0)
 			{
 				g.SetColor(AppData.ColorWhite);
 				int month = apdat_.save_.ints[10];
 				month = ((month != 0) ? month : 12);
-				g.DrawString(LT("<0>月の報告", month), num + 95, num2 - 9, 2);
+				g.DrawString(LT("<0>月の報告", month), left + 95, top - 9, 2);
 				int sales = monthlyReports_[0];
 				int salary = monthlyReports_[1];
 				int population = monthlyReports_[2];
@@ -701,9 +701,9 @@ namespace form
 				int value = Graph.Easing(0, sales, 10, frame - 5, 80);
 				g.SetRenderMode(1, alpha);
 				g.SetColor(AppData.ColorBlue);
-				g.DrawString("売上", num + 11, num2 + 9 + slideY);
+				g.DrawString("売上", left + 11, top + 9 + slideY);
 				g.SetColor(AppData.ColorBlack);
-				g.DrawString("<pic=money>" + YEN("万", value), num + 181, num2 + 9 + slideY, 4);
+				g.DrawString("<pic=money>" + YEN("万", value), left + 181, top + 9 + slideY, 4);
 				g.SetRenderMode();
 				frame = monthlyReportFrame_ - 20;
 				slideY = Graph.Easing(-5, 0, 5, frame, 80);
@@ -711,9 +711,9 @@ namespace form
 				value = Graph.Easing(0, salary, 10, frame - 5, 80);
 				g.SetRenderMode(1, alpha);
 				g.SetColor(AppData.ColorBlue);
-				g.DrawString("研究員月給", num + 11, num2 + 25 + slideY);
+				g.DrawString("研究員月給", left + 11, top + 25 + slideY);
 				g.SetColor(AppData.ColorBlack);
-				g.DrawString("<pic=money>" + YEN("万", value), num + 181, num2 + 25 + slideY, 4);
+				g.DrawString("<pic=money>" + YEN("万", value), left + 181, top + 25 + slideY, 4);
 				g.SetRenderMode();
 				frame = monthlyReportFrame_ - 30;
 				slideY = Graph.Easing(-5, 0, 5, frame, 80);
@@ -721,20 +721,20 @@ namespace form
 				value = Graph.Easing(0, population, 10, frame - 5, 80);
 				g.SetRenderMode(1, alpha);
 				g.SetColor(AppData.ColorBlue);
-				g.DrawString("街の人口", num + 11, num2 + 41);
-				apdat_.DrawHorizontalMeter(g, apdat_.resGame_, 50, num + 74, num2 + 43 + slideY, apdat_.GetPopulationRate());
-				int populationWidth = apdat_.DrawNumImage(g, LT("<0>人", Comma(apdat_.save_.ints[18])), 26, num + 76, num2 + 41, 1, false);
-				apdat_.DrawNumImage(g, "+" + value, 99, num + 76 + populationWidth + 3, num2 + 44, 1, false);
+				g.DrawString("街の人口", left + 11, top + 41);
+				apdat_.DrawHorizontalMeter(g, apdat_.resGame_, 50, left + 74, top + 43 + slideY, apdat_.GetPopulationRate());
+				int populationWidth = apdat_.DrawNumImage(g, LT("<0>人", Comma(apdat_.save_.ints[18])), 26, left + 76, top + 41, 1, false);
+				apdat_.DrawNumImage(g, "+" + value, 99, left + 76 + populationWidth + 3, top + 44, 1, false);
 				g.SetRenderMode();
-				DrawBalanceGraph(g, num + 3, num2 + 55);
+				DrawBalanceGraph(g, left + 3, top + 55);
 				bool isSurplus = sales - salary >= 0;
 				int motion = 41;
 				if (monthlyReportFrame_ > 120)
 				{
 					motion = (isSurplus ? 43 : 91);
 				}
-				g.PushClip(num + 39, num2 + 98, 17, 17);
-				apdat_.DrawChara(g, num + 47, num2 + 123, motion, 0, 28, 100);
+				g.PushClip(left + 39, top + 98, 17, 17);
+				apdat_.DrawChara(g, left + 47, top + 123, motion, 0, 28, 100);
 				g.PopClip();
 				g.PushFont(10);
 				g.SetColor(AppData.ColorBlack);
@@ -743,17 +743,17 @@ namespace form
 				{
 					text = LT("今月は<0>でした。", isSurplus ? "黒字" : "赤字");
 				}
-				g.DrawString(text, num + 58, num2 + 104);
+				g.DrawString(text, left + 58, top + 104);
 				g.PopFont();
-				DrawStationProfitsBox(g, num, num2 + 117 + 1);
+				DrawStationProfitsBox(g, left, top + 117 + 1);
 			}
 			else if (monthlyReportStep_ == 1)
 			{
 				g.SetColor(AppData.ColorWhite);
-				int num11 = apdat_.save_.ints[10] + 1;
-				g.DrawString("季節", num + 95, num2 - 9, 2);
-				int x = num + 4;
-				int y = num2 + 7;
+				int nextMonth = apdat_.save_.ints[10] + 1;
+				g.DrawString("季節", left + 95, top - 9, 2);
+				int x = left + 4;
+				int y = top + 7;
 				Lib.FillBox(g, x, y, 182, 107, new int[2]
 				{
 					Color(139, 183, 151, 255),
