@@ -22,11 +22,11 @@ namespace form
     {
         public void PlatformMode(int areaId, int floor, bool addFloor)
         {
-            ChangeState(6);
+            ChangeState(STATE_PLATFORM);
             platformAddFloor_ = addFloor;
             Map map = apdat_.maps_[0];
-            int num = map.GetGroundFloorIndex();
-            if (floor < num)
+            int groundFloor = map.GetGroundFloorIndex();
+            if (floor < groundFloor)
             {
                 for (int i = map.floor_.Length, j = 0; j < i; j++)
                 {
@@ -35,17 +35,16 @@ namespace form
             }
             visibleFloor_[floor] = true;
             platformArea_ = map.SearchExpandableArea(areaId, floor);
-            bool flag = map.IsLastPlatformArea(platformArea_);
-            platformDir_ = ((!flag) ? 2 : 0);
+            bool isLastArea = map.IsLastPlatformArea(platformArea_);
+            platformDir_ = ((!isLastArea) ? 2 : 0);
             if (platformArea_ != null)
             {
-                MapChip[][] array = map.floor_[platformArea_.floor_].mapchips_;
-                MapChip mapChip = array[platformArea_.rect_.y][platformArea_.rect_.x];
+                MapChip mapChip = map.floor_[platformArea_.floor_].mapchips_[platformArea_.rect_.y][platformArea_.rect_.x];
                 SetCursor(mapChip.drawX_ + 60, mapChip.drawY_ - 15 - 58);
                 map.PreviewExpandPlatform(platformArea_.id_, floor, platformDir_);
             }
             PopupSystem instance = PopupSystem.GetInstance();
-            if (flag)
+            if (isLastArea)
             {
                 instance.CreatePopup(Popup.Type.Assist, 28, "駅の端は後ろ向きに設定してください。", true, string.Empty, new object[0]);
             }
@@ -61,7 +60,7 @@ namespace form
 			ChipModel model = chip.GetModel();
 			buildNo_ = model.id_;
 			replaceBuilding_ = chip.building_;
-			ChangeState(7);
+			ChangeState(STATE_REPLACE);
 			buildBlinkWait_ = 0;
 			focus_ = null;
 			trackingFocus_ = false;
@@ -82,7 +81,7 @@ namespace form
 		public void ChipSelectMode(ItemData item)
 		{
 			item_ = item;
-			ChangeState(8);
+			ChangeState(STATE_CHIP_SELECT);
 		}
 
 		private bool IsOverlapStairFront(MapChip chip)
@@ -96,15 +95,15 @@ namespace form
 					{
 						neighborChip = neighborChip.building_.mapchip_;
 						int frame = neighborChip.GetFrame();
-						int num = frame / 2;
+						int stairDir = frame / 2;
 						if (frame % 2 == 0)
 						{
-							if ((i == 0 && num == 2) || (i == 1 && num == 3) || (i == 2 && num == 0) || (i == 3 && num == 1))
+							if ((i == 0 && stairDir == 2) || (i == 1 && stairDir == 3) || (i == 2 && stairDir == 0) || (i == 3 && stairDir == 1))
 							{
 								return true;
 							}
 						}
-						else if (i == num)
+						else if (i == stairDir)
 						{
 							return true;
 						}
@@ -128,43 +127,41 @@ namespace form
 			}
 			int x = area[0];
 			int y = area[1];
-			int num = area[2];
-			int num2 = area[3];
-			if (!CheckMapChips(floor, x, y, num, num2, (MapChip c) => !IsOverlapStairFront(c)))
+			int width = area[2];
+			int height = area[3];
+			if (!CheckMapChips(floor, x, y, width, height, (MapChip c) => !IsOverlapStairFront(c)))
 			{
 				array[0] = false;
 			}
-			if (!CheckMapChips(floor + 1, x, y, num, num2, (MapChip c) => !IsOverlapStairFront(c)))
+			if (!CheckMapChips(floor + 1, x, y, width, height, (MapChip c) => !IsOverlapStairFront(c)))
 			{
 				array[1] = false;
 			}
-			if (CheckMapChipsAny(floor, x, y, num, num2, (MapChip c) => c.GetModelType(false) == 2 && c.GetFrame(false) != 0))
+			if (CheckMapChipsAny(floor, x, y, width, height, (MapChip c) => c.GetModelType(false) == 2 && c.GetFrame(false) != 0))
 			{
 				array[0] = false;
 			}
-			if (CheckMapChipsAny(floor + 1, x, y, num, num2, (MapChip c) => c.GetModelType(false) == 2 && c.GetFrame(false) != 0))
+			if (CheckMapChipsAny(floor + 1, x, y, width, height, (MapChip c) => c.GetModelType(false) == 2 && c.GetFrame(false) != 0))
 			{
 				array[1] = false;
 			}
-			if (!CheckMapChips(floor, x, y, num, num2, (MapChip c) => c.Check(4096)))
+			if (!CheckMapChips(floor, x, y, width, height, (MapChip c) => c.Check(4096)))
 			{
 				array[0] = false;
 			}
-			if (!CheckMapChips(floor + 1, x, y, num, num2, (MapChip c) => c.Check(4096)))
+			if (!CheckMapChips(floor + 1, x, y, width, height, (MapChip c) => c.Check(4096)))
 			{
 				array[1] = false;
 			}
-			if (CheckMapChips(floor, x, y, num, num2, (MapChip c) => c.GetModelType() == 8) && CheckMapChips(floor + 1, x, y, num, num2, (MapChip c) => c.GetModelType() == 8))
+			if (CheckMapChips(floor, x, y, width, height, (MapChip c) => c.GetModelType() == 8) && CheckMapChips(floor + 1, x, y, width, height, (MapChip c) => c.GetModelType() == 8))
 			{
 				array[0] = false;
 				array[1] = false;
 			}
 			if (floor + 1 < map.floor_.Length)
 			{
-				MapChip[][] mapchips_ = map.floor_[floor].mapchips_;
-				MapChip[][] mapchips_2 = map.floor_[floor + 1].mapchips_;
-				MapChip mapChip = mapchips_[y][x];
-				MapChip mapChip2 = mapchips_2[y][x];
+				MapChip mapChip = map.floor_[floor].mapchips_[y][x];
+				MapChip mapChip2 = map.floor_[floor + 1].mapchips_[y][x];
 				Building building = mapChip.building_;
 				Building building2 = mapChip2.building_;
 				ChipModel chipModel = (building != null) ? building.model_ : null;
@@ -174,7 +171,7 @@ namespace form
 					if (mapChip.GetFrame() == buildDir_)
 					{
 						MapChip parent = mapChip.GetParent();
-						if (building != null && building.mapchip_ == parent && CheckMapChips(floor + 1, x, y, num, num2, (MapChip c) => c.Check(4096)))
+						if (building != null && building.mapchip_ == parent && CheckMapChips(floor + 1, x, y, width, height, (MapChip c) => c.Check(4096)))
 						{
 							array[0] = true;
 						}
@@ -188,7 +185,7 @@ namespace form
 				{
 					if (mapChip2.GetFrame() == buildDir_)
 					{
-						if (building2 != null && building2.mapchip_ == mapChip2 && CheckMapChips(floor, x, y, num, num2, (MapChip c) => c.Check(4096)))
+						if (building2 != null && building2.mapchip_ == mapChip2 && CheckMapChips(floor, x, y, width, height, (MapChip c) => c.Check(4096)))
 						{
 							array[1] = true;
 						}
@@ -206,21 +203,21 @@ namespace form
 		{
 			ChipModel chipModel = apdat_.chipModels_[modelId];
 			Map map = apdat_.maps_[0];
-			int num = area[0];
-			int num2 = area[1];
-			int num3 = area[2];
-			int num4 = area[3];
-			for (int i = 0; i < num4; i++)
+			int x = area[0];
+			int y = area[1];
+			int width = area[2];
+			int height = area[3];
+			for (int i = 0; i < height; i++)
 			{
-				for (int j = 0; j < num3; j++)
+				for (int j = 0; j < width; j++)
 				{
-					int num5 = num - j;
-					int num6 = num2 - i;
-					if (!map.CheckLot(floor, num5, num6))
+					int xi = x - j;
+					int yi = y - i;
+					if (!map.CheckLot(floor, xi, yi))
 					{
 						return false;
 					}
-					MapChip mapChipAt = map.GetMapChipAt(floor, num5, num6);
+					MapChip mapChipAt = map.GetMapChipAt(floor, xi, yi);
 					if (!IsBuildPossibleOn(mapChipAt, modelId, area, buildDir_, isUpperFloor))
 					{
 						return false;
@@ -248,7 +245,7 @@ namespace form
 				}
 				else
 				{
-					if (state_ == 7 && this.selectedMapChip_ != null && selectedMapChip_.building_ == chip.building_)
+					if (state_ == STATE_REPLACE && this.selectedMapChip_ != null && selectedMapChip_.building_ == chip.building_)
 					{
 						return true;
 					}
@@ -307,16 +304,16 @@ namespace form
 			}
 			if (chipModel.type_ == 6 && buildDir != -1)
 			{
-				int num = (buildDir + 2) % 4;
-				int[] array = Map.DIRECT[num];
-				MapChip neighborChip = map.GetNeighborChip(chip, array[0] * 2, array[1] * 2);
+				int backDir = (buildDir + 2) % 4;
+				int[] backOffset = Map.DIRECT[backDir];
+				MapChip neighborChip = map.GetNeighborChip(chip, backOffset[0] * 2, backOffset[1] * 2);
 				if (neighborChip != null && neighborChip.GetModelType() == 6)
 				{
 					int frame = neighborChip.GetFrame();
 					if (frame % 2 == 0 && !isUpperFloor)
 					{
-						int num2 = frame / 2;
-						if (num2 == num)
+						int stairDir = frame / 2;
+						if (stairDir == backDir)
 						{
 							return false;
 						}
@@ -339,17 +336,17 @@ namespace form
 
 		private bool CheckMapChips(int floor, int xi, int yi, int width, int height, Func<MapChip, bool> predicate)
 		{
-			Floor[] floor_ = apdat_.map_.floor_;
-			if (floor < 0 || floor >= floor_.Length)
+			Floor[] floors = apdat_.map_.floor_;
+			if (floor < 0 || floor >= floors.Length)
 			{
 				return false;
 			}
-			MapChip[][] mapchips_ = floor_[floor].mapchips_;
+			MapChip[][] mapchips = floors[floor].mapchips_;
 			for (int i = 0; i < height; i++)
 			{
 				for (int j = 0; j < width; j++)
 				{
-					if (!predicate(mapchips_[yi - i][xi - j]))
+					if (!predicate(mapchips[yi - i][xi - j]))
 					{
 						return false;
 					}
@@ -360,17 +357,17 @@ namespace form
 
 		private bool CheckMapChipsAny(int floor, int xi, int yi, int width, int height, Func<MapChip, bool> predicate)
 		{
-			Floor[] floor_ = apdat_.map_.floor_;
-			if (floor < 0 || floor >= floor_.Length)
+			Floor[] floors = apdat_.map_.floor_;
+			if (floor < 0 || floor >= floors.Length)
 			{
 				return false;
 			}
-			MapChip[][] mapchips_ = floor_[floor].mapchips_;
+			MapChip[][] mapchips = floors[floor].mapchips_;
 			for (int i = 0; i < height; i++)
 			{
 				for (int j = 0; j < width; j++)
 				{
-					if (predicate(mapchips_[yi - i][xi - j]))
+					if (predicate(mapchips[yi - i][xi - j]))
 					{
 						return true;
 					}
@@ -400,21 +397,21 @@ namespace form
 			if (buildRoadLast != null)
 			{
 				ChipModel chipModel = apdat_.chipModels_[buildNo_];
-				int sizeWidth_ = chipModel.sizeWidth_;
-				int sizeHeight_ = chipModel.sizeHeight_;
-				int[][] array = new int[sizeWidth_ * sizeHeight_][];
-				for (int i = 0; i < sizeHeight_; i++)
+				int width = chipModel.sizeWidth_;
+				int height = chipModel.sizeHeight_;
+				int[][] locations = new int[width * height][];
+				for (int i = 0; i < height; i++)
 				{
-					for (int j = 0; j < sizeWidth_; j++)
+					for (int j = 0; j < width; j++)
 					{
-						int num = j + i * sizeWidth_;
-						array[num] = new int[3];
-						array[num][0] = buildRoadLast.xi_ - j;
-						array[num][1] = buildRoadLast.yi_ - i;
-						array[num][2] = buildRoadLast.floor_;
+						int index = j + i * width;
+						locations[index] = new int[3];
+						locations[index][0] = buildRoadLast.xi_ - j;
+						locations[index][1] = buildRoadLast.yi_ - i;
+						locations[index][2] = buildRoadLast.floor_;
 					}
 				}
-				return array;
+				return locations;
 			}
 			return null;
 		}
@@ -433,23 +430,23 @@ namespace form
 			{
 				return null;
 			}
-			int num = Math.Abs(selChip.xi_ - buildRoadStartX_);
-			int num2 = Math.Abs(selChip.yi_ - buildRoadStartY_);
-			int xi = (num > num2) ? selChip.xi_ : buildRoadStartX_;
-			int yi = (num2 > num) ? selChip.yi_ : buildRoadStartY_;
-			return GetBuildRoadLocations((int)selChip.floor_, buildRoadStartX_, buildRoadStartY_, xi, yi, buildNo_);
+			int dx = Math.Abs(selChip.xi_ - buildRoadStartX_);
+			int dy = Math.Abs(selChip.yi_ - buildRoadStartY_);
+			int xi = (dx > dy) ? selChip.xi_ : buildRoadStartX_;
+			int yi = (dy > dx) ? selChip.yi_ : buildRoadStartY_;
+			return GetBuildRoadLocations(selChip.floor_, buildRoadStartX_, buildRoadStartY_, xi, yi, buildNo_);
 		}
 
 		private Vector<int[]> GetBuildRoadLocations(int floor, int startX, int startY, int endX, int endY, int chipModelId)
 		{
 			buildRoadLocations_tmp.RemoveAllElements();
-			int num = Lib.Min(startX, endX);
-			int num2 = Lib.Min(startY, endY);
-			int num3 = Lib.Max(startX, endX);
-			int num4 = Lib.Max(startY, endY);
-			for (int i = num2; i <= num4; i++)
+			int minX = Lib.Min(startX, endX);
+			int minY = Lib.Min(startY, endY);
+			int maxX = Lib.Max(startX, endX);
+			int maxY = Lib.Max(startY, endY);
+			for (int i = minY; i <= maxY; i++)
 			{
-				for (int j = num; j <= num3; j++)
+				for (int j = minX; j <= maxX; j++)
 				{
 					MapChip mapChipAt = apdat_.map_.GetMapChipAt(floor, j, i);
 					if (IsBuildPossibleOn(mapChipAt, chipModelId))
@@ -470,17 +467,17 @@ namespace form
 			int[] array = apdat_.TransormTopView(tx, ty);
 			tx = array[0];
 			ty = array[1];
-			int num = 2000 / scale_;
+			int margin = 2000 / scale_;
 			array = apdat_.GetIsometric(xi, yi);
 			array[0] += 30;
 			array[1] -= Map.GetFloorHeight(floor);
-			int[] array2 = apdat_.TransormTopView(array[0], array[1] - num);
-			int num2 = array2[0];
-			int num3 = array2[1];
-			array2 = apdat_.TransormTopView(array[0], array[1] + 30 + num);
-			int num4 = array2[0];
-			int num5 = array2[1];
-			return BririlinMath.CheckHitPointRect(tx, ty, num2, num3, num4 - num2, num5 - num3);
+			int[] array2 = apdat_.TransormTopView(array[0], array[1] - margin);
+			int left = array2[0];
+			int top = array2[1];
+			array2 = apdat_.TransormTopView(array[0], array[1] + 30 + margin);
+			int right = array2[0];
+			int bottom = array2[1];
+			return BririlinMath.CheckHitPointRect(tx, ty, left, top, right - left, bottom - top);
 		}
 
 		private void UpdateMiniMenu()
@@ -509,59 +506,59 @@ namespace form
 			{
 				return;
 			}
-			if (state_ != 0)
+			if (state_ != STATE_MAIN)
 			{
 				return;
 			}
 			Seb seb = apdat_.resCom_.seb[13];
 			int originX = g.GetOriginX();
 			int originY = g.GetOriginY();
-			int num = apdat_.IsPortrait() ? 12 : 0;
-			int num2 = view_.GetGameHeight() - (apdat_.IsPortrait() ? MINI_MENU_W : 0);
-			int[] array = main.AppData.SetOffsetPos(g, 0, 204, num, num2, Lib.ANCHOR_HEIGHT_CENTER);
+			int offsetY = apdat_.IsPortrait() ? 12 : 0;
+			int areaHeight = view_.GetGameHeight() - (apdat_.IsPortrait() ? MINI_MENU_W : 0);
+			int[] array = main.AppData.SetOffsetPos(g, 0, 204, offsetY, areaHeight, Lib.ANCHOR_HEIGHT_CENTER);
 			int[] sprite = seb.GetSprite(0, 0);
 			int num3 = sprite[4];
 			int num4 = sprite[5];
-			bool flag = !view_.CheckFirstTouch(19);
-			int num5 = apdat_.IsPortrait() ? 100 : 80;
-			int num6 = 0;
-			int num7 = 0;
-			int num8 = num7 + 177 * num5 / 100;
-			Extensions.DrawSebScale(apdat_.resCom_, g, num6, num8 + 12, 13, 4, num5 / 2);
-			if (flag)
+			bool touchable = !view_.CheckFirstTouch(19);
+			int scale = apdat_.IsPortrait() ? 100 : 80;
+			int toggleX = 0;
+			int top = 0;
+			int toggleY = top + 177 * scale / 100;
+			Extensions.DrawSebScale(apdat_.resCom_, g, toggleX, toggleY + 12, 13, 4, scale / 2);
+			if (touchable)
 			{
-				int w = 8 * num5 / 100;
-				int h = 28 * num5 / 100;
-				GameView.AddTouch(g, 5, num6, num8 + 12, w, h, 1572864 | (hideMiniMenu_ ? 1 : 0), TouchOption.Create(8).Margin(0, KEYID_BUILDING_MOVE_BUTTON, 10, 10));
+				int w = 8 * scale / 100;
+				int h = 28 * scale / 100;
+				GameView.AddTouch(g, 5, toggleX, toggleY + 12, w, h, 1572864 | (hideMiniMenu_ ? 1 : 0), TouchOption.Create(8).Margin(0, KEYID_BUILDING_MOVE_BUTTON, 10, 10));
 			}
 			if (hideMiniMenu_ && miniMenuFrame_ >= 5)
 			{
 				g.SetOrigin(originX, originY);
 				return;
 			}
-			int num9 = 48 * num5 / 100;
+			int itemHeight = 48 * scale / 100;
 			for (int i = 0; i < SubForm.MAIN_MENU.Length; i++)
 			{
-				int num10 = miniMenuOffsetX_;
-				int num11 = i * num9;
-				Extensions.DrawSebScale(apdat_.resCom_, g, num10, num11, 13, i, num5 / 2);
+				int x = miniMenuOffsetX_;
+				int y = i * itemHeight;
+				Extensions.DrawSebScale(apdat_.resCom_, g, x, y, 13, i, scale / 2);
 				int subMenuNewNum = apdat_.GetSubMenuNewNum(i);
 				if (subMenuNewNum > 0)
 				{
-					apdat_.DrawNumberCircle(g, num10, num11 - 4, subMenuNewNum, num5);
+					apdat_.DrawNumberCircle(g, x, y - 4, subMenuNewNum, scale);
 				}
 				if (apdat_.IsMainMenuNew(i))
 				{
-					Extensions.DrawSebScale(apdat_.resCom_, g, num10, num11 + 24, 65, num5);
+					Extensions.DrawSebScale(apdat_.resCom_, g, x, y + 24, 65, scale);
 				}
 				TutorialManager instance = TutorialManager.GetInstance();
 				if (instance.IsTutoring() && i == apdat_.GetMainMenu(instance.GetTargetMenu()))
 				{
-					Extensions.DrawSebScale(apdat_.resCom_, g, num10 + 18 + loopCounter_ / 10 % 2, num11 + 6, 139, num5);
+					Extensions.DrawSebScale(apdat_.resCom_, g, x + 18 + loopCounter_ / 10 % 2, y + 6, 139, scale);
 				}
-				if (flag && !hideMiniMenu_)
+				if (touchable && !hideMiniMenu_)
 				{
-					GameView.AddTouch(g, 5, num10, num11 - 10, 25, num9, 1638400 | i, TouchOption.Create(8).Margin(0, 10, 0, 0));
+					GameView.AddTouch(g, 5, x, y - 10, 25, itemHeight, 1638400 | i, TouchOption.Create(8).Margin(0, 10, 0, 0));
 				}
 			}
 			g.SetOrigin(originX, originY);
@@ -573,7 +570,7 @@ namespace form
 			{
 				return;
 			}
-			if (state_ != 0)
+			if (state_ != STATE_MAIN)
 			{
 				return;
 			}
@@ -583,17 +580,17 @@ namespace form
 		public void StartMonthlyReport(int month)
 		{
 			BalanceRecordManager instance = BalanceRecordManager.GetInstance();
-			int[] array = new int[month + 1];
-			for (int i = 0; i < array.Length; i++)
+			int[] profits = new int[month + 1];
+			for (int i = 0; i < profits.Length; i++)
 			{
-				array[i] = instance.GetProfit(i);
+				profits[i] = instance.GetProfit(i);
 			}
-			barGraph_.ChangeValues(array);
+			barGraph_.ChangeValues(profits);
 			barGraph_.SetHighlightValueIndex(month);
 			barGraph_.ResetFrame();
 			monthlyReportFrame_ = 0;
 			monthlyReportStep_ = 0;
-			int num = apdat_.save_.ints[9];
+			int season = apdat_.save_.ints[9];
 			seasonTargets_.RemoveAllElements();
 			for (int j = 0; j < 6; j++)
 			{
@@ -601,7 +598,7 @@ namespace form
 				if (targetCustomerId != -1)
 				{
 					Character character = apdat_.characters_[targetCustomerId];
-					if (character.season_ == num)
+					if (character.season_ == season)
 					{
 						seasonTargets_.Add(character);
 					}
@@ -613,7 +610,7 @@ namespace form
 		
 		private bool UpdateMonthlyReport()
 		{
-			if (state_ != 0)
+			if (state_ != STATE_MAIN)
 			{
 				return false;
 			}
@@ -644,11 +641,11 @@ namespace form
 				if (monthlyReportFrame_ > 160)
 				{
 					apdat_.LevelTownUp();
-					int num = apdat_.save_.ints[10];
-					int num2 = (apdat_.save_.ints[10] - 1 + 12) % 12;
-					int season = apdat_.GetSeason(num + 1);
-					int season2 = apdat_.GetSeason(num2 + 1);
-					if (season != season2)
+					int month = apdat_.save_.ints[10];
+					int prevMonth = (apdat_.save_.ints[10] - 1 + 12) % 12;
+					int season = apdat_.GetSeason(month + 1);
+					int prevSeason = apdat_.GetSeason(prevMonth + 1);
+					if (season != prevSeason)
 					{
 						monthlyReportFrame_ = 0;
 						monthlyReportStep_ = 1;
@@ -680,120 +677,120 @@ namespace form
 		
 		private void DrawMonthlyReport(Graphics g)
 		{
-			if (state_ != 0)
+			if (state_ != STATE_MAIN)
 			{
 				return;
 			}
-			int num = 0;
-			int num2 = 0;
+			int left = 0;
+			int top = 0;
 			int[] anchorPos = Lib.GetAnchorPos(190, 117);
 			g.PushOrigin(anchorPos[0], anchorPos[1]);
-			apdat_.resGame2_.DrawSeb(g, num, num2, 16);
+			apdat_.resGame2_.DrawSeb(g, left, top, 16);
 			if (monthlyReportStep_ == 0)
 			{
 				g.SetColor(AppData.ColorWhite);
-				int num3 = apdat_.save_.ints[10];
-				num3 = ((num3 != 0) ? num3 : 12);
-				g.DrawString(LT("<0>月の報告", num3), num + 95, num2 - 9, 2);
-				int num4 = monthlyReports_[0];
-				int num5 = monthlyReports_[1];
-				int num6 = monthlyReports_[2];
-				int num7 = monthlyReportFrame_ - 10;
-				int num8 = Graph.Easing(-5, 0, 5, num7, 80);
-				int alpha_ = Graph.Easing(0, 255, 5, num7, 80);
-				int value = Graph.Easing(0, num4, 10, num7 - 5, 80);
-				g.SetRenderMode(1, alpha_);
+				int month = apdat_.save_.ints[10];
+				month = ((month != 0) ? month : 12);
+				g.DrawString(LT("<0>月の報告", month), left + 95, top - 9, 2);
+				int sales = monthlyReports_[0];
+				int salary = monthlyReports_[1];
+				int population = monthlyReports_[2];
+				int frame = monthlyReportFrame_ - 10;
+				int slideY = Graph.Easing(-5, 0, 5, frame, 80);
+				int alpha = Graph.Easing(0, 255, 5, frame, 80);
+				int value = Graph.Easing(0, sales, 10, frame - 5, 80);
+				g.SetRenderMode(1, alpha);
 				g.SetColor(AppData.ColorBlue);
-				g.DrawString("売上", num + 11, num2 + 9 + num8);
+				g.DrawString("売上", left + 11, top + 9 + slideY);
 				g.SetColor(AppData.ColorBlack);
-				g.DrawString("<pic=money>" + YEN("万", value), num + 181, num2 + 9 + num8, 4);
+				g.DrawString("<pic=money>" + YEN("万", value), left + 181, top + 9 + slideY, 4);
 				g.SetRenderMode();
-				num7 = monthlyReportFrame_ - 20;
-				num8 = Graph.Easing(-5, 0, 5, num7, 80);
-				alpha_ = Graph.Easing(0, 255, 5, num7, 80);
-				value = Graph.Easing(0, num5, 10, num7 - 5, 80);
-				g.SetRenderMode(1, alpha_);
+				frame = monthlyReportFrame_ - 20;
+				slideY = Graph.Easing(-5, 0, 5, frame, 80);
+				alpha = Graph.Easing(0, 255, 5, frame, 80);
+				value = Graph.Easing(0, salary, 10, frame - 5, 80);
+				g.SetRenderMode(1, alpha);
 				g.SetColor(AppData.ColorBlue);
-				g.DrawString("研究員月給", num + 11, num2 + 25 + num8);
+				g.DrawString("研究員月給", left + 11, top + 25 + slideY);
 				g.SetColor(AppData.ColorBlack);
-				g.DrawString("<pic=money>" + YEN("万", value), num + 181, num2 + 25 + num8, 4);
+				g.DrawString("<pic=money>" + YEN("万", value), left + 181, top + 25 + slideY, 4);
 				g.SetRenderMode();
-				num7 = monthlyReportFrame_ - 30;
-				num8 = Graph.Easing(-5, 0, 5, num7, 80);
-				alpha_ = Graph.Easing(0, 255, 5, num7, 80);
-				value = Graph.Easing(0, num6, 10, num7 - 5, 80);
-				g.SetRenderMode(1, alpha_);
+				frame = monthlyReportFrame_ - 30;
+				slideY = Graph.Easing(-5, 0, 5, frame, 80);
+				alpha = Graph.Easing(0, 255, 5, frame, 80);
+				value = Graph.Easing(0, population, 10, frame - 5, 80);
+				g.SetRenderMode(1, alpha);
 				g.SetColor(AppData.ColorBlue);
-				g.DrawString("街の人口", num + 11, num2 + 41);
-				apdat_.DrawHorizontalMeter(g, apdat_.resGame_, 50, num + 74, num2 + 43 + num8, apdat_.GetPopulationRate());
-				int num9 = apdat_.DrawNumImage(g, LT("<0>人", Comma(apdat_.save_.ints[18])), 26, num + 76, num2 + 41, 1, false);
-				apdat_.DrawNumImage(g, "+" + value, 99, num + 76 + num9 + 3, num2 + 44, 1, false);
+				g.DrawString("街の人口", left + 11, top + 41);
+				apdat_.DrawHorizontalMeter(g, apdat_.resGame_, 50, left + 74, top + 43 + slideY, apdat_.GetPopulationRate());
+				int populationWidth = apdat_.DrawNumImage(g, LT("<0>人", Comma(apdat_.save_.ints[18])), 26, left + 76, top + 41, 1, false);
+				apdat_.DrawNumImage(g, "+" + value, 99, left + 76 + populationWidth + 3, top + 44, 1, false);
 				g.SetRenderMode();
-				DrawBalanceGraph(g, num + 3, num2 + 55);
-				bool flag = num4 - num5 >= 0;
-				int num10 = 41;
+				DrawBalanceGraph(g, left + 3, top + 55);
+				bool isSurplus = sales - salary >= 0;
+				int motion = 41;
 				if (monthlyReportFrame_ > 120)
 				{
-					num10 = (flag ? 43 : 91);
+					motion = (isSurplus ? 43 : 91);
 				}
-				g.PushClip(num + 39, num2 + 98, 17, 17);
-				apdat_.DrawChara(g, num + 47, num2 + 123, num10, 0, 28, 100);
+				g.PushClip(left + 39, top + 98, 17, 17);
+				apdat_.DrawChara(g, left + 47, top + 123, motion, 0, 28, 100);
 				g.PopClip();
 				g.PushFont(10);
 				g.SetColor(AppData.ColorBlack);
 				string text = "今月は…";
 				if (monthlyReportFrame_ > 120)
 				{
-					text = LT("今月は<0>でした。", flag ? "黒字" : "赤字");
+					text = LT("今月は<0>でした。", isSurplus ? "黒字" : "赤字");
 				}
-				g.DrawString(text, num + 58, num2 + 104);
+				g.DrawString(text, left + 58, top + 104);
 				g.PopFont();
-				DrawStationProfitsBox(g, num, num2 + 117 + 1);
+				DrawStationProfitsBox(g, left, top + 117 + 1);
 			}
 			else if (monthlyReportStep_ == 1)
 			{
 				g.SetColor(AppData.ColorWhite);
-				int num11 = apdat_.save_.ints[10] + 1;
-				g.DrawString("季節", num + 95, num2 - 9, 2);
-				int x = num + 4;
-				int y = num2 + 7;
+				int nextMonth = apdat_.save_.ints[10] + 1;
+				g.DrawString("季節", left + 95, top - 9, 2);
+				int x = left + 4;
+				int y = top + 7;
 				Lib.FillBox(g, x, y, 182, 107, new int[2]
 				{
 					Color(139, 183, 151, 255),
 					Color(255, 241, 223, 255)
 				});
-				int num12 = apdat_.save_.ints[9];
-				apdat_.resGame2_.DrawSeb(g, x + 2, y + 2, 17, num12);
-				int num13 = seasonTargets_.Size();
-				if (num13 > 0)
+				int season = apdat_.save_.ints[9];
+				apdat_.resGame2_.DrawSeb(g, x + 2, y + 2, 17, season);
+				int targetCount = seasonTargets_.Size();
+				if (targetCount > 0)
 				{
 					g.ClipRect(x + 2, y + 76, 98f, 29f);
-					int num14 = num13 * 16 - 16;
-					int num15 = x + 51;
-					int num16 = y + 112;
-					for (int i = 0; i < num13; i++)
+					int rowWidth = targetCount * 16 - 16;
+					int centerX = x + 51;
+					int bottomY = y + 112;
+					for (int i = 0; i < targetCount; i++)
 					{
-						int cx = num15 - num14 / 2 + i * 16;
-						int cy = num16;
+						int cx = centerX - rowWidth / 2 + i * 16;
+						int cy = bottomY;
 						Character chara = seasonTargets_.ElementAt(i);
 						apdat_.DrawHuman(g, cx, cy, 1, loopCounter_, chara, 100);
 					}
 					g.PopClip();
-					SubForm.DrawFukidashi(g, "好きな季節", num15, y + 87 + loopCounter_ / 10 % 2, Color(0, 78, 255, 255));
+					SubForm.DrawFukidashi(g, "好きな季節", centerX, y + 87 + loopCounter_ / 10 % 2, Color(0, 78, 255, 255));
 				}
-				int num17 = x + 101;
-				int num18 = y + 73;
-				Lib.FillBox(g, num17, num18, 79, 32, new int[2]
+				int saleX = x + 101;
+				int saleY = y + 73;
+				Lib.FillBox(g, saleX, saleY, 79, 32, new int[2]
 				{
 					Color(234, 192, 135, 255),
 					Color(237, 255, 120, 255)
 				});
-				apdat_.resCom_.DrawSeb(g, num17, num18, 107);
-				int num19 = main.Game.SALE_SEASON_COST_TYPES[num12];
+				apdat_.resCom_.DrawSeb(g, saleX, saleY, 107);
+				int costType = main.Game.SALE_SEASON_COST_TYPES[season];
 				g.PushFont(10);
 				g.SetColor(107, 100, 89);
-				g.DrawString(main.Game.COST_NAMES[num19], num17 + 42, num18 + 18, 4);
-				g.DrawString(LT("50%OFF"), num17 + 77, num18 + 18, 4);
+				g.DrawString(main.Game.COST_NAMES[costType], saleX + 42, saleY + 18, 4);
+				g.DrawString(LT("50%OFF"), saleX + 77, saleY + 18, 4);
 				g.PopFont();
 			}
 			g.PopOrigin();
@@ -801,8 +798,8 @@ namespace form
 		
 		private void DrawStationProfitsBox(Graphics g, int x, int y)
 		{
-			int num = apdat_.TotalOtherMapLastProfits(40);
-			if (num <= 0)
+			int profits = apdat_.TotalOtherMapLastProfits(40);
+			if (profits <= 0)
 			{
 				return;
 			}
@@ -813,12 +810,12 @@ namespace form
 				Color(48, 97, 199, 255)
 			});
 			g.PushFont(10);
-			string[] array = LT("駅ごとの利益<pic=monster>", 4).Split('\n');
-			int num2 = array.Length;
+			string[] lines = LT("駅ごとの利益<pic=monster>", 4).Split('\n');
+			int lineCount = lines.Length;
 			g.SetColor(AppData.ColorWhite);
-			for (int i = 0; i < num2; i++)
+			for (int i = 0; i < lineCount; i++)
 			{
-				g.DrawStringBold(array[i], x + 6, y + 12 - (num2 - 1) * 12 + i * 12, AppData.ColorBlack, 32);
+				g.DrawStringBold(lines[i], x + 6, y + 12 - (lineCount - 1) * 12 + i * 12, AppData.ColorBlack, 32);
 			}
 			Lib.DrawButtonBox(g, "詳細", x + 160, y + 3, 28, 18, AppData.ColorWhite, 1, new int[2]
 			{
@@ -827,10 +824,10 @@ namespace form
 			});
 			GameView.AddTouch(g, 6, x + 160, y + 3, 28, 18, 0x10000 | KEYID_STATION_PROFITS_BUTTON);
 			g.PopFont();
-			string text = YEN("万", num);
-			int num3 = 16 + apdat_.GetNumImageWidth(text, 26);
-			apdat_.DrawNumImage(g, text, 26, x + 95 + num3 / 2, y + 26, 2, false);
-			apdat_.resCom_.DrawSeb(g, x + 95 - num3 / 2, y + 25, 34);
+			string text = YEN("万", profits);
+			int width = 16 + apdat_.GetNumImageWidth(text, 26);
+			apdat_.DrawNumImage(g, text, 26, x + 95 + width / 2, y + 26, 2, false);
+			apdat_.resCom_.DrawSeb(g, x + 95 - width / 2, y + 25, 34);
 		}
 		
 		private void ShowBuildingInfo(MapChip chip)
@@ -850,12 +847,12 @@ namespace form
 		
 		private bool UpdateBuildingInfo()
 		{
-			if ((this.selectedMapChip_ == null || this.selectedMapChip_.building_ == null) && state_ != 1 && state_ != 2 && state_ != 7)
+			if ((this.selectedMapChip_ == null || this.selectedMapChip_.building_ == null) && state_ != STATE_BUILD && state_ != STATE_BUILD_ROAD && state_ != STATE_REPLACE)
 			{
 				drawMethods_.Remove(DrawBuildingInfo);
 				return true;
 			}
-			if (state_ != 1 && state_ != 2 && state_ != 7)
+			if (state_ != STATE_BUILD && state_ != STATE_BUILD_ROAD && state_ != STATE_REPLACE)
 			{
 				if (canvas_.CheckKeyPulse(268435456) && !selectedMapChip_.Check(16777216))
 				{
@@ -875,7 +872,7 @@ namespace form
 			if (buildingInfoFrame_ >= 240)
 			{
 				buildingInfoFrame_ = 240;
-				if (state_ != 1 && state_ != 7)
+				if (state_ != STATE_BUILD && state_ != STATE_REPLACE)
 				{
 					drawMethods_.Remove(DrawBuildingInfo);
 					selectedMapChip_ = null;
