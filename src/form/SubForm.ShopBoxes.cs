@@ -60,11 +60,11 @@ namespace form
           int clipY,
           ChipModel model)
         {
-            int n = 100;
+            int scale = 100;
             if (model.sizeWidth_ > 1 || model.sizeHeight_ > 1)
-                n = 50;
+                scale = 50;
             g.ClipRect(x - w / 2, clipY, w, h, true);
-            this.DrawScaledChipModel(g, model, x - 30 * n / 100, y + 3 + h - 29 * n / 100, n);
+            this.DrawScaledChipModel(g, model, x - 30 * scale / 100, y + 3 + h - 29 * scale / 100, scale);
             g.PopClip();
         }
 
@@ -90,11 +90,11 @@ namespace form
 
         private bool UpdateEventUseItem()
         {
-            int num = 1;
-            if (this.canvas_.CheckKeyState(1048576))
-                num = 4;
+            int steps = 1;
+            if (this.canvas_.CheckKeyState(MyKey.FIRE))
+                steps = 4;
             Seb seb = this.apdat_.resCom_.seb[123];
-            for (int index = 0; index < num; ++index)
+            for (int index = 0; index < steps; ++index)
             {
                 if (this.frame_ > 45 && seb.GetCurFrame() < seb.GetMaxFrame() - 1)
                     seb.Frame();
@@ -128,7 +128,7 @@ namespace form
                 this.DrawItemIcon(g, this.item_, x + 100 + 1, y + 63 + y1, false, false, false, false);
             if (this.frame_ >= 45)
                 this.apdat_.resCom_.DrawSeb(g, (float)(x + 115), (float)(y + 63 + y1), 123);
-            int a = Graph.Easing(0, (int)byte.MaxValue, 20, this.frame_ - 55, 100);
+            int a = Graph.Easing(0, 255, 20, this.frame_ - 55, 100);
             Lib.FillAlpha(g, AppData.ColorWhite, x, y, 230, 131, a);
         }
 
@@ -143,10 +143,10 @@ namespace form
 
         private bool UpdateEventMove()
         {
-            int num = 1;
-            if (this.canvas_.CheckKeyState(1048576))
-                num = 4;
-            for (int index = 0; index < num; ++index)
+            int steps = 1;
+            if (this.canvas_.CheckKeyState(MyKey.FIRE))
+                steps = 4;
+            for (int index = 0; index < steps; ++index)
             {
                 ++this.frame_;
                 this.value4_ = (this.value4_ + 1) % int.MaxValue;
@@ -171,7 +171,7 @@ namespace form
                     this.text_ = "移住します!";
                 else if (this.frame_ == 80)
                     this.value3_ = 43;
-                if (this.canvas_.CheckKeyPulse(1048576))
+                if (this.canvas_.CheckKeyPulse(MyKey.FIRE))
                     return this.Pop();
             }
             return true;
@@ -192,10 +192,10 @@ namespace form
         {
             ++x;
             y += 132;
-            g.SetColor(byte.MaxValue, byte.MaxValue, byte.MaxValue);
+            g.SetColor(255, 255, 255);
             Lib.FillBox(g, x, y, 228, 76, -1);
-            int num = Graph.Easing(0, 76, 40, this.frame_, 0);
-            g.PushClip((float)x, (float)y, 228f, (float)num);
+            int clipHeight = Graph.Easing(0, 76, 40, this.frame_, 0);
+            g.PushClip(x, y, 228f, clipHeight);
             TextLayout.Draw(g, this.eventText_, (float)x, (float)y, 228f, 76f, Lib.GetColorOfRGB(30, 30, 30), 6, 34);
             g.PopClip();
             if (this.frame_ < 80)
@@ -224,99 +224,98 @@ namespace form
         104,
         10
             };
-            int num1 = y;
-            int num2;
-            int num3 = x + 65;
-            int num4 = numArray[MyFormBase.WNDRET_BOX_RIGHT] - 15;
-            int num5 = 36;
+            int value;
+            int valuesLeft = x + 65;
+            int valuesRight = numArray[WNDRET_BOX_RIGHT] - 15;
+            int nameWidth = 36;
             if (i == 11 || i == 12)
-                num5 = 54;
+                nameWidth = 54;
             else if (i == 1)
-                num5 = 48;
+                nameWidth = 48;
             if (this.select_ == i)
             {
-                g.SetColor(159, 189, byte.MaxValue);
-                if (MyFormBase.Jp())
-                    g.FillRect((float)(x - 1), (float)(num1 - 1), (float)(num5 + 2), 14f);
+                g.SetColor(159, 189, 255);
+                if (Jp())
+                    g.FillRect(x - 1, y - 1, nameWidth + 2, 14f);
                 else
-                    g.FillRect((float)(x - 1), (float)(num1 - 1), 56f, 14f);
+                    g.FillRect(x - 1, y - 1, 56f, 14f);
             }
-            int num6 = x + 30;
-            GameView.AddTouch(g, 7, -120, num1 - 6, 120 + num6, 22, 131072 | i);
+            int touchLeft = x + 30;
+            GameView.AddTouch(g, 7, -120, y - 6, 120 + touchLeft, 22, 131072 | i);
             g.SetColor(30, 30, 30);
-            g.DrawString(CONFIG_NAMES[i], (float)x, (float)num1);
+            g.DrawString(CONFIG_NAMES[i], x, y);
             int touchValue = this.GetTouchValue(CONFIG_VALUES[i], 0);
             if (CONFIG_VALUE_REVERSE[i])
                 touchValue = (touchValue + 1) % 2;
             if (i == 11 || i == 12)
             {
                 g.SetColor(AppData.ColorBlack);
-                g.DrawString((long)touchValue, (float)(num3 - 12), (float)num1, 4);
-                GameView.AddTouch(g, 23, num6, num1 - 6, num3 + 20 - num6, 22, 131072 | i, TouchOption.Create().ExtendValues(65552));
-                GameView.AddTouch(g, 22, num4 - 20, num1 - 6, 240, 22, 131072 | i, TouchOption.Create().ExtendValues(65554));
-                GameView.AddTouch(g, 21, num3 + 25, num1 - 6, num4 - num3 - 50, 22, CONFIG_VALUES[i], TouchOption.Drag(g.GetOriginX() + num3 + 25, g.GetOriginY(), num4 - num3 - 50, 0, 6, 0).Flag(4).ExtendValues(131072 | i));
+                g.DrawString((long)touchValue, valuesLeft - 12, y, 4);
+                GameView.AddTouch(g, 23, touchLeft, y - 6, valuesLeft + 20 - touchLeft, 22, 131072 | i, TouchOption.Create().ExtendValues(65552));
+                GameView.AddTouch(g, 22, valuesRight - 20, y - 6, 240, 22, 131072 | i, TouchOption.Create().ExtendValues(65554));
+                GameView.AddTouch(g, 21, valuesLeft + 25, y - 6, valuesRight - valuesLeft - 50, 22, CONFIG_VALUES[i], TouchOption.Drag(g.GetOriginX() + valuesLeft + 25, g.GetOriginY(), valuesRight - valuesLeft - 50, 0, 6, 0).Flag(4).ExtendValues(131072 | i));
             }
             else
             {
                 for (int index = 0; index < CONFIG_VALUE_NAMES[i].Length; ++index)
                 {
-                    int[] numArray2 = this.apdat_.GetEvenlyDivisionArea(num3, num4, 2, index, AppData.ClampMin(CONFIG_VALUE_NAMES[i].Length, 2));
-                    bool flag = false;
+                    int[] area = this.apdat_.GetEvenlyDivisionArea(valuesLeft, valuesRight, 2, index, AppData.ClampMin(CONFIG_VALUE_NAMES[i].Length, 2));
+                    bool selected = false;
                     if (i == 1)
                     {
                         if (index == 0 && touchValue == -1)
-                            flag = true;
+                            selected = true;
                         if (index == 1 && touchValue != -1)
-                            flag = true;
+                            selected = true;
                     }
                     else if (touchValue == index)
-                        flag = true;
-                    if (flag)
+                        selected = true;
+                    if (selected)
                     {
                         int width = 48;
                         if (CONFIG_VALUE_NAMES[i].Length == 3)
                             width = 24;
-                        g.SetColor(159, 189, byte.MaxValue);
-                        g.FillRect((float)(numArray2[0] + (numArray2[1] - numArray2[0]) / 2 - (width + 4) / 2 - 1), (float)(num1 - 1), (float)(width + 4 + 2), 14f);
+                        g.SetColor(159, 189, 255);
+                        g.FillRect(area[0] + (area[1] - area[0]) / 2 - (width + 4) / 2 - 1, y - 1, width + 4 + 2, 14f);
                     }
                     g.SetColor(30, 30, 30);
                     if (i == 1 && index == 0 && GameDefines.ADMOB_ENABLE)
                         g.SetColor(128, 128, 128);
-                    g.DrawString(CONFIG_VALUE_NAMES[i][index], (float)(numArray2[0] + (numArray2[1] - numArray2[0]) / 2), (float)num1, 2);
+                    g.DrawString(CONFIG_VALUE_NAMES[i][index], area[0] + (area[1] - area[0]) / 2, y, 2);
                     if (i == 1)
-                        num2 = index != 0 ? this.app_.GetOrientation() : -1;
+                        value = index != 0 ? this.app_.GetOrientation() : -1;
                     else
                     {
-                        num2 = index;
+                        value = index;
                         if (CONFIG_VALUE_REVERSE[i])
-                            num2 = (num2 + 1) % 2;
+                            value = (value + 1) % 2;
                     }
                     if (index == 0)
-                        GameView.AddTouch(g, 7, num6, num1 - 6, numArray2[1] + 2 - num6, 22, this.Tv(CONFIG_VALUES[i], num2), TouchOption.Create().ExtendValues(131072 | i));
+                        GameView.AddTouch(g, 7, touchLeft, y - 6, area[1] + 2 - touchLeft, 22, this.Tv(CONFIG_VALUES[i], value), TouchOption.Create().ExtendValues(131072 | i));
                     else if (index == CONFIG_VALUE_NAMES[i].Length - 1)
-                        GameView.AddTouch(g, 7, numArray2[0] - 2, num1 - 6, 240, 22, this.Tv(CONFIG_VALUES[i], num2), TouchOption.Create().ExtendValues(131072 | i));
+                        GameView.AddTouch(g, 7, area[0] - 2, y - 6, 240, 22, this.Tv(CONFIG_VALUES[i], value), TouchOption.Create().ExtendValues(131072 | i));
                     else
-                        GameView.AddTouch(g, 7, numArray2[0] - 2, num1 - 6, numArray2[1] - numArray2[0] + 4, 22, this.Tv(CONFIG_VALUES[i], num2), TouchOption.Create().ExtendValues(131072 | i));
+                        GameView.AddTouch(g, 7, area[0] - 2, y - 6, area[1] - area[0] + 4, 22, this.Tv(CONFIG_VALUES[i], value), TouchOption.Create().ExtendValues(131072 | i));
                 }
-                this.apdat_.resCom_.DrawSeb(g, (float)(num3 - 6 - this.frame_ % 40 / 10 + 2), (float)(num1 + 4 + 2 - 6), 8, 0, 0);
-                this.apdat_.resCom_.DrawSeb(g, (float)(num4 + this.frame_ % 40 / 10 + 2), (float)(num1 + 4 + 2 - 6), 8, 0, 1);
+                this.apdat_.resCom_.DrawSeb(g, valuesLeft - 6 - this.frame_ % 40 / 10 + 2, y + 4 + 2 - 6, 8, 0, 0);
+                this.apdat_.resCom_.DrawSeb(g, valuesRight + this.frame_ % 40 / 10 + 2, y + 4 + 2 - 6, 8, 0, 1);
             }
         }
 
         private void DrawBuildTabs(Graphics g, int dx, int dy)
         {
-            g.PushFont(MyFormBase.Jp() ? 10 : 9);
+            g.PushFont(Jp() ? 10 : 9);
             for (int index = 0; index < 4; ++index)
             {
-                int num1 = dx + index * 45;
-                int num2 = dy;
-                bool flag = index == this.select_;
-                this.apdat_.resCom_.DrawSeb(g, num1, num2, 17, flag ? 0 : 1);
-                g.SetColor(flag ? AppData.ColorBlack : AppData.ColorWhite);
-                g.DrawString(ChipModel.CATEGORY_STR[index], (float)(num1 + 22), (float)(num2 + 9 + 1), 34);
+                int tabX = dx + index * 45;
+                int tabY = dy;
+                bool selected = index == this.select_;
+                this.apdat_.resCom_.DrawSeb(g, tabX, tabY, 17, selected ? 0 : 1);
+                g.SetColor(selected ? AppData.ColorBlack : AppData.ColorWhite);
+                g.DrawString(ChipModel.CATEGORY_STR[index], tabX + 22, tabY + 9 + 1, 34);
                 if (this.boolArray_[index])
-                    this.DrawSeb(g, num1, num2 - 5, 3, 65);
-                GameView.AddTouch(g, 3, num1, num2, 44, 19, 131072 | index, TouchOption.Create().Margin(0, 0, 0, 0));
+                    this.DrawSeb(g, tabX, tabY - 5, 3, 65);
+                GameView.AddTouch(g, 3, tabX, tabY, 44, 19, 131072 | index, TouchOption.Create().Margin(0, 0, 0, 0));
             }
             g.PopFont();
         }
@@ -328,14 +327,14 @@ namespace form
 
         private void DrawBuildBox(Graphics g, int index, int x, int y)
         {
-            int num1 = (int)this.aryList_[this.select_].ElementAt(index);
-            ChipModel chipModel = this.apdat_.chipModels_[num1];
+            int chipModelId = (int)this.aryList_[this.select_].ElementAt(index);
+            ChipModel chipModel = this.apdat_.chipModels_[chipModelId];
             this.apdat_.resCom_.DrawSeb(g, (float)x, (float)y, 18);
             g.ClipRect(x + 2, y + 2, 98f, 44f, true);
-            int n = 50;
+            int scale = 50;
             if (chipModel.sizeWidth_ == 1 && chipModel.sizeHeight_ == 1)
-                n = 100;
-            this.DrawScaledChipModel(g, chipModel, x + 51 - 30 * n / 100, y + 57 - 29 * n / 100 - 3, n);
+                scale = 100;
+            this.DrawScaledChipModel(g, chipModel, x + 51 - 30 * scale / 100, y + 57 - 29 * scale / 100 - 3, scale);
             g.PopClip();
             if (chipModel.new_)
                 this.apdat_.resCom_.DrawSeb(g, (float)(x + 1), (float)(y + 2), 65);
@@ -350,12 +349,12 @@ namespace form
                 g.PushFont(10);
                 g.SetColor(AppData.ColorWhite);
                 if (chipModel.addNumLevelInterval_ > 0)
-                    g.DrawStringBold(MyFormBase.LT("ﾀｳﾝLv<0>ずつで1個", (long)chipModel.addNumLevelInterval_), (float)(x + 3), (float)(y + 4), MyFormBase.Color(87, 87, 87, (int)byte.MaxValue));
+                    g.DrawStringBold(LT("ﾀｳﾝLv<0>ずつで1個", chipModel.addNumLevelInterval_), x + 3, y + 4, Color(87, 87, 87, 255));
                 if (chipModel.attribute_ != 0)
                 {
                     this.DrawAttributeIcon(g, chipModel.attribute_, x + 1, y + 31);
                     string attributeStr = AppData.AttributeStrs[chipModel.attribute_];
-                    g.DrawStringBold(MyFormBase.LT("", attributeStr), (float)(x + 18), (float)(y + 34), MyFormBase.Color(87, 87, 87, (int)byte.MaxValue));
+                    g.DrawStringBold(LT("", attributeStr), x + 18, y + 34, Color(87, 87, 87, 255));
                 }
                 g.PopFont();
             }
@@ -388,8 +387,8 @@ namespace form
             g.DrawString(item.name_, (float)(x + 35), (float)(y + 4));
             g.PopFont();
             this.apdat_.resCom2_.DrawSeb(g, (float)(x + 35), (float)(y + 18), 100, item.dayOfWeek_);
-            int num = this.apdat_.CheckPoint(item.GetPrice()) ? 26 : 112;
-            int numImageWidth = this.apdat_.DrawNumImage(g, MyFormBase.Comma(item.GetPrice()), num, x + 102, y + 21, 4, false, 100);
+            int numSeb = this.apdat_.CheckPoint(item.GetPrice()) ? 26 : 112;
+            int numImageWidth = this.apdat_.DrawNumImage(g, Comma(item.GetPrice()), numSeb, x + 102, y + 21, 4, false, 100);
             this.apdat_.resCom_.DrawSebAnchor(g, (float)(x + 102 - numImageWidth - 3), (float)(y + 18), 50, 4);
         }
 
@@ -397,7 +396,7 @@ namespace form
         {
             Lib.FillBox(g, x, y, 217, 40, new int[2]
             {
-        MyFormBase.Color(157, 157, 157, (int)byte.MaxValue),
+        Color(157, 157, 157, 255),
         AppData.ColorWhite
             });
             g.PushFont(10);
@@ -432,12 +431,12 @@ namespace form
                     str = MyFormBase.LT("ツイートもたまに見てね");
                 string[] strArray = str.Replace("<br>", "\n").Split('\n');
                 int height = g.GetFont(null).GetHeight();
-                int num2 = height + 3;
-                int num3 = strArray.Length * num2 - 3;
+                int lineHeight = height + 3;
+                int textHeight = strArray.Length * lineHeight - 3;
                 g.PushFont(9);
-                g.SetColor((int)byte.MaxValue, (int)byte.MaxValue, (int)byte.MaxValue);
+                g.SetColor(255, 255, 255);
                 for (int index = 0; index < strArray.Length; ++index)
-                    g.DrawStringBold(strArray[index], (float)(x + 55), (float)(y + (65 - num3) / 2 + index * num2 - 2), Lib.GetColorOfRGB(45, 45, 45), 34);
+                    g.DrawStringBold(strArray[index], x + 55, y + (65 - textHeight) / 2 + index * lineHeight - 2, Lib.GetColorOfRGB(45, 45, 45), 34);
                 g.PopFont();
                 if (item.currency_ == 2 && this.loopCounter_ < 60)
                     this.apdat_.resCom_.DrawSebAnchor(g, (float)(x + 55), (float)(y + 30 + this.loopCounter_ / 10 % 2), 144, 1, 2);
@@ -463,7 +462,7 @@ namespace form
             {
                 if (!this.apdat_.IsAdEnabled())
                 {
-                    g.SetColor((int)byte.MaxValue, (int)byte.MaxValue, (int)byte.MaxValue);
+                    g.SetColor(255, 255, 255);
                     g.DrawString("無料", (float)(x + 55), (float)(y + 53), 34);
                 }
             }
@@ -471,18 +470,18 @@ namespace form
             {
                 if (!this.apdat_.HasReviewedCoinGotten())
                 {
-                    g.SetColor((int)byte.MaxValue, (int)byte.MaxValue, (int)byte.MaxValue);
+                    g.SetColor(255, 255, 255);
                     g.DrawString("無料", (float)(x + 55), (float)(y + 53), 34);
                 }
             }
             else if (item.currency_ == 5)
             {
-                g.SetColor((int)byte.MaxValue, (int)byte.MaxValue, (int)byte.MaxValue);
+                g.SetColor(255, 255, 255);
                 g.DrawString("無料", (float)(x + 55), (float)(y + 53), 34);
             }
             else if (item.currency_ == 6 && this.apdat_.sysSave_.ints[38] == 1)
             {
-                g.SetColor((int)byte.MaxValue, (int)byte.MaxValue, (int)byte.MaxValue);
+                g.SetColor(255, 255, 255);
                 g.DrawString("無料", (float)(x + 55), (float)(y + 53), 34);
             }
             if (item.currency_ == 3)
@@ -490,16 +489,16 @@ namespace form
                 if (this.apdat_.IsAdEnabled())
                 {
                     Lib.FillAlpha(g, Lib.BLACK, x + 1, y + 1, 108, 63);
-                    long num = AppData.AD_TIME_MILLIS - this.apdat_.GetAdElapsedTimeMillis();
-                    int n1 = (int)(num / 1000L / 60L / 60L);
-                    int n2 = (int)(num / 1000L / 60L % 60L);
-                    int n3 = (int)(num / 1000L % 60L);
-                    string s1 = StringUtil.FormatString(string.Empty + (object)n1, 2, '0');
-                    string s2 = StringUtil.FormatString(string.Empty + (object)n2, 2, '0');
-                    string s3 = StringUtil.FormatString(string.Empty + (object)n3, 2, '0');
+                    long remaining = AppData.AD_TIME_MILLIS - this.apdat_.GetAdElapsedTimeMillis();
+                    int hours = (int)(remaining / 1000L / 60L / 60L);
+                    int minutes = (int)(remaining / 1000L / 60L % 60L);
+                    int seconds = (int)(remaining / 1000L % 60L);
+                    string s1 = StringUtil.FormatString(string.Empty + hours, 2, '0');
+                    string s2 = StringUtil.FormatString(string.Empty + minutes, 2, '0');
+                    string s3 = StringUtil.FormatString(string.Empty + seconds, 2, '0');
                     g.PushFont(10);
-                    g.SetColor((int)byte.MaxValue, (int)byte.MaxValue, (int)byte.MaxValue);
-                    g.DrawString(MyFormBase.LT("残り <0>時間<1>分<2>秒", s1 + "\t" + s2 + "\t" + s3), (float)(x + 55), (float)(y + 54), 34);
+                    g.SetColor(255, 255, 255);
+                    g.DrawString(LT("残り <0>時間<1>分<2>秒", s1 + "\t" + s2 + "\t" + s3), x + 55, y + 54, 34);
                     g.PopFont();
                 }
             }
@@ -509,7 +508,7 @@ namespace form
                 {
                     Lib.FillAlpha(g, Lib.BLACK, x + 1, y + 1, 108, 63);
                     g.PushFont(10);
-                    g.SetColor((int)byte.MaxValue, (int)byte.MaxValue, (int)byte.MaxValue);
+                    g.SetColor(255, 255, 255);
                     g.DrawString("ありがとうございます", (float)(x + 55), (float)(y + 54), 34);
                     g.PopFont();
                 }
@@ -517,7 +516,7 @@ namespace form
             else if (item.currency_ == 6 && this.apdat_.sysSave_.ints[38] == 0)
             {
                 g.PushFont(10);
-                g.SetColor((int)byte.MaxValue, (int)byte.MaxValue, (int)byte.MaxValue);
+                g.SetColor(255, 255, 255);
                 g.DrawString("ありがとうございます", (float)(x + 55), (float)(y + 54), 34);
                 g.PopFont();
             }
