@@ -24,11 +24,11 @@ namespace form
         {
             DrawWindow(g, ADD_FLOOR_TITLES[mode_], 0);
 
-            int num = 14;
-            int num2 = 30 ;
+            int listX = 14;
+            int listY = 30 ;
             for (int i = 0; i < apdat_.map_.floor_.Length; i++) {
-                int x = num;
-                int y = num2  + i * TYPE_ROUTE_SELECT;
+                int x = listX;
+                int y = listY  + i * 27;
                 int state = apdat_.map_.GetFloorState (apdat_.map_.GetFloorsMaxNum () - 1 - i);
                 ext.util.Lib.FillBox (g, x, y, 208, 26 , AddFloorListBoxColors [state]);
                 if (state != 0) {
@@ -39,32 +39,32 @@ namespace form
                             int state2 = apdat_.map_.GetFloorState (apdat_.map_.GetFloorsMaxNum () - 1 - i + 1);
                             int state3 = apdat_.map_.GetFloorState (apdat_.map_.GetFloorsMaxNum () - 1 - i - 1);
                             if (state2 == 2 || state3 == 2) {
-                                apdat_.resCom2_.DrawSebAnchor (g, (float)(x + 104 + 1), (float)(y + 1), TYPE_TRAIN_DEVELOP_CONFIRM, 3, 2);
-                                g.SetColor (TYPE_ITEM_BOX, TYPE_ITEM_BOX, TYPE_ITEM_BOX);
+                                apdat_.resCom2_.DrawSebAnchor (g, x + 104 + 1, y + 1, 35, 3, 2);
+                                g.SetColor (47, 47, 47);
                                 g.DrawStringBold ("拡張する", (float)(x + 104 + 1), (float)(y + 13 - 1), Lib.GetColorOfRGB (255, 255, 255), 34);
-                                apdat_.resCom_.DrawSeb (g, (float)(x + 184), (float)(y + 2), TYPE_TOWN_DEVELOP);
+                                apdat_.resCom_.DrawSeb (g, x + 184, y + 2, 36);
                                 surface.GameView.AddTouch (g, 11, x, y, 208, 26 , 131072 | i , bririlin.unity.surface.TouchOption.Create().Margin(0, 0, 0, 0));
                             } else {
-                                int color = Color (TYPE_ENTRANCE_LOAD, TYPE_ENTRANCE_LOAD, TYPE_ENTRANCE_LOAD, 255);
+                                int color = Color (64, 64, 64, 255);
                                 ext.util.Lib.FillAlpha (g, color, x + 1, y + 1, 206, 24 );
                                 DrawString (g, "まだできません", x, y, 208, 26 , 34, Color (70, 71, 104, 255));
                             }
                         }
                     } else {
                         MapData mapData = apdat_.mapList_ [(int)apdat_.map_.dataId_];
-                        int num3 = (int)mapData.topFloor_;
-                        int num4 = num3 + 1 - i;
-                        int num5;
-                        if (num4 >= 2) {
-                            num5 = 0;
+                        int topFloor = mapData.topFloor_;
+                        int floorNo = topFloor + 1 - i;
+                        int frame;
+                        if (floorNo >= 2) {
+                            frame = 0;
                         } else {
-                            if (num4 == 1) {
-                                num5 = 1;
+                            if (floorNo == 1) {
+                                frame = 1;
                             } else {
-                                num5 = 2;
+                                frame = 2;
                             }
                         }
-                        apdat_.resCom2_.DrawSebAnchor (g, (float)(x + 104 + 1), (float)(y + 1), TYPE_TRAIN_DEVELOP_CONFIRM, num5, 2);
+                        apdat_.resCom2_.DrawSebAnchor (g, x + 104 + 1, y + 1, 35, frame, 2);
                         if (mode_ == 1) {
                             surface.GameView.AddTouch (g, 11, x, y, 208, 26 , 131072 | i , bririlin.unity.surface.TouchOption.Create().Margin(0, 0, 0, 0));
                         }
@@ -74,13 +74,13 @@ namespace form
                     }
                 }
             }
-            int num6 = 6;
-            int num7 = 166;
-            ext.util.Lib.FillBox (g, num6, num7, 224, 71, new int[]{ext.util.Lib.GetColorOfRGB (174, 174, 174), ext.util.Lib.GetColorOfRGB (231, 231, 231), ext.util.Lib.GetColorOfRGB (255, 255, 255)});
+            int boxX = 6;
+            int boxY = 166;
+            ext.util.Lib.FillBox (g, boxX, boxY, 224, 71, new int[]{ext.util.Lib.GetColorOfRGB (174, 174, 174), ext.util.Lib.GetColorOfRGB (231, 231, 231), ext.util.Lib.GetColorOfRGB (255, 255, 255)});
             if (mode_ == 0) {
                 if (bool1_) {
                     g.SetColor (AppData.ColorBlack);
-                    g.DrawString (apdat_.map_.GetMapData ().name_, (float)(num6 + 112), (float)(num7 + 11), 2);
+                    g.DrawString (apdat_.map_.GetMapData ().name_, boxX + 112, boxY + 11, 2);
                 } else {
                     int addFloorCost = apdat_.map_.GetAddFloorCost ();
                     int addAreaCost = apdat_.map_.GetAddAreaCost ();
@@ -89,27 +89,27 @@ namespace form
                     } else {
                         g.SetColor (AppData.ColorRed);
                     }
-                    g.DrawString (LT ("費用") + ": <pic=money>" + YEN ("万", (long)addFloorCost) + "+" + LT ("増設") + ": <pic=money>" + YEN ("万", (long)addAreaCost), (float)(num6 + 112), (float)(num7 + 11), 2);
+                    g.DrawString (LT ("費用") + ": <pic=money>" + YEN ("万", addFloorCost) + "+" + LT ("増設") + ": <pic=money>" + YEN ("万", addAreaCost), boxX + 112, boxY + 11, 2);
                 }
             }
-            apdat_.DrawChara (g, num6 + 16, num7 + 31 , TYPE_TARGET_CUSTOMER_SELECT , frame_, 34, SHOP_SELECT_MENU_SIZE);
-            apdat_.DrawChara (g, num6 + 208, num7 + 31 , TYPE_CAMERA_MOVE , frame_, 34, SHOP_SELECT_MENU_SIZE);
-            int num8 = num6 + 3;
-            int num9 = num7 + TYPE_RESEARCHER_LEVEL_UP;
-            ext.util.Lib.DrawRepeatSeb (g, apdat_.resCom_.seb [30], num8, num9, 218, TYPE_TRAIN_DEVELOP_CONFIRM );
-            string text = MakeFloorStr2 (apdat_.map_.GetFloorsMaxNum () - 1 - select_);
-            string text2;
+            apdat_.DrawChara (g, boxX + 16, boxY + 31 , 38 , frame_, 34, 100);
+            apdat_.DrawChara (g, boxX + 208, boxY + 31 , 39 , frame_, 34, 100);
+            int textX = boxX + 3;
+            int textY = boxY + 33;
+            ext.util.Lib.DrawRepeatSeb (g, apdat_.resCom_.seb [30], textX, textY, 218, 35 );
+            string floorStr = MakeFloorStr2 (apdat_.map_.GetFloorsMaxNum () - 1 - select_);
+            string message;
             if (mode_ == 0) {
                 if (bool1_) {
-                    text2 = "全ての階を追加しました。\n他のマップも経営してみてね。";
+                    message = "全ての階を追加しました。\n他のマップも経営してみてね。";
                 } else {
-                    text2 = LT ("", text);
+                    message = LT ("", floorStr);
                 }
             } else {
-                text2 = LT ("", text);
+                message = LT ("", floorStr);
             }
             g.SetColor (main.AppData.DEF_COLOR_WHITE);
-            ext.util.Lib.DrawString2 (g, text2, num8, num9, 218, TYPE_TRAIN_DEVELOP_CONFIRM , 34, 4);
+            ext.util.Lib.DrawString2 (g, message, textX, textY, 218, 35 , 34, 4);
         }
 
         private void InitItemShop()
@@ -120,7 +120,7 @@ namespace form
                 if ((int)itemData.shopType_ == 0) {
                     if (itemData.GetPrice () > 0) {
                         if (itemData.dayOfWeek_ == 0 || (int)itemData.dayOfWeek_ == dayOfWeek) {
-                            if (itemData.id_ != 7 && itemData.id_ != 65 && itemData.id_ != TYPE_ITEM_BUY_NUM_SELECT ) {
+                            if (itemData.id_ != 7 && itemData.id_ != 65 && itemData.id_ != 66 ) {
                                 itemList_.Add (itemData);
                             }
                         }
@@ -128,7 +128,7 @@ namespace form
                 }
             }
             scrollList_ = new ext.util.ScrollList (2, 4, itemList_.Size (), itemList_.Size (), 40, 1, 131072, 0, true);
-            apdat_.ExecEvent (TYPE_ITEM_BUY_NUM_SELECT , (int[])null, string.Empty, -1);
+            apdat_.ExecEvent (66 , (int[])null, string.Empty, -1);
         }
 
         private bool UpdateItemShop()
@@ -165,26 +165,26 @@ namespace form
                 DrawSeb (g, 4, 5, 3, 107);
             }
             int left = 7 ;
-            int top = TYPE_MAIL_BOX ;
+            int top = 31 ;
             int left2 = left;
             int top2 = top;
-            int num = ItemShopBoxWidth;
-            int num2 = 34;
-            int num3 = 1;
-            int num4 = num + num3;
+            int boxWidth = ItemShopBoxWidth;
+            int boxHeight = 34;
+            int spacing = 1;
+            int step = boxWidth + spacing;
             int elementHeight = scrollList_.GetElementHeight ();
             int width = scrollList_.GetWidth ();
             int height = scrollList_.GetHeight ();
-            int num5 = num4 * width - num3 + 4;
+            int listWidth = step * width - spacing + 4;
             int areaHeight = scrollList_.GetAreaHeight ();
-            scrollList_.DrawScrollBar (g, left2 + num5 + 3, top2);
-            scrollList_.AddAreaTouch (g, left2, top2, num5);
-            scrollList_.ClipRect (g, left2, top2, num5);
+            scrollList_.DrawScrollBar (g, left2 + listWidth + 3, top2);
+            scrollList_.AddAreaTouch (g, left2, top2, listWidth);
+            scrollList_.ClipRect (g, left2, top2, listWidth);
             int scroll = scrollList_.GetScroll ();
             int width2 = scrollList_.GetWidth ();
             int num6 = scrollList_.GetWidth () * scrollList_.GetHeight ();
             for (int i = 0; i < itemList_.Size (); i++) {
-                int x = left2 + i % width * num4;
+                int x = left2 + i % width * step;
                 int yc = top2 + i / width * elementHeight + scroll;
                 if (yc + elementHeight >= top2 && yc <= top2 + areaHeight) {
                     if (i % 2 == 0) {
@@ -192,20 +192,20 @@ namespace form
                     }
                     DrawItemShopBox (g, itemList_.ElementAt (i), x + 2, yc + 3);
                     if (i == select_) {
-                        DrawCursorRect (g, x + 2, yc + 3, num, num2);
+                        DrawCursorRect (g, x + 2, yc + 3, boxWidth, boxHeight);
                     }
-                    scrollList_.AddElementTouch (g, x, yc, num, num2, top2, areaHeight, i, 17);
+                    scrollList_.AddElementTouch (g, x, yc, boxWidth, boxHeight, top2, areaHeight, i, 17);
                 }
             }
             scrollList_.PopClip (g);
             if (!itemList_.IsEmpty()) {
                 DrawItemExpainBox (g, 7, 196 , itemList_.ElementAt (select_));
             }
-            bool flag = apdat_.IsSeason (1);
-            if (flag) {
+            bool sale = apdat_.IsSeason (1);
+            if (sale) {
                 DrawSaleBox (g, 7, 241 );
             }
-            int top3 = flag ? 266 : 241 ;
+            int top3 = sale ? 266 : 241 ;
             DrawButton (g, "買う", 70, top3, 96, 5, 65556, bririlin.unity.surface.TouchOption.Create().Margin(10, 10, 10, 10));
         }
 
@@ -214,7 +214,7 @@ namespace form
             itemList_ = new java.util.Vector<ItemData>();
             foreach (ItemData itemData in apdat_.itemData_)
             {
-                if (itemData.id_ != 7 && itemData.id_ != 65 && itemData.id_ != TYPE_ITEM_BUY_NUM_SELECT)
+                if (itemData.id_ != 7 && itemData.id_ != 65 && itemData.id_ != 66)
                 {
                     if (itemData.type_ == 16)
                     {
@@ -235,7 +235,7 @@ namespace form
                             {
                                 if ((int)itemData2.shopType_ == 1)
                                 {
-                                    if (itemData2.id_ != 7 && itemData2.id_ != 65 && itemData2.id_ != TYPE_ITEM_BUY_NUM_SELECT)
+                                    if (itemData2.id_ != 7 && itemData2.id_ != 65 && itemData2.id_ != 66)
                                     {
                                         itemList_.Add(itemData2);
                                     }
@@ -246,7 +246,7 @@ namespace form
                 }
             }
             scrollList_ = new ext.util.ScrollList (2, 3, itemList_.Size (), itemList_.Size (), 65, 0, 131072, 0, true);
-            apdat_.ExecEvent (TYPE_ITEM_USE_NUM_SELECT , (int[])null, string.Empty, -1);
+            apdat_.ExecEvent (67 , (int[])null, string.Empty, -1);
         }
 
         private bool UpdateCoinShop()
@@ -302,12 +302,12 @@ namespace form
             //  twitter
             if (bool3_) {
                 bool3_ = false;
-                apdat_.sysSave_.ints [TYPE_TOWN_DEVELOP_CONFIRM ] = 0;
+                apdat_.sysSave_.ints [37 ] = 0;
                 Canvas.OpenBrowser ("https://twitter.com/example_studio");
                 return true;
             }
-            if (apdat_.sysSave_.ints [TYPE_TOWN_DEVELOP_CONFIRM ] == 0 && apdat_.sysSave_.ints [TYPE_TARGET_CUSTOMER_SELECT ] == 1) {
-                apdat_.sysSave_.ints [TYPE_TARGET_CUSTOMER_SELECT ] = 0;
+            if (apdat_.sysSave_.ints [37 ] == 0 && apdat_.sysSave_.ints [38 ] == 1) {
+                apdat_.sysSave_.ints [38 ] = 0;
                 foreach (ItemData i in apdat_.itemData_) {
                     if (i.type_ == 17) {
                         return Push (MakeGetEvent (1, -1, i.num_, true));
@@ -360,7 +360,7 @@ namespace form
                             return true;
                         } else {
                             if (item.currency_ == 6) {
-                                if (apdat_.sysSave_.ints [TYPE_TARGET_CUSTOMER_SELECT ] == 0) {
+                                if (apdat_.sysSave_.ints [38 ] == 0) {
                                     apdat_.OnSaveGame (true);
                                     Canvas.OpenBrowser ("https://twitter.com/example_studio");
                                     return true;
@@ -408,27 +408,27 @@ namespace form
             int top = 34 ;
             int left2 = left;
             int top2 = top;
-            int num = CoinShopBoxWidth;
-            int num2 = 65;
-            int num3 = 1;
-            int num4 = num + num3;
+            int boxWidth = CoinShopBoxWidth;
+            int boxHeight = 65;
+            int spacing = 1;
+            int step = boxWidth + spacing;
             int elementHeight = scrollList_.GetElementHeight ();
             int width = scrollList_.GetWidth ();
             int height = scrollList_.GetHeight ();
-            int num5 = num4 * width - num3;
+            int listWidth = step * width - spacing;
             int areaHeight = scrollList_.GetAreaHeight ();
-            scrollList_.DrawScrollBar (g, left2 + num5 + 2, top2);
-            scrollList_.AddAreaTouch (g, left2, top2, num5);
-            scrollList_.ClipRect (g, left2, top2, num5);
+            scrollList_.DrawScrollBar (g, left2 + listWidth + 2, top2);
+            scrollList_.AddAreaTouch (g, left2, top2, listWidth);
+            scrollList_.ClipRect (g, left2, top2, listWidth);
             int scroll = scrollList_.GetScroll ();
             int width2 = scrollList_.GetWidth ();
             int num6 = scrollList_.GetWidth () * scrollList_.GetHeight ();
             for (int i = 0; i < itemList_.Size (); i++) {
-                int num7 = left2 + i % width * num4;
-                int num8 = top2 + i / width * elementHeight + scroll;
-                if (num8 + elementHeight >= top2 && num8 <= top2 + areaHeight) {
-                    DrawCoinShopBox (g, itemList_.ElementAt (i), num7, num8);
-                    scrollList_.AddElementTouch (g, num7, num8, num, num2, top2, areaHeight, i, 17);
+                int boxX = left2 + i % width * step;
+                int boxY = top2 + i / width * elementHeight + scroll;
+                if (boxY + elementHeight >= top2 && boxY <= top2 + areaHeight) {
+                    DrawCoinShopBox (g, itemList_.ElementAt (i), boxX, boxY);
+                    scrollList_.AddElementTouch (g, boxX, boxY, boxWidth, boxHeight, top2, areaHeight, i, 17);
                 }
             }
             scrollList_.PopClip (g);
@@ -466,8 +466,8 @@ namespace form
             pagesNum_ = 2;
             UpdateBuildInfoCombinationStrs ();
             UpdateBuildInfoEquipmentParamStrs ();
-            int num = ary1_.Size ();
-            scrollList_ = new ext.util.ScrollList (1, 9, num, num, 12, 6, 131072, 0, true).SetElementSize(188, 12).SetScrollBarOffset(12);
+            int rowsNum = ary1_.Size ();
+            scrollList_ = new ext.util.ScrollList (1, 9, rowsNum, rowsNum, 12, 6, 131072, 0, true).SetElementSize(188, 12).SetScrollBarOffset(12);
             ScrollListElementRender = new SubForm.ScrollListElementRenderMethod (DrawBuildInfoListBox);
         }
 
@@ -477,7 +477,7 @@ namespace form
                 SubForm subForm = dialog_;
                 dialog_ = null;
                 if (subForm.result_ != -1) {
-                    int num = subForm.result_;
+                    int itemId = subForm.result_;
                     int[] oldParams = new int[]{
                         building_.GetQuality (true),
                         building_.GetStockMax (),
@@ -487,8 +487,8 @@ namespace form
                         building_.GetRent ()
                     };
                     int attributeValue = building_.GetAttributeValue ();
-                    building_.EquipItem (select_, num);
-                    ItemData itemData = apdat_.itemData_ [num];
+                    building_.EquipItem (select_, itemId);
+                    ItemData itemData = apdat_.itemData_ [itemId];
                     itemData.SubStock (1);
                     UpdateBuildInfoEquipmentParamStrs ();
                     apdat_.ExecEvent (107, (int[])null, string.Empty, -1);
@@ -517,14 +517,14 @@ namespace form
                 }
                 if (canvas_.CheckKeyPulse (1048576)) {
                     if (building_ != null) {
-                        int num = building_.equipmentSlots_ [select_];
-                        if (num == -1) {
+                        int itemId = building_.equipmentSlots_ [select_];
+                        if (itemId == -1) {
                             item_ = null;
                             dialog_ = CreateItemBox (1);
                             SetSoftLabel (AppData.softLabels_ [0], AppData.softLabels_ [3], null, null);
                             return Push (dialog_);
                         }
-                        item_ = apdat_.itemData_ [num];
+                        item_ = apdat_.itemData_ [itemId];
                         UpdateItemParamStrs (item_);
                         SetSoftLabel (AppData.softLabels_ [18], AppData.softLabels_ [3], null, null);
                     }
@@ -534,7 +534,7 @@ namespace form
                         if (vector.Size () <= 1) {
                             apdat_.ExecEvent (128, (int[])null, string.Empty, -1);
                         } else {
-                            apdat_.PayCost (TYPE_MAP_LOAD , 0, delegate(bool paied)
+                            apdat_.PayCost (50 , 0, delegate(bool paied)
                             {
                                 building_.StartWantedTrader ();
                                 apdat_.frmGame_.UpdateStaticRender ();
@@ -544,10 +544,10 @@ namespace form
                     }
                 }
                 if (apdat_.IsPushSoftLabel (18)) {
-                    int num2 = building_.equipmentSlots_ [select_];
-                    if (num2 != -1) {
+                    int itemId = building_.equipmentSlots_ [select_];
+                    if (itemId != -1) {
                         building_.RemoveItem (select_);
-                        apdat_.itemData_ [num2].AddStock (1);
+                        apdat_.itemData_ [itemId].AddStock (1);
                         UpdateBuildInfoEquipmentParamStrs ();
                         item_ = null;
                     }
