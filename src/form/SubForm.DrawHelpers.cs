@@ -55,8 +55,8 @@ namespace form
 			{
 				// The rent is right-aligned at x+213. The returned width places the icon just left
 				// of the number.
-				int num = apdat_.DrawNumImage(g, YEN("万", facility.GetRent()), 26, x + 213, y + 22, 4, false, SHOP_SELECT_MENU_SIZE);
-				apdat_.resCom_.DrawSebAnchor(g, x + 213 - num - 3, y + 20, 34, 4);
+				int width = apdat_.DrawNumImage(g, YEN("万", facility.GetRent()), 26, x + 213, y + 22, 4, false, 100);
+				apdat_.resCom_.DrawSebAnchor(g, x + 213 - width - 3, y + 20, 34, 4);
 			}
 		}
 		
@@ -64,8 +64,8 @@ namespace form
 		{
 			// padding is the full gap. Each character sits half of it from x, using sprites
 			// sebId+1 and sebId+2.
-			apdat_.DrawChara(g, x - padding / 2, y, sebId + 1, frame, imgId, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x + padding / 2, y, sebId + 2, frame, imgId, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x - padding / 2, y, sebId + 1, frame, imgId, 100);
+			apdat_.DrawChara(g, x + padding / 2, y, sebId + 2, frame, imgId, 100);
 		}
 		
 		/// <summary>
@@ -84,7 +84,7 @@ namespace form
 		{
 			DrawButtonBase(g, x, y, w);
 			g.SetColor(50, 50, 50);
-			int num = ext.util.Lib.StringWidth(g, str);
+			int strWidth = ext.util.Lib.StringWidth(g, str);
 			// The width is measured before the tag is cut out, so the tag, anchored at the left
 			// edge, and the remaining text, right-aligned to the right edge, split the span the
 			// full string would take.
@@ -93,9 +93,9 @@ namespace form
 			{
 				string value = match.Value;
 				str = str.Replace(value, string.Empty);
-				g.DrawString(value, x + w / 2 - num / 2, y + 12, 32);
+				g.DrawString(value, x + w / 2 - strWidth / 2, y + 12, 32);
 			}
-			g.DrawStringBold(str, x + w / 2 + num / 2, y + 12, ext.util.Lib.GetColorOfRGB(215, 215, 215), 36);
+			g.DrawStringBold(str, x + w / 2 + strWidth / 2, y + 12, ext.util.Lib.GetColorOfRGB(215, 215, 215), 36);
 			if (touchId != 0)
 			{
 				surface.GameView.AddTouch(g, touchId, x, y, w, 24, touchValue, touchOption);
@@ -108,25 +108,25 @@ namespace form
 			// Button size is read from the first frame's sprite data, entries 4 and 5. The touch
 			// height stays fixed at 24.
 			int[] sprite = apdat_.resCom_.seb[seb].GetSprite(0, 0);
-			int num = sprite[4];
-			int num2 = sprite[5];
+			int buttonW = sprite[4];
+			int buttonH = sprite[5];
 			apdat_.resCom_.DrawSeb(g, x, y, seb);
 			g.SetColor(50, 50, 50);
-			TextLayout.Draw(g, str, x, y + 4, num, num2 - 8, color, 2, 34);
+			TextLayout.Draw(g, str, x, y + 4, buttonW, buttonH - 8, color, 2, 34);
 			if (touchId != 0)
 			{
-				surface.GameView.AddTouch(g, touchId, x, y, num, 24, touchValue, touchOption);
+				surface.GameView.AddTouch(g, touchId, x, y, buttonW, 24, touchValue, touchOption);
 			}
 		}
 		
 		private void DrawButtonWithChara(Graphics g, string str, int x, int y, int w, data.Character chara, int touchId = 0, int touchValue = 0, TouchOption touchOption = null)
 		{
 			DrawButton(g, str, x, y, w, touchId, touchValue, touchOption);
-			int num = g.GetFont(null).StringWidth(str);
-			int x2 = x + (w - num) / 2 - 10;
+			int strWidth = g.GetFont(null).StringWidth(str);
+			int x2 = x + (w - strWidth) / 2 - 10;
 			// Shows only a 14x15 part of the character, left of the centred text.
 			g.ClipRect(x2 - 8, y + 5, 14, 15);
-			apdat_.DrawHuman(g, x2, y + 30, 1, 0, chara, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawHuman(g, x2, y + 30, 1, 0, chara, 100);
 			g.PopClip();
 		}
 
@@ -139,7 +139,7 @@ namespace form
 			apdat_.DrawSebScale(g, x + 2, y, apdat_.resCom_.seb[32], 1, 90, 24);
 			apdat_.resCom_.DrawSeb(g, x + 2 + 94 - 4, y, 32, 2);
 			apdat_.resCom_.DrawSeb(g, x + 5, y + 4, 55);
-			apdat_.DrawNumImage(g, (long)coinNum, 26, x + 17, y + 12, 1, false, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawNumImage(g, coinNum, 26, x + 17, y + 12, 1, false, 100);
 			g.SetColor(50, 50, 50);
 			g.DrawStringBold(str, x + 60, y + 12, ext.util.Lib.GetColorOfRGB(215, 215, 215), 34);
 			if (touchId != 0)
@@ -192,20 +192,20 @@ namespace form
 			}
 			Seb seb = apdat_.resChip_.seb[model.seb_];
 			int[] sprite = seb.GetSprite(0, 0);
-			// The sprite's width and height are scaled by scale / SHOP_SELECT_MENU_SIZE with
+			// The sprite's width and height are scaled by scale / 100 with
 			// integer division, so they round down.
-			int num = sprite[4] * scale / SHOP_SELECT_MENU_SIZE;
-			int num2 = sprite[5] * scale / SHOP_SELECT_MENU_SIZE;
-			int num3 = 0;
+			int w = sprite[4] * scale / 100;
+			int h = sprite[5] * scale / 100;
+			int frame = 0;
 			// Models with flag 8192 stay on frame 0. Others use frame 2, clamped against the last
 			// frame. Type 7 always uses frame 2, even with flag 8192.
 			if (!model.Check(8192))
 			{
-				num3 = AppData.ClampMax(2, seb.GetMaxFrame() - 1);
+				frame = AppData.ClampMax(2, seb.GetMaxFrame() - 1);
 			}
 			if (model.type_ == 7)
 			{
-				num3 = 2;
+				frame = 2;
 			}
 			// Flag 32768 draws a fixed 60x29 sprite from resGame2_ and ignores scale.
 			if (model.Check(32768))
@@ -215,19 +215,19 @@ namespace form
 			}
 			else
 			{
-				apdat_.DrawSebScale(g, x, y, seb, num3, num, num2);
+				apdat_.DrawSebScale(g, x, y, seb, frame, w, h);
 			}
 		}
 		
 		private void DrawAttributeIcon(Graphics g, int attribute, int x, int y)
 		{
 			// Attributes are 1-based. 0 or less draws nothing.
-			int num = attribute - 1;
-			if (num < 0)
+			int frame = attribute - 1;
+			if (frame < 0)
 			{
 				return;
 			}
-			apdat_.resCom_.DrawSeb(g, x, y, 56, num);
+			apdat_.resCom_.DrawSeb(g, x, y, 56, frame);
 		}
 		
 		private void DrawItemIcon(Graphics g, data.ItemData item, int x, int y, bool drawsStock = false, bool darkNoStock = true, bool darkNoMoney = false, bool newMark = true)
@@ -237,7 +237,7 @@ namespace form
 			g.DrawImage(apdat_.resCom2_.img[45], x, y, item.icon_ % 10 * 32, item.icon_ / 10 * 32, 32, 32);
 			if (drawsStock)
 			{
-				apdat_.DrawNumImage(g, "×" + item.GetStock(), 99, x + 31, y + 24, 4, false, SHOP_SELECT_MENU_SIZE);
+				apdat_.DrawNumImage(g, "×" + item.GetStock(), 99, x + 31, y + 24, 4, false, 100);
 			}
 			if ((darkNoStock && item.GetStock() == 0) || (darkNoMoney && !apdat_.CheckPoint(item.GetPrice())))
 			{
@@ -253,65 +253,63 @@ namespace form
 		
 		private void DrawScrollList(Graphics g, int x, int y)
 		{
-			int num = x;
-			int num2 = y;
 			int elementWidth = this.scrollList_.elementWidth;
 			int elementHeight = this.scrollList_.elementHeight;
-			int num3 = elementWidth + this.scrollList_.GetColumnSpace();
+			int columnStep = elementWidth + this.scrollList_.GetColumnSpace();
 			int elementHeight2 = this.scrollList_.GetElementHeight();
 			int width = this.scrollList_.GetWidth();
 			int height = this.scrollList_.GetHeight();
 			// Visible width is the column stride times the column count, minus the trailing column
 			// space, plus the right margin. Example: element width 60, space 4, 3 columns, margin
 			// 8 gives 64*3-4+8 = 196.
-			int num4 = num3 * width - this.scrollList_.GetColumnSpace() + this.scrollList_.GetMargin()[1];
+			int listWidth = columnStep * width - this.scrollList_.GetColumnSpace() + this.scrollList_.GetMargin()[1];
 			int areaHeight = this.scrollList_.GetAreaHeight();
 			int orientation = this.scrollList_.Orientation;
 			if (orientation == 0)
 			{
-				this.scrollList_.DrawScrollBar(g, num + num4 + this.scrollList_.scrollBarOffset, num2);
+				this.scrollList_.DrawScrollBar(g, x + listWidth + this.scrollList_.scrollBarOffset, y);
 			}
 			else
 			{
-				this.scrollList_.DrawScrollBar(g, num, num2 + areaHeight + this.scrollList_.scrollBarOffset);
+				this.scrollList_.DrawScrollBar(g, x, y + areaHeight + this.scrollList_.scrollBarOffset);
 			}
-			this.scrollList_.AddAreaTouch(g, num, num2, num4);
+			this.scrollList_.AddAreaTouch(g, x, y, listWidth);
 			// Every clip pushed here must be popped after the loop. An early return between the
 			// two would leave the clip stack unbalanced.
-			this.scrollList_.ClipRect(g, num, num2, num4);
+			this.scrollList_.ClipRect(g, x, y, listWidth);
 			int scroll = this.scrollList_.GetScroll();
 			// Elements fully outside the visible area are skipped before rendering, so they also
 			// get no touch area and cannot be tapped while scrolled out.
 			for (int i = 0; i < this.scrollList_.elementsNum; i++)
 			{
-				int num6;
-				int num7;
+				int elementX;
+				int elementY;
 				if (orientation == 0)
 				{
-					num6 = num + i % width * num3;
-					num7 = num2 + i / width * elementHeight2 + scroll;
-					if (num7 > num2 + areaHeight || num7 + elementHeight < num2)
+					elementX = x + i % width * columnStep;
+					elementY = y + i / width * elementHeight2 + scroll;
+					if (elementY > y + areaHeight || elementY + elementHeight < y)
 					{
 						continue;
 					}
 				}
 				else
 				{
-					num6 = num + i / height * num3 + scroll;
-					num7 = num2 + i % height * elementHeight2;
-					if (num6 > num + num4 || num6 + elementWidth < num)
+					elementX = x + i / height * columnStep + scroll;
+					elementY = y + i % height * elementHeight2;
+					if (elementX > x + listWidth || elementX + elementWidth < x)
 					{
 						continue;
 					}
 				}
-				this.ScrollListElementRender(g, i, num6, num7);
+				this.ScrollListElementRender(g, i, elementX, elementY);
 				if (orientation == 0)
 				{
-					this.scrollList_.AddElementTouch(g, num6, num7, elementWidth, elementHeight, num2, areaHeight, i, this.scrollList_.GetTouchOptionFlag());
+					this.scrollList_.AddElementTouch(g, elementX, elementY, elementWidth, elementHeight, y, areaHeight, i, this.scrollList_.GetTouchOptionFlag());
 				}
 				else
 				{
-					this.scrollList_.AddElementTouchHorizontal(g, num6, num7, elementWidth, elementHeight, num, num4, i, this.scrollList_.GetTouchOptionFlag());
+					this.scrollList_.AddElementTouchHorizontal(g, elementX, elementY, elementWidth, elementHeight, x, listWidth, i, this.scrollList_.GetTouchOptionFlag());
 				}
 			}
 			this.scrollList_.PopClip(g);
@@ -319,9 +317,9 @@ namespace form
 		
 		private void DrawArrowLR(Graphics g, int y, int w, int h, int touchAnchor, int leftKey = 16, int rightKey = 18, int touchFlag = 0)
 		{
-			int num = AppData.WINDOW_SIZES[this.winType_][0];
-			apdat_.resCom_.DrawSeb(g, num / 2 - w / 2, y, 40, this.loopCounter_, 0);
-			apdat_.resCom_.DrawSeb(g, num / 2 + w / 2, y, 40, this.loopCounter_, 1);
+			int windowWidth = AppData.WINDOW_SIZES[this.winType_][0];
+			apdat_.resCom_.DrawSeb(g, windowWidth / 2 - w / 2, y, 40, this.loopCounter_, 0);
+			apdat_.resCom_.DrawSeb(g, windowWidth / 2 + w / 2, y, 40, this.loopCounter_, 1);
 			// Bit 16 wins over bit 32. It adds two 120-wide halves at the top and returns. Bit 32
 			// adds 24-wide strips at both window edges, centred on y.
 			if (BitUtil.Check(touchAnchor, 16))
@@ -341,8 +339,8 @@ namespace form
 		{
 			apdat_.resCom_.DrawSeb(g, x, y, 71);
 			apdat_.resCom_.DrawSeb(g, x, y + 8, 74, generation * 2 + gender);
-			int num = apdat_.DrawNumImage(g, affinity, 99, x + 20, y + 1, 4, true, SHOP_SELECT_MENU_SIZE);
-			apdat_.resCom_.DrawSebAnchor(g, x + 20 - num - 2, y + 1, 69, 4);
+			int width = apdat_.DrawNumImage(g, affinity, 99, x + 20, y + 1, 4, true, 100);
+			apdat_.resCom_.DrawSebAnchor(g, x + 20 - width - 2, y + 1, 69, 4);
 		}
 		
 		private string MakeFloorStr(game.Map map, int floor, string prefix, string suffix)
@@ -360,16 +358,16 @@ namespace form
 			// Outside Japanese text, the floor index is shifted by the map's bottom floor, and
 			// non-negative results gain 1 so no floor is numbered 0. Example: bottomFloor_ -2
 			// gives index 0 as basement 2 and index 2 as floor 1.
-			int num = mapData.bottomFloor_ + floor;
-			if (num >= 0)
+			int floorNo = mapData.bottomFloor_ + floor;
+			if (floorNo >= 0)
 			{
-				num++;
+				floorNo++;
 			}
 			if (floor >= apdat_.map_.GetGroundFloorIndex())
 			{
-				return LT("階") + " " + num;
+				return LT("階") + " " + floorNo;
 			}
-			return LT("地下") + " " + LT("階") + " " + Math.Abs(num);
+			return LT("地下") + " " + LT("階") + " " + Math.Abs(floorNo);
 		}
 		
 		private void DrawStringArray(Graphics g, string[] strs, int x, int y, int step, int color, int anchor, int fontSize = 12)
@@ -413,9 +411,9 @@ namespace form
 		{
 			for (int i = 0; i < values.Length; i++)
 			{
-				long num = values[i];
+				long value = values[i];
 				// Zero is drawn in plusColor.
-				if (num >= 0L)
+				if (value >= 0L)
 				{
 					g.SetColor(plusColor);
 				}
@@ -423,7 +421,7 @@ namespace form
 				{
 					g.SetColor(minusColor);
 				}
-				g.DrawString(LT(str, Comma(num)), x, y + i * step, anchor);
+				g.DrawString(LT(str, Comma(value)), x, y + i * step, anchor);
 			}
 		}
 		
@@ -444,9 +442,8 @@ namespace form
 			g.SetColor(color);
 			for (int i = 0; i < numLines; i++)
 			{
-				int num = x;
-				int num2 = y + i * step;
-				g.DrawLine(num, num2, num + width, num2, 1f);
+				int lineY = y + i * step;
+				g.DrawLine(x, lineY, x + width, lineY, 1f);
 			}
 		}
 		
@@ -535,16 +532,16 @@ namespace form
 		
 		private void DrawWindow(Graphics g, string title, int flag = 0)
 		{
-			int num = 0;
-			int num2 = 255;
+			int offset = 0;
+			int alpha = 255;
 			if (this.winType_ == 0 || this.winType_ == 1 || this.winType_ == 2)
 			{
 				// Window types 0 to 2 ease in, with offset 15 to 0 and alpha 0 to 255, driven by
 				// loopCounter_. Other types draw at once at full alpha.
-				num = bririlin.unity.graph.Graph.Easing(15, 0, 5, this.loopCounter_, 80);
-				num2 = bririlin.unity.graph.Graph.Easing(0, 255, 5, this.loopCounter_, 80);
+				offset = bririlin.unity.graph.Graph.Easing(15, 0, 5, this.loopCounter_, 80);
+				alpha = bririlin.unity.graph.Graph.Easing(0, 255, 5, this.loopCounter_, 80);
 			}
-			apdat_.DrawWindow(g, this.winType_, title, num, num2, flag);
+			apdat_.DrawWindow(g, this.winType_, title, offset, alpha, flag);
 		}
 		
 		private void DrawSeb(Graphics g, int x, int y, int res, int seb)
@@ -571,8 +568,8 @@ namespace form
 		{
 			// save_.ints[9] indexes both SEASON_STRS and the frame of sprite 106, so both must
 			// have the same entries.
-			int num = apdat_.save_.ints[9];
-			DrawSaleBox(g, LT("<0>の 50%OFF セール中!", AppData.SEASON_STRS[num]), x, y);
+			int season = apdat_.save_.ints[9];
+			DrawSaleBox(g, LT("<0>の 50%OFF セール中!", AppData.SEASON_STRS[season]), x, y);
 		}
 		
 		private void DrawSaleBox(Graphics g, string str, int x, int y)
@@ -661,7 +658,7 @@ namespace form
 		{
 			// The bubble bobs by 1 px, switching every 10 frames.
 			apdat_.DrawFukidashi(g, text, AppData.ColorBlack, x, y + this.loopCounter_ / 10 % 2, w, h, w - 18, anchor, false, 0);
-			apdat_.DrawChara(g, x + w - 11, y + h + 19 + assistOfy, 39, this.loopCounter_, 28, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x + w - 11, y + h + 19 + assistOfy, 39, this.loopCounter_, 28, 100);
 		}
 		
 		
@@ -681,9 +678,9 @@ namespace form
 		/// </summary>
 		private int DrawCostNumImage(Graphics g, int currency, int cost, int seb, int x, int y, int anchor = 17)
 		{
-			int num = this.apdat_.DrawNumImage(g, Comma(cost), seb, x, y, anchor, false, SHOP_SELECT_MENU_SIZE);
-			this.apdat_.resCom_.DrawSebAnchor(g, x - num - 2, y - 3, AppData.CURRENCY_ICONS[currency], 4);
-			return num;
+			int width = this.apdat_.DrawNumImage(g, Comma(cost), seb, x, y, anchor, false, 100);
+			this.apdat_.resCom_.DrawSebAnchor(g, x - width - 2, y - 3, AppData.CURRENCY_ICONS[currency], 4);
+			return width;
 		}
 		
 		private void DrawItemParamBox(Graphics g, int x, int y, data.ItemData item, string[] paramStrs)
@@ -693,12 +690,12 @@ namespace form
 			g.PushFont(10);
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString(item.name_, x + 36, y + 5);
-			int num = x + 36 + Lib.StringWidth(g, item.name_) + 10;
-			int num2 = y + 5;
+			int textX = x + 36 + Lib.StringWidth(g, item.name_) + 10;
+			int textY = y + 5;
 			foreach (string text in paramStrs)
 			{
-				g.DrawString(text, num, num2);
-				num += Lib.StringWidth(g, text) + 10;
+				g.DrawString(text, textX, textY);
+				textX += Lib.StringWidth(g, text) + 10;
 			}
 			// En pushes a second, smaller font. Its pop must come before the outer PopFont.
 			if (En())
@@ -753,12 +750,12 @@ namespace form
 			{
 				int x2 = x + i * 10;
 				int y2 = y;
-				int num3 = 0;
+				int frame = 0;
 				if (facility != null && facility.equipmentSlots_[i] != -1)
 				{
-					num3 = 1;
+					frame = 1;
 				}
-				appData.resCom_.DrawSeb(g, x2, y2, 118, num3);
+				appData.resCom_.DrawSeb(g, x2, y2, 118, frame);
 			}
 		}
 	}
