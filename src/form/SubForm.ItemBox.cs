@@ -81,7 +81,7 @@ bool UpdateItemBox()
 				}
 				if (item.type_ == 1) {
 					if (apdat_.map_.facilities_.IsEmpty()) {
-						apdat_.ExecEvent(TYPE_MAIL_BOX, null, "", -1);
+						apdat_.ExecEvent(31, null, "", -1);
 						return true;
 					}
 					dialog_ = CreateAddFloor(1);
@@ -89,7 +89,7 @@ bool UpdateItemBox()
 				}
 				if (item.type_ == 2) {
 					if (apdat_.map_.facilities_.IsEmpty()) {
-						apdat_.ExecEvent(TYPE_MAIL_BOX, null, "", -1);
+						apdat_.ExecEvent(31, null, "", -1);
 						return true;
 					}
 					// Stock is spent before the random rate is drawn, and one rate is shared by
@@ -109,7 +109,7 @@ bool UpdateItemBox()
 				} else {
 					if (item.type_ == 3) {
 						apdat_.frmGame_.ChipSelectMode(item);
-						game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, TYPE_RESEARCH, "オススメする施設をタッチしてください", true, "", new object[0]);
+						game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, 28, "オススメする施設をタッチしてください", true, "", new object[0]);
 						// The selection prompt is created first, then every sub form is closed so
 						// the map can be touched. Types 3 to 5 also run a follow-up event; type 6
 						// returns without one.
@@ -119,21 +119,21 @@ bool UpdateItemBox()
 					}
 					if (item.type_ == 4) {
 						apdat_.frmGame_.ChipSelectMode(item);
-						game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, TYPE_RESEARCH, "在庫∞にする施設をタッチしてください", true, "", new object[0]);
+						game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, 28, "在庫∞にする施設をタッチしてください", true, "", new object[0]);
 						apdat_.PopAllSubForms();
 						apdat_.ExecEvent(0x1a, null, "", -1);
 						return true;
 					}
 					if (item.type_ == 5) {
 						apdat_.frmGame_.ChipSelectMode(item);
-						game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, TYPE_RESEARCH, "満足UPする施設をタッチしてください", true, "", new object[0]);
+						game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, 28, "満足UPする施設をタッチしてください", true, "", new object[0]);
 						apdat_.PopAllSubForms();
 						apdat_.ExecEvent(0x1c, null, "", -1);
 						return true;
 					}
 					if (item.type_ == 6) {
 						apdat_.frmGame_.ChipSelectMode(item);
-						game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, TYPE_RESEARCH, "レベルアップする施設をタッチしてください", true, "", new object[0]);
+						game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, 28, "レベルアップする施設をタッチしてください", true, "", new object[0]);
 						return apdat_.PopAllSubForms();
 					}
 					if (item.type_ == 7) {

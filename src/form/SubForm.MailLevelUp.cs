@@ -27,7 +27,7 @@ namespace form
             var numElems = ary1_.Size();
             scrollList_ = new ScrollList(1, 5, numElems, numElems, TYPE_TOWN_DEVELOP, 1, 131072, 0, true).SetElementSize(216, TYPE_TOWN_DEVELOP);
             ScrollListElementRender = new ScrollListElementRenderMethod(BuildInvestListBoxRender);
-            apdat_.ExecEvent(TYPE_SEASON_EVENT_SELECT, null, "", -1);
+            apdat_.ExecEvent(58, null, "", -1);
         }
 
         private bool UpdateBuildInvest()
@@ -168,7 +168,7 @@ namespace form
             value1_ = MailManager.GetAllMailsNum();
             scrollList_ = new ScrollList(1, 8, value1_, value1_, 22, 1, 131072, 0, true).SetElementSize(218, 22);
             ScrollListElementRender = new ScrollListElementRenderMethod(MailBoxListBoxRender);
-            apdat_.ExecEvent(TYPE_BACKGROUND_LOAD, null, "", -1);
+            apdat_.ExecEvent(63, null, "", -1);
         }
 
         private bool UpdateMailBox()
@@ -454,7 +454,7 @@ namespace form
             ScrollListElementRender = new ScrollListElementRenderMethod(ResearcherLevelUpItemListBoxRender);
             processStep_ = 0;
             UpdateResearcherLevelUpTexts();
-            apdat_.ExecEvent(TYPE_LOBI, null, "", -1);
+            apdat_.ExecEvent(60, null, "", -1);
         }
 
         private bool UpdateResearcherLevelUp()

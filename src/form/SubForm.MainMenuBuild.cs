@@ -66,7 +66,7 @@ namespace form
                             if (!paid) {
                                 return;
                             }
-                            apdat_.sysSave_.ints[TYPE_CAMERA_MOVE] = 0;
+                            apdat_.sysSave_.ints[39] = 0;
                             apdat_.ExecEvent(121, null);
                             apdat_.OnSaveGame(true);
                         });
@@ -102,7 +102,7 @@ namespace form
                         }
                         apdat_.ExecEvent(40, null);
                         apdat_.frmGame_.ExpandMode(0);
-                        game.PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, "場所を選んでください", true);
+                        game.PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "場所を選んでください", true);
                         return Pop();
                     } else if (menu == 6) {
                         Area area = apdat_.map_.GetYoungestAddableArea();
@@ -117,8 +117,8 @@ namespace form
                         }
                         int[] pos = apdat_.map_.GetAreaCenter(area.floor_, area.rect_);
                         apdat_.Push(CreateCameraMove(pos, delegate() {
-                            apdat_.ExecEvent(TYPE_MAP_LEVEL_UP, null);
-                            game.PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, "場所を選んでください", true);
+                            apdat_.ExecEvent(42, null);
+                            game.PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "場所を選んでください", true);
                         }));
                     }
                 } else if (select_ == 1) {
@@ -137,7 +137,7 @@ namespace form
                     } else if (menu == 12) {
                         return Push(new SubForm(TYPE_SHOP_SELECT));
                     } else if (menu == 13) {
-                        apdat_.ExecEvent(TYPE_FACILITY_LIST, null);
+                        apdat_.ExecEvent(68, null);
                         if (BririlinPlugin.IsInstalledApplication(BririlinClub.PACKAGE_NAME)) {
                             apdat_.DeleteSubMenuNew(menu);
                         }
@@ -149,7 +149,7 @@ namespace form
                         }
                         return Push(CreateLobi(0, MyLobi.CHAT_NUMBER_GENERAL));
                     } else if (menu == 21) {
-                        apdat_.sysSave_.ints[TYPE_RESEARCH] = 1;
+                        apdat_.sysSave_.ints[28] = 1;
                         return Push(new SubForm(TYPE_HIGHSCORE));
                     }
                 } else if (select_ == 3) {
@@ -363,7 +363,7 @@ namespace form
                             num = 1;
                         }
                     } else if (mId == 21) {
-                        if (apdat_.sysSave_.ints[TYPE_RESEARCH] == 0) {
+                        if (apdat_.sysSave_.ints[28] == 0) {
                             num = 1;
                         }
                     } else if (mId == 15) {
@@ -462,7 +462,7 @@ namespace form
             if (find) {
                 apdat_.ExecEvent(116, null);
             } else {
-                apdat_.ExecEvent(TYPE_TRAIN_DEVELOP_CONFIRM, null);
+                apdat_.ExecEvent(35, null);
             }
         }
 
@@ -485,24 +485,24 @@ namespace form
                     apdat_.frmGame_.ShowBuildingInfo();
 
                     if (model.sizeWidth_ == 1 && model.sizeHeight_ == 1) {
-                        apdat_.ExecEvent(DLGID_IOS_HIGHSPEED_MODE_BUY, null);
+                        apdat_.ExecEvent(86, null);
                     } else if (model.sizeWidth_ == 2 && model.sizeHeight_ == 2) {
-                        apdat_.ExecEvent(DLGID_24H_AD, null);
+                        apdat_.ExecEvent(87, null);
                     }
                 }
 
-                if (id == TYPE_TRADER_SELECT) {
+                if (id == 51) {
                     apdat_.ExecEvent(6, null);
                 }
 
                 formMan_.PushTmpStack(this);
 
-                game.PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, model.explain_, false);
+                game.PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, model.explain_, false);
                 return Pop();
             } else if (apdat_.IsPushSoftLabel(19)) {
                 bool1_ = !bool1_;
             } else if (apdat_.IsPushSoftLabel(3)) {
-                if (apdat_.sysSave_.ints[TYPE_TOWN_DEVELOP] == 0) {
+                if (apdat_.sysSave_.ints[36] == 0) {
                     apdat_.OnSaveGame(true);
                 }
                 return Pop();

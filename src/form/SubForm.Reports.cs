@@ -206,7 +206,7 @@ namespace form
                     if (value1_ > apdat_.GetHighScore())
                     {
                         apdat_.SetHighScore(value1_);
-                        apdat_.sysSave_.ints[TYPE_RESEARCH] = 0;
+                        apdat_.sysSave_.ints[28] = 0;
                     }
                 }
 

@@ -595,7 +595,7 @@ namespace form {
 		}
 		private void InitTownDevelopComplete() {
 			int newPopulation = apdat_.save_.ints[18];
-			int newRoutePoint = apdat_.save_.ints[TYPE_RESEARCH_MENU];
+			int newRoutePoint = apdat_.save_.ints[29];
 			array1_ = new int[] {
 				value4_, newRoutePoint-value3_,
 			};

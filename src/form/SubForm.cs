@@ -762,7 +762,7 @@ namespace form
 			{
 				page_ = (page_ - 1 + pagesNum_) % pagesNum_;
 			}
-			else if (canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_ENTRANCE_LOAD)))
+			else if (canvas_.CheckKeyPulse(MyKey.FIRE) || (bririlin.common.cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 			{
 				// Stepping forward past the last page closes the news, unlike the right key, which
 				// wraps.

@@ -261,7 +261,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 		scrollList_.SetListAreaHeightMax(listY2);
 		ScrollListElementRender = TownDevelopListBoxRender;
 		
-		apdat_.ExecEvent(TYPE_SEASON_EVENT);
+		apdat_.ExecEvent(59);
 	}
 	
 	private bool UpdateTownDevelop()
@@ -571,7 +571,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 		
 		ScrollListElementRender = DrawTargetCustomerSelectListRender;
 		
-		apdat_.ExecEvent(TYPE_ENTRANCE_LOAD);
+		apdat_.ExecEvent(64);
 		for (int i = 0; i < 6; i ++) {
 			int targetCustomerId = apdat_.GetTargetCustomerId(i);
 			if (targetCustomerId != -1) {
@@ -688,7 +688,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 		}
 		else
 		if (apdat_.IsPushSoftLabel(3)) {
-			if (apdat_.sysSave_.ints[TYPE_TOWN_DEVELOP] == 0) {
+			if (apdat_.sysSave_.ints[36] == 0) {
 				apdat_.OnSaveGame(true);
 			}
 			return Pop();
