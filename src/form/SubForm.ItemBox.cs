@@ -58,12 +58,12 @@ bool UpdateItemBox()
 		}
 		apdat_.resCom_.seb[65].Frame();
 		scrollList_.Update(true);
-		if (canvas_.CheckKeyPulse(StateCode.BTN_A)) {//決定が押されたら
+		if (canvas_.CheckKeyPulse(MyKey.FIRE)) {//決定が押されたら
 			if (ary1_.IsEmpty()) {
 				return true;
 			}
 			textAry_ = MakeItemParamStrs(ary1_.ElementAt(select_) as data.ItemData);
-		} else if (canvas_.CheckKeyPulse(StateCode.BTN_B_DOWN)) {
+		} else if (canvas_.CheckKeyPulse(Keys.CENTER)) {
 			if (ary1_.IsEmpty()) {
 				return true;
 			}
@@ -408,7 +408,7 @@ bool UpdateItemBox()
 				processStep_ = 1;
 			}
 		} else if (processStep_ == 1) {
-			if (canvas_.CheckKeyPulse(StateCode.BTN_A)) {
+			if (canvas_.CheckKeyPulse(MyKey.FIRE)) {
 				processStep_ = 2;
 			}
 		} else if (processStep_ == 2) {
@@ -468,7 +468,7 @@ bool UpdateItemBox()
 
 	bool UpdateHighscore()
 	{
-		if (canvas_.CheckKeyPulse(StateCode.BTN_A)) {//決定が押されたら
+		if (canvas_.CheckKeyPulse(MyKey.FIRE)) {//決定が押されたら
 			if (select_ == 0) {
 				apdat_.ExecEvent(99, null, "", -1);
 				Push(new SubForm(6));
@@ -611,7 +611,7 @@ bool UpdateItemBox()
 	bool UpdateTraderSelect()
 	{
 		scrollList_.Update(true);
-		if (canvas_.CheckKeyPulse(StateCode.BTN_A)) {
+		if (canvas_.CheckKeyPulse(MyKey.FIRE)) {
 			data.TraderData trader = ary1_.ElementAt(select_) as data.TraderData;
 			// Only contractors that applied to this building can be chosen; others ignore the key.
 			if (!building_.appliedTraders_.Contains(trader.id_)) {
@@ -669,7 +669,7 @@ bool UpdateItemBox()
 				processStep_ = 1;
 			}
 		} else if (processStep_ == 1) {
-			if (canvas_.CheckKeyPulse(StateCode.BTN_A)) {
+			if (canvas_.CheckKeyPulse(MyKey.FIRE)) {
 				processStep_ = 2;
 			}
 		} else if (processStep_ == 2) {
@@ -731,7 +731,7 @@ bool UpdateItemBox()
 				processStep_ = 1;
 			}
 		} else if (processStep_ == 1) {
-			if (canvas_.CheckKeyPulse(StateCode.BTN_A)) {
+			if (canvas_.CheckKeyPulse(MyKey.FIRE)) {
 				processStep_ = 2;
 			}
 		} else if (processStep_ == 2) {
@@ -774,7 +774,7 @@ bool UpdateItemBox()
 
 	bool UpdateShopSelect()
 	{
-		if (canvas_.CheckKeyPulse(StateCode.BTN_A)) {//決定が押されたら
+		if (canvas_.CheckKeyPulse(MyKey.FIRE)) {//決定が押されたら
 			if (select_ == 0) {
 				// The first shop entry is locked until event 207 has run, and event 13 is shown in
 				// its place.
