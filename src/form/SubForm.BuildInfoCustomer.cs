@@ -510,7 +510,7 @@ namespace form
 				scrollList_.SetElementsMaxNum(aryList_[page_].Size());
 				scrollList_.ResetScroll();
 			}
-			if (canvas_.CheckKeyPulse(1048576))
+			if (canvas_.CheckKeyPulse(MyKey.FIRE))
 			{
 				if (aryList_[page_].IsEmpty()) return true;
 				Character chara = (aryList_[page_].ElementAt(select_) as Character);

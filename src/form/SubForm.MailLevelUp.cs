@@ -84,7 +84,7 @@ namespace form
                 }
             }
             scrollList_.Update(true);
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(MyKey.FIRE))
             {
                 if (page_ == 0)
                 {
@@ -186,7 +186,7 @@ namespace form
                 }
             }
             scrollList_.Update(true);
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(MyKey.FIRE))
             {
                 var mail = MailManager.GetMail(select_);
                 if (mail == null)
@@ -258,7 +258,7 @@ namespace form
         private bool UpdateMail()
         {
             textLay_.Frame();
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(MyKey.FIRE))
             {
                 if (select_ == 0)
                 {
@@ -462,7 +462,7 @@ namespace form
             apdat_.resCom_.seb[65].Frame();
             if (processStep_ == 0)
             {
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(MyKey.FIRE))
                 {
                     select2_ = 0;
                     scrollList_.ResetScroll();
@@ -510,7 +510,7 @@ namespace form
             else if (processStep_ == 1)
             {
                 scrollList_.Update(true);
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(MyKey.FIRE))
                 {
                     var d = ary1_.ElementAt(select2_) as data.ItemData;
                     if (d.GetStock() <= 0)

@@ -82,7 +82,7 @@ namespace form
                 return true;
             }
             int idx = scrollList_.Update(true);
-            if (canvas_.CheckKeyPulse(1048576)) {
+            if (canvas_.CheckKeyPulse(MyKey.FIRE)) {
                 int menu = subMenus_[select2_];
                 if (!apdat_.IsMenuOpen(menu)) {
                     apdat_.ExecEvent(13, null);
@@ -191,11 +191,11 @@ namespace form
                     mm.StartMission();
                 }
             }
-            else if (canvas_.CheckKeyRepeat(524288)) {
+            else if (canvas_.CheckKeyRepeat(MyKey.DOWN)) {
                 SetTouchValue(131072, (select_ + 1) % menus_.Length);
                 UpdateSoftLabel();
             }
-            else if (canvas_.CheckKeyRepeat(131072)) {
+            else if (canvas_.CheckKeyRepeat(MyKey.UP)) {
                 SetTouchValue(131072, (select_ - 1 + menus_.Length) % menus_.Length);
                 UpdateSoftLabel();
             }
@@ -472,7 +472,7 @@ namespace form
             apdat_.resCom_.seb[65].Frame();
 
             scrollList_.Update(true);
-            if (canvas_.CheckKeyPulse(1048576)) {
+            if (canvas_.CheckKeyPulse(MyKey.FIRE)) {
                 int id = (int) aryList_[select_].ElementAt(select2_);
                 ChipModel model = apdat_.chipModels_[id];
                 model.new_ = false;
@@ -591,7 +591,7 @@ namespace form
                 }
             }
             frame_ = (frame_ + 1) % int.MaxValue;
-            if (canvas_.CheckKeyPulse(1048576)) {
+            if (canvas_.CheckKeyPulse(MyKey.FIRE)) {
                 Map map = apdat_.maps_[0];
                 // 0:拡張/1:増築
                 if (select_ == 0) {
@@ -606,9 +606,9 @@ namespace form
                     dialog_ = MakeDialog(LT("フロアを追加します") + "\n" + LT("費用") + " <pic=money>" + YEN("万", map.GetAddAreaCost()), "決定", 0, "確認");
                     return Push(dialog_);
                 }
-            } else if (canvas_.CheckKeyRepeat(262144)) {
+            } else if (canvas_.CheckKeyRepeat(MyKey.RIGHT)) {
                 select_ = (select_ + 1) % 2;
-            } else if (canvas_.CheckKeyRepeat(65536)) {
+            } else if (canvas_.CheckKeyRepeat(MyKey.LEFT)) {
                 select_ = (select_ - 1 + 2) % 2;
             } else if (apdat_.IsPushSoftLabel(3)) {
                 apdat_.frmGame_.ChangeState(0);
@@ -722,7 +722,7 @@ namespace form
                 }
             }
 
-            if (canvas_.CheckKeyPulse(1048576)) {
+            if (canvas_.CheckKeyPulse(MyKey.FIRE)) {
                 int floorNo = apdat_.map_.GetFloorsMaxNum() - 1 - select_;
                 int state = apdat_.map_.GetFloorState(floorNo);
                 if (mode_ == 0) {

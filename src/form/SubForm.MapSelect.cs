@@ -34,7 +34,7 @@ namespace form
 			// Three map boxes are visible at once, so the first visible index ranges over
 			// 0..mapNum-3. For example, 5 maps give max 3, and scroll positions 0..2 are valid.
 			int max = mapNum - 3 + 1;
-			if (canvas_.CheckKeyRepeat(262144))
+			if (canvas_.CheckKeyRepeat(MyKey.RIGHT))
 			{
 				scrollValue_++;
 				select_++;
@@ -55,7 +55,7 @@ namespace form
 					}
 				}
 			}
-			else if (canvas_.CheckKeyRepeat(65536))
+			else if (canvas_.CheckKeyRepeat(MyKey.LEFT))
 			{
 				scrollValue_--;
 				select_--;
@@ -81,7 +81,7 @@ namespace form
 			}
 			oldSelect_ = select_;
 			
-			if (canvas_.CheckKeyPulse(1048576))
+			if (canvas_.CheckKeyPulse(MyKey.FIRE))
 			{
 				MapData mapData = apdat_.mapList_[select_];
 				game.Map playingMap = apdat_.map_;
@@ -321,16 +321,16 @@ namespace form
 				}
 			}
 			
-			if (canvas_.CheckKeyRepeat(262144))
+			if (canvas_.CheckKeyRepeat(MyKey.RIGHT))
 			{
 				select_ = (select_ + 1) % selectMenuList_.Length;
 			}
-			else if (canvas_.CheckKeyRepeat(65536))
+			else if (canvas_.CheckKeyRepeat(MyKey.LEFT))
 			{
 				select_ = (select_ - 1 + selectMenuList_.Length) % selectMenuList_.Length;
 			}
 			
-			if (canvas_.CheckKeyPulse(1048576))
+			if (canvas_.CheckKeyPulse(MyKey.FIRE))
 			{
 				int option = selectMenuList_[select_];
 				if (option == 0)
@@ -486,7 +486,7 @@ namespace form
 			}
 			scrollList_.Update(true);
 			
-			if (canvas_.CheckKeyPulse(1048576))
+			if (canvas_.CheckKeyPulse(MyKey.FIRE))
 			{
 				game.TrainManager manager = game.TrainManager.GetInstance();
 				game.TrainSet trainSet = manager.GetTrainSet(select_);
@@ -707,7 +707,7 @@ namespace form
 			
 			if (scroll)
 			{
-				if (canvas_.CheckKeyRepeat(262144))
+				if (canvas_.CheckKeyRepeat(MyKey.RIGHT))
 				{
 					value3_++;
 					select_++;
@@ -724,7 +724,7 @@ namespace form
 						}
 					}
 				}
-				else if (canvas_.CheckKeyRepeat(65536))
+				else if (canvas_.CheckKeyRepeat(MyKey.LEFT))
 				{
 					value3_--;
 					select_--;
@@ -743,7 +743,7 @@ namespace form
 				}
 			}
 			
-			if (canvas_.CheckKeyPulse(1048576))
+			if (canvas_.CheckKeyPulse(MyKey.FIRE))
 			{
 				data.CarModel model = ary1_.ElementAt(select_) as data.CarModel;
 				data.CarModel model2 = ary2_.ElementAt(select2_) as data.CarModel;

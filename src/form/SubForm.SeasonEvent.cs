@@ -81,7 +81,7 @@ namespace form {
 		}
 		private bool UpdatePlatformSelect() {
 			scrollList_.Update(true);
-			if(canvas_.CheckKeyPulse(1048576)) {
+			if(canvas_.CheckKeyPulse(MyKey.FIRE)) {
 				game.Platform pl = ary1_.ElementAt(select_) as game.Platform;
 				return Pop(pl.platformNo_);
 			}
@@ -141,7 +141,7 @@ namespace form {
 				value2_ = TYPE_MAP_LEVEL_UP;
 				loopCounter_ = 0;
 			}
-			if(canvas_.CheckKeyPulse(1048576)) {
+			if(canvas_.CheckKeyPulse(MyKey.FIRE)) {
 				foreach(int[] a in doubleArray_) {
 					int type = a[0];
 					int number = a[1];
@@ -278,7 +278,7 @@ namespace form {
 			bool1_ = true;
 		}
 		private bool UpdateSeasonEventSelect() {
-			if(canvas_.CheckKeyPulse(1048576)) {
+			if(canvas_.CheckKeyPulse(MyKey.FIRE)) {
 				bool1_ = false;
 				data.SeasonEventData season = ary1_.ElementAt(select_) as data.SeasonEventData;
 				if(season.state_ == 0) {
@@ -427,7 +427,7 @@ namespace form {
 		}
 		private bool UpdateSeasonEvent() {
 			int times = 1;
-			if(canvas_.CheckKeyState(1048576)) {
+			if(canvas_.CheckKeyState(MyKey.FIRE)) {
 				times = 4;
 			}
 			for(int i = 0; i < times; i++) {
@@ -455,13 +455,13 @@ namespace form {
 				}
 
 				if(value4_ == -1) {
-					if(canvas_.CheckKeyPulse(1048576)) {
+					if(canvas_.CheckKeyPulse(MyKey.FIRE)) {
 						return Pop();
 					}
 					return false;
 				}
 
-				if(canvas_.CheckKeyPulse(1048576)) {
+				if(canvas_.CheckKeyPulse(MyKey.FIRE)) {
 					data.Character chara = apdat_.characters_[value4_];
 					frame_ = 0;
 					frame2_ = 0;
@@ -482,7 +482,7 @@ namespace form {
 				if(frame2_++ < 40) {
 					return false;
 				}
-				if(canvas_.CheckKeyPulse(1048576)) {
+				if(canvas_.CheckKeyPulse(MyKey.FIRE)) {
 					if(value4_ != -1) {
 						data.Character chara = apdat_.characters_[value4_];
 						if(chara.state_ == 0) {
@@ -614,14 +614,14 @@ namespace form {
 		}
 		private bool UpdateTownDevelopComplete() {
 			int times = 1;
-			if(canvas_.CheckKeyState(1048576)) {
+			if(canvas_.CheckKeyState(MyKey.FIRE)) {
 				times = 4;
 			}
 			for(int i = 0; i < times; i++) {
 				apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame();
 				if(frame_ < 40) {
 					frame_++;
-				} else if(canvas_.CheckKeyPulse(1048576)) {
+				} else if(canvas_.CheckKeyPulse(MyKey.FIRE)) {
 					return Pop();
 				}
 			}

@@ -136,7 +136,7 @@ namespace form
             apdat_.resCom_.seb [107].Frame ();
             apdat_.resCom_.seb [65].Frame ();
             scrollList_.Update(true);
-            if (canvas_.CheckKeyPulse (1048576)) {
+            if (canvas_.CheckKeyPulse (MyKey.FIRE)) {
                 ItemData item = itemList_.ElementAt (select_);
                 if (item.currency_ == 0) {
                     if (!apdat_.CheckCost (item.GetPrice (), 0)) {
@@ -317,7 +317,7 @@ namespace form
             apdat_.resCom_.seb [107].Frame ();
             apdat_.resCom_.seb [65].Frame ();
             scrollList_.Update(true);
-            if (canvas_.CheckKeyPulse (1048576)) {
+            if (canvas_.CheckKeyPulse (MyKey.FIRE)) {
                 ItemData item = itemList_.ElementAt (select_);
                 if (item.currency_ == 1) {
                     if (apdat_.PayCost (apdat_.GetCoinPrice (item.num_), 1)) {
@@ -502,20 +502,20 @@ namespace form
                         scrollList_.Update(false);
                     }
                 }
-                if (canvas_.CheckKeyRepeat (524288)) {
+                if (canvas_.CheckKeyRepeat (MyKey.DOWN)) {
                     page_ = (page_ + 1) % pagesNum_;
                     if (page_ == 1) {
                         scrollList_.ResetScroll ();
                     }
                 } else {
-                    if (canvas_.CheckKeyRepeat (131072)) {
+                    if (canvas_.CheckKeyRepeat (MyKey.UP)) {
                         page_ = (page_ - 1 + pagesNum_) % pagesNum_;
                         if (page_ == 1) {
                             scrollList_.ResetScroll ();
                         }
                     }
                 }
-                if (canvas_.CheckKeyPulse (1048576)) {
+                if (canvas_.CheckKeyPulse (MyKey.FIRE)) {
                     if (building_ != null) {
                         int itemId = building_.equipmentSlots_ [select_];
                         if (itemId == -1) {

@@ -180,12 +180,12 @@ namespace form
 
 			scrollList_.Update(true);
 
-			if (canvas_.CheckKeyRepeat(131072))
+			if (canvas_.CheckKeyRepeat(MyKey.UP))
 			{
 				// Selection wraps, so moving up from row 0 goes to the last row.
 				select_ = (select_ - 1 + CONFIG_NAMES.Length) % CONFIG_NAMES.Length;
 			}
-			if (canvas_.CheckKeyRepeat(524288))
+			if (canvas_.CheckKeyRepeat(MyKey.DOWN))
 			{
 				select_ = (select_ + 1) % CONFIG_NAMES.Length;
 			}
@@ -211,12 +211,12 @@ namespace form
 			}
 			int value0 = value;
 
-			if (canvas_.CheckKeyRepeat(65536))
+			if (canvas_.CheckKeyRepeat(MyKey.LEFT))
 			{
 				// Steps left with wrap-around. With a maximum of 3, value 0 becomes 2.
 				value = (value - 1 + CONFIG_VALUE_MAX[select_]) % CONFIG_VALUE_MAX[select_];
 			}
-			if (canvas_.CheckKeyRepeat(262144))
+			if (canvas_.CheckKeyRepeat(MyKey.RIGHT))
 			{
 				value = (value + 1) % CONFIG_VALUE_MAX[select_];
 			}
@@ -548,12 +548,12 @@ namespace form
             frame_ = (frame_ + 1) % 20;
 
 			int pageOld = page_;
-			if (canvas_.CheckKeyPulse(1048576) || canvas_.CheckKeyRepeat(262144))
+			if (canvas_.CheckKeyPulse(MyKey.FIRE) || canvas_.CheckKeyRepeat(MyKey.RIGHT))
 			{
 				// Paging wraps in both directions, so the last page leads back to the first.
 				page_ = (page_ + 1) % textAry_.Length;
 			}
-			else if (canvas_.CheckKeyRepeat(65536))
+			else if (canvas_.CheckKeyRepeat(MyKey.LEFT))
 			{
 				page_ = (page_ - 1 + textAry_.Length) % textAry_.Length;
 			}
@@ -754,11 +754,11 @@ namespace form
 
 			frame_ = (frame_ + 1) % 20;
 
-			if (canvas_.CheckKeyRepeat(262144))
+			if (canvas_.CheckKeyRepeat(MyKey.RIGHT))
 			{
 				page_ = (page_ + 1 + pagesNum_) % pagesNum_;
 			}
-			else if (canvas_.CheckKeyRepeat(65536))
+			else if (canvas_.CheckKeyRepeat(MyKey.LEFT))
 			{
 				page_ = (page_ - 1 + pagesNum_) % pagesNum_;
 			}

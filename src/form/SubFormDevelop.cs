@@ -26,7 +26,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 		apdat_.resCom_.seb[65].Frame();
 		scrollList_.Update(true);
 		
-		if (canvas_.CheckKeyPulse(1048576)) // OK
+		if (canvas_.CheckKeyPulse(MyKey.FIRE)) // OK
 		{
 			if (page_ == 0)
 			{
@@ -162,7 +162,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 			}
 		}
 		
-		if (canvas_.CheckKeyPulse(1048576)) // OK
+		if (canvas_.CheckKeyPulse(MyKey.FIRE)) // OK
 		{
 			dialog_ = MakeDialog(4,
 					LT("新しい車両") + "\n" +
@@ -278,7 +278,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 		apdat_.resCom_.seb[65].Frame();
 		scrollList_.Update(true);
 		
-		if (canvas_.CheckKeyPulse(1048576)) // OK
+		if (canvas_.CheckKeyPulse(MyKey.FIRE)) // OK
 		{
 			if (page_ == 0)
 			{
@@ -495,7 +495,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 			}
 		}
 		
-		if (canvas_.CheckKeyPulse(1048576)) // OK
+		if (canvas_.CheckKeyPulse(MyKey.FIRE)) // OK
 		{
 			game.Map map = apdat_.maps_[ 0 ];
 			MapData mapData = map.GetMapData();
@@ -641,7 +641,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 		frame_ = (frame_ + 1) % int.MaxValue;
 		
 		int oldSelect = scrollList_.Update(true);
-		if (canvas_.CheckKeyPulse(1048576)) // OK
+		if (canvas_.CheckKeyPulse(MyKey.FIRE)) // OK
 		{
 			int targetCustomerId = apdat_.GetTargetCustomerId(select_);
 			if (targetCustomerId == -1) {
@@ -815,12 +815,12 @@ public partial class SubForm : MyFormBase, JRunnable {
 		scrollList_.Update(true);
 		
 		bool reset = false;
-		if (canvas_.CheckKeyRepeat(262144)) { // RIGHT
+		if (canvas_.CheckKeyRepeat(MyKey.RIGHT)) { // RIGHT
 			page_ = (page_ + 1) % pagesNum_;
 			reset = true;
 		}
 		else
-		if (canvas_.CheckKeyRepeat(65536)) { // LEFT
+		if (canvas_.CheckKeyRepeat(MyKey.LEFT)) { // LEFT
 			page_ = (page_ - 1 + pagesNum_) % pagesNum_;
 			reset = true;
 		}
@@ -901,11 +901,11 @@ public partial class SubForm : MyFormBase, JRunnable {
 	
 	private bool UpdateBalanceReport()
 	{
-		if (canvas_.CheckKeyRepeat(262144)) {
+		if (canvas_.CheckKeyRepeat(MyKey.RIGHT)) {
 			page_ = (page_ + 1) % pagesNum_;
 		}
 		else
-		if (canvas_.CheckKeyRepeat(65536)) {
+		if (canvas_.CheckKeyRepeat(MyKey.LEFT)) {
 			page_ = (page_ - 1 + pagesNum_) % pagesNum_;
 		}
 		

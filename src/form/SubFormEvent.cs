@@ -14,13 +14,13 @@ namespace form
 		{
 			apdat_.resCom_.seb [TYPE_ITEM_BOX].Frame ();
 			int count = 1;
-			if (canvas_.CheckKeyState (1048576))
+			if (canvas_.CheckKeyState (MyKey.FIRE))
 				count = 4;
 			for (int i = 0; i < count; ++i) {
 				frame_++;
 				if (frame_ > 40) {
 					frame_ = 40;
-					if (canvas_.CheckKeyPulse (1048576))
+					if (canvas_.CheckKeyPulse (MyKey.FIRE))
 						return Pop ();
 				}
 			}
@@ -134,7 +134,7 @@ namespace form
 			chipModel_ = (ChipModel)apdat_.chipModels_ [ext.util.Lib.Random (apdat_.chipModels_.Length)];
 
 
-			if (canvas_.CheckKeyPulse (1048576)) {
+			if (canvas_.CheckKeyPulse (MyKey.FIRE)) {
 				apdat_.PayCost ((int)RemovalRequestCost, 1, (paid) => {
 					Pop ();
 				});
@@ -197,14 +197,14 @@ namespace form
 		{
 			apdat_.resCom_.seb [TYPE_ITEM_BOX].Frame ();
 			int count = 1;
-			if (canvas_.CheckKeyState (1048576))
+			if (canvas_.CheckKeyState (MyKey.FIRE))
 				count = 4;
 			for (int i = 0; i < count; ++i) {
 				if (array1_ [0] == 0) {
 					frame_++;
 					if (frame_ > 40) {
 						frame_ = 40;
-						if (canvas_.CheckKeyPulse (1048576)) {
+						if (canvas_.CheckKeyPulse (MyKey.FIRE)) {
 							frame_ = 0;
 							if (array1_ [1] == 0)
 								eventText_ = LT ("新しい設備「<0>」を発見!", "うどん屋");
@@ -218,7 +218,7 @@ namespace form
 					frame_++;
 					if (frame_ > 40) {
 						frame_ = 40;
-						if (canvas_.CheckKeyPulse (1048576)) {
+						if (canvas_.CheckKeyPulse (MyKey.FIRE)) {
 							return Pop ();
 						}
 					}
@@ -295,7 +295,7 @@ namespace form
 				if (gameObject.sebFrame_ > maxFrame)
 					gameObject.sebFrame_ -= maxFrame;
 			}
-			if (canvas_.CheckKeyPulse (1048576))
+			if (canvas_.CheckKeyPulse (MyKey.FIRE))
 				return Pop ();
 			return true;
 		}
@@ -500,13 +500,13 @@ namespace form
 		{
 			apdat_.resCom_.seb [TYPE_ITEM_BOX].Frame ();
 			int count = 1;
-			if (canvas_.CheckKeyState (1048576))
+			if (canvas_.CheckKeyState (MyKey.FIRE))
 				count = 4;
 			for (int i = 0; i < count; ++i) {
 				frame_++;
 				if (frame_ > 40) {
 					frame_ = 40;
-					if (canvas_.CheckKeyPulse (1048576))
+					if (canvas_.CheckKeyPulse (MyKey.FIRE))
 						return Pop ();
 				}
 			}
@@ -542,13 +542,13 @@ namespace form
 		{
 			apdat_.resCom_.seb [TYPE_ITEM_BOX].Frame ();
 			int count = 1;
-			if (canvas_.CheckKeyState (1048576))
+			if (canvas_.CheckKeyState (MyKey.FIRE))
 				count = 4;
 			for (int i = 0; i < count; ++i) {
 				frame_++;
 				if (frame_ > 40) {
 					frame_ = 40;
-					if (canvas_.CheckKeyPulse (1048576))
+					if (canvas_.CheckKeyPulse (MyKey.FIRE))
 						return Pop ();
 				}
 			}
@@ -570,13 +570,13 @@ namespace form
 		{
 			apdat_.resCom_.seb [TYPE_ITEM_BOX].Frame ();
 			int count = 1;
-			if (canvas_.CheckKeyState (1048576))
+			if (canvas_.CheckKeyState (MyKey.FIRE))
 				count = 4;
 			for (int i = 0; i < count; ++i) {
 				frame_++;
 				if (frame_ > 40) {
 					frame_ = 40;
-					if (canvas_.CheckKeyPulse (1048576)) {
+					if (canvas_.CheckKeyPulse (MyKey.FIRE)) {
 						int type = (int)array1_ [0];
 						int id = (int)array1_ [1];
 						int num = (int)array1_ [2];
