@@ -58,12 +58,12 @@ bool UpdateItemBox()
 		}
 		apdat_.resCom_.seb[65].Frame();
 		scrollList_.Update(true);
-		if (canvas_.CheckKeyPulse(StateCode.BTN_A)) {//決定が押されたら
+		if (canvas_.CheckKeyPulse(MyKey.FIRE)) {//決定が押されたら
 			if (ary1_.IsEmpty()) {
 				return true;
 			}
 			textAry_ = MakeItemParamStrs(ary1_.ElementAt(select_) as data.ItemData);
-		} else if (canvas_.CheckKeyPulse(StateCode.BTN_B_DOWN)) {
+		} else if (canvas_.CheckKeyPulse(Keys.CENTER)) {
 			if (ary1_.IsEmpty()) {
 				return true;
 			}
@@ -81,7 +81,7 @@ bool UpdateItemBox()
 				}
 				if (item.type_ == 1) {
 					if (apdat_.map_.facilities_.IsEmpty()) {
-						apdat_.ExecEvent(TYPE_MAIL_BOX, null, "", -1);
+						apdat_.ExecEvent(31, null, "", -1);
 						return true;
 					}
 					dialog_ = CreateAddFloor(1);
@@ -89,7 +89,7 @@ bool UpdateItemBox()
 				}
 				if (item.type_ == 2) {
 					if (apdat_.map_.facilities_.IsEmpty()) {
-						apdat_.ExecEvent(TYPE_MAIL_BOX, null, "", -1);
+						apdat_.ExecEvent(31, null, "", -1);
 						return true;
 					}
 					// Stock is spent before the random rate is drawn, and one rate is shared by
@@ -109,7 +109,7 @@ bool UpdateItemBox()
 				} else {
 					if (item.type_ == 3) {
 						apdat_.frmGame_.ChipSelectMode(item);
-						game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, TYPE_RESEARCH, "オススメする施設をタッチしてください", true, "", new object[0]);
+						game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, 28, "オススメする施設をタッチしてください", true, "", new object[0]);
 						// The selection prompt is created first, then every sub form is closed so
 						// the map can be touched. Types 3 to 5 also run a follow-up event; type 6
 						// returns without one.
@@ -119,21 +119,21 @@ bool UpdateItemBox()
 					}
 					if (item.type_ == 4) {
 						apdat_.frmGame_.ChipSelectMode(item);
-						game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, TYPE_RESEARCH, "在庫∞にする施設をタッチしてください", true, "", new object[0]);
+						game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, 28, "在庫∞にする施設をタッチしてください", true, "", new object[0]);
 						apdat_.PopAllSubForms();
 						apdat_.ExecEvent(0x1a, null, "", -1);
 						return true;
 					}
 					if (item.type_ == 5) {
 						apdat_.frmGame_.ChipSelectMode(item);
-						game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, TYPE_RESEARCH, "満足UPする施設をタッチしてください", true, "", new object[0]);
+						game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, 28, "満足UPする施設をタッチしてください", true, "", new object[0]);
 						apdat_.PopAllSubForms();
 						apdat_.ExecEvent(0x1c, null, "", -1);
 						return true;
 					}
 					if (item.type_ == 6) {
 						apdat_.frmGame_.ChipSelectMode(item);
-						game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, TYPE_RESEARCH, "レベルアップする施設をタッチしてください", true, "", new object[0]);
+						game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, 28, "レベルアップする施設をタッチしてください", true, "", new object[0]);
 						return apdat_.PopAllSubForms();
 					}
 					if (item.type_ == 7) {
@@ -408,7 +408,7 @@ bool UpdateItemBox()
 				processStep_ = 1;
 			}
 		} else if (processStep_ == 1) {
-			if (canvas_.CheckKeyPulse(StateCode.BTN_A)) {
+			if (canvas_.CheckKeyPulse(MyKey.FIRE)) {
 				processStep_ = 2;
 			}
 		} else if (processStep_ == 2) {
@@ -468,7 +468,7 @@ bool UpdateItemBox()
 
 	bool UpdateHighscore()
 	{
-		if (canvas_.CheckKeyPulse(StateCode.BTN_A)) {//決定が押されたら
+		if (canvas_.CheckKeyPulse(MyKey.FIRE)) {//決定が押されたら
 			if (select_ == 0) {
 				apdat_.ExecEvent(99, null, "", -1);
 				Push(new SubForm(6));
@@ -611,7 +611,7 @@ bool UpdateItemBox()
 	bool UpdateTraderSelect()
 	{
 		scrollList_.Update(true);
-		if (canvas_.CheckKeyPulse(StateCode.BTN_A)) {
+		if (canvas_.CheckKeyPulse(MyKey.FIRE)) {
 			data.TraderData trader = ary1_.ElementAt(select_) as data.TraderData;
 			// Only contractors that applied to this building can be chosen; others ignore the key.
 			if (!building_.appliedTraders_.Contains(trader.id_)) {
@@ -669,7 +669,7 @@ bool UpdateItemBox()
 				processStep_ = 1;
 			}
 		} else if (processStep_ == 1) {
-			if (canvas_.CheckKeyPulse(StateCode.BTN_A)) {
+			if (canvas_.CheckKeyPulse(MyKey.FIRE)) {
 				processStep_ = 2;
 			}
 		} else if (processStep_ == 2) {
@@ -731,7 +731,7 @@ bool UpdateItemBox()
 				processStep_ = 1;
 			}
 		} else if (processStep_ == 1) {
-			if (canvas_.CheckKeyPulse(StateCode.BTN_A)) {
+			if (canvas_.CheckKeyPulse(MyKey.FIRE)) {
 				processStep_ = 2;
 			}
 		} else if (processStep_ == 2) {
@@ -774,7 +774,7 @@ bool UpdateItemBox()
 
 	bool UpdateShopSelect()
 	{
-		if (canvas_.CheckKeyPulse(StateCode.BTN_A)) {//決定が押されたら
+		if (canvas_.CheckKeyPulse(MyKey.FIRE)) {//決定が押されたら
 			if (select_ == 0) {
 				// The first shop entry is locked until event 207 has run, and event 13 is shown in
 				// its place.

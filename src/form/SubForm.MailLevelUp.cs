@@ -27,7 +27,7 @@ namespace form
             var numElems = ary1_.Size();
             scrollList_ = new ScrollList(1, 5, numElems, numElems, TYPE_TOWN_DEVELOP, 1, 131072, 0, true).SetElementSize(216, TYPE_TOWN_DEVELOP);
             ScrollListElementRender = new ScrollListElementRenderMethod(BuildInvestListBoxRender);
-            apdat_.ExecEvent(TYPE_SEASON_EVENT_SELECT, null, "", -1);
+            apdat_.ExecEvent(58, null, "", -1);
         }
 
         private bool UpdateBuildInvest()
@@ -84,7 +84,7 @@ namespace form
                 }
             }
             scrollList_.Update(true);
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(MyKey.FIRE))
             {
                 if (page_ == 0)
                 {
@@ -168,7 +168,7 @@ namespace form
             value1_ = MailManager.GetAllMailsNum();
             scrollList_ = new ScrollList(1, 8, value1_, value1_, 22, 1, 131072, 0, true).SetElementSize(218, 22);
             ScrollListElementRender = new ScrollListElementRenderMethod(MailBoxListBoxRender);
-            apdat_.ExecEvent(TYPE_BACKGROUND_LOAD, null, "", -1);
+            apdat_.ExecEvent(63, null, "", -1);
         }
 
         private bool UpdateMailBox()
@@ -186,7 +186,7 @@ namespace form
                 }
             }
             scrollList_.Update(true);
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(MyKey.FIRE))
             {
                 var mail = MailManager.GetMail(select_);
                 if (mail == null)
@@ -258,7 +258,7 @@ namespace form
         private bool UpdateMail()
         {
             textLay_.Frame();
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(MyKey.FIRE))
             {
                 if (select_ == 0)
                 {
@@ -454,7 +454,7 @@ namespace form
             ScrollListElementRender = new ScrollListElementRenderMethod(ResearcherLevelUpItemListBoxRender);
             processStep_ = 0;
             UpdateResearcherLevelUpTexts();
-            apdat_.ExecEvent(TYPE_LOBI, null, "", -1);
+            apdat_.ExecEvent(60, null, "", -1);
         }
 
         private bool UpdateResearcherLevelUp()
@@ -462,7 +462,7 @@ namespace form
             apdat_.resCom_.seb[65].Frame();
             if (processStep_ == 0)
             {
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(MyKey.FIRE))
                 {
                     select2_ = 0;
                     scrollList_.ResetScroll();
@@ -510,7 +510,7 @@ namespace form
             else if (processStep_ == 1)
             {
                 scrollList_.Update(true);
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(MyKey.FIRE))
                 {
                     var d = ary1_.ElementAt(select2_) as data.ItemData;
                     if (d.GetStock() <= 0)
