@@ -529,7 +529,7 @@ namespace form
 			{
 				int w = 8 * scale / 100;
 				int h = 28 * scale / 100;
-				GameView.AddTouch(g, 5, toggleX, toggleY + 12, w, h, 1572864 | (hideMiniMenu_ ? 1 : 0), TouchOption.Create(8).Margin(0, KEYID_BUILDING_MOVE_BUTTON, 10, 10));
+				GameView.AddTouch(g, 5, toggleX, toggleY + 12, w, h, 1572864 | (hideMiniMenu_ ? 1 : 0), TouchOption.Create(8).Margin(0, 25, 10, 10));
 			}
 			if (hideMiniMenu_ && miniMenuFrame_ >= 5)
 			{

@@ -406,7 +406,7 @@ namespace form
                         // 1 uses seb 306.
                         if (m.Check(0x0004) && m.Check(0x0020))
                         {
-                            int edgeSeb = KEYID_BUILDING_MOVE_BUTTON;
+                            int edgeSeb = 25;
                             if (frame == 1)
                             {
                                 edgeSeb = 306;
@@ -660,7 +660,7 @@ namespace form
             DrawWantedGauge(chip, x, y);
             DrawEventCornerChara(chip, x, y, frame, depth);
             DrawItemLabel(chip, x, y);
-            if (apdat_.save_.ints[MINI_MENU_W] == 0)
+            if (apdat_.save_.ints[50] == 0)
             {
                 if (chip.building_.GetRewardValue() > 0 || chip.building_.GetRewardFrame() < 15)
                 {
@@ -710,7 +710,7 @@ namespace form
                 bool japaneseStyle = AppData.IsJapaneseStyle();
                 apdat_.InsertZSortObject(0, 3, chip.depth_ + 2, 109, 0, tx, ty, 0);
                 // The count is offset differently for the Japanese-style layout.
-                apdat_.InsertZSortNum(0, 3, chip.depth_ + 3, KEYID_BUILDING_INFO_BUTTON, tx + (japaneseStyle ? 48 : 62), ty + (japaneseStyle ? 5 : 4), "" + building.GetAppliedNum(), 2);
+                apdat_.InsertZSortNum(0, 3, chip.depth_ + 3, 26, tx + (japaneseStyle ? 48 : 62), ty + (japaneseStyle ? 5 : 4), "" + building.GetAppliedNum(), 2);
             }
         }
 
@@ -734,7 +734,7 @@ namespace form
         private void DrawBadLocationMark(MapChip chip, int x, int y)
         {
             Building building = chip.building_;
-            if (!building.Check(2) || apdat_.save_.ints[MINI_MENU_W] == 1) return;
+            if (!building.Check(2) || apdat_.save_.ints[50] == 1) return;
             ChipModel model = building.model_;
             int tx = x + 30;
             int ty = y - 8 - 13 * (model.sizeHeight_ - 1) + loopCounter_ / 10 % 2;
@@ -744,7 +744,7 @@ namespace form
         private void DrawNarrowMark(MapChip chip, int x, int y)
         {
             Building building = chip.building_;
-            if (!building.Check(1) || apdat_.save_.ints[MINI_MENU_W] == 1) return;
+            if (!building.Check(1) || apdat_.save_.ints[50] == 1) return;
             ChipModel model = building.model_;
             int tx = x + 30;
             int ty = y - 8 - 13 * (model.sizeHeight_ - 1) + loopCounter_ / 10 % 2;
