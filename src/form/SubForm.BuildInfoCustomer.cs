@@ -10,7 +10,6 @@ using bririlin.unity.surface;
 using bririlin.unity.util;
 
 using ext.util;
-using types = ext.util.Lib;
 
 using game;
 using form;
@@ -34,54 +33,54 @@ namespace form
 			{
 				int width;
 				x = 4;
-				y = TYPE_RESEARCH_MENU;
-				width = showQuality ? SHOP_SELECT_MENU_SIZE : 228;
-				types.FillGradationRect2(g, x, y, width, 85, types.GetColorOfRGB(169, 169, 157), types.GetColorOfRGB(247, 246, 233), types.GetColorOfRGB(219, 219, 203));
+				y = 29;
+				width = showQuality ? 100 : 228;
+				Lib.FillGradationRect2(g, x, y, width, 85, Lib.GetColorOfRGB(169, 169, 157), Lib.GetColorOfRGB(247, 246, 233), Lib.GetColorOfRGB(219, 219, 203));
 				g.PushClip(x + 1, y + 1, width - 2, 83);
-				int chipSize = SHOP_SELECT_MENU_SIZE;
+				int chipSize = 100;
 				int up = 0;
 				if (chipModel_.sizeWidth_ == 1 && chipModel_.sizeHeight_ == 1)
 				{
-					chipSize = SHOP_SELECT_MENU_SIZE;
+					chipSize = 100;
 					up = 5;
 				}
 				else if (chipModel_.sizeWidth_ == 2 || chipModel_.sizeHeight_ == 2)
 				{
-					chipSize = SHOP_SELECT_MENU_SIZE;
+					chipSize = 100;
 				}
 				else
 				{
-					chipSize = TYPE_MAP_LOAD;
+					chipSize = 50;
 				}
-				DrawScaledChipModel(g, chipModel_, (x + width / 2 - 30 * chipSize / SHOP_SELECT_MENU_SIZE), (y + 85 - TYPE_RESEARCH_MENU * chipSize / SHOP_SELECT_MENU_SIZE - (3 + up)), chipSize);
+				DrawScaledChipModel(g, chipModel_, (x + width / 2 - 30 * chipSize / 100), (y + 85 - 29 * chipSize / 100 - (3 + up)), chipSize);
 				g.PopClip();
 				if (showQuality)
 				{
 					DrawAttributeIcon(g, chipModel_.attribute_, x + 2, y + 2);
 					if (building_ != null && building_.GetAttributeValue() > 0)
 					{
-						apdat_.DrawNumImage(g, building_.GetAttributeValue(), TYPE_TRAIN_SET_APPLY, x + 20, y + 5, 1, false, SHOP_SELECT_MENU_SIZE);
+						apdat_.DrawNumImage(g, building_.GetAttributeValue(), 52, x + 20, y + 5, 1, false, 100);
 					}
 					if (building_ != null && building_.trader_ != null)
 					{
-						DrawRankStars(g, x + TYPE_ENTRANCE_LOAD, y + 4, building_.trader_.rank_, 3, 0);
+						DrawRankStars(g, x + 64, y + 4, building_.trader_.rank_, 3, 0);
 					}
 					if (building_ != null && building_.model_.rewardType_ == 1 && building_.GetCharge() > 0 && loopCounter_ / 40 % 2 == 0)
 					{
 						int iy = loopCounter_ / 10 % 2;
-						apdat_.resCom_.DrawSeb(g, x + TYPE_MAP_LOAD, y + TYPE_TARGET_CUSTOMER_SELECT + iy, 113);
+						apdat_.resCom_.DrawSeb(g, x + 50, y + 38 + iy, 113);
 						g.PushFont(10);
-						g.SetColor(TYPE_ENTRANCE_LOAD, TYPE_ENTRANCE_LOAD, TYPE_ENTRANCE_LOAD);
-						g.DrawString(LT("利用<0>円～", Comma(building_.GetCharge())), x + TYPE_MAP_LOAD, y + TYPE_TARGET_CUSTOMER_SELECT - 17 + iy, 2);
+						g.SetColor(64, 64, 64);
+						g.DrawString(LT("利用<0>円～", Comma(building_.GetCharge())), x + 50, y + 38 - 17 + iy, 2);
 						g.PopFont();
 					}
 					string str = LT("Lv<0>/<1>", chipModel_.level_ + "\t" + chipModel_.levelMax_);
 					g.SetColor(255, 255, 255);
-					g.DrawStringBold(str, (x + width / 2), y + 70, types.GetColorOfRGB(TYPE_ITEM_USE_NUM_SELECT, TYPE_FACILITY_LIST, TYPE_ITEM_USE_NUM_SELECT), 2);
+					g.DrawStringBold(str, (x + width / 2), y + 70, Lib.GetColorOfRGB(67, 68, 67), 2);
 					x = 105;
-					y = TYPE_RESEARCH_MENU;
-					types.FillBox(g, x, y, 120, 85, new int[] { types.GetColorOfRGB(210, 211, 211), types.GetColorOfRGB(DLGID_IOS_HIGHSPEED_MODE_BUY, DLGID_IOS_HIGHSPEED_MODE_BUY, DLGID_IOS_HIGHSPEED_MODE_BUY) });
-					types.FillBox(g, (x + 2), y + TYPE_BACKGROUND_LOAD, 116, 20, Color(TYPE_ENTRANCE_LOAD, TYPE_ENTRANCE_LOAD, TYPE_ENTRANCE_LOAD, 255));
+					y = 29;
+					Lib.FillBox(g, x, y, 120, 85, new int[] { Lib.GetColorOfRGB(210, 211, 211), Lib.GetColorOfRGB(86, 86, 86) });
+					Lib.FillBox(g, (x + 2), y + 63, 116, 20, Color(64, 64, 64, 255));
 					g.SetColor(main.AppData.DEF_COLOR_WHITE);
 					g.PushFont(10);
 					if (mapchip_ != null)
@@ -127,14 +126,14 @@ namespace form
 						if (i == 3)
 						{
 							ty += 5;
-							apdat_.resGame_.DrawSeb(g, tx - 1, ty - 4, TYPE_TOWN_DEVELOP, chipModel_.rewardType_);
+							apdat_.resGame_.DrawSeb(g, tx - 1, ty - 4, 36, chipModel_.rewardType_);
 							g.DrawString(s, tx + 17, ty - 1);
 						}
 						else
 						{
 							g.DrawString(s, tx, ty);
 						}
-						int wx = apdat_.DrawNumImage(g, s2, 26, (tx + 111), ty, 4, false, SHOP_SELECT_MENU_SIZE);
+						int wx = apdat_.DrawNumImage(g, s2, 26, (tx + 111), ty, 4, false, 100);
 						if (i == 2)
 						{
 							apdat_.resCom_.DrawSebAnchor(g, (tx + 111) - wx - 3, ty - 1, 34, 4);
@@ -145,14 +144,14 @@ namespace form
 				x = 4;
 				y = 115;
 				int bwidth2 = showQuality ? 221 : 228;
-				types.FillBox(g, x, y, bwidth2, 107, new int[] { types.GetColorOfRGB(249, 249, 249), types.GetColorOfRGB(221, 221, 221) });
+				Lib.FillBox(g, x, y, bwidth2, 107, new int[] { Lib.GetColorOfRGB(249, 249, 249), Lib.GetColorOfRGB(221, 221, 221) });
 				g.PushFont(10);
 				if (showQuality)
 				{
 					for (int i = 0; i < 10; i++)
 					{
-						int tx = x + 2 + (i % 5) * TYPE_MAIL;
-						int ty = y + 4 + (i) / 5 * TYPE_RESEARCHER_LEVEL_UP;
+						int tx = x + 2 + (i % 5) * 32;
+						int ty = y + 4 + (i) / 5 * 33;
 						int item = -1;
 						if (building_ != null)
 						{
@@ -160,16 +159,16 @@ namespace form
 						}
 						if (item == -1)
 						{
-							types.FillBox(g, tx, ty, TYPE_MAIL, TYPE_MAIL, types.GetColorOfRGB(108, 108, 108));
+							Lib.FillBox(g, tx, ty, 32, 32, Lib.GetColorOfRGB(108, 108, 108));
 							int ww = chipModel_.GetEquipmentMax();
 							if (building_ != null) ww = building_.GetEquipmentMax();
 							if (i < ww)
 							{
-								g.SetColor(TYPE_LOBI, 134, 76);
+								g.SetColor(60, 134, 76);
 								g.DrawRect2(tx, ty, 32, 32);
 								g.SetColor(209, 247, 242);
 								g.DrawString("空き", (tx + 16), ty + 16, 34);
-								GameView.AddTouch(g, 11, tx, ty, TYPE_MAIL, TYPE_MAIL, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
+								GameView.AddTouch(g, 11, tx, ty, 32, 32, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
 							}
 						}
 						else
@@ -177,47 +176,47 @@ namespace form
 							DrawItemIcon(g, apdat_.itemData_[item], tx, ty, false, false, false, false);
 							if (i >= building_.GetEquipmentMax())
 							{
-								types.FillAlpha(g, types.BLACK, tx, ty, TYPE_MAIL, TYPE_MAIL);
-								types.FillBox(g, (tx), ty + 10, TYPE_MAIL, 11, types.GetColorOfRGB(156, 169, 175));
+								Lib.FillAlpha(g, Lib.BLACK, tx, ty, 32, 32);
+								Lib.FillBox(g, (tx), ty + 10, 32, 11, Lib.GetColorOfRGB(156, 169, 175));
 								g.SetColor(main.AppData.DEF_COLOR_BLACK);
 								g.DrawString("枠不足", tx + 16, ty + 10 + 5, 34);
 							}
 							if (i == select_ && item_ != null)
 							{
-								DrawCursorRect(g, tx, ty, TYPE_MAIL, TYPE_MAIL);
+								DrawCursorRect(g, tx, ty, 32, 32);
 							}
-							GameView.AddTouch(g, 11, tx, ty, TYPE_MAIL, TYPE_MAIL, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
+							GameView.AddTouch(g, 11, tx, ty, 32, 32, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
 						}
 					}
 					g.PopFont();
-					types.FillBox(g, x + 163, y + 4, 57, 65, new int[] { types.GetColorOfRGB(241, 254, 252), types.GetColorOfRGB(171, 227, 245) });
+					Lib.FillBox(g, x + 163, y + 4, 57, 65, new int[] { Lib.GetColorOfRGB(241, 254, 252), Lib.GetColorOfRGB(171, 227, 245) });
 					g.PushFont(10);
 					g.SetColor(0, 0, 0);
-					g.DrawStringBold("そうび", x + 163 + TYPE_RESEARCH, y + 4 + 3, main.AppData.DEF_COLOR_WHITE, 2);
+					g.DrawStringBold("そうび", x + 163 + 28, y + 4 + 3, main.AppData.DEF_COLOR_WHITE, 2);
 					for (int i = 0; i < ary2_.Size(); i++)
 					{
 						int tx = x + 163 + 3;
 						int ty = y + 4 + 16 + i * 12;
 						string[] ss = (ary2_.ElementAt(i) as string[]);
-						g.SetColor(80, DLGID_IOS_HIGHSPEED_MODE_BUY, 253);
+						g.SetColor(80, 86, 253);
 						g.DrawString(ss[0], tx, ty);
-						g.SetColor(TYPE_ITEM_BUY, TYPE_ITEM_BUY, TYPE_ITEM_BUY);
-						g.DrawString(ss[1], tx + TYPE_TRADER_SELECT, ty, 4);
+						g.SetColor(46, 46, 46);
+						g.DrawString(ss[1], tx + 51, ty, 4);
 					}
-					types.FillBox(g, x + 1, y + 70, 219, TYPE_RESEARCHER_LEVEL_UP, new int[] { main.AppData.DEF_COLOR_WHITE, types.GetColorOfRGB(187, 229, 215) });
+					Lib.FillBox(g, x + 1, y + 70, 219, 33, new int[] { main.AppData.DEF_COLOR_WHITE, Lib.GetColorOfRGB(187, 229, 215) });
 					if (chipModel_.levelMax_ > 1 && chipModel_.levelTermChara_ != -1)
 					{
 						if (chipModel_.level_ >= chipModel_.levelMax_)
 						{                         //b最大レベルに達したら
-							g.SetColor(TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT);
+							g.SetColor(45, 45, 45);
 							g.DrawString("レベルは最大です。", x + 109, y + 70 + 12, 2);
 						}
 						else
 						{
 							Character chara = apdat_.characters_[chipModel_.levelTermChara_];
-							apdat_.DrawHuman(g, x + 1 + 16, y + 70 + TYPE_MAIL_BOX, 1, loopCounter_, chara, SHOP_SELECT_MENU_SIZE, -1);
-							g.SetColor(TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT);
-							types.DrawString2(g, LT("<0> があと<co=ff1e1e><1>回</co>利用でレベルアップ", chara.name_ + "\t" + Comma(chipModel_.remainingUseCountToLevelUp_)), x + 1 + 26, y + 70 + 1, 188, TYPE_MAIL_BOX, 34);
+							apdat_.DrawHuman(g, x + 1 + 16, y + 70 + 31, 1, loopCounter_, chara, 100, -1);
+							g.SetColor(45, 45, 45);
+							Lib.DrawString2(g, LT("<0> があと<co=ff1e1e><1>回</co>利用でレベルアップ", chara.name_ + "\t" + Comma(chipModel_.remainingUseCountToLevelUp_)), x + 1 + 26, y + 70 + 1, 188, 31, 34);
 						}
 					}
 				}
@@ -225,19 +224,19 @@ namespace form
 				{
 					int ox = x + 2;
 					int oy = y + 3;
-					types.FillBox(g, ox, oy, 224, 101, Color(108, 108, 108, 255));
+					Lib.FillBox(g, ox, oy, 224, 101, Color(108, 108, 108, 255));
 					g.SetColor(main.AppData.ColorWhite);
 					if (mapchip_ != null)
 					{
 						MapData md = apdat_.mapList_[map_.dataId_];
-						g.DrawString(apdat_.MakeFloorStr(apdat_.map_, mapchip_.floor_, LT("B/F")), ox + TYPE_PLATFORM_SELECT, oy + 18);
+						g.DrawString(apdat_.MakeFloorStr(apdat_.map_, mapchip_.floor_, LT("B/F")), ox + 55, oy + 18);
 					}
 					g.DrawString(chipModel_.name_, ox + 78, oy + 18);
 					if (building_ != null)
 					{
 						g.DrawString(LT("#<0>", building_.GetBuildNo()), ox + 154, oy + 18);
 					}
-					g.DrawString("レベルは最大です", ox + 112, oy + TYPE_PLATFORM_SELECT, 2);
+					g.DrawString("レベルは最大です", ox + 112, oy + 55, 2);
 				}
 				g.PopFont();
 				if (item_ != null)
@@ -247,24 +246,24 @@ namespace form
 			}
 			else if (page_ == 1)
 			{
-				g.SetColor(TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD);
+				g.SetColor(50, 50, 50);
 				g.DrawString("周辺設備からの相性", winW_ / 2, 32, 2);
 				x = 4;
-				y = TYPE_ITEM_EQUIP;
-				types.FillBox(g, x, y, 221, 174, new int[] { types.GetColorOfRGB(255, 255, 255), types.GetColorOfRGB(221, 221, 221) });
+				y = 48;
+				Lib.FillBox(g, x, y, 221, 174, new int[] { Lib.GetColorOfRGB(255, 255, 255), Lib.GetColorOfRGB(221, 221, 221) });
 				DrawScrollList(g, (x + 13), (y + 8));
 			}
 			x = winW_ / 2;
 			y = 224;
-			g.SetColor(TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT);
+			g.SetColor(45, 45, 45);
 			g.DrawString(chipModel_.explain_, x, y, 2);
 			if(showQuality)
 			{
-				GameView.AddTouch(g, 13, 226, TYPE_RESEARCH_MENU, 6, 195, 917504, TouchOption.Create(pagesNum_, 1, 917504).Flag(2));
-				apdat_.resCom_.DrawSeb(g, winW_ / 2, -1, TYPE_HIGHSCORE, loopCounter_, 0);
-				apdat_.resCom_.DrawSeb(g, winW_ / 2, winH_ + 1, TYPE_HIGHSCORE, loopCounter_, 1);
-				GameView.AddTouch(g, 6, winW_ / 2 - 14, -11, TYPE_RESEARCH, 11, 65553, TouchOption.Create(2).Margin(120, 120, 120, 10));
-				GameView.AddTouch(g, 6, winW_ / 2 - 14, winH_ + 1, TYPE_RESEARCH, 11, 65555, TouchOption.Create(2).Margin(120, 120, 10, 120));
+				GameView.AddTouch(g, 13, 226, 29, 6, 195, 917504, TouchOption.Create(pagesNum_, 1, 917504).Flag(2));
+				apdat_.resCom_.DrawSeb(g, winW_ / 2, -1, 49, loopCounter_, 0);
+				apdat_.resCom_.DrawSeb(g, winW_ / 2, winH_ + 1, 49, loopCounter_, 1);
+				GameView.AddTouch(g, 6, winW_ / 2 - 14, -11, 28, 11, 65553, TouchOption.Create(2).Margin(120, 120, 120, 10));
+				GameView.AddTouch(g, 6, winW_ / 2 - 14, winH_ + 1, 28, 11, 65555, TouchOption.Create(2).Margin(120, 120, 10, 120));
 			}
 			if (showQuality)
 			{
@@ -304,7 +303,7 @@ namespace form
 			}
 			textTable2_ = v.ToArray();
 
-			scrollList_ = new ext.util.ScrollList(1, 7, textTable2_.Length, textTable2_.Length, 9, 5, 131072, TYPE_ROUTE_SELECT, true)
+			scrollList_ = new ext.util.ScrollList(1, 7, textTable2_.Length, textTable2_.Length, 9, 5, 131072, 27, true)
 					.SetElementSize(206, 9);
 			ScrollListElementRender = DrawCustomerPlan;
 
@@ -350,14 +349,14 @@ namespace form
 		{
 			DrawWindow(g, "お客さん情報", 1);
 			int x, y;
-			x = TYPE_TRAIN_SET_APPLY;
-			y = TYPE_MAIL_BOX;
+			x = 52;
+			y = 31;
 			g.SetColor(main.AppData.DEF_COLOR_BLACK);
 			g.DrawString(LF("9, +5, +2"), chara_.name_, x, y, 2);
 
 			x = (Jp() ? 139 : 129);
-			y = TYPE_MAIL_BOX;
-			apdat_.resCom_.DrawSeb(g, x, y, TYPE_SEASON_EVENT_SELECT, chara_.generation_);
+			y = 31;
+			apdat_.resCom_.DrawSeb(g, x, y, 58, chara_.generation_);
 			int up = 14;
 			string prefix = Character.GENERATION_STRS[chara_.generation_];
 			if (chara_.generation_ != 3)
@@ -368,47 +367,47 @@ namespace form
 			g.DrawString(LF("9, -1, +2"), prefix, x + up, y);
 
 			g.PushFont(10);
-			x = TYPE_RECRUIT_SELECT;
-			y = TYPE_ITEM_BOX;
+			x = 45;
+			y = 47;
 			int bwidth = 181;
-			int bheight = TYPE_SHOP_SELECT;
-			types.FillBox(g, x, y, bwidth, bheight, new int[] { types.GetColorOfRGB(255, 255, 255), types.GetColorOfRGB(211, 211, 211) });
+			int bheight = 54;
+			Lib.FillBox(g, x, y, bwidth, bheight, new int[] { Lib.GetColorOfRGB(255, 255, 255), Lib.GetColorOfRGB(211, 211, 211) });
 			for (int i = 0; i < textTable_.Length; i++)
 			{
-				int tx = x + 5 + (i % 2) * DLGID_RENEW_PAY;
+				int tx = x + 5 + (i % 2) * 88;
 				int ty = y + 9 + (i / 2) * 14;
 				string[] ss = textTable_[i];
-				g.SetColor(0, TYPE_LOBI, 255);
+				g.SetColor(0, 60, 255);
 				g.DrawString(ss[0], tx, ty);
 				int shift = (Jp() && i == 0) ? 0 : 3;
 				g.SetColor(main.AppData.DEF_COLOR_BLACK);
-				g.DrawString(ss[1], (i % 2 == 0 ? tx + shift + TYPE_MAP_LOAD : tx + shift + 81), ty, (i % 2 == 0 ? 2 : 4));
+				g.DrawString(ss[1], (i % 2 == 0 ? tx + shift + 50 : tx + shift + 81), ty, (i % 2 == 0 ? 2 : 4));
 
 				if (i == 0) DrawAttributeIcon(g, chara_.attribute_, tx + 23, ty - 3);
 				else if (i == 1) apdat_.resCom_.DrawSeb(g, tx - 14, ty - 1, 122, 0);
 				else if (i == 3) apdat_.resCom_.DrawSeb(g, tx - 15, ty - 1, 122, 1);
-				else if (i == 5) apdat_.resCom_.DrawSeb(g, tx - 14, ty - 1, TYPE_MAP_LOAD, 0, 0);
+				else if (i == 5) apdat_.resCom_.DrawSeb(g, tx - 14, ty - 1, 50, 0, 0);
 			}
 
 			x = 6;
-			y = TYPE_ITEM_BOX;
+			y = 47;
 			DrawCustomerBox(g, x, y, chara_, 0);
 
 
 			x = 6;
-			y = BUILD_BUTTON_WIDTH;
+			y = 103;
 			bwidth = 220;
 			bheight = 120;
-			types.FillBox(g, x, y, bwidth, bheight, new int[] { types.GetColorOfRGB(171, 171, 171), types.GetColorOfRGB(255, 255, 255) });
+			Lib.FillBox(g, x, y, bwidth, bheight, new int[] { Lib.GetColorOfRGB(171, 171, 171), Lib.GetColorOfRGB(255, 255, 255) });
 			int tx2 = x + 2;
 			int ty2 = y + 2;
-			types.FillBox(g, tx2, ty2, 216, 16, new int[] { types.GetColorOfRGB(131, 165, 185), types.GetColorOfRGB(191, 231, 255) });
+			Lib.FillBox(g, tx2, ty2, 216, 16, new int[] { Lib.GetColorOfRGB(131, 165, 185), Lib.GetColorOfRGB(191, 231, 255) });
 			g.SetColor(main.AppData.DEF_COLOR_BLACK);
 			g.DrawString(LT("<0>の予定", chara_.name_), (tx2 + 108), ty2 + 8, 34);
 			DrawScrollList(g, (x + 4), (y + 21));
 
 			x = winW_ / 2;
-			y = EventBgWidth;
+			y = 230;
 			g.SetColor(main.AppData.DEF_COLOR_BLACK);
 			g.DrawString2(LF(", , -5"), chara_.text_, x, y, 2);
 			g.PopFont();
@@ -417,12 +416,12 @@ namespace form
 			bool showLevelUnlockButton = chara_.IsLevelLocked();
 			if (showTargetButton)
 			{
-				int yy = (showLevelUnlockButton ? 123 : TYPE_ITEM_USE_NUM_SELECT);
+				int yy = (showLevelUnlockButton ? 123 : 67);
 				DrawButton(g, "ターゲット変更", yy, 241, 103, 5, 65561, TouchOption.Create().Margin(10, 10, 10, 10));
 			}
 			if (showLevelUnlockButton)
 			{
-				int xx = (showTargetButton ? 10 : TYPE_ITEM_USE_NUM_SELECT);
+				int xx = (showTargetButton ? 10 : 67);
 				DrawButton(g, "レベル上限アップ", xx, 241, 103, 5, 65562, TouchOption.Create().Margin(10, 10, 10, 10));
 			}
 
@@ -454,10 +453,10 @@ namespace form
 			game.Map map = apdat_.maps_[0];
 			value2_ = map.TotalCustomers();       //b滞在客の数
 
-			ary1_ = apdat_.MakeLevelUnlockableCharacters(types.VectorToArray<Character>(ary2_));	//b上限突破可能なキャラクター
+			ary1_ = apdat_.MakeLevelUnlockableCharacters(Lib.VectorToArray<Character>(ary2_));	//b上限突破可能なキャラクター
 
 			int num = aryList_[page_].Size();
-			scrollList_ = new ext.util.ScrollList(2, 3, num, num, TYPE_RANKING_BONUS, 0, 131072, 0, true).SetElementSize(109, TYPE_RANKING_BONUS)
+			scrollList_ = new ext.util.ScrollList(2, 3, num, num, 56, 0, 131072, 0, true).SetElementSize(109, 56)
 					.SetScrollBarOffset(2);
 			ScrollListElementRender = DrawCustomerListBoxRender;
 			if (mode_ == 0)
@@ -484,7 +483,7 @@ namespace form
 							Character chara = (aryList_[page_].ElementAt(select_) as Character);
 							UnlockCharaLevel(chara.id_, true, () =>
 								{//b再取得
-									ary1_ = apdat_.MakeLevelUnlockableCharacters(types.VectorToArray<Character>(ary2_));
+									ary1_ = apdat_.MakeLevelUnlockableCharacters(Lib.VectorToArray<Character>(ary2_));
 								});
 						}
 						break;
@@ -584,8 +583,8 @@ namespace form
 			int x, y;
 			DrawWindow(g, LT("客一覧") + " " + (page_ + 1) + "/" + pagesNum_, 0);
 			x = winW_ / 2;
-			y = TYPE_MAIL;
-			apdat_.resCom_.DrawSeb(g, x - TYPE_ITEM_BUY_NUM_SELECT, y, TYPE_SEASON_EVENT_SELECT, page_);
+			y = 32;
+			apdat_.resCom_.DrawSeb(g, x - 66, y, 58, page_);
 			g.SetColor(main.AppData.DEF_COLOR_BLACK);
 			string prefix = Character.GENERATION_STRS[page_];
 			if (page_ != 3) prefix = LT("", prefix);
@@ -603,17 +602,17 @@ namespace form
 			else
 			{
 				x = 6;
-				y = TYPE_HIGHSCORE;
+				y = 49;
 				DrawScrollList(g, x, y);
 			}
 			g.SetColor(main.AppData.DEF_COLOR_BLACK);
-			x = TYPE_ITEM_BOX;
+			x = 47;
 			y = 222;
 			g.DrawString(LF(", -10"), "発見", x, y);
-			g.DrawString(LF(", +5"), LT("", value1_), (x + TYPE_PLATFORM_SELECT), y, 4);
+			g.DrawString(LF(", +5"), LT("", value1_), (x + 55), y, 4);
 			x = 119;
 			g.DrawString(LF(", +10"), "滞在中", x, y);
-			g.DrawString(LT("", value2_), (x + TYPE_ITEM_USE_NUM_SELECT), y, 4);
+			g.DrawString(LT("", value2_), (x + 67), y, 4);
 			DrawCharaLevelPackageUnlockButton(g, 71, 241, !ary1_.IsEmpty());
 		}
 

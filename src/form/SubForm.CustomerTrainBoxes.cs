@@ -129,11 +129,11 @@ namespace form {
 		}
 
 		private void DrawItemParamBox(Graphics g, data.ItemData item, int x, int y) {
-			Lib.FillBox(g, x, y, 221, TYPE_TRAIN_SET_APPLY, new int[]{AppData.ColorWhite, Color(0, 0, 0, 192)});
+			Lib.FillBox(g, x, y, 221, 52, new int[]{AppData.ColorWhite, Color(0, 0, 0, 192)});
 			DrawItemIcon(g, item, x+3, y+11, false, false, false, true);
 			g.PushFont(10);
 			g.SetColor(AppData.ColorWhite);
-			g.DrawString(item.name_, x+TYPE_TOWN_DEVELOP_CONFIRM, y+26, TYPE_MAIL);
+			g.DrawString(item.name_, x+37, y+26, 32);
 			for(int i = 0, size = ary3_.Size(); i < size; i++) {
 				string[] strs = (string[])ary3_.ElementAt(i);
 				string l = strs[0];
@@ -141,8 +141,8 @@ namespace form {
 				// Rows are centred on y+26 with a 14 px step. For size 3 the rows fall at y+12,
 				// y+26 and y+40.
 				int dx = x+109, dy = y+26-(size-1)*7+i*14;
-				g.DrawString(l, dx, dy, TYPE_MAIL);
-				g.DrawString(r, dx+TYPE_LOBI, dy, TYPE_TOWN_DEVELOP);
+				g.DrawString(l, dx, dy, 32);
+				g.DrawString(r, dx+60, dy, 36);
 			}
 			g.PopFont();
 
@@ -152,10 +152,10 @@ namespace form {
 		private void DrawTenantWantedButton(Graphics g, int x, int y) {
 			DrawButtonBase(g, x, y, 94);
 			apdat_.resCom_.DrawSeb(g, x+3, y+5, Res.SEB_COST_SMALL);
-			apdat_.DrawNumImage(g, 50, TYPE_TRAIN_SET_APPLY, x+18, y+7, 1, false, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawNumImage(g, 50, 52, x+18, y+7, 1, false, 100);
 			g.PushFont(10);
 			g.SetColor(AppData.ColorBlack);
-			g.DrawString("ﾃﾅﾝﾄ再募集", x+TYPE_CAMERA_MOVE, y+12, TYPE_MAIL);
+			g.DrawString("ﾃﾅﾝﾄ再募集", x+39, y+12, 32);
 			g.PopFont();
 			GameView.AddButton(g, Touch.EXEC, x, y, 94, 24, 3, 147, 0, 0, Keys.CENTER, null);
 		}
@@ -187,26 +187,26 @@ namespace form {
 				}
 				g.PopFont();
 				if(chara.IsLevelLocked()) {
-					apdat_.resCom_.DrawSeb(g, x+1, y+1, TYPE_PAY_COST);
+					apdat_.resCom_.DrawSeb(g, x+1, y+1, 62);
 					apdat_.resCom_.DrawSeb(g, x+10, y+3+loopCounter_/10%2, 135);
 					// The unlock touch area is clipped to the scroll list's visible band, from
-					// TYPE_HIGHSCORE to TYPE_HIGHSCORE + GetAreaHeight(). A box 10 px above the
-					// top gets a touch area 10 px shorter, starting at TYPE_HIGHSCORE.
+					// 49 to 49 + GetAreaHeight(). A box 10 px above the
+					// top gets a touch area 10 px shorter, starting at 49.
 					int releasedX = x, releasedY = y, releasedWidth = CHARACTER_BOX_WIDTH, releasedHeight = CHARACTER_BOX_HEIGHT;
-					if(releasedY < TYPE_HIGHSCORE) {
-						releasedY = TYPE_HIGHSCORE;
-						releasedHeight = AppData.Clamp(CHARACTER_BOX_HEIGHT - (TYPE_HIGHSCORE - y), 0, CHARACTER_BOX_HEIGHT);
-					} else if(releasedY > TYPE_HIGHSCORE+scrollList_.GetAreaHeight() - releasedHeight) {
-						releasedY = AppData.Clamp(releasedY, TYPE_HIGHSCORE, TYPE_HIGHSCORE + scrollList_.GetAreaHeight());
-						releasedHeight = AppData.Clamp(TYPE_HIGHSCORE + scrollList_.GetAreaHeight() - releasedY, 0, CHARACTER_BOX_HEIGHT);
+					if(releasedY < 49) {
+						releasedY = 49;
+						releasedHeight = AppData.Clamp(CHARACTER_BOX_HEIGHT - (49 - y), 0, CHARACTER_BOX_HEIGHT);
+					} else if(releasedY > 49+scrollList_.GetAreaHeight() - releasedHeight) {
+						releasedY = AppData.Clamp(releasedY, 49, 49 + scrollList_.GetAreaHeight());
+						releasedHeight = AppData.Clamp(49 + scrollList_.GetAreaHeight() - releasedY, 0, CHARACTER_BOX_HEIGHT);
 					}
 					// No touch is registered once the box is fully scrolled out. The row index is
 					// OR'd under the 131072 bit, so it must stay below 131072 or it would merge
 					// with that bit.
 					if(releasedHeight > 0) GameView.AddTouch(g, Touch.UNLOCK_CHARA_LEVEL, releasedX, releasedY, releasedWidth, releasedHeight, 131072 | index, TouchOption.Create(8).Keys(33554432).Margin(0, 0, 0, 0));
 				}
-				apdat_.DrawHuman(g, x+20, y+30, 5, loopCounter_, chara, SHOP_SELECT_MENU_SIZE, -1);
-				if(chara.isResidents_) apdat_.resCom_.DrawSeb(g, x+1, y+TYPE_MAIL_BOX, Res.SEB_RESIDENT);
+				apdat_.DrawHuman(g, x+20, y+30, 5, loopCounter_, chara, 100, -1);
+				if(chara.isResidents_) apdat_.resCom_.DrawSeb(g, x+1, y+31, Res.SEB_RESIDENT);
 				if(chara.IsRecruit()) apdat_.resCom_.DrawSeb(g, x+1, y+20, Res.SEB_CL_RECRUIT);
 				DrawCustomerBoxFooter(g, x, y, chara);
 				// Characters whose season is active get the season icon. Others get the season
@@ -234,7 +234,7 @@ namespace form {
 				g.DrawString(colStrs[0], x, y);
 				g.SetRenderMode(BLEND_SUBTRACT, 128);
 			}
-			g.SetColor(0, TYPE_LOBI, 255);
+			g.SetColor(0, 60, 255);
 			g.DrawString(LF(", +27"), colStrs[1], x+34, y);
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString(LF(", +7"), colStrs[2], x+80, y);
@@ -254,7 +254,7 @@ namespace form {
 			g.PushFont(10);
 			int cx, cy;
 			int width = COL_WIDTH, height = ROW_HEIGHT;
-			cx = x+TYPE_CAMERA_MOVE;
+			cx = x+39;
 			cy = y;
 			Lib.FillBox(g, cx, cy, width, height, new int[]{
 				Lib.GetColorOfRGB(255, 255, 255),
@@ -271,12 +271,12 @@ namespace form {
 
 					g.SetColor(15, 124, 245);
 					g.DrawString("好み", cx+3, cy+23);
-					DrawAttributeIcon(g, chara.attribute_, cx+TYPE_MAIL_BOX, cy+19);
-					apdat_.DrawNumImage(g, 2, TYPE_TRAIN_SET_APPLY, cx+TYPE_HIGHSCORE, cy+22, 1, false, SHOP_SELECT_MENU_SIZE);
+					DrawAttributeIcon(g, chara.attribute_, cx+31, cy+19);
+					apdat_.DrawNumImage(g, 2, 52, cx+49, cy+22, 1, false, 100);
 					g.SetColor(15, 124, 245);
-					g.DrawString("EXP", cx+3, cy+TYPE_CAMERA_MOVE);
+					g.DrawString("EXP", cx+3, cy+39);
 					g.SetColor(AppData.ColorBlack);
-					g.DrawString(chara.exp_ + "/" + chara.GetLevelExp(), cx+44, cy+TYPE_CAMERA_MOVE, Graphics.RIGHT);
+					g.DrawString(chara.exp_ + "/" + chara.GetLevelExp(), cx+44, cy+39, Graphics.RIGHT);
 				
 				} else {
 					int targetNumber = apdat_.GetTargetCustomerMonth(chara.id_);
@@ -287,8 +287,8 @@ namespace form {
 					g.DrawString("降車", cx+3, cy+23);
 					g.DrawString("/年", cx+36, cy+23, RIGHT|VCENTER);
 					g.SetColor(AppData.ColorBlack);
-					g.DrawString(LF(", -6"), Comma(chara.getDownNumYearly_), cx+TYPE_TRAIN_SET_APPLY, cy+23, RIGHT|VCENTER);
-					apdat_.resCom_.DrawSeb(g, (float)(cx+2), (float)(cy+TYPE_TOWN_DEVELOP_CONFIRM), Res.SEB_CL_GENERATION, chara.generation_);
+					g.DrawString(LF(", -6"), Comma(chara.getDownNumYearly_), cx+52, cy+23, RIGHT|VCENTER);
+					apdat_.resCom_.DrawSeb(g, (float)(cx+2), (float)(cy+37), Res.SEB_CL_GENERATION, chara.generation_);
 					// The generation 3 label is shifted left, by 15 px in Japanese and 22 px
 					// otherwise.
 					int genCompX = chara.generation_ == 3 ? (Jp() ? -15 : -22) : 0;
@@ -307,7 +307,7 @@ namespace form {
 			g.DrawLine(x, y+96, x+108, y+96, 1.0f);
 			g.DrawLine(x+107, y+1, x+107, y+95, 1.0f);
 			g.SetColor(233, 233, 233);
-			g.DrawLine(x, y+TYPE_RANKING_BONUS, x+108, y+TYPE_RANKING_BONUS, 1.0f);
+			g.DrawLine(x, y+56, x+108, y+56, 1.0f);
 			g.PopFont();
 			if(type_ == TYPE_PRODUCTION_DIALOG_SELECT_CHARACTER && mode_ == 1 && chara != null && apdat_.IsTargetCustomer(chara.id_)) {
 				Lib.FillAlpha(g, Lib.BLACK, x, y, 107, 95);
@@ -347,8 +347,8 @@ namespace form {
 			DrawButtonBase(g, x, y, 94);
 			apdat_.resCom_.DrawSeb(g, x+5, y+5, Res.SEB_COST_SMALL);
 			g.SetColor(AppData.ColorBlack);
-			g.DrawString(LF("8, -5, +2, 32"), "一括", x+25, y+12, TYPE_MAIL);
-			apdat_.resCom_.DrawSeb(g, x+TYPE_HIGHSCORE, y+4, TYPE_PAY_COST);
+			g.DrawString(LF("8, -5, +2, 32"), "一括", x+25, y+12, 32);
+			apdat_.resCom_.DrawSeb(g, x+49, y+4, 62);
 			apdat_.resCom_.DrawSeb(g, x+32+2, y+6+loopCounter_/10%2, 135);
 			if(enabled == true) {
 				GameView.AddButton(g, Touch.EXEC, x, y, 94, 24, 3, 147, 0, 0, Keys.PURCHASE_HIGHSPEED_MODE, null);
@@ -386,12 +386,12 @@ namespace form {
 			// of floor and line, and skips the bonus mark and interval.
 			bool notPlaced = !blank && trainSet.platformNo_ == -1;
 			if(blank) {
-				Lib.FillBox(g, x, y, 220, TYPE_LOBI, new int[]{
+				Lib.FillBox(g, x, y, 220, 60, new int[]{
 					Color(167, 171, 163, 255),
 					Color(213, 218, 213, 255),
 				});
 			} else {
-				Lib.FillBox(g, x, y, 220, TYPE_LOBI, new int[]{
+				Lib.FillBox(g, x, y, 220, 60, new int[]{
 					Color(167, 171, 163, 255),
 					Color(231, 231, 231, 255),
 				});
@@ -454,7 +454,7 @@ namespace form {
 				g.DrawString(LF("8, -2, +3"), trainSet.name_, cx+71, cy+5);
 				DrawTrainParams(g, cx+3, cy+20, trainSet, true);
 			}
-			if(dark) Lib.FillAlpha(g, Lib.BLACK, x, y, 220, TYPE_LOBI);
+			if(dark) Lib.FillAlpha(g, Lib.BLACK, x, y, 220, 60);
 		}
 
 		private void DrawCarParams(Graphics g, int x, int y, CarModel model, int groundUnderAffinity) {
@@ -523,15 +523,15 @@ namespace form {
 
 		private void DrawCarSetParams(Graphics g, int x, int y, int maxSpeed, int maxCapacity, int[][] affinities) {
 			g.PushFont(10);
-			g.SetColor(TYPE_TRAIN_SET_APPLY, 133, 255);
+			g.SetColor(52, 133, 255);
 			g.DrawString("速度", x, y);
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString(maxSpeed, x+44+(Jp() ? 0 : 13), y, RIGHT|VCENTER);
-			g.SetColor(TYPE_TRAIN_SET_APPLY, 133, 255);
-			g.DrawString("最大乗客数", x+TYPE_LOBI+(Jp() ? 0 : 5), y);
+			g.SetColor(52, 133, 255);
+			g.DrawString("最大乗客数", x+60+(Jp() ? 0 : 5), y);
 			g.SetColor(AppData.ColorBlack);
-			g.DrawString(LT("<0>人", (maxCapacity)), x+TYPE_LOBI+80, y, RIGHT|VCENTER);
-			g.SetColor(TYPE_TRAIN_SET_APPLY, 133, 255);
+			g.DrawString(LT("<0>人", (maxCapacity)), x+60+80, y, RIGHT|VCENTER);
+			g.SetColor(52, 133, 255);
 			g.DrawString("相性", x, y+12);
 			int requestAffinityX = x+22, requestAffinityY = y+12;
 			for(int i = 0; i < 6; i++) {
@@ -549,7 +549,7 @@ namespace form {
 
 		private void DrawPlatformSetNumBox(Graphics g, int x, int y) {
 			Lib.FillBox(g, x, y, 224, 18, new int[]{
-				Color(TYPE_BACKGROUND_LOAD, ItemShopBoxWidth, 125, 255),
+				Color(63, 106, 125, 255),
 				Color(255, 255, 255, 255),
 				Color(112, 151, 163, 255),
 			});
@@ -558,9 +558,9 @@ namespace form {
 			int trainSetNum = TrainManager.GetInstance().CountRunningTrainSets();
 			g.PushFont(10);
 			g.SetColor(AppData.ColorWhite);
-			g.DrawString("ﾎｰﾑ設定", x+111, y+9, TYPE_TOWN_DEVELOP);
+			g.DrawString("ﾎｰﾑ設定", x+111, y+9, 36);
 			// This shows running sets against platforms on the first map.
-			g.DrawString(trainSetNum + "/" + platformNum, x+132, y+9, TYPE_MAIL);
+			g.DrawString(trainSetNum + "/" + platformNum, x+132, y+9, 32);
 			g.PopFont();
 		}
 

@@ -422,7 +422,7 @@ bool UpdateItemBox()
 
 	void DrawItemEquip(Graphics g)
 	{
-		main.AppData.SetOffsetPosCenter(g, 225, TYPE_ITEM_EQUIP);
+		main.AppData.SetOffsetPosCenter(g, 225, 48);
 		int y = 0;
 		int a = 255;
 		if (processStep_ == 0) {
@@ -433,7 +433,7 @@ bool UpdateItemBox()
 			a = Graph.Easing(255, 0, 3, frame_, -100);
 		}
 		g.SetRenderMode(1, a);
-		Lib.FillBox(g, 0, y, 225, TYPE_ITEM_EQUIP, new int[]{Color(130, 154, 255, 255), main.AppData.ColorWhite, Color(48, 97, 199, 255)});
+		Lib.FillBox(g, 0, y, 225, 48, new int[]{Color(130, 154, 255, 255), main.AppData.ColorWhite, Color(48, 97, 199, 255)});
 		g.SetColor(main.AppData.ColorWhite);
 		g.DrawStringBold(LT("<0> をセット", item_.name_), 112, y + 8, main.AppData.ColorBlack, 2);
 		int size = ary1_.Size();
@@ -683,7 +683,7 @@ bool UpdateItemBox()
 
 	void DrawTrainSetApply(Graphics g)
 	{
-		main.AppData.SetOffsetPosCenter(g, 225, TYPE_ITEM_EQUIP);
+		main.AppData.SetOffsetPosCenter(g, 225, 48);
 		int y = 0;
 		int a = 255;
 		if (processStep_ == 0) {
@@ -694,7 +694,7 @@ bool UpdateItemBox()
 			a = Graph.Easing(255, 0, 3, frame_, -100);
 		}
 		g.SetRenderMode(1, a);
-		Lib.FillBox(g, 0, y, 225, TYPE_ITEM_EQUIP, new int[]{Color(130, 154, 255, 255), main.AppData.ColorWhite, Color(48, 97, 199, 255)});
+		Lib.FillBox(g, 0, y, 225, 48, new int[]{Color(130, 154, 255, 255), main.AppData.ColorWhite, Color(48, 97, 199, 255)});
 		game.Map m = apdat_.maps_[0];
 		string floorString = apdat_.MakeFloorStr(m, trainSet_.floor_, LT("B/F"));
 		// platformNo_ counts from zero, so it is shown plus one. A value of -1 means the train is
@@ -745,7 +745,7 @@ bool UpdateItemBox()
 
 	void DrawMessageBox(Graphics g)
 	{
-		main.AppData.SetOffsetPosCenter(g, 225, TYPE_ITEM_EQUIP);
+		main.AppData.SetOffsetPosCenter(g, 225, 48);
 		int y = 0;
 		int a = 255;
 		if (processStep_ == 0) {
@@ -756,7 +756,7 @@ bool UpdateItemBox()
 			a = Graph.Easing(255, 0, 3, frame_, -100);
 		}
 		g.SetRenderMode(1, a);
-		Lib.FillBox(g, 0, y, 225, TYPE_ITEM_EQUIP, new int[]{Color(130, 154, 255, 255), main.AppData.ColorWhite, Color(48, 97, 199, 255)});
+		Lib.FillBox(g, 0, y, 225, 48, new int[]{Color(130, 154, 255, 255), main.AppData.ColorWhite, Color(48, 97, 199, 255)});
 		g.SetColor(main.AppData.ColorWhite);
 		int len = textAry_.Length;
 		for (int i = 0; i < len; i++) {

@@ -21,9 +21,9 @@ namespace form {
 			bool isAppying = building_.appliedTraders_.Contains(td.id_);
 
 			if (isAppying) {
-				Lib.FillBox(g, x, y, 219, TYPE_CAMERA_MOVE, new int[]{ AppData.ColorWhite, Color(170, 223, 192, 255) });
+				Lib.FillBox(g, x, y, 219, 39, new int[]{ AppData.ColorWhite, Color(170, 223, 192, 255) });
 			} else {
-				Lib.FillBox(g, x, y, 219, TYPE_CAMERA_MOVE, new int[]{ AppData.ColorWhite, Color(114, 145, 135, 255) });
+				Lib.FillBox(g, x, y, 219, 39, new int[]{ AppData.ColorWhite, Color(114, 145, 135, 255) });
 			}
 
 			g.PushFont(10);
@@ -32,9 +32,9 @@ namespace form {
 			int cy = y + 1;
 
 			if (isAppying) {
-				Lib.FillBox(g, cx, cy, 34, TYPE_TOWN_DEVELOP_CONFIRM, new int[]{ Color(184, 240, 142, 255), Color(153, 220, 100, 255) });
+				Lib.FillBox(g, cx, cy, 34, 37, new int[]{ Color(184, 240, 142, 255), Color(153, 220, 100, 255) });
 			} else {
-				Lib.FillBox(g, cx, cy, 34, TYPE_TOWN_DEVELOP_CONFIRM, new int[]{ Color(134, 134, 134, 255), Color(74, 90, 84, 255) });
+				Lib.FillBox(g, cx, cy, 34, 37, new int[]{ Color(134, 134, 134, 255), Color(74, 90, 84, 255) });
 			}
 
 			Character c = apdat_.characters_[td.chara_];
@@ -58,8 +58,8 @@ namespace form {
 			DrawRankStars(g, cx + 1, cy + 25, td.rank_, 3, 0);
 
 			g.SetColor(AppData.ColorBlack);
-			g.DrawString(TraderData.TYPE_NAMES[td.type_], x + TYPE_CAMERA_MOVE, y + (Jp() ? 5 : 3));
-			g.DrawString(td.name_, x + (Jp() ? DLGID_24H_AD : TYPE_CAMERA_MOVE), y + (Jp() ? 5 : 13));
+			g.DrawString(TraderData.TYPE_NAMES[td.type_], x + 39, y + (Jp() ? 5 : 3));
+			g.DrawString(td.name_, x + (Jp() ? 87 : 39), y + (Jp() ? 5 : 13));
 
 			g.PopFont();
 
@@ -69,16 +69,16 @@ namespace form {
 				Vector<string[]> appliers = ary2_.ElementAt(index) as Vector<string[]>;
 
 				for (int i = 0; i < appliers.Size(); i++) {
-					int tx = x + TYPE_CAMERA_MOVE + i * 70;
+					int tx = x + 39 + i * 70;
 					int ty = y + (Jp() ? 22 : 23);
 					
 					string[] ss = appliers.ElementAt(i);
 					g.DrawString(ss[0], tx, ty); // 名前, day
-					g.DrawString(ss[1], tx + (Jp() ? 30 : TYPE_TRAIN_DEVELOP_CONFIRM), ty); // 条件など
+					g.DrawString(ss[1], tx + (Jp() ? 30 : 35), ty); // 条件など
 				}
 			} else {
 				g.SetColor(AppData.ColorWhite);
-				g.DrawString("申請がありませんでした…", x + TYPE_CAMERA_MOVE, y + 22);
+				g.DrawString("申請がありませんでした…", x + 39, y + 22);
 			}
 
 			if (isAppying) {
@@ -95,7 +95,7 @@ namespace form {
 		}
 
 		void DrawSkillBox(Graphics g, int x, int y, Researcher researcher) {
-			Lib.FillBox(g, x, y, 224, TYPE_RESEARCHER_LEVEL_UP, new int[]{ AppData.ColorGray, AppData.ColorWhite });
+			Lib.FillBox(g, x, y, 224, 33, new int[]{ AppData.ColorGray, AppData.ColorWhite });
 
 			g.PushFont(10);
 			g.SetColor(AppData.ColorGray);
@@ -149,7 +149,7 @@ namespace form {
 		}
 
 		void DrawMainMenuUnderBox(Graphics g, int x, int y) {
-			apdat_.resCom_.DrawSeb(g, x, y, DLGID_LAYOFF);
+			apdat_.resCom_.DrawSeb(g, x, y, 89);
 
 			int type = MAIN_MENU[select_];
 
@@ -162,7 +162,7 @@ namespace form {
 				int nextPopulation = apdat_.GetNextPopulation();
 
 				int y1 = y + 23;
-				int y2 = y + TYPE_TARGET_CUSTOMER_SELECT;
+				int y2 = y + 38;
 
 				if (population >= nextPopulation) {
 					g.SetColor(79, 79, 79);
@@ -207,8 +207,8 @@ namespace form {
 				g.PopFont();
 
 				for (int i = 0; i < 6; i++) {
-					int ix = x + TYPE_RESEARCH_MENU + 9 + i * TYPE_MAIL;
-					int iy = y + TYPE_ITEM_BUY;
+					int ix = x + 29 + 9 + i * 32;
+					int iy = y + 46;
 
 					int cid = apdat_.GetTargetCustomerId(i);
 
@@ -234,18 +234,18 @@ namespace form {
 						apdat_.resCom_.DrawSeb(g, ix - pw / 2 - add, iy - 6, 117);
 						apdat_.DrawNumImage(g, ch.level_, 77, ix + pw / 2, iy - 6, 4, false, 100);
 
-						Lib.DrawGauge(g, ix - 11, iy + 3, 22, 4, ch.GetExpRate(), Color(TYPE_ROUTE_SELECT, 209, TYPE_MAP_LEVEL_UP, 255), Color(TYPE_ROUTE_SELECT, 209, TYPE_MAP_LEVEL_UP, 255));
+						Lib.DrawGauge(g, ix - 11, iy + 3, 22, 4, ch.GetExpRate(), Color(27, 209, 42, 255), Color(27, 209, 42, 255));
 
 						if (ch.isResidents_) {
-							apdat_.resCom_.DrawSeb(g, ix - 14, iy - TYPE_RESEARCH, 114); // 住人
+							apdat_.resCom_.DrawSeb(g, ix - 14, iy - 28, 114); // 住人
 						}
 
 						if (apdat_.IsSeason(ch.season_) && loopCounter_ / 20 % 2 == 0) {
-							apdat_.resCom_.DrawSeb(g, ix + 1, iy - TYPE_MAIL_BOX, 119, ch.season_); // 季節	
+							apdat_.resCom_.DrawSeb(g, ix + 1, iy - 31, 119, ch.season_); // 季節	
 						}	
 
 						if (ch.IsLevelLocked() && loopCounter_ / 10 % 2 == 0) {
-							apdat_.resCom_.DrawSebAnchor(g, ix, iy - 8, TYPE_PAY_COST, 2); // !
+							apdat_.resCom_.DrawSebAnchor(g, ix, iy - 8, 62, 2); // !
 						}
 					}
 				}
@@ -255,7 +255,7 @@ namespace form {
 					g.SetColor(AppData.ColorBlack);
 
 					g.DrawStringBold(LT("<0>/<1>", apdat_.GetRealMonth() + "\t" + apdat_.GetRealDay()), x + 34, y + 7, AppData.ColorWhite, 4);
-					g.DrawStringBold("今日のミッション", x + TYPE_CAMERA_MOVE, y + 7, AppData.ColorWhite);
+					g.DrawStringBold("今日のミッション", x + 39, y + 7, AppData.ColorWhite);
 
 					MissionManager mm = MissionManager.GetInstance();
 					MissionData todayMission = mm.GetTodayMission();
@@ -263,7 +263,7 @@ namespace form {
 
 					if (mm.IsCompleted()) { // もうやることがない！
 					g.SetColor(79, 79, 79);
-						g.DrawString("また明日挑戦してね。", x + 120, y + TYPE_RESEARCH, 2);
+						g.DrawString("また明日挑戦してね。", x + 120, y + 28, 2);
 						g.PopFont();
 					} else if (todayMission != null) {
 						g.DrawString(LT(MissionData.REWARD_TEXTS[todayMission.rewardType_], mm.GetReward()), x + 240 - 23, y + 7, 4);
@@ -271,28 +271,28 @@ namespace form {
 						if (mm.IsChallenging()) {
 							mm.DrawProgressGauge(g, x + 24, y + 22);
 							g.SetColor(AppData.ColorBlack);
-							g.DrawString(mm.MakeTodayMissionTermText(), x + 120, y + TYPE_TARGET_CUSTOMER_SELECT, 2);
+							g.DrawString(mm.MakeTodayMissionTermText(), x + 120, y + 38, 2);
 							
 							g.PopFont();
 						} else {
 							g.PopFont();
 
 							int bx = x + 77;
-							int by = y + TYPE_RESEARCH;
+							int by = y + 28;
 							int bsize = 129;
 
 							apdat_.resCom_.DrawSeb(g, bx, by, bsize);
 							g.SetColor(AppData.ColorWhite);
 							string bstr = mm.IsSuspended() ? "再開する" : "挑戦する";
-							g.DrawString(bstr, bx + TYPE_YEARLY_REPORT, by + 11, 34);
+							g.DrawString(bstr, bx + 43, by + 11, 34);
 							
-							apdat_.DrawNumberCircle(g, bx + DLGID_IOS_HIGHSPEED_MODE_BUY - 5, by, mm.GetTodayRemainingMissionNum());
-							GameView.AddButton(g, 0, bx, by, DLGID_IOS_HIGHSPEED_MODE_BUY, 23, 3, bsize, 0, 0, 33554432);
+							apdat_.DrawNumberCircle(g, bx + 86 - 5, by, mm.GetTodayRemainingMissionNum());
+							GameView.AddButton(g, 0, bx, by, 86, 23, 3, bsize, 0, 0, 33554432);
 
 							TutorialManager tutorialManager = TutorialManager.GetInstance();
 
 							if (tutorialManager.IsTutoring() && tutorialManager.GetTargetMenu() == 24) {
-								apdat_.resCom_.DrawSeb(g, bx + DLGID_IOS_HIGHSPEED_MODE_BUY + 2 + (loopCounter_ / 10) % 2, by + 2, 139);
+								apdat_.resCom_.DrawSeb(g, bx + 86 + 2 + (loopCounter_ / 10) % 2, by + 2, 139);
 							}
 						}
 					} else {
@@ -302,9 +302,9 @@ namespace form {
 				int bx = x + 1;
 				int by = y + 1;
 
-					Lib.DrawTextBox(g, "？？？？", AppData.ColorWhite, bx, by, 234, TYPE_MESSAGE_BOX, new int[]{ Color(139, 138, 146, 255) });
+					Lib.DrawTextBox(g, "？？？？", AppData.ColorWhite, bx, by, 234, 53, new int[]{ Color(139, 138, 146, 255) });
 					
-					GameView.AddTouch(g, 5, bx, by, 234, TYPE_MESSAGE_BOX, 65561);
+					GameView.AddTouch(g, 5, bx, by, 234, 53, 65561);
 				}
 			} else {
 				y += 5;
@@ -315,7 +315,7 @@ namespace form {
 				MapData md = apdat_.map_.GetMapData();
 
 				g.DrawString(LT("Lv<0>", apdat_.save_.ints[22]), x + 7, y);
-				g.DrawString(md.name_, x + TYPE_ITEM_BUY_NUM_SELECT, y, 2);
+				g.DrawString(md.name_, x + 66, y, 2);
 				g.DrawString(apdat_.GetStationName(md.id_), x + 136, y, 2);
 
 				int rank = apdat_.GetMapRank(md.id_);
@@ -327,35 +327,35 @@ namespace form {
 				g.SetColor(AppData.ColorBlack);
 
 				g.DrawString("人口", x + 9, y + 17);
-				g.DrawString(LF(", +10"), ":", x + TYPE_TRAIN_SET_APPLY, y + 17);
-				g.DrawString(LF(", +8"), LT("<0>人", apdat_.save_.ints[18]), x + TYPE_SEASON_EVENT, y + 17);
-				g.DrawString("合計財産", x + 9, y + TYPE_RESEARCH_MENU);
-				g.DrawString(LF(", +10"), ":", x + TYPE_TRAIN_SET_APPLY, y + TYPE_RESEARCH_MENU);
-				g.DrawString("<pic=money>" + YEN("万", value2_), x + (Jp() ? TYPE_SEASON_EVENT : TYPE_ITEM_USE_NUM_SELECT), y + TYPE_RESEARCH_MENU);
-				g.DrawString("品質平均", x + 9, y + TYPE_BALANCE_REPORT);
-				g.DrawString(LF(", +10"), ":", x + TYPE_TRAIN_SET_APPLY, y + TYPE_BALANCE_REPORT);
-				g.DrawString(LF(", +8"), LT("<0>％", value3_), x + TYPE_SEASON_EVENT, y + TYPE_BALANCE_REPORT);
+				g.DrawString(LF(", +10"), ":", x + 52, y + 17);
+				g.DrawString(LF(", +8"), LT("<0>人", apdat_.save_.ints[18]), x + 59, y + 17);
+				g.DrawString("合計財産", x + 9, y + 29);
+				g.DrawString(LF(", +10"), ":", x + 52, y + 29);
+				g.DrawString("<pic=money>" + YEN("万", value2_), x + (Jp() ? 59 : 67), y + 29);
+				g.DrawString("品質平均", x + 9, y + 41);
+				g.DrawString(LF(", +10"), ":", x + 52, y + 41);
+				g.DrawString(LF(", +8"), LT("<0>％", value3_), x + 59, y + 41);
 	
 				int xx = x + 30;
 
-				g.DrawString("現在利用", xx + DLGID_PURCHASE_HIGHSPEED_MODE, y + 17);
+				g.DrawString("現在利用", xx + 104, y + 17);
 				g.DrawString(LF(", +8"), ":", xx + 142, y + 17);
 				g.DrawString(LF(", +6"), LT("<0>人", Comma(value1_)), xx + 149, y + 17);
 
-				g.DrawString("今月利用", xx + DLGID_PURCHASE_HIGHSPEED_MODE, y + TYPE_RESEARCH_MENU);
-				g.DrawString(LF(", +8"), ":", xx + 142, y + TYPE_RESEARCH_MENU);
-				g.DrawString(LF(", +6"), LT("<0>人", Comma(apdat_.save_.ints[26])), xx + 149, y + TYPE_RESEARCH_MENU);
+				g.DrawString("今月利用", xx + 104, y + 29);
+				g.DrawString(LF(", +8"), ":", xx + 142, y + 29);
+				g.DrawString(LF(", +6"), LT("<0>人", Comma(apdat_.save_.ints[26])), xx + 149, y + 29);
 
-				g.DrawString("今月売上", xx + DLGID_PURCHASE_HIGHSPEED_MODE, y + TYPE_BALANCE_REPORT);
-				g.DrawString(LF(", +8"), ":", xx + 142, y + TYPE_BALANCE_REPORT);
-				g.DrawString("<pic=money>" + YEN("万", longValue1_), xx + (Jp() ? 149 : 155), y + TYPE_BALANCE_REPORT);
+				g.DrawString("今月売上", xx + 104, y + 41);
+				g.DrawString(LF(", +8"), ":", xx + 142, y + 41);
+				g.DrawString("<pic=money>" + YEN("万", longValue1_), xx + (Jp() ? 149 : 155), y + 41);
 
 				g.PopFont();
 			}
 		}
 
 		void DrawRankingBonusBox(Graphics g, int x, int y, int type, int value) {
-			Lib.FillBox(g, x, y, 121, TYPE_MAIL_BOX, new int[]{ Color(77, 63, TYPE_MAIL_BOX, 255), Color(101, 81, TYPE_ITEM_BUY, 255) });
+			Lib.FillBox(g, x, y, 121, 31, new int[]{ Color(77, 63, 31, 255), Color(101, 81, 46, 255) });
 
 			DrawRankingBonusIcon(g, x + 5, y, type, value);
 			DrawRankingBonusName(g, x + 77, y + 15, type, value);
@@ -366,7 +366,7 @@ namespace form {
 				ItemData id = apdat_.itemData_[value];
 				DrawItemIcon(g, id, x, y, false, false, false, true);
 			} else {
-				Lib.FillBox(g, x, y, TYPE_MAIL_BOX, TYPE_MAIL_BOX, new int[]{ Color(255, 236, 181, 255), Color(225, 194, 108, 255) } );
+				Lib.FillBox(g, x, y, 31, 31, new int[]{ Color(255, 236, 181, 255), Color(225, 194, 108, 255) } );
 				apdat_.resCom_.DrawSebAnchor(g, x + 15, y + 15, RANKING_BONUS_ICON_SEBS[type], 34);
 			}
 		}
@@ -398,21 +398,21 @@ namespace form {
 
 			g.ClipRect(mx, my, 45, 42, true);
 
-			g.DrawImage(apdat_.resCom2_.img[md.imgId_], mx, my, 1, 25, TYPE_RECRUIT_SELECT, TYPE_MAP_LEVEL_UP);
+			g.DrawImage(apdat_.resCom2_.img[md.imgId_], mx, my, 1, 25, 45, 42);
 
 			g.PopClip();
 
 			g.PushFont(10);
 
 			g.SetColor(AppData.ColorBlack);
-			g.DrawString(md.name_, x + TYPE_TRADER_SELECT, y + 10);
+			g.DrawString(md.name_, x + 51, y + 10);
 			g.DrawString(apdat_.GetStationName(mapIndex), x + 139, y + 10);
 
 			if (apdat_.SaveDataExists(mapIndex)) {
-				int add = apdat_.DrawNumImage(g, YEN("万", apdat_.GetMapLastProfits(mapIndex)), 26, x + 193, y + TYPE_RESEARCH, 4);
-				apdat_.resCom_.DrawSebAnchor(g, x + 193 - add - 2, y + TYPE_ROUTE_SELECT, 34, 4); // 売上
+				int add = apdat_.DrawNumImage(g, YEN("万", apdat_.GetMapLastProfits(mapIndex)), 26, x + 193, y + 28, 4);
+				apdat_.resCom_.DrawSebAnchor(g, x + 193 - add - 2, y + 27, 34, 4); // 売上
 			} else {
-				g.DrawString("まだ開発していません…", x + TYPE_RECRUIT_SELECT + 76, y + TYPE_ROUTE_SELECT, 2);
+				g.DrawString("まだ開発していません…", x + 45 + 76, y + 27, 2);
 
 				Lib.FillAlpha(g, Lib.BLACK, x, y, 200, 44); // アルファブラック
 			}
@@ -426,15 +426,15 @@ namespace form {
 
 			bool lock_ = array1_[index] == 0;
 
-			Lib.FillBox(g, x, y, 212, TYPE_TARGET_CUSTOMER_SELECT, new int[]{ Color(228, 228, 228, 255), AppData.ColorWhite });
+			Lib.FillBox(g, x, y, 212, 38, new int[]{ Color(228, 228, 228, 255), AppData.ColorWhite });
 			DrawCheckBox(g, x + 5, y + 12, index, array2_[index], lock_);
 
 			g.PushFont(10);
 
 			if (sed.state_ == 1) {
-				g.SetColor(DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM);
+				g.SetColor(97, 97, 97);
 				g.DrawString(LT("<0>月", sed.month_ + 1), x + (Jp() ? 65 : 80), y + 5, 4);
-				g.SetColor(lock_ ? Color(184, 184, 184, 255) : Color(DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, 255));
+				g.SetColor(lock_ ? Color(184, 184, 184, 255) : Color(97, 97, 97, 255));
 				g.DrawString(sed.name_, x + (Jp() ? 69 : 84), y + 5);
 
 				if (lock_) {
@@ -453,18 +453,18 @@ namespace form {
 					apdat_.resCom_.DrawSebAnchor(g, x + 206 - cw - 2 - 9, y + 23 - 7 + (loopCounter_ / 10) % 2, 138, 2); // !
 				}
 			} else {
-				g.SetColor(DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM);
+				g.SetColor(97, 97, 97);
 				g.DrawString("？？？？", x + 122, y + 19, 34);
 			}
 
 			g.PopFont();
 
 			// タッチ登録
-			GameView.AddTouch(g, 11, x, y, 212, TYPE_TARGET_CUSTOMER_SELECT, 131072 | index, TouchOption.Create().Margin(0, 0, 0, 0));
+			GameView.AddTouch(g, 11, x, y, 212, 38, 131072 | index, TouchOption.Create().Margin(0, 0, 0, 0));
 		}
 
 		void DrawCheckBox(Graphics g, int x, int y, int index, int frame, bool isChecked) {
-			Lib.FillBox(g, x, y, TYPE_TARGET_CUSTOMER_SELECT, 14, new int[]{ Color(151, 152, 183, 255), Color(DLGID_RENEW_PAY, DLGID_RENEW_PAY, 113, 255) });
+			Lib.FillBox(g, x, y, 38, 14, new int[]{ Color(151, 152, 183, 255), Color(88, 88, 113, 255) });
 
 			int dx, da;
 
@@ -539,7 +539,7 @@ namespace form {
 				motion *= -1;
 			}
 
-			apdat_.resCom_.DrawSebAnchor(g, x + 104, y + TYPE_MAIL_BOX + motion, 148, 34);
+			apdat_.resCom_.DrawSebAnchor(g, x + 104, y + 31 + motion, 148, 34);
 			
 			if (isReversed) {
 				g.SetRenderMode();
@@ -548,21 +548,21 @@ namespace form {
 
 		void DrawAffinityListBox(Graphics g, ChipModel model, string text, int x, int y) {
 			if (model.state_ == 0) {
-				Lib.FillBox(g, x, y, 100, TYPE_ENTRANCE_LOAD, Color(81, 81, 81, 255));
+				Lib.FillBox(g, x, y, 100, 64, Color(81, 81, 81, 255));
 
 				g.SetColor(211, 211, 211);
-				g.DrawString("????", x + TYPE_MAP_LOAD, y + TYPE_MAIL, 34);
+				g.DrawString("????", x + 50, y + 32, 34);
 			} else {
-				Lib.FillBox(g, x, y, 100, TYPE_ENTRANCE_LOAD, Color(211, 211, 211, 255));
+				Lib.FillBox(g, x, y, 100, 64, Color(211, 211, 211, 255));
 
-				DrawChipModel(g, x + TYPE_MAP_LOAD, y, 100, TYPE_ENTRANCE_LOAD, y, model);
+				DrawChipModel(g, x + 50, y, 100, 64, y, model);
 			}
 
 			g.PushFont(10);
 
 			g.SetRenderMode(1, 192);
 
-			Lib.DrawTextBox2(g, text, AppData.ColorBlack, x + 5, y + TYPE_HIGHSCORE, 90, 14, new int[]{ Color(199, 199, 156, 255), Color(238, 235, 213, 255) });
+			Lib.DrawTextBox2(g, text, AppData.ColorBlack, x + 5, y + 49, 90, 14, new int[]{ Color(199, 199, 156, 255), Color(238, 235, 213, 255) });
 
 			g.SetRenderMode();
 			g.PopFont();

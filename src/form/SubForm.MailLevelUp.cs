@@ -25,7 +25,7 @@ namespace form
             ary2_ = (Vector)rm.GetLockedResearchList(1);
             textTables_ = rm.MakeTermTexts(1);
             var numElems = ary1_.Size();
-            scrollList_ = new ScrollList(1, 5, numElems, numElems, TYPE_TOWN_DEVELOP, 1, 131072, 0, true).SetElementSize(216, TYPE_TOWN_DEVELOP);
+            scrollList_ = new ScrollList(1, 5, numElems, numElems, 36, 1, 131072, 0, true).SetElementSize(216, 36);
             ScrollListElementRender = new ScrollListElementRenderMethod(BuildInvestListBoxRender);
             apdat_.ExecEvent(58, null, "", -1);
         }
@@ -138,18 +138,18 @@ namespace form
             DrawWindow(g, "設備の投資", 0);
             if ((page_ == 0) && ary1_.IsEmpty())
             {
-                DrawNoInvestFukidashi(g, 8, ItemShopBoxWidth);
+                DrawNoInvestFukidashi(g, 8, 106);
             }
             else
             {
                 x = 8;
-                y = TYPE_CAMERA_MOVE;
+                y = 39;
                 DrawScrollList(g, x, y);
             }
             x = 15;
             y = 241;
             DrawInvestButton(g, "実施可能", x, y, page_ == 0, 7, 65561);
-            apdat_.DrawNumberCircle(g, x - 4, y - 4, ary1_.Size(), SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawNumberCircle(g, x - 4, y - 4, ary1_.Size(), 100);
             DrawInvestButton(g, "条件を見る", x + 109, y, page_ == 1, 7, 65562);
             if (page_ == 1)
             {
@@ -164,7 +164,7 @@ namespace form
         private void InitMailBox()
         {
             array1_ = GetMailsNumEachType();
-            frame2_ = TYPE_MAP_LOAD;
+            frame2_ = 50;
             value1_ = MailManager.GetAllMailsNum();
             scrollList_ = new ScrollList(1, 8, value1_, value1_, 22, 1, 131072, 0, true).SetElementSize(218, 22);
             ScrollListElementRender = new ScrollListElementRenderMethod(MailBoxListBoxRender);
@@ -221,10 +221,10 @@ namespace form
             int y = 0;
             DrawWindow(g, MyFormBase.LT("メール") + " " + MyFormBase.LT("<0>通", (long)MailManager.GetAllMailsNum()), 0);
             x = 16;
-            y = TYPE_RESEARCH_MENU;
+            y = 29;
             DrawMailsNumBoxList(g, x, y);
             x = 4;
-            y = TYPE_SHOP_SELECT;
+            y = 54;
             DrawScrollList(g, x, y);
         }
 
@@ -242,7 +242,7 @@ namespace form
             var t = MyFormBase.LT(mailData.text_, mail_.args_);
             textLay_ = new TextLayout();
             textLay_.SetAnchor(34);
-            textLay_.SetSize(MyFormBase.Jp() ? 202 : 192, MyFormBase.Jp() ? 116 : CoinShopBoxWidth);
+            textLay_.SetSize(MyFormBase.Jp() ? 202 : 192, MyFormBase.Jp() ? 116 : 110);
             textLay_.SetFontSize(10);
             textLay_.SetLineSpace(4);
             textLay_.SetSpeed(MyFormBase.Jp() ? 400 : 600);
@@ -327,17 +327,17 @@ namespace form
             var mailData = mail_.mailData_;
             DrawWindow(g, MyFormBase.LT("メール") + " " + MyFormBase.LT("<0>通", (long)MailManager.GetAllMailsNum()), 0);
             x = 16;
-            y = TYPE_RESEARCH_MENU;
+            y = 29;
             DrawMailsNumBoxList(g, x, y);
             x = 8;
-            y = TYPE_SHOP_SELECT;
+            y = 54;
             ext.util.Lib.FillBox(g, x, y, 218, 147, new int[] {
                 MyFormBase.Color(196, 196, 196, 255),
                 main.AppData.ColorWhite
             });
             int boxX = x + 8;
             int boxY = y + 4;
-            apdat_.DrawFukidashi(g, "", main.AppData.ColorBlack, boxX, boxY, 202, 116, TYPE_ROUTE_SELECT, 34, true, 0);
+            apdat_.DrawFukidashi(g, "", main.AppData.ColorBlack, boxX, boxY, 202, 116, 27, 34, true, 0);
             textLay_.SetGraphicsScale(g.GetScale());
             textLay_.Draw(g, boxX + (MyFormBase.Jp() ? 0 : 5), boxY + (MyFormBase.Jp() ? 0 : 3));
             if (!textLay_.IsEnd())
@@ -346,7 +346,7 @@ namespace form
             }
             if (chara_.id_ == 0)
             {
-                apdat_.DrawChara(g, x + 25, y + 143, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+                apdat_.DrawChara(g, x + 25, y + 143, 38, loopCounter_, 28, 100);
             }
             else if (chara_.imgId_ != -1)
             {
@@ -354,7 +354,7 @@ namespace form
             }
             else
             {
-                apdat_.DrawHuman(g, x + 25, y + 143, 1, loopCounter_, chara_, SHOP_SELECT_MENU_SIZE, -1);
+                apdat_.DrawHuman(g, x + 25, y + 143, 1, loopCounter_, chara_, 100, -1);
             }
             bool needsName = true;
             if (((int)mailData.category_) != 3 && ((int)mailData.category_) != 0)
@@ -364,7 +364,7 @@ namespace form
                     "研究員"
                 };
                 g.SetColor(main.AppData.ColorWhite);
-                g.DrawStringBold(MyFormBase.LF("10, , +3"), roleNames[(int)mailData.type_], x + TYPE_TRADER_SELECT, y + 124, main.AppData.ColorBlack);
+                g.DrawStringBold(MyFormBase.LF("10, , +3"), roleNames[(int)mailData.type_], x + 51, y + 124, main.AppData.ColorBlack);
                 needsName = false;
             }
             g.SetColor(main.AppData.ColorWhite);
@@ -374,7 +374,7 @@ namespace form
             }
             else
             {
-                g.DrawStringBold(MyFormBase.LF("10, , +3"), chara_.name_, x + (MyFormBase.Jp() ? DLGID_SPEED_UP : 105), y + 124, main.AppData.ColorBlack);
+                g.DrawStringBold(MyFormBase.LF("10, , +3"), chara_.name_, x + (MyFormBase.Jp() ? 95 : 105), y + 124, main.AppData.ColorBlack);
             }
             x = 22;
             y = 207;
@@ -405,11 +405,11 @@ namespace form
             {
                 if (((int)mailData.category_) == 1)
                 {
-                    DrawCoinButton(g, labels[1], value1_, x + DLGID_PURCHASE_HIGHSPEED_MODE, y, 3, 131073);
+                    DrawCoinButton(g, labels[1], value1_, x + 104, y, 3, 131073);
                 }
                 else
                 {
-                    DrawButton(g, labels[1], x + DLGID_PURCHASE_HIGHSPEED_MODE, y, 94, 3, 131073, null);
+                    DrawButton(g, labels[1], x + 104, y, 94, 3, 131073, null);
                 }
             }
             if (((int)mailData.category_) == 3 && !mailData.Check(1))
@@ -450,7 +450,7 @@ namespace form
                 textAry2_ = MakeItemParamStrs(ary1_.FirstElement() as ItemData);
             }
             int numItems = ary1_.Size();
-            scrollList_ = new ScrollList(6, 4, numItems, numItems, TYPE_MAIL, 2, 786432, 4, true).SetElementSize(TYPE_MAIL, TYPE_MAIL).SetScrollBarOffset(4);
+            scrollList_ = new ScrollList(6, 4, numItems, numItems, 32, 2, 786432, 4, true).SetElementSize(32, 32).SetScrollBarOffset(4);
             ScrollListElementRender = new ScrollListElementRenderMethod(ResearcherLevelUpItemListBoxRender);
             processStep_ = 0;
             UpdateResearcherLevelUpTexts();
@@ -561,7 +561,7 @@ namespace form
                     int f = frame_ - (n * 1);
                     if (array1_[n] == -1)
                     {
-                        array2_[n] = Graph.Easing(0, TYPE_YEARLY_REPORT, 5, f, SHOP_SELECT_MENU_SIZE);
+                        array2_[n] = Graph.Easing(0, 43, 5, f, 100);
                     }
                 }
                 int waitFrames = (5 - value5_) + 2;
@@ -656,7 +656,7 @@ namespace form
                         }
                         for (int i = 0; i < array2_.Length; i++)
                         {
-                            array2_[i] = TYPE_YEARLY_REPORT;
+                            array2_[i] = 43;
                         }
                         processStep_ = 7;
                     }
@@ -677,7 +677,7 @@ namespace form
                         }
                         for (int i = 0; i < array2_.Length; i++)
                         {
-                            array2_[i] = TYPE_YEARLY_REPORT;
+                            array2_[i] = 43;
                         }
                         processStep_ = 7;
                     }
@@ -689,7 +689,7 @@ namespace form
                 for (int i = 0; i < array2_.Length; i++)
                 {
                     int f = frame_ - (i * 1);
-                    array2_[i] = Graph.Easing(TYPE_YEARLY_REPORT, 0, 5, f, SHOP_SELECT_MENU_SIZE);
+                    array2_[i] = Graph.Easing(43, 0, 5, f, 100);
                 }
                 if (frame_ > ((array2_.Length * 1) + 5))
                 {
@@ -709,11 +709,11 @@ namespace form
             if (processStep_ == 1)
             {
                 x = 4;
-                y = TYPE_RESEARCH_MENU;
-                ext.util.Lib.FillBox(g, x, y, 228, TYPE_TARGET_CUSTOMER_SELECT, main.AppData.ColorGray);
+                y = 29;
+                ext.util.Lib.FillBox(g, x, y, 228, 38, main.AppData.ColorGray);
                 int iconX = x + 26;
                 int iconY = y + 3;
-                int iconStep = TYPE_TOWN_DEVELOP;
+                int iconStep = 36;
                 for (int i = 0; i < array1_.Length; i++)
                 {
                     int ix = iconX + (i * iconStep);
@@ -730,7 +730,7 @@ namespace form
             else
             {
                 x = 8;
-                y = TYPE_TOWN_DEVELOP_CONFIRM;
+                y = 37;
                 ext.util.Lib.FillBox(g, x, y, 220, 170, new int[] {
                     MyFormBase.Color(207, 207, 207, 255),
                     main.AppData.ColorWhite
@@ -752,24 +752,24 @@ namespace form
                 }
                 if (processStep_ == 6)
                 {
-                    int scale = Graph.Easing(0, SHOP_SELECT_MENU_SIZE, 10, frame_, -100);
-                    int offset = (DialogBoxHeight * scale) / SHOP_SELECT_MENU_SIZE;
-                    ext.util.Extensions.DrawSebScale(apdat_.resCom2_, g, (px + 107) - offset, py + 34, DLGID_24H_AD, 0, scale);
+                    int scale = Graph.Easing(0, 100, 10, frame_, -100);
+                    int offset = (75 * scale) / 100;
+                    ext.util.Extensions.DrawSebScale(apdat_.resCom2_, g, (px + 107) - offset, py + 34, 87, 0, scale);
                 }
-                g.SetColor(TYPE_TARGET_CUSTOMER_SELECT, DLGID_HIGHSPEED_MODE_RENTAL, 0xc4);
-                g.DrawString(chara_.name_, x + DLGID_SPEED_UP, y + DLGID_RENEW_PAY, 2);
+                g.SetColor(38, 100, 0xc4);
+                g.DrawString(chara_.name_, x + 95, y + 88, 2);
                 bool isLevelMax = researcher_.IsLevelMax();
-                g.DrawString(LT("Lv"), x + 150, y + DLGID_RENEW_PAY);
-                g.SetColor(isLevelMax ? main.AppData.ColorRed : MyFormBase.Color(TYPE_TARGET_CUSTOMER_SELECT, DLGID_HIGHSPEED_MODE_RENTAL, 0xc4, 255));
-                g.DrawString(isLevelMax ? LT("MAX") : ("" + researcher_.GetLevel()), x + 163, y + DLGID_RENEW_PAY);
-                apdat_.DrawHorizontalMeter(g, DLGID_HIGHSPEED_MODE_RENTAL, x + 57, y + 107, researcher_.GetExpRate());
+                g.DrawString(LT("Lv"), x + 150, y + 88);
+                g.SetColor(isLevelMax ? main.AppData.ColorRed : MyFormBase.Color(38, 100, 0xc4, 255));
+                g.DrawString(isLevelMax ? LT("MAX") : ("" + researcher_.GetLevel()), x + 163, y + 88);
+                apdat_.DrawHorizontalMeter(g, 100, x + 57, y + 107, researcher_.GetExpRate());
                 if (frame2_ >= 0)
                 {
                     bririlin.unity.ui.Seb seb = apdat_.resCom_.seb[0x7d];
                     int maxFrame = seb.GetMaxFrame();
                     if (frame2_ < (maxFrame - 1))
                     {
-                        apdat_.resCom_.DrawSeb(g, x + 160, y + DLGID_LAYOFF, 0x7d, frame2_);
+                        apdat_.resCom_.DrawSeb(g, x + 160, y + 89, 0x7d, frame2_);
                     }
                 }
                 if (processStep_ == 6)
@@ -806,7 +806,7 @@ namespace form
                         g.ClipRect(x + 4, y + 1, 218f, 168f, true);
                         for (int i = 0; i < array1_.Length; i++)
                         {
-                            int ix = iconX + (i * TYPE_TOWN_DEVELOP_CONFIRM);
+                            int ix = iconX + (i * 37);
                             int iy = iconY;
                             int ty = array2_[i];
                             if (processStep_ == 4)
@@ -816,7 +816,7 @@ namespace form
                                     continue;
                                 }
                                 int f = frame_ - (i * 3);
-                                ix = x + DLGID_LAYOFF;
+                                ix = x + 89;
                                 if (f > 5)
                                 {
                                     continue;
@@ -825,14 +825,14 @@ namespace form
                             DrawResearcherLevelUpItemIcon(g, ix, iy + ty, array1_[i], touchable);
                             if (touchable)
                             {
-                                surface.GameView.AddTouch(g, 11, ix, iy, TYPE_MAIL, TYPE_MAIL, 0x20000 | i, bririlin.unity.surface.TouchOption.Create().Margin(0, 0, 0, 0));
+                                surface.GameView.AddTouch(g, 11, ix, iy, 32, 32, 0x20000 | i, bririlin.unity.surface.TouchOption.Create().Margin(0, 0, 0, 0));
                             }
                         }
                         if (processStep_ == 4)
                         {
                             for (int i = 0; i < value5_; i++)
                             {
-                                int ix = x + DLGID_LAYOFF;
+                                int ix = x + 89;
                                 int iy = iconY;
                                 int ty = array2_[i];
                                 int f = frame_ - (i * 3);
@@ -857,8 +857,8 @@ namespace form
                             int f = frame_ - (i * 3);
                             array2_[i] = Graph.Easing(-157, -96, 5, f, -50);
                         }
-                        apdat_.resCom_.DrawSeb(g, px + TYPE_ITEM_USE_NUM_SELECT, py + 7, DLGID_IOS_HIGHSPEED_MODE_BUY);
-                        apdat_.DrawNumImage(g, (long)value1_, TYPE_TRAIN_SET_APPLY, px + DLGID_SPEED_UP, py - 2, 1, false, 200);
+                        apdat_.resCom_.DrawSeb(g, px + 67, py + 7, 86);
+                        apdat_.DrawNumImage(g, (long)value1_, 52, px + 95, py - 2, 1, false, 200);
                     }
                 }
             }
@@ -910,7 +910,7 @@ namespace form
             ary2_ = (Vector)rm.GetLockedResearchList(0);
             textTables_ = rm.MakeTermTexts(0);
             int numElems = ary1_.Size();
-            scrollList_ = new ScrollList(1, 5, numElems, numElems, TYPE_TOWN_DEVELOP, 1, 131072, 0, true).SetElementSize(216, TYPE_TOWN_DEVELOP);
+            scrollList_ = new ScrollList(1, 5, numElems, numElems, 36, 1, 131072, 0, true).SetElementSize(216, 36);
             ScrollListElementRender = new ScrollListElementRenderMethod(TrainDevelopListBoxRender);
             apdat_.ExecEvent(0x39, null, "", -1);
         }

@@ -187,7 +187,7 @@ namespace form
                 if (mm.IsSuspended()) {
                     mm.ResumeMission();
                 } else {
-                    apdat_.ExecEvent(SHOP_SELECT_MENU_SIZE, null);
+                    apdat_.ExecEvent(100, null);
                     mm.StartMission();
                 }
             }
@@ -231,7 +231,7 @@ namespace form
             int y = offset[1];
 
             if (apdat_.IsPortrait()) {
-                y = System.Math.Max(y, TYPE_TRAIN_DEVELOP_CONFIRM);
+                y = System.Math.Max(y, 35);
             } else {
                 x = (view_.GetGameWidth() - 240) / 2;
             }
@@ -255,7 +255,7 @@ namespace form
             apdat_.resCom_.DrawSeb(g, 0, 0, 14);
             apdat_.resCom_.DrawSeb(g, scrollListCenter - 1, 0, 11);
 
-            int menuDiff = TYPE_ITEM_EQUIP;
+            int menuDiff = 48;
 
             apdat_.resCom_.DrawSeb(g, 0, select_ * menuDiff, 15);
 
@@ -271,7 +271,7 @@ namespace form
 
                 if (i == select_) {
                     g.SetColor(AppData.DEF_COLOR_BLACK);
-                    g.DrawString(LF(", +10, , 2"), MENU_STR[mId], x_ + TYPE_RESEARCHER_LEVEL_UP, y_ + 21);
+                    g.DrawString(LF(", +10, , 2"), MENU_STR[mId], x_ + 33, y_ + 21);
                 } else {
                     g.SetColor(AppData.DEF_COLOR_WHITE);
                     g.DrawStringBold(LF(", +10, , 2"), MENU_STR[mId], x_ + 30, y_ + 21, ext.util.Lib.GetColorOfRGB(70, 70, 70));
@@ -281,10 +281,10 @@ namespace form
 
                 int num = apdat_.GetSubMenuNewNum(i);
                 if (num > 0) {
-                    apdat_.DrawNumberCircle(g, x_ + 1, y_ + 8, num, SHOP_SELECT_MENU_SIZE);
+                    apdat_.DrawNumberCircle(g, x_ + 1, y_ + 8, num, 100);
                 }
                 if (apdat_.IsMainMenuNew(i)) {
-                    apdat_.resCom_.DrawSeb(g, x_ + 1, y_ + TYPE_TOWN_DEVELOP, 65);
+                    apdat_.resCom_.DrawSeb(g, x_ + 1, y_ + 36, 65);
                 }
 
                 surface.GameView.AddTouch(g, 3, x_, y_, henX, henY, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
@@ -320,9 +320,9 @@ namespace form
                     g.SetColor(201, 218, 255);
                     g.DrawString("? ? ? ?", x_ + subMenuSizeX / 2, y_ + subMenuSizeY / 2, 34);
                 } else {
-                    g.SetColor(TYPE_SHOP_SELECT, TYPE_SHOP_SELECT, TYPE_SHOP_SELECT);
+                    g.SetColor(54, 54, 54);
                     if (mId == 5 || mId == 6) {
-                        g.DrawString(MENU_STR[mId], x_ + (AppData.IsJapaneseStyle() ? 20 : 3), y_ + subMenuSizeY / 2, TYPE_MAIL);
+                        g.DrawString(MENU_STR[mId], x_ + (AppData.IsJapaneseStyle() ? 20 : 3), y_ + subMenuSizeY / 2, 32);
                         int cost;
                         if (mId == 5) {
                             cost = apdat_.map_.GetExpandCost();
@@ -330,20 +330,20 @@ namespace form
                             cost = apdat_.map_.GetAddAreaCost();
                         }
                         string s = YEN("万", cost) + "～";
-                        int sx = apdat_.DrawNumImage(g, s, 26, x_ + subMenuSizeX - (Jp() ? 6 : 4), y_ + subMenuSizeY / 2, TYPE_TOWN_DEVELOP, false, SHOP_SELECT_MENU_SIZE);
-                        apdat_.resCom_.DrawSebAnchor(g, x_ + subMenuSizeX - sx - (Jp() ? 8 : 6), y_ + subMenuSizeY / 2, 34, TYPE_TOWN_DEVELOP);
+                        int sx = apdat_.DrawNumImage(g, s, 26, x_ + subMenuSizeX - (Jp() ? 6 : 4), y_ + subMenuSizeY / 2, 36, false, 100);
+                        apdat_.resCom_.DrawSebAnchor(g, x_ + subMenuSizeX - sx - (Jp() ? 8 : 6), y_ + subMenuSizeY / 2, 34, 36);
                         if (mId == 5 && apdat_.map_.GetExpandableAreaNum() == 0) {
-                            Lib.FillAlpha(g, Lib.BLACK, x_, y_, 104 + 48, TYPE_TOWN_DEVELOP);
+                            Lib.FillAlpha(g, Lib.BLACK, x_, y_, 104 + 48, 36);
                         } else if (mId == 6 && apdat_.map_.GetAddableAreaNum() == 0) {
-                            Lib.FillAlpha(g, Lib.BLACK, x_, y_, 104 + 48, TYPE_TOWN_DEVELOP);
+                            Lib.FillAlpha(g, Lib.BLACK, x_, y_, 104 + 48, 36);
                         }
                     } else if (mId == 7) {
                             if (Jp()) {
-                                g.DrawString(MENU_STR[mId], x_ + 5, y_ + subMenuSizeY / 2, TYPE_MAIL);
+                                g.DrawString(MENU_STR[mId], x_ + 5, y_ + subMenuSizeY / 2, 32);
                             } else {
-                                apdat_.resCom_.DrawSebAnchor(g, x_ + 1, y_ + subMenuSizeY / 2, 149, TYPE_MAIL);
+                                apdat_.resCom_.DrawSebAnchor(g, x_ + 1, y_ + subMenuSizeY / 2, 149, 32);
                             }
-                            DrawMiniResearcherList(g, x_ + (Jp() ? TYPE_MAIL : 34), y_ + 3);
+                            DrawMiniResearcherList(g, x_ + (Jp() ? 32 : 34), y_ + 3);
                     } else {
                         g.DrawString(MENU_STR[mId], x_ + subMenuSizeX / 2, y_ + subMenuSizeY / 2, 34);
                     }
@@ -380,7 +380,7 @@ namespace form
                         }
                     }
                     if (num > 0) {
-                        apdat_.DrawNumberCircle(g, x_ + 123, y_ + 6, num, SHOP_SELECT_MENU_SIZE);
+                        apdat_.DrawNumberCircle(g, x_ + 123, y_ + 6, num, 100);
                     }
                     if (apdat_.IsSubMenuNew(mId)) {
                         apdat_.resCom_.DrawSeb(g, x_ + 1, y_ + 1, 65);
@@ -518,11 +518,11 @@ namespace form
                 DrawSeb(g, 4, 5, 3, 107);
             }
 
-            DrawBuildTabs(g, TYPE_RESEARCH, TYPE_RESEARCH);
+            DrawBuildTabs(g, 28, 28);
             if (aryList_[select_].IsEmpty()) {
                 DrawAssistFukidashi(g, "まだ発見されていません…", 40, 113, 164, 24, 34, 0);
             } else {
-                DrawScrollList(g, 12, TYPE_ITEM_EQUIP);
+                DrawScrollList(g, 12, 48);
             }
 
             if (apdat_.IsSeason(0)) {
@@ -622,34 +622,34 @@ namespace form
             DrawWindow(g, "駅の拡張", 0);
 
             int x = 6;
-            int y = TYPE_RESEARCHER_LEVEL_UP;
+            int y = 33;
 
-            Lib.FillBox(g, x, y, 224, TYPE_TRAIN_SET_APPLY, ext.util.Lib.GetColorOfRGB(174, 173, 172), ext.util.Lib.GetColorOfRGB(234, 234, 234));
+            Lib.FillBox(g, x, y, 224, 52, ext.util.Lib.GetColorOfRGB(174, 173, 172), ext.util.Lib.GetColorOfRGB(234, 234, 234));
             apdat_.DrawFukidashi(g, "駅を拡張しましょう。\nどちらの拡張工事を行いますか？",
-                ext.util.Lib.GetColorOfRGB(DialogBoxHeight, DialogBoxHeight, DialogBoxHeight), x + 2, y - 4, 220, TYPE_BALANCE_REPORT, 203, TYPE_MAIL, false, 0);
-            apdat_.DrawChara(g, x + 212, y + TYPE_MAP_LOAD, TYPE_CAMERA_MOVE, frame_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+                ext.util.Lib.GetColorOfRGB(75, 75, 75), x + 2, y - 4, 220, 41, 203, 32, false, 0);
+            apdat_.DrawChara(g, x + 212, y + 50, 39, frame_, 28, 100);
 
             Map map = apdat_.maps_[0];
-            x = 14; y = DLGID_RENEW_PAY;
+            x = 14; y = 88;
             for (int i = 0; i < 2; i++) {
                 int bx = x + 108 * i;
                 int by = y;
-                Lib.FillBox(g, bx, by, SHOP_SELECT_MENU_SIZE, 70, ext.util.Lib.GetColorOfRGB(241, 242, 242), ext.util.Lib.GetColorOfRGB(132, 132, 132));
-                apdat_.resCom2_.DrawSeb(g, bx + 2, by + 2, TYPE_ROUTE_SELECT, i);
+                Lib.FillBox(g, bx, by, 100, 70, ext.util.Lib.GetColorOfRGB(241, 242, 242), ext.util.Lib.GetColorOfRGB(132, 132, 132));
+                apdat_.resCom2_.DrawSeb(g, bx + 2, by + 2, 27, i);
 
-                Lib.FillBox(g, bx + 1, by + 70 - 16 - 1, DLGID_EXIT, 16, ext.util.Lib.GetColorOfRGB(TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD));
+                Lib.FillBox(g, bx + 1, by + 70 - 16 - 1, 98, 16, ext.util.Lib.GetColorOfRGB(50, 50, 50));
                 g.SetColor(AppData.DEF_COLOR_WHITE);
-                g.DrawString(EXPAND_TYPE_NAMES[i], bx + TYPE_MAP_LOAD, by + 70 - 16 - 1 + 8, 34);
+                g.DrawString(EXPAND_TYPE_NAMES[i], bx + 50, by + 70 - 16 - 1 + 8, 34);
                 if (i == select_) {
-                    apdat_.DrawCursorRect(g, bx, by, SHOP_SELECT_MENU_SIZE, 70, frame_);
+                    apdat_.DrawCursorRect(g, bx, by, 100, 70, frame_);
                 }
                 int num = map.expandableAreas_.Size();
                 if (i == 0) {
                     num = map.GetAddablePlatformNum();
                 }
-                apdat_.DrawNumberCircle(g, bx - 7, by - 7, num, SHOP_SELECT_MENU_SIZE);
+                apdat_.DrawNumberCircle(g, bx - 7, by - 7, num, 100);
 
-                surface.GameView.AddTouch(g, 3, bx, by, SHOP_SELECT_MENU_SIZE, 70, 131072 | i);
+                surface.GameView.AddTouch(g, 3, bx, by, 100, 70, 131072 | i);
             }
 
             x = 6; y = 163;
@@ -661,10 +661,10 @@ namespace form
             g.SetColor(30, 30, 30);
             g.DrawString(LT("費用") + ": <pic=money>" + YEN("万", map.GetAddAreaCost()), x + 112, y + 11, 2);
 
-            x = x + 3; y = y + TYPE_RESEARCHER_LEVEL_UP;
-            Lib.DrawRepeatSeb(g, apdat_.resCom_.seb[30], x, y, 218, TYPE_TRAIN_DEVELOP_CONFIRM);
+            x = x + 3; y = y + 33;
+            Lib.DrawRepeatSeb(g, apdat_.resCom_.seb[30], x, y, 218, 35);
             g.SetColor(AppData.DEF_COLOR_WHITE);
-            Lib.DrawString2(g, EXPAND_EXPLAINS[select_], x, y, 218, TYPE_TRAIN_DEVELOP_CONFIRM, 34, 4);
+            Lib.DrawString2(g, EXPAND_EXPLAINS[select_], x, y, 218, 35, 34, 4);
         }
 
         public static SubForm CreateAddFloor(int mode)

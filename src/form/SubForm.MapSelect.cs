@@ -169,7 +169,7 @@ namespace form
 			MapData mapData = apdat_.mapList_[select_];
 			g.SetColor(main.AppData.ColorBlack);
 			g.DrawString("駅名", headerX + 19, headerY + 4);
-			g.DrawString(apdat_.GetStationName(select_), headerX + CoinShopBoxWidth, headerY + 4, 2);
+			g.DrawString(apdat_.GetStationName(select_), headerX + 110, headerY + 4, 2);
 			
 			apdat_.resCom_.DrawSeb(g, headerX + 174, headerY + 2, 61);
 			GameView.AddTouch(g, 5, headerX + 174, headerY + 2, 28, 16, 65561, TouchOption.Create().Margin(20, 20, 10, 20));

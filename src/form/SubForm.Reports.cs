@@ -65,8 +65,8 @@ namespace form
               g.DrawLine(x + 1 + 43, y + 1, x + 1 + 43, y + 1 + 39 - 2, 1);
               g.DrawLine(x + 1 + 129, y + 1, x + 1 + 129, y + 1 + 39 - 2, 1);
 
-              apdat_.resCom_.DrawSeb(g, x + 15, y + 2, TYPE_PLATFORM_SELECT);
-              apdat_.resCom_.DrawSeb(g, x + 15, y + 23, TYPE_MAP_LOAD);
+              apdat_.resCom_.DrawSeb(g, x + 15, y + 2, 55);
+              apdat_.resCom_.DrawSeb(g, x + 15, y + 23, 50);
 
               g.SetColor(13, 78, 241);
               DrawValueStrArray(g, new long[] { 100, 500 }, "<0>", x + 89, y + 4, 19, Color(13, 78, 241, 255), Color(13, 78, 241, 255), Graphics.HCENTER);
@@ -122,7 +122,7 @@ namespace form
                 int iconX = x + 10;
                 int iconY = t + 6;
 
-                apdat_.resCom2_.DrawSeb(g, iconX, iconY, DLGID_RENEW, value1_);
+                apdat_.resCom2_.DrawSeb(g, iconX, iconY, 90, value1_);
 
                 //マップ名
                 int boxX = iconX + 25;
@@ -137,11 +137,11 @@ namespace form
                 g.DrawString(map.GetMapData().name_, boxX + 85, boxY + 4, Graphics.HCENTER);
                 g.DrawString(LT("<0>人", num), boxX + 85, boxY + 19, Graphics.HCENTER);
 
-                apdat_.DrawChara(g, iconX + 22, iconY + 80, 41, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-                apdat_.DrawChara(g, iconX + 199, iconY + 80, 41, loopCounter_, 28, SHOP_SELECT_MENU_SIZE);
+                apdat_.DrawChara(g, iconX + 22, iconY + 80, 41, loopCounter_, 34, 100);
+                apdat_.DrawChara(g, iconX + 199, iconY + 80, 41, loopCounter_, 28, 100);
 
                 g.DrawString(LT("<0>人", n), x + 120, t + 95, Graphics.HCENTER);
-                apdat_.resCom2_.DrawSebAnchor(g, x + 120, t - 13, DLGID_24H_AD, Graphics.HCENTER);
+                apdat_.resCom2_.DrawSebAnchor(g, x + 120, t - 13, 87, Graphics.HCENTER);
 
                 x = 0 + 5;
                 t = 114;
@@ -181,8 +181,8 @@ namespace form
 		        main.AppData.ClampMin(station / 10, 1),
 		        main.AppData.ClampMin(population / 1, 1),
 		        0,
-		        main.AppData.ClampMin(totalSatisfaction / SHOP_SELECT_MENU_SIZE, 1),
-		        main.AppData.ClampMin(totalAssets / SHOP_SELECT_MENU_SIZE, 1)
+		        main.AppData.ClampMin(totalSatisfaction / 100, 1),
+		        main.AppData.ClampMin(totalAssets / 100, 1)
 	        };
 
                 value1_ = Lib.Sum(reportArray);
@@ -284,7 +284,7 @@ namespace form
                 g.PopFont();
 
                 g.PushFont(18);
-                g.SetColor(83, 246, TYPE_PAY_COST);
+                g.SetColor(83, 246, 62);
                 g.DrawStringBold(LT("", value1_), 229, 246, main.AppData.ColorBlack, 4);
                 g.PopFont();
 
@@ -292,7 +292,7 @@ namespace form
                 g.PushOrigin(g.GetOriginX(), view_.GetGameHeight() - 32, false);
 
                 apdat_.DrawFukidashi(g, "今年もおつかれさまでした。", main.AppData.ColorBlack, 9, 0, 222, 25, 210, 34, false, 0);
-                apdat_.DrawChara(g, 227, 39, 39, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+                apdat_.DrawChara(g, 227, 39, 39, loopCounter_, 28, 100);
 
                 GameView.AddTouch(2);
 
@@ -354,7 +354,7 @@ namespace form
 
             private bool UpdateNationalRanking()
             {
-                apdat_.resCom_.seb[DLGID_SPEED_UP].Frame();
+                apdat_.resCom_.seb[95].Frame();
 
                 scrollList_.Update(true);
 
@@ -392,7 +392,7 @@ namespace form
 
                 g.PushOrigin(0, 0, false);
 
-                apdat_.DrawSebScale(g, x, t, apdat_.resCom2_.seb[DLGID_TRAIN_SET_CONFIRM], 0, view_.GetGameWidth(), 25);
+                apdat_.DrawSebScale(g, x, t, apdat_.resCom2_.seb[97], 0, view_.GetGameWidth(), 25);
 
                 g.PopOrigin();
 
@@ -406,7 +406,7 @@ namespace form
                 g.PopFont();
 
                 if (bool1_)
-                    apdat_.resCom_.DrawSeb(g, x + 4, t - 8, DLGID_SPEED_UP);
+                    apdat_.resCom_.DrawSeb(g, x + 4, t - 8, 95);
 
                 g.PopOrigin();
 
@@ -529,7 +529,7 @@ namespace form
                 if (ary1_.Size() > 1)
                     DrawArrowLR(g, 14, 178, 18, 16, 16, 18, 0);
 
-                apdat_.resCom2_.DrawSeb(g, x, t, DLGID_EXIT);
+                apdat_.resCom2_.DrawSeb(g, x, t, 98);
 
                 g.PushFont(10);
                 apdat_.DrawFukidashi(g, researcher.text_, Color(65, 109, 166, 255), x + 6, t, 219, 34, 125, 32, true, 0);
@@ -546,15 +546,15 @@ namespace form
                 g.DrawString("獲得", x + 7, t + 9, Graphics.VCENTER);
                 g.PopFont();
 
-                int len = apdat_.DrawNumImage(g, YEN("万", researcher.recruitCost_), 26, x + 107, t + 9, TYPE_TOWN_DEVELOP, false, SHOP_SELECT_MENU_SIZE);
+                int len = apdat_.DrawNumImage(g, YEN("万", researcher.recruitCost_), 26, x + 107, t + 9, 36, false, 100);
 
-                apdat_.resCom_.DrawSebAnchor(g, x + 107 - len - 3, t + 9, 34, TYPE_TOWN_DEVELOP);
+                apdat_.resCom_.DrawSebAnchor(g, x + 107 - len - 3, t + 9, 34, 36);
 
                 x = 8 + 3;
                 t = 123 + 3 + 3;
                 Lib.FillBox(g, x, t, DialogBoxWidth, 80, new int[] { Color(121, 142, 158, 255), main.AppData.ColorWhite });
 
-                g.SetColor(TYPE_ITEM_USE_NUM_SELECT, CoinShopBoxWidth, 167);
+                g.SetColor(67, 110, 167);
                 DrawString(g, researcher.name_, x + 7, t + 5, 0);
 
                 if (researcher.new_)
@@ -571,7 +571,7 @@ namespace form
                 DrawString(g, researcher.GetSkill().name_, x + 120, t + 28, Graphics.HCENTER);
 
                 DrawString(g, LT("Lv<0>", researcher.level_), x + 46, t + 44, 0);
-                apdat_.DrawHorizontalMeter(g, DLGID_HIGHSPEED_MODE_RENTAL, x + 72, t + 44, Researcher.GetExpRate(researcher));
+                apdat_.DrawHorizontalMeter(g, 100, x + 72, t + 44, Researcher.GetExpRate(researcher));
 
                 g.PushFont(10);
                 g.DrawString(researcher.GetSkill().explain_, x + 107, t + 61, Graphics.HCENTER);
@@ -587,7 +587,7 @@ namespace form
                 {
                     Researcher current = ResearchManager.GetInstance().GetResearcher(value1_);
                     Character cha = current.GetCharacter();
-                    DrawButtonWithChara(g, LT("<0>と入替", cha.name_), TYPE_RESEARCH, t, 175, cha, 3, 0, null);
+                    DrawButtonWithChara(g, LT("<0>と入替", cha.name_), 28, t, 175, cha, 3, 0, null);
                 }
             }
 

@@ -12,7 +12,7 @@ namespace form {
 			DrawWindow(g, "ショップへいく", 1);
 
 			int x = 13;
-			int y = TYPE_TRAIN_DEVELOP_CONFIRM;
+			int y = 35;
 
 			for(int i = 0; i < 2; i++) {
 				int tx = x + i * 104;
@@ -20,29 +20,29 @@ namespace form {
 
 				if(i == 0 && !apdat_.IsExecutedEvent(207)) {
 					Lib.DrawTextBox(g, "？？？？", AppData.ColorWhite,
-							tx, ty, SHOP_SELECT_MENU_SIZE, SHOP_SELECT_MENU_SIZE, new int[] {
+							tx, ty, 100, 100, new int[] {
 						Color(0x87, 0x87, 0x87, 0xff),
 						Color(0xff, 0xff, 0xff, 0xff),
 						Color(0x8b, 0x8a, 0x92, 0xff),
 					});
 				} else {
 					Lib.FillGradationRect3(g,
-							tx, ty, SHOP_SELECT_MENU_SIZE, SHOP_SELECT_MENU_SIZE,
+							tx, ty, 100, 100,
 							Color(0x87, 0x87, 0x87, 0xff),
 							Color(0xff, 0xff, 0xff, 0xff),
 							SHOP_SELECT_GRADE_COLORS[i][0], SHOP_SELECT_GRADE_COLORS[i][1]);
 
 					g.SetColor(AppData.ColorWhite);
-					g.DrawStringBold(SHOP_SELECT_MENU_NAMES[i], tx + TYPE_MAP_LOAD, ty + 11, AppData.ColorBlack, 2);
+					g.DrawStringBold(SHOP_SELECT_MENU_NAMES[i], tx + 50, ty + 11, AppData.ColorBlack, 2);
 
 					if(i == 0) {
-						DrawItemIcon(g, apdat_.itemData_[0], tx + TYPE_TRAIN_DEVELOP_CONFIRM, ty + TYPE_TRAIN_DEVELOP_CONFIRM, false, false, false, false);
+						DrawItemIcon(g, apdat_.itemData_[0], tx + 35, ty + 35, false, false, false, false);
 					} else if(i == 1) {
-						DrawCoinOnStand(g, tx + TYPE_MAP_LOAD, ty + TYPE_TRADER_SELECT);
+						DrawCoinOnStand(g, tx + 50, ty + 51);
 					}
-					apdat_.DrawHuman(g, tx + 15 + i * 69, ty + DLGID_TRAIN_SET_CONFIRM, 1 + i, loopCounter_, SHOP_SELECT_CHARAS[i]);
+					apdat_.DrawHuman(g, tx + 15 + i * 69, ty + 97, 1 + i, loopCounter_, SHOP_SELECT_CHARAS[i]);
 				}
-				surface.GameView.AddTouch(g, 3, tx, ty, SHOP_SELECT_MENU_SIZE, SHOP_SELECT_MENU_SIZE, 131072 | i);
+				surface.GameView.AddTouch(g, 3, tx, ty, 100, 100, 131072 | i);
 			}
 
 			if(apdat_.IsCostSale(1)) {
@@ -70,14 +70,14 @@ namespace form {
 			array1_ = MakeTrainSetUpperUnderAffinities(trainSets);
 
 			int num = ary1_.Size();
-			scrollList_ = new ext.util.ScrollList(1, 3, num, num, TYPE_LOBI, 1, 131072, 0, true
-					).SetElementSize(220, TYPE_LOBI
+			scrollList_ = new ext.util.ScrollList(1, 3, num, num, 60, 1, 131072, 0, true
+					).SetElementSize(220, 60
 					).SetScrollBarOffset(2
 					).SetListAreaHeightMax(199
 			);
 			ScrollListElementRender = DrawTrainPlaceListBoxRender;
 
-			apdat_.ExecEvent(ItemShopBoxWidth, null, "", -1);
+			apdat_.ExecEvent(106, null, "", -1);
 		}
 		private bool UpdatePlatformSelect() {
 			scrollList_.Update(true);
@@ -97,14 +97,14 @@ namespace form {
 			DrawWindow(g, "番線の選択", 0);
 
 			x = 5;
-			y = TYPE_RESEARCH_MENU;
+			y = 29;
 			DrawScrollList(g, x, y);
 
 			x = 18;
 			y = 242;
 			apdat_.DrawFukidashi(g, "何番線に設定しましょう", Color(0x75, 0x74, 0x74, 0xff),
 					x, y, 202, 19, 158, 34, false, 0);
-			apdat_.DrawChara(g, x + 166, y + TYPE_BALANCE_REPORT, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x + 166, y + 41, 39, loopCounter_, 28, 100);
 		}
 
 		//####################################################################
@@ -119,7 +119,7 @@ namespace form {
 				Pop();
 				return;
 			}
-			value2_ = TYPE_TOWN_DEVELOP_CONFIRM;
+			value2_ = 37;
 			doubleArray_ = new int[][] {
 				new int[] { 2, ranking_.coin_ },
 				new int[] { 0, ranking_.prize_ },
@@ -137,8 +137,8 @@ namespace form {
 				return true;
 			}
 			frame_ = animeTime;
-			if(value2_ != TYPE_MAP_LEVEL_UP) {
-				value2_ = TYPE_MAP_LEVEL_UP;
+			if(value2_ != 42) {
+				value2_ = 42;
 				loopCounter_ = 0;
 			}
 			if(canvas_.CheckKeyPulse(MyKey.FIRE)) {
@@ -174,8 +174,8 @@ namespace form {
 		private void DrawRankingBonus(Graphics g) {
 			AppData.SetOffsetPosCenter(g, 220, 227);
 			Lib.FillGradationRect3(g, 0, 0, 220, 227,
-					Color(255, 0xf7, 0xdc, 0xff), Color(DLGID_PURCHASE_HIGHSPEED_MODE, 0x55, TYPE_RECRUIT_SELECT, 0xff),
-					Color(0xff, 0xe2, 0x8c, 0xff), Color(0xbd, 0x9b, TYPE_MESSAGE_BOX, 0xff));
+					Color(255, 0xf7, 0xdc, 0xff), Color(104, 0x55, 45, 0xff),
+					Color(0xff, 0xe2, 0x8c, 0xff), Color(0xbd, 0x9b, 53, 0xff));
 
 			int x = 9;
 			int y = -18;
@@ -183,7 +183,7 @@ namespace form {
 					Color(0x9f, 0x8a, 0x47, 0xff),
 			});
 			g.SetColor(AppData.ColorWhite);
-			g.DrawString(LT("", value1_), x + TYPE_MAP_LOAD, y + 7, 4);
+			g.DrawString(LT("", value1_), x + 50, y + 7, 4);
 			g.DrawString("ランクインボーナス", x + 116, y + 7, 2);
 
 			g.PushFont(10);
@@ -191,25 +191,25 @@ namespace form {
 			for(int i = 0; i < doubleArray_.Length; i++) {
 				int t = frame_-5*i;
 				int move = Graph.Easing(169, 0, 10, t, 80);
-				int tx = TYPE_HIGHSCORE+move;
-				int ty = 11+i*TYPE_MAIL;
+				int tx = 49+move;
+				int ty = 11+i*32;
 				int[] value = doubleArray_[i];
 				int type = value[0];
 				int number = value[1];
 				DrawRankingBonusBox(g, tx, ty, type, number);
 				if(t > 11) {
-					apdat_.resCom_.DrawSeb(g, tx-TYPE_ITEM_BOX, ty+5, 124);
+					apdat_.resCom_.DrawSeb(g, tx-47, ty+5, 124);
 				}
 			}
 			g.PopClip();
 			g.PopFont();
 
-			apdat_.DrawChara(g, 14, 223, value2_+1, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, TYPE_RESEARCHER_LEVEL_UP, 223, value2_+1, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, 186, 223, value2_+2, loopCounter_, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, 205, 223, value2_+2, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, 14, 223, value2_+1, loopCounter_, 37, 100);
+			apdat_.DrawChara(g, 33, 223, value2_+1, loopCounter_, 34, 100);
+			apdat_.DrawChara(g, 186, 223, value2_+2, loopCounter_, 38, 100);
+			apdat_.DrawChara(g, 205, 223, value2_+2, loopCounter_, 28, 100);
 
-			if(value2_ == TYPE_MAP_LEVEL_UP) {
+			if(value2_ == 42) {
 				g.SetColor(AppData.ColorWhite);
 				g.DrawString("来年もがんばりましょう", 110, 207, 2);
 				surface.GameView.AddTouch(2);
@@ -249,7 +249,7 @@ namespace form {
 		private void DrawStationProfits(Graphics g) {
 			DrawWindow(g, "他の駅の売上", 1);
 
-			DrawScrollList(g, 18, TYPE_RESEARCH_MENU);
+			DrawScrollList(g, 18, 29);
 
 			g.PushFont(MyFormBase.Jp() ? 12 : 9);
 			g.SetColor(AppData.ColorBlack);
@@ -258,7 +258,7 @@ namespace form {
 			g.PopFont();
 
 			g.ClipRect(203, 220, 25, 18, true);
-			apdat_.DrawChara(g, 213, 246, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, 213, 246, 39, loopCounter_, 28, 100);
 			g.PopClip();
 		}
 
@@ -318,7 +318,7 @@ namespace form {
 				if(cnt == 0) {
 					apdat_.ExecEvent(115, null, "", -1);
 				} else {
-					apdat_.ExecEvent(BUILD_BUTTON_WIDTH, null, "" + cnt, -1);
+					apdat_.ExecEvent(103, null, "" + cnt, -1);
 				}
 				return Pop();
 			}
@@ -345,36 +345,36 @@ namespace form {
 			data.SeasonEventData season = ary1_.ElementAt(select_) as data.SeasonEventData;
 
 			int x = (winW_-DialogBoxWidth)/2;
-			int y = TYPE_MAIL_BOX;
+			int y = 31;
 
-			Lib.FillBox(g, x, y, DialogBoxWidth, TYPE_BACKGROUND_LOAD, new int[] {
+			Lib.FillBox(g, x, y, DialogBoxWidth, 63, new int[] {
 					Color(0x77, 0x77, 0x77, 0xff),
 					Color(0xff, 0xff, 0xff, 0xc0),
 			});
 			g.PushFont(10);
-			g.SetColor(DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM);
+			g.SetColor(97, 97, 97);
 			if(season.state_ == 0) {
-				g.DrawString("まだ発見されていません…", x+107, y+TYPE_MAIL_BOX,
+				g.DrawString("まだ発見されていません…", x+107, y+31,
 						34);
 			} else {
 				g.DrawString("説明", x+107, y+(MyFormBase.Jp() ? 6 : 3), 2);
 				bririlin.unity.ui.TextLayout.Draw(g, season.explain_, x+(MyFormBase.Jp() ? 0 : 25), y+(MyFormBase.Jp() ? 16 : 8),
-						DialogBoxWidth+(MyFormBase.Jp() ? 0 : -50), TYPE_BACKGROUND_LOAD-(MyFormBase.Jp() ? 16 : 6),
-						Color(DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, 0xff),
+						DialogBoxWidth+(MyFormBase.Jp() ? 0 : -50), 63-(MyFormBase.Jp() ? 16 : 6),
+						Color(97, 97, 97, 0xff),
 						4, 34);
 			}
 			g.PopFont();
 
-			apdat_.DrawChara(g, x+(MyFormBase.Jp() ? 198 : 200), y+TYPE_TOWN_DEVELOP_COMPLETE, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x+(MyFormBase.Jp() ? 198 : 200), y+61, 39, loopCounter_, 28, 100);
 
 			x = (winW_-DialogBoxWidth)/2;
-			y = DLGID_PURCHASE_HIGHSPEED_MODE;
+			y = 104;
 
 			Lib.FillBox(g, x, y, DialogBoxWidth, 116, AppData.ColorWhite);
 
 			for(int i = 0; i < ary1_.Size(); i++) {
 				int tx = x+1;
-				int ty = y+1+i*TYPE_TARGET_CUSTOMER_SELECT;
+				int ty = y+1+i*38;
 				DrawSeasonEventSelectListBox(g, tx, ty, i);
 			}
 
@@ -439,7 +439,7 @@ namespace form {
 		}
 		private bool _UpdateSeasonEvent() {
 			loopCounter2_++;
-			apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame();
+			apdat_.resCom_.seb[47].Frame();
 
 			TextLayout textLay = textLay_;
 			if(processStep_ == 0) {
@@ -504,7 +504,7 @@ namespace form {
 			g.SetRenderMode(1, alpha);
 			AppData.SetOffsetPosCenter(g, 240, 140, miniY);
 
-			Lib.FillBox(g, 0, 0, 240, 140, Color(TYPE_MAIL, 0x39, ItemShopBoxWidth, 0xff));
+			Lib.FillBox(g, 0, 0, 240, 140, Color(32, 0x39, 106, 0xff));
 
 			resEvent_.DrawSeb(g, 5, 5, 1);
 
@@ -516,9 +516,9 @@ namespace form {
 					move = (EventBgWidth+pos)/2+8;
 				}
 				int count = 250-move+i*12;
-				int y1 = DLGID_LAYOFF;
+				int y1 = 89;
 				apdat_.DrawHuman(g, count, y1, 6, loopCounter2_+i, value2_);
-				if(i == 0 && loopCounter2_ > 30 && loopCounter2_ < TYPE_LOBI) {
+				if(i == 0 && loopCounter2_ > 30 && loopCounter2_ < 60) {
 					DrawFukidashi(g, "たのしみ", count, y1+(-26+loopCounter2_/10%2), AppData.ColorBlack);
 				}
 			}
@@ -529,24 +529,24 @@ namespace form {
 					move = 123;
 				}
 				int x = 250-move;
-				int y = DLGID_TRAIN_SET_CONFIRM;
+				int y = 97;
 				apdat_.DrawHuman(g, x, y, 6, loopCounter2_, value4_);
 			}
 
 			g.PopClip();
 
 			Lib.FillBox(g, 18, 8, 204, 22, new int[] {
-					Color(0x47, 0x85, TYPE_TOWN_DEVELOP_COMPLETE, 0xff), Color(0x41, 0xfa, TYPE_TOWN_DEVELOP_CONFIRM, 0xff)
+					Color(0x47, 0x85, 61, 0xff), Color(0x41, 0xfa, 37, 0xff)
 			});
 			textLay_.Draw(g, 18, 8);
 
 			g.PushFont(MyFormBase.Jp() ? 12 : 10);
 
-			Lib.FillBox(g, 18, 101, 204, TYPE_MAIL, new int[] {
-					Color(0x47, DLGID_24H_AD, 0x48, 0xff), Color(0xd9, 0xfe, 0xd3, 0xff),
+			Lib.FillBox(g, 18, 101, 204, 32, new int[] {
+					Color(0x47, 87, 0x48, 0xff), Color(0xd9, 0xfe, 0xd3, 0xff),
 			});
 
-			int num = Graph.Easing(0, value3_, 30, frame2_-10, SHOP_SELECT_MENU_SIZE);
+			int num = Graph.Easing(0, value3_, 30, frame2_-10, 100);
 			int y2 = Graph.Easing(-32, 0, 30, frame2_, 0);
 			g.ClipRect(19, 102, 202, 30, true);
 			g.SetColor(AppData.ColorBlack);
@@ -556,7 +556,7 @@ namespace form {
 			g.PopFont();
 
 			if(frame2_ >= 40) {
-				apdat_.resCom_.DrawSeb(g, 208, 124, TYPE_ITEM_BOX);
+				apdat_.resCom_.DrawSeb(g, 208, 124, 47);
 			}
 
 			g.SetRenderMode();
@@ -618,7 +618,7 @@ namespace form {
 				times = 4;
 			}
 			for(int i = 0; i < times; i++) {
-				apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame();
+				apdat_.resCom_.seb[47].Frame();
 				if(frame_ < 40) {
 					frame_++;
 				} else if(canvas_.CheckKeyPulse(MyKey.FIRE)) {
@@ -631,16 +631,16 @@ namespace form {
 			DrawWindow(g, "研究完了", 0);
 
 			apdat_.resCom2_.DrawSeb(g, 3, 28, 141);
-			apdat_.DrawChara(g, TYPE_TARGET_CUSTOMER_SELECT, 146, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-			apdat_.DrawChara(g, 198, 146, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+			apdat_.DrawChara(g, 38, 146, 41, loopCounter_, 34, 200);
+			apdat_.DrawChara(g, 198, 146, 41, loopCounter_, 28, 200);
 
 			int x;
 			int y;
-			x = TYPE_TOWN_DEVELOP_CONFIRM;
+			x = 37;
 			y = 44;
 			Lib.DrawTextBox(g, "周辺への投資完了!!", AppData.ColorWhite, x, y, 161, 30, new int[] {
 					Color(0x4e, 0x4e, 0x4e, 0xff), AppData.ColorWhite,
-					Color(TYPE_BACKGROUND_LOAD, 0xc2, 0xfb, 0xff),
+					Color(63, 0xc2, 0xfb, 0xff),
 			});
 			Lib.FillBox(g, 4, 161, 228, 74, AppData.ColorWhite);
 
@@ -667,7 +667,7 @@ namespace form {
 			g.PopClip();
 
 			if(frame_ >= 40) {
-				apdat_.resCom_.DrawSeb(g, 219, 227, TYPE_ITEM_BOX);
+				apdat_.resCom_.DrawSeb(g, 219, 227, 47);
 			}
 
 			if(frame_ < 40) {

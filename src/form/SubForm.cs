@@ -466,8 +466,8 @@ namespace form
 			textLay_.Flush();
 
 			doubleArray_ = new int[][] {
-				new int[] { -36, TYPE_MESSAGE_BOX, Lib.Random(3, 10), 0, 0, Lib.Random(1, 15) },
-				new int[] { 216, TYPE_ENTRANCE_LOAD, Lib.Random(-10, -3), 0, 0, Lib.Random(1, 15) }
+				new int[] { -36, 53, Lib.Random(3, 10), 0, 0, Lib.Random(1, 15) },
+				new int[] { 216, 64, Lib.Random(-10, -3), 0, 0, Lib.Random(1, 15) }
 			};
 		}
 
@@ -487,34 +487,34 @@ namespace form
 					{
 						if (args[2] > 0)
 						{
-							if (args[3] < SHOP_SELECT_MENU_SIZE)
+							if (args[3] < 100)
 							{
-								args[0] = Graph.Easing(-36, TYPE_RANKING_BONUS, SHOP_SELECT_MENU_SIZE, args[3], SHOP_SELECT_MENU_SIZE);
+								args[0] = Graph.Easing(-36, 56, 100, args[3], 100);
 							}
-							else if (args[3] >= SHOP_SELECT_MENU_SIZE && args[3] < 200)
+							else if (args[3] >= 100 && args[3] < 200)
 							{
-								args[1] = TYPE_MESSAGE_BOX + (args[3] / 10 % 2);
+								args[1] = 53 + (args[3] / 10 % 2);
 							}
 							else
 							{
-								args[0] = Graph.Easing(TYPE_RANKING_BONUS, 216 + args[5] * TYPE_TOWN_DEVELOP, SHOP_SELECT_MENU_SIZE, args[3] - 200, -100);
-								args[1] = TYPE_MESSAGE_BOX;
+								args[0] = Graph.Easing(56, 216 + args[5] * 36, 100, args[3] - 200, -100);
+								args[1] = 53;
 							}
 						}
 						else
 						{
-							if (args[3] < SHOP_SELECT_MENU_SIZE)
+							if (args[3] < 100)
 							{
-								args[0] = Graph.Easing(216, 150, SHOP_SELECT_MENU_SIZE, args[3], SHOP_SELECT_MENU_SIZE);
+								args[0] = Graph.Easing(216, 150, 100, args[3], 100);
 							}
-							else if (args[3] >= SHOP_SELECT_MENU_SIZE && args[3] < 200)
+							else if (args[3] >= 100 && args[3] < 200)
 							{
-								args[1] = TYPE_ENTRANCE_LOAD + args[3] / 10 % 2;
+								args[1] = 64 + args[3] / 10 % 2;
 							}
 							else
 							{
-								args[0] = Graph.Easing(150, -36 - args[5] * TYPE_TOWN_DEVELOP, SHOP_SELECT_MENU_SIZE, args[3] - 200, -100);
-								args[1] = TYPE_ENTRANCE_LOAD;
+								args[0] = Graph.Easing(150, -36 - args[5] * 36, 100, args[3] - 200, -100);
+								args[1] = 64;
 							}
 						}
 					}
@@ -526,7 +526,7 @@ namespace form
 
 					// A group restarts from the far side only once it and its followers are fully
 					// past the edge.
-					if (args[0] >= 216 + args[5] * TYPE_TOWN_DEVELOP && args[2] > 0)
+					if (args[0] >= 216 + args[5] * 36 && args[2] > 0)
 					{
 						args[0] = -36;
 						args[2] = Lib.Random(3, 10);
@@ -534,7 +534,7 @@ namespace form
 						args[4] = Lib.Choose(20, 1, 0);
 						args[5] = Lib.Random(1, 15);
 					}
-                    else if (args[0] <= -36 - args[5] * TYPE_TOWN_DEVELOP && args[2] < 0)
+                    else if (args[0] <= -36 - args[5] * 36 && args[2] < 0)
                     {
                         args[0] = 216;
                         args[2] = Lib.Random(-10, -3);
@@ -579,7 +579,7 @@ namespace form
 			DrawWindow(g, LT("遊び方") + " " + (page_ + 1) + " / " + textAry_.Length, 0);
 			DrawArrowLR(g, 14, 210 - 26, 18, 16, 16, 18, 0);
 
-			Lib.FillBox(g, 7, TYPE_MAIL, 222, 202, Lib.GetColorOfRGB(229, 228, 226));
+			Lib.FillBox(g, 7, 32, 222, 202, Lib.GetColorOfRGB(229, 228, 226));
 
 			if (page_ == textAry_.Length - 1)
 			{
@@ -598,8 +598,8 @@ namespace form
 					{
 						for (int i = 0; i < args[5]; i++)
 						{
-							int x = 10 + args[0] - i * TYPE_MAIL_BOX;
-							int y = DLGID_RENEW_PAY + args[1];
+							int x = 10 + args[0] - i * 31;
+							int y = 88 + args[1];
 							apdat_.resCom2_.DrawSeb(g, x, y, 104, 1);
 						}
 					}
@@ -607,8 +607,8 @@ namespace form
 					{
 						for (int i = args[5] - 1; i >= 0; i--)
 						{
-							int x = 10 + args[0] + i * TYPE_MAIL_BOX;
-							int y = DLGID_RENEW_PAY + args[1];
+							int x = 10 + args[0] + i * 31;
+							int y = 88 + args[1];
 							apdat_.resCom2_.DrawSeb(g, x, y, 104, 2);
 						}
 					}
@@ -918,7 +918,7 @@ namespace form
 			UpdateSoftLabel();
 			// The scroll list is sized to the sub menu count, so it must be built after
 			// AddSubMenu.
-			scrollList_ = new ScrollList(1, 5, subMenus_.Length, subMenus_.Length, TYPE_TOWN_DEVELOP, 2, 786432, 0, true);
+			scrollList_ = new ScrollList(1, 5, subMenus_.Length, subMenus_.Length, 36, 2, 786432, 0, true);
 		}
 	}
 }

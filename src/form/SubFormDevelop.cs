@@ -84,12 +84,12 @@ public partial class SubForm : MyFormBase, JRunnable {
 		// リスト
 		if (page_ == 0 && ary1_.IsEmpty())
 		{
-			DrawNoInvestFukidashi(g, 8, ItemShopBoxWidth);
+			DrawNoInvestFukidashi(g, 8, 106);
 		}
 		else
 		{
 			ax = 8;
-			ay = TYPE_CAMERA_MOVE;
+			ay = 39;
 			DrawScrollList(g, ax, ay);
 		}
 		
@@ -97,7 +97,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 		ax = 15;
 		ay = 241;
 		DrawInvestButton(g, "実施可能", ax, ay, page_ == 0, 7, 65561);
-		apdat_.DrawNumberCircle(g, ax - 4, ay - 4, ary1_.Size(), SHOP_SELECT_MENU_SIZE);
+		apdat_.DrawNumberCircle(g, ax - 4, ay - 4, ary1_.Size(), 100);
 		
 		DrawInvestButton(g, "条件を見る", ax + 109, ay, page_ == 1, 7, 65562);
 		
@@ -189,7 +189,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 		
 		// 発見した車両
 		ax = 6;
-		ay = TYPE_MAIL;
+		ay = 32;
 		Lib.FillBox(g, ax, ay, 224, 177,new int[]{Color(197,197,197), AppData.ColorWhite});
 		
 		int x1 = ax + 3;
@@ -206,29 +206,29 @@ public partial class SubForm : MyFormBase, JRunnable {
 		g.DrawString(LT("所要:<0>", LT("<0>時間", research_.periodHour_)), x1 + 9, y1 + 23);
 		
 		int costColor = apdat_.CheckPoint(research_.cost_) ? 26 : 112;
-		int w = apdat_.DrawNumImage(g, Comma(research_.cost_), costColor, x1+206, y1+23, 4, false, SHOP_SELECT_MENU_SIZE);
+		int w = apdat_.DrawNumImage(g, Comma(research_.cost_), costColor, x1+206, y1+23, 4, false, 100);
 		DrawCurrencyIcon(g, research_.currency_, x1+206-w-2, y1+22, 4);
 		
 		int x = ax + 2;
 		int y = ay + 44;
-		Lib.FillGradationRect2(g, x, y, 220, DLGID_24H_AD,
+		Lib.FillGradationRect2(g, x, y, 220, 87,
 				Color(0xA1, 0xB4, 0xD5),
 				Color(0xBE, 0xD7, 0xFF),
 				Color(0x77, 0xAB, 0xFF));
 		
 		g.ClipRect(x+1, y+1, 218, 85, true);
 		CarModel model = apdat_.carModels_[research_.dataId_];
-		apdat_.DrawCar(g, x + 140, y + 84, model.seb_, 2, model, SHOP_SELECT_MENU_SIZE);
+		apdat_.DrawCar(g, x + 140, y + 84, model.seb_, 2, model, 100);
 		g.PopClip();
 		
 		apdat_.DrawChara(g, x + 18, y + 83,
-				TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
+				38, loopCounter_, 34, 100);
 		apdat_.DrawChara(g, x + 203, y + 83,
-				TYPE_CAMERA_MOVE, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
+				39, loopCounter_, 34, 100);
 		
-		int x2 = ax + TYPE_TARGET_CUSTOMER_SELECT;
+		int x2 = ax + 38;
 		int y2 = ay + 133;
-		Lib.FillBox(g, x2, y2, 147, TYPE_BALANCE_REPORT, new int[] { Color(189, 189, 189), Color(231, 231, 231) });
+		Lib.FillBox(g, x2, y2, 147, 41, new int[] { Color(189, 189, 189), Color(231, 231, 231) });
 		DrawCarParams(g, x2 + 2, y2 + 3, model, 0);
 		
 		// 決定
@@ -255,9 +255,9 @@ public partial class SubForm : MyFormBase, JRunnable {
 		
 		int listHeight = page_ == 0 ? 3 : 5;
 		int listY2 = page_ == 0 ? 101 : 184;
-		scrollList_ = new ScrollList(1, listHeight, size, size, TYPE_TOWN_DEVELOP, 
+		scrollList_ = new ScrollList(1, listHeight, size, size, 36, 
 					1, 131072, 0, true);
-		scrollList_.SetElementSize(216, TYPE_TOWN_DEVELOP);
+		scrollList_.SetElementSize(216, 36);
 		scrollList_.SetListAreaHeightMax(listY2);
 		ScrollListElementRender = TownDevelopListBoxRender;
 		
@@ -343,21 +343,21 @@ public partial class SubForm : MyFormBase, JRunnable {
 		
 		game.Map map = apdat_.maps_[ 0 ];
 		MapData mapData = map.GetMapData();
-		g.DrawString(mapData.name_, 10, TYPE_MAIL_BOX);
-		g.DrawString(LT("Lv<0>",apdat_.save_.ints[22]), 96, TYPE_MAIL_BOX);
+		g.DrawString(mapData.name_, 10, 31);
+		g.DrawString(LT("Lv<0>",apdat_.save_.ints[22]), 96, 31);
 		
 		if (page_ == 0) {
 			ax = 8;
-			ay = TYPE_ITEM_EQUIP;
-			apdat_.resCom2_.DrawSebImg(g, ax, ay, DLGID_RENEW, mapData.imgId_, 0, -1);
+			ay = 48;
+			apdat_.resCom2_.DrawSebImg(g, ax, ay, 90, mapData.imgId_, 0, -1);
 			
 			
 			var isJp = Jp();
 			
 			int w = isJp ? 165 : 175;
-			int x = ax + (isJp ? TYPE_TRAIN_SET_APPLY : TYPE_MAP_LEVEL_UP);
+			int x = ax + (isJp ? 52 : 42);
 			int y = ay + 1;
-			Lib.FillBox(g, x, y, w, TYPE_ITEM_USE_NUM_SELECT, new int[] { Color(0xFF, 0xFF, 0xFF, 0x80), Color(0x80, 0x80, 0x80, 0x80)});
+			Lib.FillBox(g, x, y, w, 67, new int[] { Color(0xFF, 0xFF, 0xFF, 0x80), Color(0x80, 0x80, 0x80, 0x80)});
 			
 			var labels = new string[]{"人口","","路線","特産"};
 			g.PushFont(isJp ? 12 : 10);
@@ -374,9 +374,9 @@ public partial class SubForm : MyFormBase, JRunnable {
 				}
 				else 
 				if (i == 1) {
-					apdat_.DrawHorizontalMeter(g, DLGID_HIGHSPEED_MODE_RENTAL, nx-12, ny, apdat_.GetPopulationRate());
+					apdat_.DrawHorizontalMeter(g, 100, nx-12, ny, apdat_.GetPopulationRate());
 					if (isJp) {
-						apdat_.resCom_.DrawSeb(g, nx + DLGID_SPEED_UP, ny + 2, 84);
+						apdat_.resCom_.DrawSeb(g, nx + 95, ny + 2, 84);
 					}
 					
 					g.PushFont(10);
@@ -392,8 +392,8 @@ public partial class SubForm : MyFormBase, JRunnable {
 				else 
 				if (i == 3) {
 					for (var j = 1; j < 7; j ++) {
-						DrawAttributeIcon(g, j, nx + (isJp ? 76 : SHOP_SELECT_MENU_SIZE) - TYPE_HIGHSCORE + (j - 1) * 17, ny-1);
-						apdat_.DrawNumImage(g, apdat_.map_.GetAttributeValue(j), 77, nx + (isJp ? 76 : SHOP_SELECT_MENU_SIZE) - TYPE_ITEM_EQUIP + 15 + (j - 1) * 17, ny-1 + 9, 4, false, SHOP_SELECT_MENU_SIZE);
+						DrawAttributeIcon(g, j, nx + (isJp ? 76 : 100) - 49 + (j - 1) * 17, ny-1);
+						apdat_.DrawNumImage(g, apdat_.map_.GetAttributeValue(j), 77, nx + (isJp ? 76 : 100) - 48 + 15 + (j - 1) * 17, ny-1 + 9, 4, false, 100);
 					}
 				}
 			}
@@ -411,7 +411,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 			ax = 8;
 			ay = 135;
 			if (page_ == 1) {
-				ay = TYPE_HIGHSCORE;
+				ay = 49;
 			}
 			DrawScrollList(g, ax, ay);
 		}
@@ -420,7 +420,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 		ax = 15;
 		ay = 241;
 		DrawInvestButton(g, "実施可能", ax, ay, page_ == 0, 7, 65561);
-		apdat_.DrawNumberCircle(g, ax - 4, ay - 4, ary1_.Size(), SHOP_SELECT_MENU_SIZE);
+		apdat_.DrawNumberCircle(g, ax - 4, ay - 4, ary1_.Size(), 100);
 		
 		// 開発リスト
 		DrawInvestButton(g, "条件を見る", ax + 109, ay, page_ == 1, 7, 65562);
@@ -526,18 +526,18 @@ public partial class SubForm : MyFormBase, JRunnable {
 		// 現在の状態
 		g.SetColor(AppData.ColorBlack);
 		
-		g.DrawString(apdat_.map_.GetMapData().name_, 10, TYPE_MAIL_BOX);
-		g.DrawString(LT("Lv<0>",apdat_.save_.ints[22]), 96 + 26, TYPE_MAIL_BOX, 4);
-		apdat_.DrawHorizontalMeter(g, DLGID_HIGHSPEED_MODE_RENTAL, 96 + 28, TYPE_MAIL_BOX, apdat_.GetPopulationRate());
+		g.DrawString(apdat_.map_.GetMapData().name_, 10, 31);
+		g.DrawString(LT("Lv<0>",apdat_.save_.ints[22]), 96 + 26, 31, 4);
+		apdat_.DrawHorizontalMeter(g, 100, 96 + 28, 31, apdat_.GetPopulationRate());
 		
 		ax = 6;
-		ay = TYPE_ITEM_BUY;
+		ay = 46;
 		Lib.FillBox(g, ax, ay, 224, 161, new int[]{Color(197,197,197), AppData.ColorWhite});
 		
 		DrawTownDevelopBox(g, ax+4, ay+3, research_, false);
 		
 		int x1 = ax+4;
-		int y1 = ay+TYPE_YEARLY_REPORT;
+		int y1 = ay+43;
 		
 		g.SetColor(200,200,200);
 		g.DrawRect2(x1, y1, 216, 78);
@@ -564,9 +564,9 @@ public partial class SubForm : MyFormBase, JRunnable {
 	
 	private void InitTargetCustomerSelect()
 	{
-		scrollList_ = new ScrollList(2, 3, 6, 6, TYPE_RANKING_BONUS, 
+		scrollList_ = new ScrollList(2, 3, 6, 6, 56, 
 				0, 131072, 0, true);
-		scrollList_.SetElementSize(109, TYPE_RANKING_BONUS);
+		scrollList_.SetElementSize(109, 56);
 		scrollList_.SetDrawsScrollBar(false);
 		
 		ScrollListElementRender = DrawTargetCustomerSelectListRender;
@@ -704,20 +704,20 @@ public partial class SubForm : MyFormBase, JRunnable {
 		DrawWindow(g, "動向調査ターゲット");
 		
 		ax = 6;
-		ay = TYPE_ROUTE_SELECT;
+		ay = 27;
 		
 		g.PushFont(10);
 		apdat_.DrawFukidashi(g,
 				"設定したターゲットの心をつかみやすくなります。\n" +
 				"さらにレベルが上昇するようになります。",
-				AppData.ColorBlack, ax, ay, 222, TYPE_MAIL_BOX, 201, 34, false, 0);
+				AppData.ColorBlack, ax, ay, 222, 31, 201, 34, false, 0);
 		g.PopFont();
 		
-		apdat_.DrawChara(g, ax + 209, ay + TYPE_ITEM_BOX,
-					TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+		apdat_.DrawChara(g, ax + 209, ay + 47,
+					39, loopCounter_, 28, 100);
 		
 		ax = 9;
-		ay = TYPE_ITEM_USE_NUM_SELECT;
+		ay = 67;
 		DrawScrollList(g, ax, ay);
 		
 		ax = (winW_ - 94) / 2;
@@ -799,9 +799,9 @@ public partial class SubForm : MyFormBase, JRunnable {
 		value2_ = TrainManager.GetInstance().CountRunningCarTypes();
 		
 		int size = aryList_[0].Size();
-		scrollList_ = new ScrollList(1, 3, size, size, TYPE_SEASON_EVENT, 
+		scrollList_ = new ScrollList(1, 3, size, size, 59, 
 				0, 131072, 0, true);
-		scrollList_.SetElementSize(220, TYPE_SEASON_EVENT);
+		scrollList_.SetElementSize(220, 59);
 		scrollList_.SetScrollBarOffset(2);
 		ScrollListElementRender = CarPictureBookListRender;
 		
@@ -853,7 +853,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 		}
 		else
 		{
-			DrawScrollList(g, 5, TYPE_ITEM_BUY);
+			DrawScrollList(g, 5, 46);
 		}
 		
 		g.PushFont(10);

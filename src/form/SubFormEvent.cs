@@ -12,7 +12,7 @@ namespace form
 
 		private bool UpdateEventNormal ()
 		{
-			apdat_.resCom_.seb [TYPE_ITEM_BOX].Frame ();
+			apdat_.resCom_.seb [47].Frame ();
 			int count = 1;
 			if (canvas_.CheckKeyState (MyKey.FIRE))
 				count = 4;
@@ -41,7 +41,7 @@ namespace form
 			if (frame_ < 40)
 				surface.GameView.AddTouch (6);
 			else {
-				apdat_.resCom_.DrawSeb (g, x + DialogBoxWidth, y + TYPE_FACILITY_LIST, TYPE_ITEM_BOX);
+				apdat_.resCom_.DrawSeb (g, x + DialogBoxWidth, y + 68, 47);
 				GameView.AddTouch (2);
 			}
 		}
@@ -50,22 +50,22 @@ namespace form
 		{
 			float a = 0;
 			if (loopCounter_ < 15)
-				a = bririlin.unity.graph.Graph.Easing (20, 0, 15, loopCounter_, TYPE_MAP_LOAD);
+				a = bririlin.unity.graph.Graph.Easing (20, 0, 15, loopCounter_, 50);
 			else if (loopCounter_ < 30)
-				a = bririlin.unity.graph.Graph.Easing (0, 5, 15, loopCounter_ - 15, TYPE_MAP_LOAD);
-			else if (loopCounter_ < TYPE_PLATFORM_SELECT)
+				a = bririlin.unity.graph.Graph.Easing (0, 5, 15, loopCounter_ - 15, 50);
+			else if (loopCounter_ < 55)
 				a = bririlin.unity.graph.Graph.Easing (5, -10, 25, loopCounter_ - 30, 40);
 			else
 				a = -10;
 
 			resEvent_.DrawSeb (
 				g,
-				x + TYPE_MAP_LOAD,
+				x + 50,
 				y + EventBgHeight + 13 + a,
 				0, 0);
 			resEvent_.DrawSeb (
 				g,
-				x + EventBgWidth - TYPE_MAP_LOAD,
+				x + EventBgWidth - 50,
 				y + EventBgHeight + 13 + a,
 				0, 1);
 
@@ -74,17 +74,17 @@ namespace form
 		private void DrawEventSad (Graphics g, int x, int y)
 		{
 			apdat_.DrawChara (
-				g, x + TYPE_RECRUIT_SELECT, y + DLGID_HIGHSPEED_MODE_RENTAL,
-				DLGID_CHARA_LEVEL_UNLOCK, 0, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+				g, x + 45, y + 100,
+				91, 0, 28, 100);
 			apdat_.DrawChara (
-				g, x + DLGID_RENEW, y + DLGID_HIGHSPEED_MODE_RENTAL,
-				DLGID_CHARA_LEVEL_UNLOCK, 0, 34, SHOP_SELECT_MENU_SIZE);
+				g, x + 90, y + 100,
+				91, 0, 34, 100);
 			apdat_.DrawChara (
-				g, x + 135, y + DLGID_HIGHSPEED_MODE_RENTAL,
-				DLGID_CHARA_LEVEL_UNLOCK, 0, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
+				g, x + 135, y + 100,
+				91, 0, 37, 100);
 			apdat_.DrawChara (
-				g, x + 180, y + DLGID_HIGHSPEED_MODE_RENTAL,
-				DLGID_CHARA_LEVEL_UNLOCK, 0, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE);
+				g, x + 180, y + 100,
+				91, 0, 38, 100);
 
 			ext.util.Lib.FillAlpha (g, ext.util.Lib.BLACK, x, y, EventBgWidth, EventBgHeight);
 		}
@@ -97,9 +97,9 @@ namespace form
 		private void DrawEventNewCustomer (Graphics g, int x, int y)
 		{
 			resEvent_.DrawSeb (g, x + 115, y + 9, 4);
-			apdat_.DrawHuman (g, x + 115, y + 9 + TYPE_MAP_LOAD, 6, loopCounter_, chara_, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara (g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-			apdat_.DrawChara (g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+			apdat_.DrawHuman (g, x + 115, y + 9 + 50, 6, loopCounter_, chara_, 100);
+			apdat_.DrawChara (g, x + 35, y + 126, 41, loopCounter_, 34, 200);
+			apdat_.DrawChara (g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
 		}
 
 		private void InitEventPresent ()
@@ -109,19 +109,19 @@ namespace form
 
 		private void DrawEventPresent (Graphics g, int x, int y)
 		{
-			apdat_.resGame_.DrawSeb (g, x + 115, y + TYPE_TRAIN_DEVELOP_CONFIRM, 8);
+			apdat_.resGame_.DrawSeb (g, x + 115, y + 35, 8);
 			resEvent_.DrawSeb (g, x + 115, y, 6);
 
 			apdat_.DrawChara (
-				g, x + TYPE_RECRUIT_SELECT, y + 116,
-				TYPE_YEARLY_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+				g, x + 45, y + 116,
+				43, loopCounter_, 28, 100);
 			apdat_.DrawChara (
-				g, x + DLGID_RENEW, y + 116,
-				TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawHuman (g, x + 133, y + 116, 2, loopCounter_, chara_, SHOP_SELECT_MENU_SIZE);
+				g, x + 90, y + 116,
+				38, loopCounter_, 37, 100);
+			apdat_.DrawHuman (g, x + 133, y + 116, 2, loopCounter_, chara_, 100);
 
 			apdat_.DrawFukidashi (g, "いつもありがとう", ext.util.Lib.GetColorOfRGB (44, 24, 15),
-				x + 71, y + TYPE_FACILITY_LIST, DLGID_HIGHSPEED_MODE_RENTAL, 20, TYPE_PLATFORM_SELECT, 34, false, 0);
+				x + 71, y + 68, 100, 20, 55, 34, false, 0);
 		}
 
 		private void InitEventRemovalRequest ()
@@ -151,20 +151,20 @@ namespace form
 		{
 			resEvent_.DrawSeb (g, x + 115, y + 9, 4);
 			if (chipModel_ != null) {
-				g.ClipRect (x + 115 - TYPE_MAIL + 3, y + 9 + 3, 64, 64, true);
-				DrawScaledChipModel (g, chipModel_, x + 115 - 15, y + 9 + 3 + TYPE_ENTRANCE_LOAD - 15 - 1, TYPE_MAP_LOAD);
+				g.ClipRect (x + 115 - 32 + 3, y + 9 + 3, 64, 64, true);
+				DrawScaledChipModel (g, chipModel_, x + 115 - 15, y + 9 + 3 + 64 - 15 - 1, 50);
 				g.PopClip ();
 			}
 			apdat_.resBody_.DrawSeb (g, x + 199, y + 117, 6, loopCounter_);
 			apdat_.DrawFukidashi (g, "どきどき", ext.util.Lib.GetColorOfRGB (44, 24, 15),
-				x + 199 - TYPE_RESEARCH, y + 117 - 30 - 16, TYPE_MAP_LOAD,
+				x + 199 - 28, y + 117 - 30 - 16, 50,
 				20, 20, 34, false, 0);
 
 
 			int drawX = x + 23;
 			int drawY = y + 159;
-			g.PushClip (drawX - 15, drawY - TYPE_ROUTE_SELECT, 30, 17);
-			apdat_.DrawChara (g, drawX, drawY, TYPE_TARGET_CUSTOMER_SELECT, 0, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			g.PushClip (drawX - 15, drawY - 27, 30, 17);
+			apdat_.DrawChara (g, drawX, drawY, 38, 0, 28, 100);
 			g.PopClip ();
 
 
@@ -174,7 +174,7 @@ namespace form
 			string total = label + separator + value;
 			Font font = g.GetFont ();
 			int width = font.StringWidth (total);
-			g.SetColor (TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT);
+			g.SetColor (45, 45, 45);
 			drawX = x + 115;
 			drawY = y + 134;
 			g.DrawString (total, drawX, drawY, 2);
@@ -183,11 +183,11 @@ namespace form
 			drawY = y + 151;
 			ext.util.Lib.FillBox (g, drawX, drawY, 228, 57, ext.util.Lib.GetColorOfRGB (237, 237, 237));
 
-			g.SetColor (TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT);
+			g.SetColor (45, 45, 45);
 			g.DrawString ("立ち退きを依頼します", drawX + 114, drawY + 8, 2);
 
-			drawX = x + 115 - TYPE_ITEM_BOX;
-			drawY = y + 151 + TYPE_RESEARCH_MENU;
+			drawX = x + 115 - 47;
+			drawY = y + 151 + 29;
 			DrawButton (g, "決定", drawX, drawY, 94, 0);
 			GameView.AddTouch (g, 3, drawX, drawY, 94, 24, 131072);
 		}
@@ -195,7 +195,7 @@ namespace form
 
 		private bool UpdateEventResearchComplete ()
 		{
-			apdat_.resCom_.seb [TYPE_ITEM_BOX].Frame ();
+			apdat_.resCom_.seb [47].Frame ();
 			int count = 1;
 			if (canvas_.CheckKeyState (MyKey.FIRE))
 				count = 4;
@@ -231,33 +231,33 @@ namespace form
 		{
 			if (array1_ [0] == 0) {
 				resEvent_.DrawSeb (g, x + 115, y + 9, 4);
-				apdat_.DrawChara (g, x + 115, y + 9 + TYPE_TRADER_SELECT, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
+				apdat_.DrawChara (g, x + 115, y + 9 + 51, 38, loopCounter_, 34, 100);
 				apdat_.DrawFukidashi (g, "うまくできた", main.AppData.ColorBlack,
-					x + 115 - 40, y + 9 + 5 + loopCounter_ / 10 % 2, 82, 21, TYPE_HIGHSCORE, 34, true, 0);
-				apdat_.DrawChara (g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-				apdat_.DrawChara (g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+					x + 115 - 40, y + 9 + 5 + loopCounter_ / 10 % 2, 82, 21, 49, 34, true, 0);
+				apdat_.DrawChara (g, x + 35, y + 126, 41, loopCounter_, 34, 200);
+				apdat_.DrawChara (g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
 			} else if (array1_ [0] == 1) {
 
 				if (array1_ [1] == 0) {
 					resEvent_.DrawSeb (g, x + 115, y + 9, 4);
 					chipModel_ = apdat_.chipModels_ [172];
-					int scale = SHOP_SELECT_MENU_SIZE;
+					int scale = 100;
 					if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1)
-						scale = TYPE_MAP_LOAD;
-					g.ClipRect (x + 115 - TYPE_MAIL, y + 9 + 3, 64, 64, true);
+						scale = 50;
+					g.ClipRect (x + 115 - 32, y + 9 + 3, 64, 64, true);
 					DrawScaledChipModel (g, chipModel_,
-						x + 115 - 30 * scale / SHOP_SELECT_MENU_SIZE,
-						y + 9 + 3 + TYPE_ENTRANCE_LOAD - TYPE_RESEARCH_MENU * scale / SHOP_SELECT_MENU_SIZE,
+						x + 115 - 30 * scale / 100,
+						y + 9 + 3 + 64 - 29 * scale / 100,
 						scale);
 					g.PopClip ();
 					apdat_.DrawFukidashi (g, "新発見", main.AppData.ColorBlack,
-						x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, TYPE_HIGHSCORE, 34, true, 0);
-					apdat_.DrawChara (g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-					apdat_.DrawChara (g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+						x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, 49, 34, true, 0);
+					apdat_.DrawChara (g, x + 35, y + 126, 41, loopCounter_, 34, 200);
+					apdat_.DrawChara (g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
 				} else if (array1_ [1] == 1) {
 					for (int i = 0; i < 10; ++i) {
-						int drawX = x + TYPE_TRAIN_DEVELOP_CONFIRM + i % 5 * TYPE_RESEARCHER_LEVEL_UP;
-						int drawY = y + TYPE_ROUTE_SELECT + i / 5 * TYPE_TRAIN_DEVELOP_CONFIRM;
+						int drawX = x + 35 + i % 5 * 33;
+						int drawY = y + 27 + i / 5 * 35;
 						DrawItemIcon (g, apdat_.itemData_ [i], drawX, drawY, false, true, false, true);
 					}
 				}
@@ -310,7 +310,7 @@ namespace form
 
 			g.SetColor (127, 213, 255);
 			g.FillRect (x, y, sp_w, sp_h);
-			resEvent_.DrawSebAnchor (g, sp_w / 2, sp_h, 11, TYPE_ITEM_BUY_NUM_SELECT);
+			resEvent_.DrawSebAnchor (g, sp_w / 2, sp_h, 11, 66);
 			g.PushOrigin ((sp_w - 240) / 2, 0, false);
 			int dx = x + 24;
 			int dy = y + 19;
@@ -319,21 +319,21 @@ namespace form
 
 			if (Jp ()) {
 				g.SetColor (117, 82, 115);
-				g.DrawString2 (eventText_, dx + DLGID_TRAIN_SET_CONFIRM, dy + 21, 34);
+				g.DrawString2 (eventText_, dx + 97, dy + 21, 34);
 			} else {
 				TextLayout.Draw (g, eventText_, dx, dy, 194, 42, ext.util.Lib.GetColorOfRGB (117, 82, 115), 0, 34);
 			}
 
-			apdat_.DrawChara (g, x + SHOP_SELECT_MENU_SIZE, sp_h - TYPE_ITEM_USE_NUM_SELECT, TYPE_YEARLY_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara (g, x + 123, sp_h - TYPE_ITEM_USE_NUM_SELECT, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara (g, x + 146, sp_h - TYPE_ITEM_USE_NUM_SELECT, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara (g, x + 100, sp_h - 67, 43, loopCounter_, 28, 100);
+			apdat_.DrawChara (g, x + 123, sp_h - 67, 38, loopCounter_, 37, 100);
+			apdat_.DrawChara (g, x + 146, sp_h - 67, 38, loopCounter_, 38, 100);
 			for (int i = 0; i < 4; ++i) {
-				apdat_.DrawChara (g, x + 11 + i * 17, sp_h - TYPE_RANKING_BONUS, TYPE_YEARLY_REPORT, loopCounter_ + (i % 2) * 10, 34, SHOP_SELECT_MENU_SIZE);
-				apdat_.DrawChara (g, x + 178 + i * 17, sp_h - TYPE_RANKING_BONUS, 44, loopCounter_ + (i % 2) * 10, 34, SHOP_SELECT_MENU_SIZE);
+				apdat_.DrawChara (g, x + 11 + i * 17, sp_h - 56, 43, loopCounter_ + (i % 2) * 10, 34, 100);
+				apdat_.DrawChara (g, x + 178 + i * 17, sp_h - 56, 44, loopCounter_ + (i % 2) * 10, 34, 100);
 			}
 
 
-			resEvent_.DrawSebAnchor (g, x + 120, sp_h - 65, 9, TYPE_ITEM_BUY_NUM_SELECT);
+			resEvent_.DrawSebAnchor (g, x + 120, sp_h - 65, 9, 66);
 
 			for (int i = 0; i < gameObjects_.Length; ++i) {
 				GameObject gameObject = gameObjects_ [i];
@@ -386,21 +386,21 @@ namespace form
 
 			int chipModelId = array1_ [0];
 			chipModel_ = apdat_.chipModels_ [chipModelId];
-			int scale = SHOP_SELECT_MENU_SIZE;
+			int scale = 100;
 			if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1)
-				scale = TYPE_MAP_LOAD;
-			g.ClipRect (x + 115 - TYPE_MAIL, y + 9 + 3, 64, 64, true);
+				scale = 50;
+			g.ClipRect (x + 115 - 32, y + 9 + 3, 64, 64, true);
 			DrawScaledChipModel (g, chipModel_,
-				x + 115 - 30 * scale / SHOP_SELECT_MENU_SIZE,
-				y + 9 + 3 + TYPE_ENTRANCE_LOAD - TYPE_RESEARCH_MENU * scale / SHOP_SELECT_MENU_SIZE,
+				x + 115 - 30 * scale / 100,
+				y + 9 + 3 + 64 - 29 * scale / 100,
 				scale);
 			g.PopClip ();
 
-			apdat_.resCom2_.DrawSebAnchor (g, x + 115, y - 2, DLGID_24H_AD, 2);
-			int wx = x + DialogBoxHeight;
+			apdat_.resCom2_.DrawSebAnchor (g, x + 115, y - 2, 87, 2);
+			int wx = x + 75;
 			int wy = y + 83;
 			ext.util.Lib.FillBox (g, wx, wy, 80, 20, new int[] {
-				Color (TYPE_PLATFORM_SELECT, DLGID_IOS_HIGHSPEED_MODE_BUY, 15, 255), Color (182, 232, 120, 255), Color (138, 198, DLGID_HIGHSPEED_MODE_RENTAL, 255)
+				Color (55, 86, 15, 255), Color (182, 232, 120, 255), Color (138, 198, 100, 255)
 			});
 
 			g.SetColor (main.AppData.ColorBlack);
@@ -408,9 +408,9 @@ namespace form
 
 			int charaId = chipModel_.levelTermChara_;
 
-			apdat_.DrawHuman (g, x + (Jp () ? TYPE_ROUTE_SELECT : TYPE_TOWN_DEVELOP), y + 126, 1, loopCounter_, charaId);
-			DrawFukidashi (g, "よく使ったよ", x + TYPE_TOWN_DEVELOP, y + SHOP_SELECT_MENU_SIZE + loopCounter_ / 10 % 2, Color (TYPE_CAMERA_MOVE, 81, 129, 255));
-			apdat_.DrawChara (g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawHuman (g, x + (Jp () ? 27 : 36), y + 126, 1, loopCounter_, charaId);
+			DrawFukidashi (g, "よく使ったよ", x + 36, y + 100 + loopCounter_ / 10 % 2, Color (39, 81, 129, 255));
+			apdat_.DrawChara (g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 100);
 		}
 
 		private void DrawEventBuildingLevelUpText (Graphics g, int x, int y)
@@ -427,7 +427,7 @@ namespace form
 			g.SetColor (main.AppData.ColorBlack);
 			g.DrawString (LT ("<0>がLv<1>になりました！", chipModel.name_ + "\t" + chipModel.level_), x + 114, y + 8, 2);
 			int cx = x + 21;
-			int cy = y + TYPE_RESEARCH;
+			int cy = y + 28;
 			for (int i = 0; i < ary1_.Size (); ++i) {
 				string[] ary = ary1_.ElementAt (i) as string[];
 				string name = ary [0];
@@ -440,11 +440,11 @@ namespace form
 				g.SetColor (main.AppData.ColorBlue);
 				g.DrawString (name, dx, dy);
 				g.SetColor (main.AppData.ColorBlack);
-				g.DrawString (prefix, dx + TYPE_ITEM_BUY_NUM_SELECT, dy, 4);
-				g.DrawString (unit, dx + TYPE_ITEM_BUY_NUM_SELECT, dy);
+				g.DrawString (prefix, dx + 66, dy, 4);
+				g.DrawString (unit, dx + 66, dy);
 
 				g.SetColor (main.AppData.ColorYellow);
-				g.DrawStringBold (addValue, dx + DLGID_RENEW, dy, main.AppData.ColorBlack, 2);
+				g.DrawStringBold (addValue, dx + 90, dy, main.AppData.ColorBlack, 2);
 			}
 			g.PopFont ();
 			g.PopClip ();
@@ -452,7 +452,7 @@ namespace form
 			if (frame_ < 40)
 				GameView.AddTouch (6);
 			else {
-				apdat_.resCom_.DrawSeb (g, x + DialogBoxWidth, y + TYPE_FACILITY_LIST, TYPE_ITEM_BOX);
+				apdat_.resCom_.DrawSeb (g, x + DialogBoxWidth, y + 68, 47);
 				GameView.AddTouch (2);
 			}
 		}
@@ -470,17 +470,17 @@ namespace form
 
 		private void DrawEventRankingAchievement (Graphics g, int x, int y)
 		{
-			apdat_.DrawHuman (g, x + DLGID_INVEST_UNLOCK, y + BUILD_BUTTON_WIDTH, 1, loopCounter_, 8);
-			apdat_.DrawHuman (g, x + 138, y + BUILD_BUTTON_WIDTH, 2, loopCounter_, 8);
+			apdat_.DrawHuman (g, x + 92, y + 103, 1, loopCounter_, 8);
+			apdat_.DrawHuman (g, x + 138, y + 103, 2, loopCounter_, 8);
 			apdat_.DrawHuman (g, x + 69, y + 107, 1, loopCounter_, 8);
 			apdat_.DrawHuman (g, x + 161, y + 107, 2, loopCounter_, 8);
 
-			resEvent_.DrawSeb (g, x + TYPE_MAP_LOAD, y + EventBgHeight, 0, 0);
-			resEvent_.DrawSeb (g, x + EventBgWidth - TYPE_MAP_LOAD, y + EventBgHeight, 0, 1);
+			resEvent_.DrawSeb (g, x + 50, y + EventBgHeight, 0, 0);
+			resEvent_.DrawSeb (g, x + EventBgWidth - 50, y + EventBgHeight, 0, 1);
 			if (mapData_ != null) {
-				ext.util.Extensions.DrawSebImg (apdat_.resCom2_, g, x + 85, y + 12, TYPE_ENTRANCE_LOAD, mapData_.imgId_);
+				ext.util.Extensions.DrawSebImg (apdat_.resCom2_, g, x + 85, y + 12, 64, mapData_.imgId_);
 				apdat_.resCom_.DrawSeb (g, x + 85 + 17, y + 12 + 3, 65);
-				g.SetColor (DLGID_RENEW_PAY, 172, 216);
+				g.SetColor (88, 172, 216);
 				g.DrawLine (x + 85, y + 12, x + 85, y + 12 + 84, 1);
 				int fillX = x;
 				int fillY = y + 103;
@@ -498,7 +498,7 @@ namespace form
 
 		private bool UpdateEventNewBuilding ()
 		{
-			apdat_.resCom_.seb [TYPE_ITEM_BOX].Frame ();
+			apdat_.resCom_.seb [47].Frame ();
 			int count = 1;
 			if (canvas_.CheckKeyState (MyKey.FIRE))
 				count = 4;
@@ -517,20 +517,20 @@ namespace form
 		{
 			resEvent_.DrawSeb (g, x + 115, y + 9, 4);
 
-			int scale = SHOP_SELECT_MENU_SIZE;
+			int scale = 100;
 			if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1)
-				scale = TYPE_MAP_LOAD;
-			g.ClipRect (x + 115 - TYPE_MAIL, y + 9 + 3, 64, 64, true);
+				scale = 50;
+			g.ClipRect (x + 115 - 32, y + 9 + 3, 64, 64, true);
 			DrawScaledChipModel (g, chipModel_,
-				x + 115 - 30 * scale / SHOP_SELECT_MENU_SIZE,
-				y + 9 + 3 + TYPE_ENTRANCE_LOAD - TYPE_RESEARCH_MENU * scale / SHOP_SELECT_MENU_SIZE,
+				x + 115 - 30 * scale / 100,
+				y + 9 + 3 + 64 - 29 * scale / 100,
 				scale);
 			g.PopClip ();
 			string fukidasiText = array1_ [1] == 0 ? "新発見" : "追加!";
 			apdat_.DrawFukidashi (g, fukidasiText, main.AppData.ColorBlack,
-				x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, TYPE_HIGHSCORE, 34, true, 0);
-			apdat_.DrawChara (g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-			apdat_.DrawChara (g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+				x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, 49, 34, true, 0);
+			apdat_.DrawChara (g, x + 35, y + 126, 41, loopCounter_, 34, 200);
+			apdat_.DrawChara (g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
 		}
 
 		private void InitEventNewTrain ()
@@ -540,7 +540,7 @@ namespace form
 
 		private bool UpdateEventNewTrain ()
 		{
-			apdat_.resCom_.seb [TYPE_ITEM_BOX].Frame ();
+			apdat_.resCom_.seb [47].Frame ();
 			int count = 1;
 			if (canvas_.CheckKeyState (MyKey.FIRE))
 				count = 4;
@@ -558,17 +558,17 @@ namespace form
 		private void DrawEventNewTrain (Graphics g, int x, int y)
 		{
 			resEvent_.DrawSeb (g, x + 115, y + 9, 4);
-			apdat_.DrawCar (g, x + 9 + TYPE_HIGHSCORE + 72, y + 3 + TYPE_PAY_COST - 4 + 6, carModel_.seb_, 2, carModel_, TYPE_MAP_LOAD);
+			apdat_.DrawCar (g, x + 9 + 49 + 72, y + 3 + 62 - 4 + 6, carModel_.seb_, 2, carModel_, 50);
 			string fukidasiText = array1_ [1] == 0 ? "新発見" : "追加!";
 			apdat_.DrawFukidashi (g, fukidasiText, main.AppData.ColorBlack,
-				x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, TYPE_HIGHSCORE, 34, true, 0);
-			apdat_.DrawChara (g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-			apdat_.DrawChara (g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+				x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, 49, 34, true, 0);
+			apdat_.DrawChara (g, x + 35, y + 126, 41, loopCounter_, 34, 200);
+			apdat_.DrawChara (g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
 		}
 
 		private bool UpdateEventGet ()
 		{
-			apdat_.resCom_.seb [TYPE_ITEM_BOX].Frame ();
+			apdat_.resCom_.seb [47].Frame ();
 			int count = 1;
 			if (canvas_.CheckKeyState (MyKey.FIRE))
 				count = 4;
@@ -611,8 +611,8 @@ namespace form
 			int id = (int)array1_ [1];
 			resEvent_.DrawSeb (g, x + 115, y + 9, 4);
 			DrawGetObj (g, type, id, x + 115, y + 9);
-			apdat_.DrawChara (g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-			apdat_.DrawChara (g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+			apdat_.DrawChara (g, x + 35, y + 126, 41, loopCounter_, 34, 200);
+			apdat_.DrawChara (g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
 
 			if (bool1_) {
 				int alpha = bririlin.unity.graph.Graph.Easing (255, 0, 10, frame_, -100);
