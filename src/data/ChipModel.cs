@@ -135,7 +135,7 @@ namespace data
 		}
 
 		/// <summary>Buildable without limit (no build stock is used).</summary>
-		public bool IsInifinity()
+		public bool IsInfinity()
 		{
 			return buildStockMax_ < 0;
 		}
@@ -147,17 +147,17 @@ namespace data
 
 		public void AddBuildStock(int num)
 		{
-			buildStock_ = System.Math.Max(0, IsInifinity() ? buildStock_ + num : System.Math.Min(buildStock_ + num, buildStockMax_));
+			buildStock_ = System.Math.Max(0, IsInfinity() ? buildStock_ + num : System.Math.Min(buildStock_ + num, buildStockMax_));
 		}
 
 		public bool IsStockLimit()
 		{
-			return !IsInifinity() && buildStock_ >= buildStockMax_;
+			return !IsInfinity() && buildStock_ >= buildStockMax_;
 		}
 
 		public bool IsStockLimitIfAdd(int num)
 		{
-			return !IsInifinity() && buildStock_ + num > buildStockMax_;
+			return !IsInfinity() && buildStock_ + num > buildStockMax_;
 		}
 
 		public override void Serialize(OutputStream os)

@@ -464,17 +464,17 @@ namespace form
 
 		private bool CheckTouchCell(int floor, int xi, int yi, int tx, int ty)
 		{
-			int[] array = apdat_.TransormTopView(tx, ty);
+			int[] array = apdat_.TransformTopView(tx, ty);
 			tx = array[0];
 			ty = array[1];
 			int margin = 2000 / scale_;
 			array = apdat_.GetIsometric(xi, yi);
 			array[0] += 30;
 			array[1] -= Map.GetFloorHeight(floor);
-			int[] array2 = apdat_.TransormTopView(array[0], array[1] - margin);
+			int[] array2 = apdat_.TransformTopView(array[0], array[1] - margin);
 			int left = array2[0];
 			int top = array2[1];
-			array2 = apdat_.TransormTopView(array[0], array[1] + 30 + margin);
+			array2 = apdat_.TransformTopView(array[0], array[1] + 30 + margin);
 			int right = array2[0];
 			int bottom = array2[1];
 			return BririlinMath.CheckHitPointRect(tx, ty, left, top, right - left, bottom - top);

@@ -284,7 +284,7 @@ namespace form
 
 		private bool HasBuildStock(ChipModel model, int num)
 		{
-			if (model.IsInifinity() || model.GetBuildStock() >= num) {
+			if (model.IsInfinity() || model.GetBuildStock() >= num) {
 				return true;
 			}
 			PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "在庫がありません", false, string.Empty);
@@ -304,7 +304,7 @@ namespace form
 			if (!HasBuildStock(model, 1) || !PayBuildCost(model.GetPrice(), pay)) {
 				return;
 			}
-			if (!model.IsInifinity()) {
+			if (!model.IsInfinity()) {
 				model.AddBuildStock(-1);
 			}
 			apdat_.map_.AddBuilding(buildNo_, chip.floor_, chip.xi_, chip.yi_, BuildFrame(model));
@@ -330,7 +330,7 @@ namespace form
 			foreach (int[] cell in cells) {
 				apdat_.map_.AddBuilding(buildNo_, floor, cell[0], cell[1], BuildFrame(model));
 			}
-			if (!model.IsInifinity()) {
+			if (!model.IsInfinity()) {
 				model.AddBuildStock(-cells.Length);
 			}
 			apdat_.AddBuildHistory(buildNo_);
@@ -371,7 +371,7 @@ namespace form
 			}
 			Building building = chip.building_;
 			apdat_.map_.RemoveBuilding(building);
-			if (!building.model_.IsInifinity()) {
+			if (!building.model_.IsInfinity()) {
 				building.model_.AddBuildStock(1);
 			}
 			if (selectedMapChip_ != null && selectedMapChip_.building_ == null) {

@@ -37,7 +37,7 @@ namespace form
 		private const  int DLGID_BUILD_COIN = 93;
 		private const  int DLGID_EXPAND_SPEED_UP = 92;
 		private const  int DLGID_MISSION_SUSPEND = 91;
-		public const  int PINCH_SACLE_PADDING = 40;
+		public const  int PINCH_SCALE_PADDING = 40;
 		private const  int PinchScaleHideFrame = 40;
 		public const  int CURSOR_HIDE_WAIT = 40;
 		public const  int EXPAND_MODE_EXPAND = 0;

@@ -471,7 +471,7 @@ namespace form {
 			// Route affinities are added only for a set that sits on a platform, since platformNo_
 			// of -1 means it is not placed.
 			if(addsRouteAffinity && trainSet != null && trainSet.platformNo_ != -1) {
-				routeAffinities = apdat_.map_.GetRouteAffiniies(trainSet.platformNo_);
+				routeAffinities = apdat_.map_.GetRouteAffinities(trainSet.platformNo_);
 				if(routeAffinities != null) {
 					for(int i = 0; i < affinities.Length; i++) {
 						for(int j = 0; j < affinities[i].Length; j++) {
@@ -500,7 +500,7 @@ namespace form {
 			int[][] affinities = Lib.CreateDoubleArray<int>(3, 2, 0);
 			int[][] routeAffinities = null;
 			if(addsRouteAffinity && trainSet != null && trainSet.platformNo_ != -1) {
-				routeAffinities = apdat_.map_.GetRouteAffiniies(trainSet.platformNo_);
+				routeAffinities = apdat_.map_.GetRouteAffinities(trainSet.platformNo_);
 				if(routeAffinities != null) {
 					for(int i = 0; i < affinities.Length; i++) {
 						for(int j = 0; j < affinities[i].Length; j++) {

@@ -193,7 +193,7 @@ bool UpdateItemBox()
 						foreach (data.ChipModel chipModel in apdat_.chipModels_) {
 							// Candidates have a non-zero state, are not infinite and are not yet
 							// at their stock limit, so a pick can always add stock.
-							if (chipModel != null && chipModel.state_ != 0 && !chipModel.IsInifinity() && !chipModel.IsStockLimit()) {
+							if (chipModel != null && chipModel.state_ != 0 && !chipModel.IsInfinity() && !chipModel.IsStockLimit()) {
 								chipModels.Add(chipModel);
 							}
 						}

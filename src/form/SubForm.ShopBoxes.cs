@@ -338,7 +338,7 @@ namespace form
             g.PopClip();
             if (chipModel.new_)
                 this.apdat_.resCom_.DrawSeb(g, (float)(x + 1), (float)(y + 2), 65);
-            if (!chipModel.IsInifinity())
+            if (!chipModel.IsInfinity())
             {
                 this.apdat_.DrawNumImage(g, "×" + chipModel.GetBuildStock(), 78, x + 100, y + 3, 4, false, 100);
                 if (chipModel.IsStockLimit())
@@ -369,7 +369,7 @@ namespace form
             int numImageWidth = 19 + this.apdat_.GetNumImageWidth(s, priceSeb, 100);
             this.apdat_.resCom_.DrawSeb(g, (float)(x + 51 - numImageWidth / 2), (float)(y + 45), 34);
             this.apdat_.DrawNumImage(g, s, priceSeb, x + 51 + numImageWidth / 2, y + 47, 4, false, 100);
-            if (this.apdat_.CheckMoney(price) && (chipModel.IsInifinity() || chipModel.GetBuildStock() > 0))
+            if (this.apdat_.CheckMoney(price) && (chipModel.IsInfinity() || chipModel.GetBuildStock() > 0))
                 return;
             Lib.FillAlpha(g, Lib.BLACK, x, y, 102, 57, 64);
         }

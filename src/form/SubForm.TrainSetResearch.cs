@@ -200,14 +200,14 @@ namespace form
 			int[][] affinities = Lib.CreateDoubleArray<int>(3, 2, 0);
 			if (this.trainSet_ != null && this.trainSet_.platformNo_ != -1)
 			{
-				int[][] routeAffiniies = this.apdat_.map_.GetRouteAffiniies(this.trainSet_.platformNo_);
-				if (routeAffiniies != null)
+				int[][] routeAffinities = this.apdat_.map_.GetRouteAffinities(this.trainSet_.platformNo_);
+				if (routeAffinities != null)
 				{
-					for (int k = 0; k < routeAffiniies.Length; k++)
+					for (int k = 0; k < routeAffinities.Length; k++)
 					{
-						for (int l = 0; l < routeAffiniies[k].Length; l++)
+						for (int l = 0; l < routeAffinities[k].Length; l++)
 						{
-							affinities[k][l] += routeAffiniies[k][l];
+							affinities[k][l] += routeAffinities[k][l];
 						}
 					}
 				}

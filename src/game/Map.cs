@@ -678,7 +678,7 @@ namespace game {
         }
 
         /// <summary>The customer rates [generation][gender] the platform's route brings, or null.</summary>
-        public int[][] GetRouteAffiniies(int platformNo) {
+        public int[][] GetRouteAffinities(int platformNo) {
             Platform p = GetPlatform(platformNo);
             if (p == null || p.Route == -1) return null;
             AppData apdat = AppData.GetInstance();

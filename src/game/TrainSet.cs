@@ -99,7 +99,7 @@ namespace game {
                 if (frame_ >= RUN_FRAMES) {
                     Next(2);
                     arrived_ = true;
-                    int[][] rates = AppData.GetInstance().map_.GetRouteAffiniies(platformNo_);
+                    int[][] rates = AppData.GetInstance().map_.GetRouteAffinities(platformNo_);
                     int rate = 0;
                     foreach (int[] r in rates) foreach (int v in r) rate += v;
                     getOffNum_ = System.Math.Min(GetCapacity(), GetCapacity() * System.Math.Max(rate, 10) / 100);

@@ -174,7 +174,7 @@ namespace main
             customersTotal_ += customers;
             yearCustomers_ += customers;
             apdat_.save_.ints[26] += customers;
-            int[][] rates = map.GetRouteAffiniies(t.platformNo_);
+            int[][] rates = map.GetRouteAffinities(t.platformNo_);
             int room = HUMANS_MAX - map.allHumans_.Size();
             for (int i = 0; i < customers && i < room; i++) {
                 MapChip chip = map.GetMapChipAt(p.floor_, p.rect_.x + AppData.Random(System.Math.Max(p.rect_.width, 1)), p.rect_.y + AppData.Random(System.Math.Max(p.rect_.height, 1)));
